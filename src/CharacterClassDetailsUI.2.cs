@@ -1,0 +1,17 @@
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Scene references found by FindCharacterClassDetailsUI under "ClassesOverview".
+/// </summary>
+public class CharacterClassDetailsUI : MonoBehaviour
+{
+    public TMP_Text Title;
+    public TMP_Text Description;
+
+    public Image AttackPattern;
+
+    public Button CloseButton;
+
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Has no members of its own; all behaviour comes from EventDecision.
+/// </summary>
+public class EventDecisionChooseCharacter : EventDecision
+{
+
+    
+}

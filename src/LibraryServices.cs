@@ -1,0 +1,17 @@
+using UnityEngine;
+
+/// <summary>
+/// Service panel for the library location.
+/// </summary>
+public class LibraryServices : LocationServices
+{
+    public LibraryTradingWindowUI LibraryTradingWindowUI;
+
+    public void OpenBookTradingWindow()
+    {
+    }
+
+    public override void HandleServiceAnimationDone()
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using UnityEngine;
+
+/// <summary>
+/// Empty component; it has no behaviour of its own.
+/// </summary>
+public class Potion : MonoBehaviour
+{
+    void Start()
+    { }
+    void Update()
+    { }
+}
