@@ -250,7 +250,7 @@ public class ActionMenu : MonoBehaviour,ControllerInputWindow.IControllerInputWi
         List<ActiveSkill> activeSkills = BattleManager.GetCurrentActingCharacter().GetAllActiveEquippedSkillsNoMultiple();
 
         Character character = null;
-        if (BattleManager.GetCurrentActingCharacter().GetBaseCharacter().GetCharacterType() == Globals.CharacterTypes.ADVENTURER)
+        if (BattleManager.GetCurrentActingCharacter().GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
         {
             character = BattleManager.GetCurrentActingCharacter().GetBaseCharacter() as Character;
         }

@@ -642,7 +642,7 @@ public class ActiveSkill : BaseSkill
         }
     }
 
-    public bool HasDamagingEffect(bool onlyAllyRelevant)
+    public bool HasDamagingEffect(bool onlyAllyRelevant = false)
     {
         foreach (BaseEffect baseEffect in SkillEffects)
         {

@@ -38,7 +38,7 @@ public class AddInteractableTileEffect : BaseEffect
         }
     }
 
-    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         string text = "";
         // Reads the effects from the prefab rather than a placed instance, so the text is the same
@@ -61,7 +61,7 @@ public class AddInteractableTileEffect : BaseEffect
         });
     }
 
-	public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+	public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         string text = "";
         List<BaseEffect>.Enumerator enumerator = InteractableTile.GetComponent<BattleMapTileInteractable>().EffectsToTrigger.Value.GetEnumerator();
@@ -85,7 +85,7 @@ public class AddInteractableTileEffect : BaseEffect
         return UtilityClass.EffectTypes.ADD_TILE_EFFECT;
     }
 
-	public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+	public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         return 0;
     }
@@ -108,7 +108,7 @@ public class AddInteractableTileEffect : BaseEffect
 	/// Per target tile: an existing object of the same prefab is switched off first, so a tile
 	/// never holds two copies of it.
 	/// </summary>
-	public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+	public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         // Index of the next pool slot to check, so tiles in one call never share a slot even
         // before activation.
@@ -171,7 +171,7 @@ public class AddInteractableTileEffect : BaseEffect
 	/// Caster-less variant: always instantiates, with no pooling and no source, and registers the
 	/// object with the map for cleanup.
 	/// </summary>
-	public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+	public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
 	{
 		using (List<BattleMapTile>.Enumerator enumerator = targets.GetEnumerator())
 		{

@@ -330,7 +330,7 @@ public class AdventurerOverviewUIQuestMap : AdventurerOverviewUI, IListener
         gameObject.SetActive(false);
         // The event manager is fetched again because the stored reference may not be set when the
         // window is closed.
-        UtilityClass.FindEventManager(out EventManager);
+        UtilityClass.FindEventManager(ref EventManager);
         // Sends an empty info list rather than null, so listeners that read the list do not fail.
         EventManager.triggerEvent(Event.EventTypes.UPDATE_UI, new System.Collections.Generic.List<InfoObject>());
     }

@@ -250,7 +250,7 @@ public class AdventurerParty : IInfoObject, ISavable
         return level;
     }
 
-    public virtual void RemoveMember(Character member, bool leaderMood)
+    public virtual void RemoveMember(Character member, bool leaderMood = false)
     {
         if (Leader == member)
         {

@@ -1,4 +1,4 @@
-using ControllerSelectable;
+using static ControllerSelectable;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -30,7 +30,7 @@ public class AdventurerTitleLineUI : MonoBehaviour, IPointerClickHandler, IPoint
 
     public PartyBackgroundUI PartyBackgroundUI;
 
-    public ControllerSelectable.ControllerSelectable ControllerSelectable;
+    public ControllerSelectable ControllerSelectable;
     public GameObject ControllerHighlight;
 
 
@@ -152,7 +152,7 @@ public class AdventurerTitleLineUI : MonoBehaviour, IPointerClickHandler, IPoint
     /// Controller selection notifies the group but leaves Selected false, so the background colour
     /// does not change, unlike a mouse click.
     /// </summary>
-    public void OnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnSelect(ControllerSelectable controllerSelectable)
     {
         ControllerHighlight.SetActive(true);
         TavernSpreadingNameGroup.OnSelect(this);
@@ -162,7 +162,7 @@ public class AdventurerTitleLineUI : MonoBehaviour, IPointerClickHandler, IPoint
     /// Pressing confirms the group's current choice, and only while its confirm control is
     /// interactable.
     /// </summary>
-    public void OnPress(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnPress(ControllerSelectable controllerSelectable)
     {
         if (TavernSpreadingNameGroup.ConfirmSelectedAdventurerPart.interactable)
         {
@@ -179,7 +179,7 @@ public class AdventurerTitleLineUI : MonoBehaviour, IPointerClickHandler, IPoint
         ControllerHighlight.SetActive(false);
     }
 
-    public void UnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void UnSelect(ControllerSelectable controllerSelectable)
     {
         ControllerHighlight.SetActive(false);
     }
@@ -190,16 +190,16 @@ public class AdventurerTitleLineUI : MonoBehaviour, IPointerClickHandler, IPoint
         return true;
     }
 
-    public void OnMoveUp(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveUp(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     { }
     
-    public void OnMoveDown(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveDown(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     { }
 
-    public void OnMoveRight(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveRight(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     { }
 
-    public void OnMoveLeft(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveLeft(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     { }
 
     public void OnButtonNorth()

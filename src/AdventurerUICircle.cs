@@ -109,7 +109,7 @@ public class AdventurerUICircle : TooltipHandler, IPointerClickHandler
     [ConditionalField("ShowEquipment")] public EquipmentLoadoutStruct EquipmentLoadout;
 
     public void SetCharacter(Character character, TextManager textManager,
-        HubManager hubManager, AdventurerOverviewUI adventurerOverviewUI)
+        HubManager hubManager = null, AdventurerOverviewUI adventurerOverviewUI = null)
     {
         Character = character;
         HubManager = hubManager;

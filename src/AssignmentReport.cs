@@ -9,7 +9,7 @@ public class AssignmentReport : Report
 {
     public Assignment.AssignmentState AssignmentState;
 
-    public override string GetTitleDescription(TextManager textManager, List<VariableReplacer> variableReplacers)
+    public override string GetTitleDescription(TextManager textManager, List<VariableReplacer> variableReplacers = null)
     {
         List<VariableReplacer> variableReplacers1 = new List<VariableReplacer>();
         // The caller's replacers are not used; the title is built only from the assignment name.

@@ -61,7 +61,7 @@ public class AssignmentWindowUI : MonoBehaviour, IDropAdventurerAreaUIHandler, D
     {
         // Only idle characters who meet the assignment's requirements may be dropped, and only
         // into an empty slot.
-        if (DraggableAdventurersOverview.CurrentDraggedAdventurerUI.AdventurerUICircle.Character.GetCurrentCharacterState() != Character.CharacterStates.IDLE
+        if (DraggableAdventurersOverview.CurrentDraggedAdventurerUI.AdventurerUICircle.Character.GetCurrentCharacterState() != Character.CharacterStates.NORMAL
                 || !Assignment.CharacterRequirement.DoesCharacterFulfillRequirements(DraggableAdventurersOverview.CurrentDraggedAdventurerUI.AdventurerUICircle.Character))
         {
             return false;
@@ -354,7 +354,7 @@ public class AssignmentWindowUI : MonoBehaviour, IDropAdventurerAreaUIHandler, D
     {
         if (draggableAdventurerUI.gameObject.activeSelf)
         {
-            if (draggableAdventurerUI.AdventurerUICircle.Character.GetCurrentCharacterState() != Character.CharacterStates.IDLE)
+            if (draggableAdventurerUI.AdventurerUICircle.Character.GetCurrentCharacterState() != Character.CharacterStates.NORMAL)
             {
                 draggableAdventurerUI.SetCanBeDragged(false, UtilityClass.GetLocalizedStringTextWithVariables(CharacterIsBusyGameTextKey, CharacterIsBusyGameText));
             } else if (!Assignment.CharacterRequirement.DoesCharacterFulfillRequirements(draggableAdventurerUI.AdventurerUICircle.Character))
@@ -388,7 +388,7 @@ public class AssignmentWindowUI : MonoBehaviour, IDropAdventurerAreaUIHandler, D
     /// </summary>
     public List<Character> GetAvailableCharacters()
     {
-        return HubManager.Database.GetRecruitedCharacters().Where(character => character.GetCurrentCharacterState() == Character.CharacterStates.IDLE && Assignment.CharacterRequirement.DoesCharacterFulfillRequirements(character)).ToList();
+        return HubManager.Database.GetRecruitedCharacters().Where(character => character.GetCurrentCharacterState() == Character.CharacterStates.NORMAL && Assignment.CharacterRequirement.DoesCharacterFulfillRequirements(character)).ToList();
     }
     #endregion
 

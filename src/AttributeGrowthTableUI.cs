@@ -66,12 +66,12 @@ public class AttributeGrowthTableUI : MonoBehaviour
         string coloredText = value.ToString() + "%";
         if(value >= 0)
         {
-            coloredText = UtilityClass.AddColorTags(coloredText, true);
+            coloredText = UtilityClass.AddColorTags(coloredText, true, false);
 
         }
         else if(value < 0)
         {
-            coloredText = UtilityClass.AddColorTags(coloredText, false);
+            coloredText = UtilityClass.AddColorTags(coloredText, false, false);
 
         }
         return coloredText;

@@ -66,12 +66,12 @@ public class AttributeTableUI : MonoBehaviour
         // 12 against 12 is left plain.
         if(value > baseValue)
         {
-            coloredText = UtilityClass.AddColorTags(coloredText, true);
+            coloredText = UtilityClass.AddColorTags(coloredText, true, false);
 
         }
         else if(value < baseValue)
         {
-            coloredText = UtilityClass.AddColorTags(coloredText, false);
+            coloredText = UtilityClass.AddColorTags(coloredText, false, false);
 
         }
         return coloredText;

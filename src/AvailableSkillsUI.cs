@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ToolTipSystem;
 using System;
-using UI.Tooltips;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Localization;

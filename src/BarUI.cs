@@ -2,7 +2,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.EventSystems;
-using UnityEngine.Playables;
 
 /// <summary>
 /// Animated stat bar; a larger value fills more. Damage and healing previews blink on their own

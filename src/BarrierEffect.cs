@@ -12,7 +12,7 @@ public class BarrierEffect : BaseEffect
 
     public SimpleStatusEffect BarrierStatus;
 
-    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
 
     {
         int barrierValue = 0;
@@ -25,7 +25,7 @@ public class BarrierEffect : BaseEffect
         return GetBaseDescription(textManager, barrierValue);
     }
 
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         int barrierValue = BaseAmount + Mathf.RoundToInt(ScaledAmount * (float)battleCharacter.GetCurrentBattleStat(ScaledStat));
         return GetBaseDescription(textManager, barrierValue);
@@ -66,7 +66,7 @@ public class BarrierEffect : BaseEffect
         return UtilityClass.EffectTypes.BARRIER;
     }
 
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         int num = this.BaseAmount + Mathf.RoundToInt(this.ScaledAmount * (float)Caster.GetCurrentBattleStat(this.ScaledStat));
         List<BattleCharacter> list = new List<BattleCharacter>();
@@ -112,7 +112,7 @@ public class BarrierEffect : BaseEffect
     {
     }
 
-    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         // No caster, so no stat scaling and no source on the status: only BaseAmount applies.
         int num = this.BaseAmount;
@@ -155,7 +155,7 @@ public class BarrierEffect : BaseEffect
         return false;
     }
 
-    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         return 0;
     }

@@ -1,4 +1,3 @@
-using Febucci.UI.Effects;
 using MyBox;
 using System;
 using System.Collections.Generic;
@@ -109,7 +108,7 @@ public class BaseCharacter : ScriptableObject, IInfoObject, ISavable, IStatObjec
         return CharacterTypes.BASE_NONPLAYABLE_CHARACTER;
     }
 
-    public virtual string GetName(TextManager textManager)
+    public virtual string GetName(TextManager textManager = null)
     {
        return "";
     }

@@ -284,7 +284,7 @@ public abstract class BaseEquipment : BaseItem
     /// Affix text is joined with a space only for locales that need one; other locales concatenate
     /// directly.
     /// </summary>
-    public override string GetName(TextManager textManager, List<VariableReplacer> variableReplacers)
+    public override string GetName(TextManager textManager, List<VariableReplacer> variableReplacers = null)
     {
         string itemName = base.GetName(textManager, variableReplacers);
         if (Prefix != null)

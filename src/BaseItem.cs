@@ -93,7 +93,7 @@ public abstract class BaseItem : BaseScriptableObject, IInfoObject, ISavable
     /// <summary>
     /// A list passed in is extended in place with this item's replacers, so callers see it change.
     /// </summary>
-    public virtual string GetName(TextManager textManager, List<VariableReplacer> variableReplacers)
+    public virtual string GetName(TextManager textManager, List<VariableReplacer> variableReplacers = null)
     {
         if (variableReplacers != null)
         {

@@ -85,7 +85,7 @@ public class BaseNonPlayableCharacter : BaseCharacter, IComparable
     
 
 
-    public override string GetName(TextManager textManager)
+    public override string GetName(TextManager textManager = null)
     {
         return UtilityClass.GetLocalizedStringTextWithVariables(NameKey, Name);
     }

@@ -6,12 +6,12 @@ using MyBox;
 using ToolGood.Words;
 using UnityEngine;
 using UnityEngine.Localization;
-using UnityEngine.Localization.Components;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Localization.SmartFormat.PersistentVariables;
 using Random = UnityEngine.Random;
 using Object = UnityEngine.Object;
 using UnityEngine.SceneManagement;
+using Kryz.CharacterStats;
 
 public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IComparable, IStatObject
 {
@@ -310,7 +310,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
     /// directly refreshes the bars now instead of queueing a popup. Each effect is logged whether
     /// it was resisted or not.
     /// </summary>
-    public void AddEffects(List<StatusEffect> statusEffects, bool hostile, bool directly)
+    public void AddEffects(List<StatusEffect> statusEffects, bool hostile = false, bool directly = false)
     {
         foreach (StatusEffect statusEffect in statusEffects)
         {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using ToolGood.Words.Pinyin;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using UnityEngine;

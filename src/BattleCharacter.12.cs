@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using Cinemachine;
 using UnityEngine;
 using UnityEngine.UI;
-using Default;
 using System;
 using System.Linq;
-using Arena;
 using ToolGood.Words;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
@@ -175,7 +173,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
     private void ResolveOutActions()
     {
         Character playerCharacter = null;
-        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.CHARACTER)
+        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
             playerCharacter = character as Character;
         
         // Deathwish and Shaken only roll for player characters, and never two rounds in a row,
@@ -535,7 +533,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
                     case SimpleStatusEffect.SimpleStatusEffectTypes.DRACONIC_FURY:
                         // The face and sprite swap only applies to player-type characters. Other
                         // types get the effect with no visual change.
-                        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.CHARACTER)
+                        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
                         {
                             (character as Character).TempFace = simpleStatusEffect.RelatedFace;
                             effect.SetStatusObject(StatusEffecGameObjectEffects.DragonicFuryStatus);

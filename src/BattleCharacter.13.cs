@@ -138,7 +138,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
     /// for effects marked CannotBeRemoved unless ignoreCannotBeRemoved is set. MORALE_SKILL effects
     /// live in MoraleActionEffects rather than StatusEffects, so they take a separate branch.
     /// </summary>
-    public void RemoveStatusEffect(StatusEffect statusEffect, bool ignoreCannotBeRemoved, bool noPopup)
+    public void RemoveStatusEffect(StatusEffect statusEffect, bool ignoreCannotBeRemoved = false, bool noPopup = false)
     {
         if (statusEffect == null || (statusEffect.CannotBeRemoved && !ignoreCannotBeRemoved))
         {
@@ -408,7 +408,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
                             // An allied adventurer scoring a crit gains full crit morale, and half
                             // of it when the crit comes from a teammate. Integer division halves
                             // both bounds, so a range of 4 to 9 becomes 2 to 4.
-                            if (BattleManager.AreAllies(userCharacter, this) && character.GetCharacterType() == BaseCharacter.CharacterTypes.CHARACTER) //on critical if adventurer
+                            if (BattleManager.AreAllies(userCharacter, this) && character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER) //on critical if adventurer
                             {
                                 if(userCharacter == this)
                                 {
@@ -424,7 +424,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
                                     RestoreMorale(Random.Range(globalVariableTable.AdventurerCritMoraleGain.MinValue / 2, globalVariableTable.AdventurerCritMoraleGain.MaxExclValue / 2));
                                 }
                             }
-                            else if (!BattleManager.AreAllies(userCharacter, this) && BattleManager.AreAllies(targetCharacter, this) && character.GetCharacterType() == BaseCharacter.CharacterTypes.CHARACTER && (character as Character).GetTrait("221bc8fb-0a97-44e3-bbf4-fcfa0971c171") == null) //on critical if I am enemy
+                            else if (!BattleManager.AreAllies(userCharacter, this) && BattleManager.AreAllies(targetCharacter, this) && character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER && (character as Character).GetTrait("221bc8fb-0a97-44e3-bbf4-fcfa0971c171") == null) //on critical if I am enemy
                             {
                                 ReduceMoraleBase(Random.Range(globalVariableTable.EnemyCritMoraleLoss.MinValue, globalVariableTable.EnemyCritMoraleLoss.MaxExclValue), false);
                             }
@@ -444,7 +444,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
                                 {
                                     if (battleCharacter == this || BattleManager.AreAllies(battleCharacter, this))
                                     {
-                                        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.CHARACTER) //On Ally Moved
+                                        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER) //On Ally Moved
                                         {
                                             //Lone Wolf
                                             Trait loneWolf = (character as Character).GetTrait("f8ea0acf-e113-4e3c-a7b3-cdf9f6bf4f7d");
@@ -496,12 +496,12 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
                             if (firstInfo.InfoType == InfoObject.InfoTypes.BATTLECHARACTER_USER)
                             {
                                 BattleCharacter relatedBattleCharacter = firstInfo.infoObject as BattleCharacter;
-                                if (character.GetCharacterType() == BaseCharacter.CharacterTypes.CHARACTER)
+                                if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
                                 {
                                     Character relatedCharacter = character as Character;
                                     // An adventurer reacts to the death of a fellow adventurer
                                     // other than itself, unless it holds the listed trait.
-                                    if (relatedBattleCharacter.character.GetCharacterType() == BaseCharacter.CharacterTypes.CHARACTER && relatedBattleCharacter != this && relatedCharacter.GetTrait("221bc8fb-0a97-44e3-bbf4-fcfa0971c171") == null)
+                                    if (relatedBattleCharacter.character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER && relatedBattleCharacter != this && relatedCharacter.GetTrait("221bc8fb-0a97-44e3-bbf4-fcfa0971c171") == null)
                                     {
                                         Character deadCharacter = relatedBattleCharacter.character as Character;
                                         RelationShip relationship = relatedCharacter.GetRelationshipTo(deadCharacter);
@@ -589,7 +589,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
                                 else
                                 {
                                     //is enemy
-                                    if (character.GetCharacterType() == BaseCharacter.CharacterTypes.CHARACTER)
+                                    if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
                                     {
                                         RestoreMorale(Random.Range(globalVariableTable.AdventurerMoraleGainDefeatEnemy.MinValue / 2, globalVariableTable.AdventurerMoraleGainDefeatEnemy.MaxExclValue / 2));
                                     }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using static AreaManager;
 
 public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IComparable, IStatObject
 {

@@ -10,9 +10,9 @@ using static StatusEffect;
 
 public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IComparable, IStatObject
 {
-    public void SetCurrentLineToSpeak(Personality.SpeechSitutations speechSitutation, List<VariableReplacer> variableReplacers)
+    public void SetCurrentLineToSpeak(Personality.SpeechSitutations speechSitutation, List<VariableReplacer> variableReplacers = null)
     {
-        if (character.GetCharacterType() == BaseCharacter.CharacterType.CHARACTER)
+        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
         {
             Character characterToSpeak = character as Character;
             CurrentLineToSpeak = characterToSpeak.GetARandomLine(speechSitutation, TextManager, variableReplacers);
@@ -251,7 +251,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
         this.character = baseCharacter;
         this.CurrentPosition = character.Position;
         this.DeathBlowResistDebuff = 0f;
-        if (character.GetCharacterType() == BaseCharacter.CharacterType.CHARACTER)
+        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
         {
             Size = 0;
             SetCharacter(baseCharacter as Character); 
@@ -718,7 +718,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
         // Crits apply only to MELEE skills, or ARCANE skills when the attacker has SPELL_SAVAGE,
         // and only if at least one of the skill's effects is crit relevant. Otherwise the chance
         // is 0.
-        if ((activeSkill.ActiveSkillType == ActiveSkillTypes.MELEE || spellSavage)  && critRelevantEffect)
+        if ((activeSkill.ActiveSkillType == ActiveSkillTypes.PHYSICAL || spellSavage)  && critRelevantEffect)
         {
             int critValue = GetCurrentBattleStat(UtilityClass.BattleStats.CRITCHANCE) + activeSkill.CritChance;
 
@@ -789,7 +789,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
 
     public bool IsCharacterHero()
     {
-        if (character.GetCharacterType() == BaseCharacter.CharacterType.CHARACTER)
+        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
         {
             return true;
         }

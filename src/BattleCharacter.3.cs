@@ -365,7 +365,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
             }
 
             // Mirror image caps plain attacks at its magnitude unless sure hit is active.
-            if (sureHit == null && activeSkill.ActiveSkillType == ActiveSkill.ActiveSkillTypes.ATTACK)
+            if (sureHit == null && activeSkill.ActiveSkillType == ActiveSkill.ActiveSkillTypes.PHYSICAL)
             {
                 SimplePassiveSkill mirrorImagePassive = GetSimplePassiveSkill(SimplePassiveSkill.SimplePassiveTypes.MIRROR_IMAGE);
                 if (mirrorImagePassive != null)
@@ -550,7 +550,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
         return Mathf.RoundToInt(baseValue + valueFromTraits);
     }
 
-    public IEnumerator ReflectDamage(BattleCharacter target, int damage, bool blocked)
+    public IEnumerator ReflectDamage(BattleCharacter target, int damage, bool blocked = true)
     {
 
         // Extends the animation timer before waiting, so the battle does not advance during the

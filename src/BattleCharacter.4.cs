@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
-using UtilityClass = Manager_Scripts.UtilityClass;
 
 public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IComparable, IStatObject
 {
@@ -15,8 +14,8 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
     /// when the hit is redirected by a hex, or when only healing remains.
     /// </summary>
     public int DamageCharacter(BattleCharacter source, Damage damage, bool crit, AudioClip audioClip,
-        bool playHitAnimation, bool ignoreBarrier, bool ignoreDamageMultiplier,
-        bool ignoreDamageReflection, bool glancingBlow, bool ignoreLifeSteal)
+        bool playHitAnimation = true, bool ignoreBarrier = false, bool ignoreDamageMultiplier = false,
+        bool ignoreDamageReflection = false, bool glancingBlow = false, bool ignoreLifeSteal = false)
     {
         // A unit already at 0 HP takes nothing, so a corpse cannot trigger death handling, rewards
         // or on-death passives a second time.
@@ -262,7 +261,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
         }
 
         Trait demonizeTrait = null;
-        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.CHARACTER)
+        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
         {
             demonizeTrait = (character as Character).GetTrait("98ce0eb1-3ce6-49a3-b890-337133cc29e1");
         }
@@ -708,7 +707,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
                     if (source != null)
                     {
                         if (source.character.GetCharacterType() ==
-                            BaseCharacter.CharacterTypes.CHARACTER &&
+                            BaseCharacter.CharacterTypes.ADVENTURER &&
                             !BattleManager.AreAllies(this, source))
                         {
                             Character heroCharacter = (source.character as Character);
@@ -748,7 +747,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
                         BattleManager.ChangeBattleOutcome(BattleManagerV2.BattleOutcomes.PROTECT_TARGET_DIED);
                     }
                 }
-                else if (character.GetCharacterType() == BaseCharacter.CharacterTypes.CHARACTER)
+                else if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
                 {
                     Character heroCharacter = (character as Character);
 
@@ -867,7 +866,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
                         TriggerDeath();
                     }
 
-                    if (character.GetCharacterType() == BaseCharacter.CharacterTypes.CHARACTER)
+                    if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
                     {
                         BattleManager.ZoomInOnCharacter(this);
                         // The allied headcount is worked out but not used.
@@ -962,7 +961,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
         }
         else
         {
-            if (character.GetCharacterType() == BaseCharacter.CharacterTypes.CHARACTER)
+            if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
             {
                 Character heroCharacter = (character as Character);
                 float currentHitpointPercentage = (float)GetCurrentHitPoints() /

@@ -271,7 +271,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
     {
         // Only CHARACTER types hold mana; for other types the call does nothing, not even the log
         // entry.
-        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.CHARACTER)
+        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
         {
             BattleManager.CombatLog.AddLogGainedSP(this, Amount);
             (character as Character).IncreaseMana(Amount);

@@ -1,11 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using AeLa.EasyFeedback.APIs;
-using AK.Wwise;
-using IndieMarc.AlignmentSystem;
-using IndieMarc.CombatSystem.VFXParticle;
-using Interface;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
@@ -95,7 +90,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
 
         // Checked against the skill passed in, not CurrentSkillToExecute. The two are the same
         // object here.
-        if (skill.ActiveSkillType == ActiveSkill.ActiveSkillTypes.MELEE_ATTACK)
+        if (skill.ActiveSkillType == ActiveSkill.ActiveSkillTypes.PHYSICAL)
         {
             var ArcaneCombat = GetSimplePassiveSkill(SimplePassiveSkill.SimplePassiveTypes.ARCANE_COMBAT);
             if (ArcaneCombat != null)
@@ -132,7 +127,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
     /// Re-runs the current skill on the stored targets after a delay. The animation timer is
     /// extended by the delay plus one second, so the battle waits for the repeat.
     /// </summary>
-    public void RepeatSkill(float delay, bool requiresTargetAlive)
+    public void RepeatSkill(float delay, bool requiresTargetAlive = true)
     {
         BattleManager.ExtendAnimationTimer(delay + 1f);
         BattleManager.StartCoroutine(RepeatSkillRoutine(delay, requiresTargetAlive));
@@ -616,7 +611,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
                 
                 // Overwhelming strikes applies only to single-target melee attacks against a
                 // non-ally, and once for each tile that holds a character.
-                if (CurrentSkillToExecute.ActiveSkillType == ActiveSkill.ActiveSkillTypes.MELEE_ATTACK && CurrentSkillToExecute.GetTargetRangeType(character) == ActiveSkill.SkillRangeTypes.SINGLE &&
+                if (CurrentSkillToExecute.ActiveSkillType == ActiveSkill.ActiveSkillTypes.PHYSICAL && CurrentSkillToExecute.GetTargetRangeType(character) == ActiveSkill.SkillRangeTypes.SINGLE &&
                     tile.GetBattleCharacter() != null && !BattleManager.AreAllies(this, tile.GetBattleCharacter()) && GetSimplePassiveSkill(SimplePassiveSkill.SimplePassiveTypes.OVERWHELMING_STRIKES) != null)
                 {
                     var overwhelmingStrikesEffect = Instantiate(GlobalVariableTable.GetInstance().OverwhelmingStrikesEffect);
@@ -794,7 +789,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
         }
         
         // Computed once before the loop, since the skill and passives do not change during it.
-        var overWhelmingStrikes = CurrentSkillToExecute.ActiveSkillType == ActiveSkill.ActiveSkillTypes.MELEE_ATTACK && CurrentSkillToExecute.GetTargetRangeType(character) == ActiveSkill.SkillRangeTypes.SINGLE &&
+        var overWhelmingStrikes = CurrentSkillToExecute.ActiveSkillType == ActiveSkill.ActiveSkillTypes.PHYSICAL && CurrentSkillToExecute.GetTargetRangeType(character) == ActiveSkill.SkillRangeTypes.SINGLE &&
                                   GetSimplePassiveSkill(SimplePassiveSkill.SimplePassiveTypes.OVERWHELMING_STRIKES) != null;
         
         List<BattleCharacter> alreadyProcessedBattleCharacters = new();

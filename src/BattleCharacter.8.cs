@@ -821,15 +821,15 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
     /// Morale changes apply only to heroes; other fighters are left untouched. Caches are cleared
     /// afterwards because several stats depend on morale.
     /// </summary>
-    public void ReduceMoraleBase(int amount, bool crit)
+    public void ReduceMoraleBase(int amount, bool crit = false)
     {
-        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.HERO)
+        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
         {
             Character.MoraleStates previousMoraleState = ((Character)character).GetCurrentMoraleState();
             character.ReduceMorale(amount);
             BattleManager.CombatLog.AddLogLostMorale(this, amount);
 
-            if (character.GetCharacterType() == BaseCharacter.CharacterTypes.HERO)
+            if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
             {
                 Character characterMorale = (Character)character;
                 // The low-morale line is picked only on the change into the major break state, not
@@ -873,9 +873,9 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
 
     public void RestoreMorale(int amount)
     {
-        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.HERO)
+        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
         {
-            if (character.GetCharacterType() == BaseCharacter.CharacterTypes.HERO)
+            if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
             {
                 // Heroes gain an extra point for every full 20 points of current morale stat. For
                 // example, 45 adds 2.
@@ -974,7 +974,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
             instantiateSkillEffect(CurrentSkillToExecute);
         }
 
-        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.HERO)
+        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
         {
             AppearanceManager.ChangeFaceState(FaceStates.ATTACK);
         }

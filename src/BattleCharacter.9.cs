@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using static InfoObject;
+using Kryz.CharacterStats;
 
 
 public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, System.IComparable, IStatObject
@@ -725,7 +726,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
     /// optionally fires pass-over traps on its tiles. Pending LeanTweens on this object are
     /// cancelled first so no tween overwrites the fade.
     /// </summary>
-    public IEnumerator Assemble(bool triggerTraps)
+    public IEnumerator Assemble(bool triggerTraps = false)
     {
 
         SetActiveGroup(true);

@@ -165,7 +165,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
     /// gives "Idle2", "Attack2" and so on. Negative sets also get no suffix. The Animator must have
     /// states that match these names.
     /// </summary>
-    public void UpdateAnimationStrings(int set)
+    public void UpdateAnimationStrings(int set = 0)
     {
         CurrentAnimationSet = set;
         string add = "";
@@ -282,7 +282,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
     /// Without STRIDER a character can only pass through allies. With it, every living character
     /// counts. includeSelf decides whether this character appears in the list.
     /// </summary>
-    public List<BattleCharacter> GetBattleCharactersTheyCanPassThrough(bool includeSelf)
+    public List<BattleCharacter> GetBattleCharactersTheyCanPassThrough(bool includeSelf = true)
     {
         List<BattleCharacter> returnList;
         if (GetSimplePassiveSkill(SimplePassiveSkill.SimplePassiveTypes.STRIDER) == null)
@@ -683,7 +683,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
         return surroundingEnemies;
     }
 
-    public int GetSurroundedByAlliesAmount(bool heightRelevant)
+    public int GetSurroundedByAlliesAmount(bool heightRelevant = true)
     {
         return GetSurroundingAllies(heightRelevant).Count;
     }
@@ -874,12 +874,12 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
         }
 
         CurrentShield = 0;
-        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.CHARACTER)
+        if (character.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
         {
             Character currentCharacter = character as Character;
             currentCharacter.EventManager = this.EventManager;
             // Only characters with this trait listen for position changes.
-            TraitPlayer backStabKeeper = currentCharacter.GetTrait("f8ea0acf-e113-4e3c-a7b3-cdf9f6bf4f7d");
+            Trait backStabKeeper = currentCharacter.GetTrait("f8ea0acf-e113-4e3c-a7b3-cdf9f6bf4f7d");
             if (backStabKeeper != null)
             {
                 eventManager.addListener(this, Event.EventTypes.POSITION_CHANGED);
@@ -925,7 +925,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
     /// The free move is shown as one extra action point while CanMove is true. For example, a pool
     /// of 2 that can still move reports 3.
     /// </summary>
-    public int GetCurrentActionPool(bool withMovement)
+    public int GetCurrentActionPool(bool withMovement = false)
     {
         
         int movementAdd = 0;

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Traits;
 using UnityEngine;
-using DialogueSystem;
+using static DialogueSystem;
 using Cinemachine;
 using UnityEngine.Serialization;
 
@@ -231,7 +230,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
 
                         // Relationships only exist between two playable characters. Any other
                         // pairing of allies falls back to a flat +10%.
-                        if (source.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.CHARACTER && battlecharacterHit.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.CHARACTER && source != battlecharacterHit)
+                        if (source.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER && battlecharacterHit.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER && source != battlecharacterHit)
                         {
                             
                             var relationship = UtilityClass.GetOrCreateRelationship(source.GetBaseCharacter() as Character, battlecharacterHit.GetBaseCharacter() as Character, this.GlobalDatabase);

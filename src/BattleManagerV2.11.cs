@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
-using DialogueSystem;
+using static DialogueSystem;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -294,7 +294,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
     /// On a 10x10 map the anchor is (5,9), so offset (2,1) gives tile (3,8). Returns null when
     /// there is no tile at that spot.
     /// </summary>
-    public BattleCharacter SetUpEnemy(BaseNonPlayableCharacter baseEnemy, BattleCharacter originalBattleCharacter, Vector2Int position, GameObject hiddenBattleCharacterPortrait, GameObject simpleBattleCharacterPortrait)
+    public BattleCharacter SetUpEnemy(BaseNonPlayableCharacter baseEnemy, BattleCharacter originalBattleCharacter, Vector2Int position, GameObject hiddenBattleCharacterPortrait = null, GameObject simpleBattleCharacterPortrait = null)
     {
         var middlePoint = new Vector2Int(
             Mathf.RoundToInt(BattleMap.MapSize.x / 2f), 
@@ -329,7 +329,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
         return enemy;
     }
     
-    public BattleCharacter SetUpEnemy(BaseNonPlayableCharacter baseEnemy, BattleCharacter originalBattleCharacter, BattleMapTile battleMapTile, GameObject hiddenCharacterBattlePortrait, GameObject simpleBattleCharacterPortrait)
+    public BattleCharacter SetUpEnemy(BaseNonPlayableCharacter baseEnemy, BattleCharacter originalBattleCharacter, BattleMapTile battleMapTile, GameObject hiddenCharacterBattlePortrait = null, GameObject simpleBattleCharacterPortrait = null)
     {
         var enemy  = BaseSetUpNPC(baseEnemy, originalBattleCharacter, battleMapTile, Enemies, BattleCharacter.BattleCharacterTypes.ENEMY,hiddenCharacterBattlePortrait,
             simpleBattleCharacterPortrait);
@@ -414,7 +414,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
     /// never applies.
     /// </summary>
     public List<BattleMapTile> FindPathBetween(BattleCharacter battleCharacter, 
-        BattleMapTile startTileV2, BattleMapTile goalTile, List<BattleCharacter> battleCharactersToIgnore, bool ignoreDangerousTile)
+        BattleMapTile startTileV2, BattleMapTile goalTile, List<BattleCharacter> battleCharactersToIgnore, bool ignoreDangerousTile = false)
     {
         var flying = false;
         var size = 0;
@@ -438,7 +438,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
     /// </summary>
     public List<BattleMapTile> FindPathBetween(BattleCharacter battleCharacter, int size, BattleMapTile startTileV2,
         int movement, BattleMapTile goalTile, List<BattleCharacter> battleCharactersToIgnore, bool flying,
-        bool ignoreDangerousTile)
+        bool ignoreDangerousTile = false)
     {
         var startNode = new TileCost {Tile = startTileV2, GCost = 0};
         startNode.HCost = CalculateHCost(startNode.Tile, goalTile);
@@ -552,7 +552,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
     /// Team membership is checked in the order heroes/allies, enemies, neutrals. A character in no
     /// list gets an empty result.
     /// </summary>
-    public List<BattleCharacter> GetAllies(BattleCharacter battleCharacter, bool includeSelf)
+    public List<BattleCharacter> GetAllies(BattleCharacter battleCharacter, bool includeSelf = true)
     {
         var allies = new List<BattleCharacter>();
         if (Heroes.Contains(battleCharacter) || AlliedCharacters.Contains(battleCharacter))

@@ -1,20 +1,15 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using DragAndDrop;
 using TMPro;
 using Febucci.UI;
 using MyBox;
-using SpawnDataStructures;
 using UnityEngine.EventSystems;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
 using UnityEngine.SceneManagement;
-using DialogueSystem;
-using UnityEngine.InputSystem.Controls;
+using static DialogueSystem;
 using UnityEngine.InputSystem.DualShock;
-using static UnityEngine.GraphicsBuffer;
-using Assets.Scripts.MiscScripts;
 
 public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneHandler, IDialogueSystemHandler, IMessageBoxHandler
 {

@@ -2,12 +2,9 @@ using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.InputSystem.UI;
-using UnityEngine.Playables;
 using UnityEngine.Rendering;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using static BaseCharacterAction;
 using static BaseEffect;
 using static BattleManagerV2;
 using static BattleMapEffect;
@@ -523,7 +520,7 @@ public partial class BattleManagerV2 : MonoBehaviour,IListener,IQuestMapSceneHan
                             // current turn.
                             ChainAll = false;
                             CounterAll = false;
-                            EndTurn(playSound:false, checkEncounter:false);
+                            EndTurn(delayed: false, skipped: false);
                         }
                     }
                 }

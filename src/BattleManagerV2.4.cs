@@ -5,24 +5,16 @@ using UnityEngine;
 using System;
 using MyBox;
 using TMPro;
-using UnityEngine.U2D;
 using UnityEngine.SceneManagement;
 
 using UnityEngine.Localization;
-using DialogueSystem;
+using static DialogueSystem;
 using UnityEngine.Rendering;
-using CorgiAnimation2D;
 
 
-using UnityEngine.InputSystem.UI;
 using UnityEngine.EventSystems;
 
-using UI.ContextPopup;
-using UI.MapTitleScreen;
-using UI.MessageBox;
-using UI.ScreenManager;
 using UnityEngine.UI;
-using UI.HeroRoster;
 
 public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneHandler, IDialogueSystemHandler, IMessageBoxHandler
 {
@@ -204,7 +196,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
         AutoSkillAttacksToExecute.Add(structToAdd);
     }
 
-    public void AddFriendshipAttack(BattleCharacter hero, BattleCharacter target, BattleCharacter initiator, int roll, int chance)
+    public void AddFriendshipAttack(BattleCharacter hero, BattleCharacter target, BattleCharacter initiator = null, int roll = 0, int chance = 100)
     {
         FriendshipAttackStruct friendshipAttackStruct = new FriendshipAttackStruct();
         friendshipAttackStruct.Target = target;
@@ -292,7 +284,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
     /// Only lengthens the wait: a shorter request never cuts an animation already waiting. For
     /// example, a timer at 2 stays 2 after ExtendAnimationTimer(0.1).
     /// </summary>
-    public void ExtendAnimationTimer(float time)
+    public void ExtendAnimationTimer(float time = 1f)
     {
         if (AnimationTimer < time)
         {
@@ -518,7 +510,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
 
         foreach (BattleCharacter hero in Heroes)
         {
-            if (hero.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterType.Character)
+            if (hero.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
             {
                 Character characterObject = hero.GetBaseCharacter() as Character;
                 Trait corpsePilifer = characterObject.GetTrait("641bceeb-17b3-4412-ab49-9dc0132e07b1");

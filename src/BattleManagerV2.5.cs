@@ -6,7 +6,6 @@ using TMPro;
 using UnityEngine.Rendering;
 using LeTai.TrueShadow;
 using UnityEngine.EventSystems;
-using UnityEngine.Tilemaps;
 using UnityEngine.UI;
 using static UtilityClass;
 

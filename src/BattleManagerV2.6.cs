@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using LeTai.TrueShadow;
-using UnityEngine.InputSystem.UI;
 using System;
 using Febucci.UI;
 using UnityEngine.Rendering;
@@ -830,7 +829,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
 
     #endregion
 
-    public void EndTurn(bool delayed, bool skipped)
+    public void EndTurn(bool delayed, bool skipped = true)
     {
         RadialActionMenu.StopControllerInput();
 

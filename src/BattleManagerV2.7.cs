@@ -1,5 +1,4 @@
-using Com.LuisPedroFonseca.ProCamera2D;
-using DialogueSystem;
+using static DialogueSystem;
 using System;
 using System.Collections.Generic;
 using System.Linq;

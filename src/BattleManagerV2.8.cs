@@ -5,10 +5,8 @@ using MyBox;
 using UnityEngine.Events;
 using System.Collections.Generic;
 using TMPro;
-using DialogueSystem;
+using static DialogueSystem;
 using UnityEngine.InputSystem;
-using UnityEngine.TextCore;
-using UnityEngine.Tilemaps;
 using UnityEngine.UI;
 using Vector3 = UnityEngine.Vector3;
 

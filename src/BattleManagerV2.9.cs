@@ -1,4 +1,4 @@
-using DialogueSystem;
+using static DialogueSystem;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
@@ -256,7 +256,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
     /// goes to size 7 in 0.05s. After 0.95s it returns to the original size over 0.1s. Starting
     /// from size 10, zoomDifference is 3. The camera position is not moved back by this method.
     /// </summary>
-    public void ZoomInOnCharacter(BattleCharacter battleCharacter, bool slowTime)
+    public void ZoomInOnCharacter(BattleCharacter battleCharacter, bool slowTime = true)
     {
         if (!CurrentlyZooming)
         {
@@ -435,7 +435,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
                                 // 1.5. A nemesis or rival takes the damage instead, at multiplier
                                 // 1, since it is applied before any bonus. Other stages leave the
                                 // multiplier at 1.
-                                if (source.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.CHARACTER && blockingCharacter.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.CHARACTER && source != blockingCharacter)
+                                if (source.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER && blockingCharacter.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER && source != blockingCharacter)
                                 {
                                     RelationShip relationBetweenCharacters = UtilityClass.GetOrCreateRelationship(source.GetBaseCharacter() as Character, blockingCharacter.GetBaseCharacter() as Character, GlobalDatabase);
                                     switch (relationBetweenCharacters.GetCurrentRelationStage())

@@ -269,16 +269,6 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
     private float MoveSpeed;
     private bool NoLockCursor;
     private BattleMapTile AOTBattleMapTileContinueFrom;
-    private List<RelationshipBattleCharacter> RelationShipsOfHeroes;
-    private List<SimpleStatusEffect> RunAndBowDamageStacksAdded;
-
-    [SerializeField] protected List<BattleCharacter> Heroes;
-    [SerializeField] protected List<BattleCharacter> Enemies;
-    [SerializeField] protected List<BattleCharacter> NeutralCharacters;
-    [SerializeField] protected List<BattleCharacter> AlliedCharacters;
-    
-    private List<SummonInformation> SummonInformations;
-    private List<SummonInformation> ReinforcementInformations;
 
     public void Init(TextManager textManager, GlobalSoundManager globalSoundManager, EventManager eventManager,
         Database globalDatabase, ControllerInputManager controllerInputManager)

@@ -290,7 +290,7 @@ public class BattleMap : MonoBehaviour
 		int num = MapSize.y * MapSize.x;
 		foreach (BattleMapTile battleMapTile in BattleMapTiles)
 		{
-			battleMapTile.Init(battleManagerV2, staticInit: true);
+			battleMapTile.Init(battleManagerV2, staticMap: true);
 			// Sorting order falls as y rises and grows with x, so lower rows draw in front; with a
 			// 10x8 map, tile (3,2) gets (80 - 20 + 3) * 10 = 630. The step of 10 leaves room for
 			// objects drawn just above a tile, such as obstacles at order + 1.

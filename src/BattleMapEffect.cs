@@ -1,10 +1,8 @@
 using Febucci.UI;
 using MyBox;
-using Quest;
 using System;
 using System.Collections.Generic;
 using TMPro;
-using Unity.Profiling;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.UI;

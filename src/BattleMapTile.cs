@@ -1042,7 +1042,7 @@ public class BattleMapTile : MonoBehaviour
 
     }
     public bool CanBeSelected(BattleCharacter battleCharacterSource, BattleManagerV2.TargetInformations targetInformations,  List<BaseCharacter.Tags> tagsRestrictions, 
-        List<BattleMapTile> sourceTiles, bool movement, bool tooltipRelevant)
+        List<BattleMapTile> sourceTiles, bool movement = false, bool tooltipRelevant = false)
     {
         // For character-based selection types, the result is this flag, so an empty tile is never
         // selectable for them.

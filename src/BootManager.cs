@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Rendering;
 using UnityEngine.Rendering.Universal;
-using UnityEngine.Scripting.APIUpdating;
 using FullScreenMode = UnityEngine.FullScreenMode;
 
 public class BootManager

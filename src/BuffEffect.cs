@@ -12,7 +12,7 @@ public class BuffEffect : BaseEffect
 {
     public List<StatusEffect> StatusEffects;
 
-    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetDescription(baseCharacter, null, textManager);
     }
@@ -56,7 +56,7 @@ public class BuffEffect : BaseEffect
         return instance;
     }
 
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetDescription(null, battleCharacter, textManager);
     }
@@ -66,7 +66,7 @@ public class BuffEffect : BaseEffect
         return UtilityClass.EffectTypes.BUFF;
     }
 
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         if (targets.Count > 0)
         {
@@ -205,7 +205,7 @@ public class BuffEffect : BaseEffect
     /// Casterless version: raw clones with only the target's potion savant, and the same
     /// once-per-character rule.
     /// </summary>
-    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         List<BattleCharacter> addedBattleCharacters = new List<BattleCharacter>();
 
@@ -268,7 +268,7 @@ public class BuffEffect : BaseEffect
         return false;
     }
 
-    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         return 0;
     }

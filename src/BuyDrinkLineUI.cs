@@ -1,4 +1,4 @@
-using ControllerSelectable;
+using static ControllerSelectable;
 using TMPro;
 using UnityEngine;
 using UnityEngine.InputSystem;
@@ -11,7 +11,7 @@ using UnityEngine.UI;
 /// </summary>
 public class BuyDrinkLineUI : MonoBehaviour, IControllerSelectableHandler
 {
-    public ControllerSelectable.ControllerSelectable ControllerSelectable;
+    public ControllerSelectable ControllerSelectable;
     public GameObject ControllerHighlightImage;
     public PartyBackgroundUI PartyBackgroundUI;
     private TavernEntertainmentGroup TavernEntertainmentGroup;
@@ -108,7 +108,7 @@ public class BuyDrinkLineUI : MonoBehaviour, IControllerSelectableHandler
 
         // A character sitting in the tavern is shown as already drinking, with the icon instead of
         // the button.
-        if (Character.GetCurrentCharacterState() != Character.CharacterStates.VALID)
+        if (Character.GetCurrentCharacterState() != Character.CharacterStates.NORMAL)
         {
             if (Character.GetCurrentCharacterState() == Character.CharacterStates.IN_TAVERN)
             {
@@ -135,7 +135,7 @@ public class BuyDrinkLineUI : MonoBehaviour, IControllerSelectableHandler
         
     }
 
-    public void OnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnSelect(ControllerSelectable controllerSelectable)
     {
         ControllerHighlightImage.SetActive(true);
     }
@@ -144,7 +144,7 @@ public class BuyDrinkLineUI : MonoBehaviour, IControllerSelectableHandler
     /// <summary>
     /// The gamepad follows the same rule as the button, so a disabled row ignores presses.
     /// </summary>
-    public void OnPress(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnPress(ControllerSelectable controllerSelectable)
     {
         if (BuyDrinkButton.interactable)
         {
@@ -155,7 +155,7 @@ public class BuyDrinkLineUI : MonoBehaviour, IControllerSelectableHandler
     public void OnControllerStateChanged(bool connected)
     { }
 
-    public void UnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void UnSelect(ControllerSelectable controllerSelectable)
     {
         ControllerHighlightImage.SetActive(false);
     }
@@ -165,16 +165,16 @@ public class BuyDrinkLineUI : MonoBehaviour, IControllerSelectableHandler
         return true;
     }
 
-    public void OnMoveUp(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveUp(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     { }
     
-    public void OnMoveDown(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveDown(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     { }
 
-    public void OnMoveRight(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveRight(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     { }
 
-    public void OnMoveLeft(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveLeft(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     { }
 
     public void OnButtonNorth()

@@ -1,4 +1,3 @@
-using AeLa.EasyFeedback.APIs;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -8,7 +8,6 @@ using UnityEngine;
 
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
-using UnityEngine.Pool;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 /// <summary>

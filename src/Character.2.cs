@@ -2,7 +2,6 @@ using Cinemachine;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Text = ToolGood.Words.Text;
 
 public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject, IListener
 {
@@ -352,7 +351,7 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
         return skillTags;
     }
 
-    public override string GetName(TextManager textManager)
+    public override string GetName(TextManager textManager = null)
     {
         // A set, non-empty localized name takes priority over the plain Name field. The
         // textManager argument is not used in this method.

@@ -3,7 +3,6 @@ using MyBox;
 using UnityEngine;
 using UnityEngine.UI;
 
-[CreateAssetMenu(fileName = "New Character", menuName = "Templates/Character")]
 public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject, IListener
 {
     /// <summary>

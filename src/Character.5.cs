@@ -1,15 +1,12 @@
 using System.Collections.Generic;
 using System.Linq;
-using AeLa.EasyFeedback.APIs;
 using MyBox;
 using Steamworks;
-using Unity.Collections;
 using Unity.Mathematics;
 using UnityEngine;
 using UnityEngine.Localization;
 using static Assignment;
 using static BaseSkill;
-using static JobService;
 using static SimplePassiveSkill;
 
 public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject, IListener
@@ -296,12 +293,12 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
             float bonusMultiplier = 1;
             SimplePassiveSkill courageousHeart;
 
-            // Courageous heart only boosts the bonus while sad or very sad. Magnitude is read as
-            // percent points. Example: magnitude 50 gives a multiplier of 1.5.
+            // Courageous heart only boosts the bonus during a minor or major morale break. Magnitude
+            // is read as percent points. Example: magnitude 50 gives a multiplier of 1.5.
             switch (moraleState)
             {
-                case MoraleStates.SAD:
-                case MoraleStates.VERY_SAD:
+                case MoraleStates.MINOR_BREAK:
+                case MoraleStates.MAYOR_BREAK:
                     {
                         courageousHeart = GetSimplePassiveSkill(SimplePassiveSkill.SimplePassiveTypes.COURAGEOUS_HEART);
 

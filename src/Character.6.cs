@@ -13,7 +13,6 @@ using static Database;
 using static Event;
 using static InfoObject;
 using static MoodChange;
-using static PlayerVariables;
 using static QuestMapStatusEffect;
 using static SaveDataCharacter;
 using static Tavern;
@@ -22,7 +21,7 @@ using static UtilityClass;
 
 public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject, IListener
 {
-    public void SetCharacterState(CharacterStates characterState, int forcedLength)
+    public void SetCharacterState(CharacterStates characterState, int forcedLength = -1)
     {
         // The previous state is kept so that the cleanup below runs for the state being left, not
         // the one being entered.

@@ -90,6 +90,12 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
         public BattleStatCompositionSources BattleStatCompositionSourceType;
         public IBattleStatCompositionSource Source;
     }
+    /// <summary>
+    /// Marks what can be named as the source of a battle stat composition entry.
+    /// </summary>
+    public interface IBattleStatCompositionSource
+    {
+    }
 
     [SerializeField] private List<Achievement> Achievements = new List<Achievement>();
     [SerializeField] private List<Achievement> CompletedAchievements = new List<Achievement>();
@@ -98,7 +104,7 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
     /// Picks one line for the situation. Lines from every trait are pooled first; the personality
     /// is asked only when no trait supplies any line. Returns an empty string when neither has one.
     /// </summary>
-    public string GetARandomLine(Personality.SpeechSitutations speechSitutation, TextManager textManager, List<VariableReplacer> variableReplacers)
+    public string GetARandomLine(Personality.SpeechSitutations speechSitutation, TextManager textManager, List<VariableReplacer> variableReplacers = null)
     {
         string line = "";
         List<string> lines = new List<string>();
@@ -139,7 +145,7 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
             {
                 // The type check has to come before the cast, because && short-circuits and stops
                 // a non-simple effect from reaching the cast.
-                if(statusEffect.GetStatusEffectType() == StatusEffectCategory.StatusEffectType.SIMPLE_STATUS_EFFECT
+                if(statusEffect.GetStatusEffectType() == StatusEffect.StatusEffectTypes.SIMPLE
                     && ((SimpleStatusEffect)statusEffect).SimpleStatusEffectType == SimpleStatusEffect.SimpleStatusEffectTypes.SHAKEN)
                 {
                     return true;

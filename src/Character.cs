@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Localization;
-using UnityEngine.Localization.Components;
 using UnityEngine.UI;
 using static GlobalVariableTable;
 using static UtilityClass;
@@ -913,7 +912,7 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
     /// Healing stops at zero. Only when that floor is reached does a resting or force-healing
     /// character go back to NORMAL.
     /// </summary>
-    public void HealInjuries(float value)
+    public void HealInjuries(float value = 1f)
     {
         InjuryValue -= value;
         if (InjuryValue < 0)

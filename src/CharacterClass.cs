@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Localization;
-using GameText;
+using static GameText;
 
 [CreateAssetMenu(fileName = "New CharacterClass", menuName = "Appearance/CharacterClass")]
 public class CharacterClass : BaseScriptableObject

@@ -5,7 +5,7 @@ using UnityEngine.UI;
 /// <summary>
 /// Scene references found by FindCharacterClassDetailsUI under "ClassesOverview".
 /// </summary>
-public class CharacterClassDetailsUI : MonoBehaviour
+public partial class CharacterClassDetailsUI : MonoBehaviour
 {
     public TMP_Text Title;
     public TMP_Text Description;

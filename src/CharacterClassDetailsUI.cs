@@ -7,7 +7,7 @@ using UnityEngine.UI;
 /// Full class view with two tabs: overview and stats, and the talent tree. It closes with Escape or
 /// the controller's east button.
 /// </summary>
-public class CharacterClassDetailsUI : MonoBehaviour, ControllerInputWindow.IControllerInputWindowHandler
+public partial class CharacterClassDetailsUI : MonoBehaviour, ControllerInputWindow.IControllerInputWindowHandler
 {
 	public ControllerInputWindow ControllerInputWindow;
 

@@ -1,4 +1,3 @@
-using GameText;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

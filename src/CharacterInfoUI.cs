@@ -163,7 +163,7 @@ public class CharacterInfoUI : MonoBehaviour
         }
 
         // Only adventurers show morale; the null check lets prefabs without a morale bar skip it.
-        if(BattleCharacter.GetBaseCharacter().GetCharacterType() == Enums.CharacterType.ADVENTURER)
+        if(BattleCharacter.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
         {
             MoraleBar.gameObject.SetActive(true);
             MoraleBar.InitValues(BattleCharacter.GetCurrentMorale(), BattleCharacter.GetMaxMorale());

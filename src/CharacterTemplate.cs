@@ -33,7 +33,7 @@ public class CharacterTemplate : ScriptableObject
     /// <summary>
     /// Rolls without gender, so backgrounds are not filtered by gender.
     /// </summary>
-    public Character GetRandomCharacter(Database database, TextManager textManager, int targetLevel)
+    public Character GetRandomCharacter(Database database, TextManager textManager, int targetLevel = 1)
     {
         return GetRandomCharacter(database, textManager, targetLevel, false);
     }

@@ -2,6 +2,7 @@ using MyBox;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Localization;
+using Kryz.CharacterStats;
 
 public class ChestTile : SkillcheckTile, IMessageBoxHandler
 {

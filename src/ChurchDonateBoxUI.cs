@@ -1,4 +1,3 @@
-using Febucci.UI.Core.Parsing;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using UnityEngine.EventSystems;
 using TMPro;
 using UnityEngine;
-using ControllerSelectable;
+using static ControllerSelectable;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
 
@@ -11,7 +11,7 @@ using UnityEngine.UI;
 /// </summary>
 public class ClassTemplateUI : TooltipHandler, IPointerClickHandler, IControllerSelectableHandler
 {
-    public ControllerSelectable.ControllerSelectable ControllerSelectable;
+    public ControllerSelectable ControllerSelectable;
     public CharacterTemplate CharacterTemplate;
     public RecruitmentWindowUI RecruitmentWindowUI;
     public TextMeshProUGUI ClassLabelText;
@@ -88,12 +88,12 @@ public class ClassTemplateUI : TooltipHandler, IPointerClickHandler, IController
     /// <summary>
     /// Controller selection reuses the hover visuals so mouse and pad look the same.
     /// </summary>
-    public void OnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnSelect(ControllerSelectable controllerSelectable)
     {
         CustomOnPointerEnter();
     }
 
-    public void OnPress(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnPress(ControllerSelectable controllerSelectable)
     {
         OnPress();
     }
@@ -101,7 +101,7 @@ public class ClassTemplateUI : TooltipHandler, IPointerClickHandler, IController
     public void OnControllerStateChanged(bool connected)
     { }
 
-    public void UnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void UnSelect(ControllerSelectable controllerSelectable)
     {
         CustomOnPointerExit();
     }
@@ -111,16 +111,16 @@ public class ClassTemplateUI : TooltipHandler, IPointerClickHandler, IController
         return true;
     }
 
-    public void OnMoveUp(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveUp(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     { }
 
-    public void OnMoveDown(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveDown(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     { }
 
-    public void OnMoveRight(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveRight(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     { }
 
-    public void OnMoveLeft(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveLeft(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     { }
 
     public void OnButtonNorth()

@@ -94,7 +94,7 @@ public class ClassTrainingLineUI : MonoBehaviour, IPointerClickHandler, IPointer
     }
 
     public bool CanChangeClass() {
-        if (Character.GetCurrentCharacterState() == Character.CharacterStates.IDLE) {
+        if (Character.GetCurrentCharacterState() == Character.CharacterStates.NORMAL) {
             return true;
         }
         return false;
@@ -215,7 +215,7 @@ public class ClassTrainingLineUI : MonoBehaviour, IPointerClickHandler, IPointer
 
     public void SetText() {
         InfoText.gameObject.SetActive(true);
-        if(Character.GetCurrentCharacterState() != Character.CharacterStates.IDLE) {
+        if(Character.GetCurrentCharacterState() != Character.CharacterStates.NORMAL) {
             if(Character.GetCurrentCharacterState() == Character.CharacterStates.RETRAINING) {
                 InfoText.text = UtilityClass.GetLocalizedStringTextWithVariables(InTrainingTextKey, InTrainingText);
             }

@@ -1,4 +1,3 @@
-using InputSystemActions;
 using UnityEngine;
 using UnityEngine.InputSystem;
 

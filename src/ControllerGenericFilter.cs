@@ -1,4 +1,3 @@
-using InputSystemActions;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.InputSystem;
-using UnityEngine.Assertions;
 using UnityEngine.InputSystem.DualShock;
 using TMPro;
 using UnityEngine.UI;

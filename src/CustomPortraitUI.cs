@@ -1,4 +1,4 @@
-using ControllerSelectable;
+using static ControllerSelectable;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
@@ -14,7 +14,7 @@ public class CustomPortraitUI : MonoBehaviour, IControllerSelectableHandler
 
     public Button Button;
     CustomPortraitsWindow CustomPortraitsWindow;
-    public ControllerSelectable.ControllerSelectable ControllerSelectable;
+    public ControllerSelectable ControllerSelectable;
 
     public GameObject ControllerHighlightImage;
 
@@ -61,7 +61,7 @@ public class CustomPortraitUI : MonoBehaviour, IControllerSelectableHandler
     }
 
     #region Controllerinputs
-    public void OnPress(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnPress(ControllerSelectable controllerSelectable)
     {
         return;
     }
@@ -71,7 +71,7 @@ public class CustomPortraitUI : MonoBehaviour, IControllerSelectableHandler
         return;
     }
 
-    public void OnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnSelect(ControllerSelectable controllerSelectable)
     {
         OnSelect();
     }
@@ -80,7 +80,7 @@ public class CustomPortraitUI : MonoBehaviour, IControllerSelectableHandler
     /// Leaving controller focus keeps the highlight on. Only the window's Unselect clears the
     /// current choice.
     /// </summary>
-    public void UnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void UnSelect(ControllerSelectable controllerSelectable)
     {
     }
     #endregion
@@ -90,22 +90,22 @@ public class CustomPortraitUI : MonoBehaviour, IControllerSelectableHandler
         return true;
     }
 
-    public void OnMoveUp(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveUp(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
         return;
     }
 
-    public void OnMoveDown(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveDown(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
         return;
     }
 
-    public void OnMoveRight(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveRight(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
         return;
     }
 
-    public void OnMoveLeft(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveLeft(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
         return;
     }

@@ -1,6 +1,4 @@
-using ControllerInputWindow;
-using ControllerScrollViewSupport;
-using InGameCursor;
+using static ControllerInputWindow;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -8,7 +6,6 @@ using System.IO;
 using UnityEngine;
 using UnityEngine.InputSystem;
 using UnityEngine.UI;
-using Logger = InGameCursor.Logger;
 
 /// <summary>
 /// Lists PNG files from a folder under Application.dataPath. The folder depends on the mode: a male
@@ -30,7 +27,7 @@ public class CustomPortraitsWindow : MonoBehaviour, IControllerInputWindowHandle
     private static string PartyLogoFolderPath = "/CustomPartyEmblems";
     private static string PartyBackgroundFolderPath = "/CustomPartyBackgrounds";
     AdventurerParty AdventurerParty;
-    public ControllerInputWindow.ControllerInputWindow ControllerInputWindow;
+    public ControllerInputWindow ControllerInputWindow;
     public ControllerScrollviewSupport ControllerScrollviewSupport;
 
     public bool PartyLogo = false;
@@ -110,7 +107,7 @@ public class CustomPortraitsWindow : MonoBehaviour, IControllerInputWindowHandle
             string[] pngFiles = Directory.GetFiles(path, "*.png");
             // Navigation list. Index 0 is the No Portrait button, so file i is linked to entry i
             // on its left. Entry i itself becomes index i+1.
-            List<ControllerSelectable.ControllerSelectable> controllerSelectables = new List<ControllerSelectable.ControllerSelectable>() { NoPortraitButton.ControllerSelectable };
+            List<ControllerSelectable> controllerSelectables = new List<ControllerSelectable>() { NoPortraitButton.ControllerSelectable };
 
             for(int i = 0; i < pngFiles.Length; i++)
             {
@@ -339,37 +336,37 @@ public class CustomPortraitsWindow : MonoBehaviour, IControllerInputWindowHandle
         return;
     }
 
-    public void OnShoulderFrontLeft(ControllerInputWindow.ControllerInputWindow controllerInputWindow)
+    public void OnShoulderFrontLeft(ControllerInputWindow controllerInputWindow)
     {
         return;
     }
 
-    public void OnShoulderFrontRight(ControllerInputWindow.ControllerInputWindow controllerInputWindow)
+    public void OnShoulderFrontRight(ControllerInputWindow controllerInputWindow)
     {
         return;
     }
 
-    public void OnStartPress(ControllerInputWindow.ControllerInputWindow controllerInputWindow)
+    public void OnStartPress(ControllerInputWindow controllerInputWindow)
     {
         return;
     }
 
-    public void OnShoulderBackLeft(ControllerInputWindow.ControllerInputWindow controllerInputWindow)
+    public void OnShoulderBackLeft(ControllerInputWindow controllerInputWindow)
     {
         return;
     }
 
-    public void OnShoulderBackRight(ControllerInputWindow.ControllerInputWindow controllerInputWindow)
+    public void OnShoulderBackRight(ControllerInputWindow controllerInputWindow)
     {
         return;
     }
 
-    public void OnRightStickPress(ControllerInputWindow.ControllerInputWindow controllerInputWindow)
+    public void OnRightStickPress(ControllerInputWindow controllerInputWindow)
     {
         return;
     }
 
-    public void OnLeftStickPress(ControllerInputWindow.ControllerInputWindow controllerInputWindow)
+    public void OnLeftStickPress(ControllerInputWindow controllerInputWindow)
     {
         return;
     }
@@ -384,7 +381,7 @@ public class CustomPortraitsWindow : MonoBehaviour, IControllerInputWindowHandle
         return;
     }
 
-    public void OnSelectPress(ControllerInputWindow.ControllerInputWindow controllerInputWindow)
+    public void OnSelectPress(ControllerInputWindow controllerInputWindow)
     {
         return;
     }

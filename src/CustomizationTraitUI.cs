@@ -1,4 +1,4 @@
-using ControllerSelectable;
+using static ControllerSelectable;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
@@ -19,7 +19,7 @@ public class CustomizationTraitUI : MonoBehaviour, IPointerEnterHandler, IPointe
     GlobalSoundManager GlobalSoundManager;
 
 
-    public ControllerSelectable.ControllerSelectable ControllerSelectable;
+    public ControllerSelectable ControllerSelectable;
     public GameObject ControllerHighlightImage;
     private void Awake()
     {
@@ -54,22 +54,22 @@ public class CustomizationTraitUI : MonoBehaviour, IPointerEnterHandler, IPointe
         return;
     }
 
-    public void OnMoveDown(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveDown(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
         return;
     }
 
-    public void OnMoveLeft(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveLeft(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
         return;
     }
 
-    public void OnMoveRight(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveRight(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
         return;
     }
 
-    public void OnMoveUp(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveUp(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
         return;
     }
@@ -106,7 +106,7 @@ public class CustomizationTraitUI : MonoBehaviour, IPointerEnterHandler, IPointe
         CanvasGroup.alpha = 0f;
     }
 
-    public void OnPress(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnPress(ControllerSelectable controllerSelectable)
     {
         return;
     }
@@ -114,7 +114,7 @@ public class CustomizationTraitUI : MonoBehaviour, IPointerEnterHandler, IPointe
     /// <summary>
     /// The remove prompt is shown only when the slot holds a trait.
     /// </summary>
-    public void OnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnSelect(ControllerSelectable controllerSelectable)
     {
         ControllerHighlightImage.SetActive(true);
         CharacterCustomizeWindow.RemoveTraitPrompt.gameObject.SetActive(TraitUI.Trait != null);
@@ -139,7 +139,7 @@ public class CustomizationTraitUI : MonoBehaviour, IPointerEnterHandler, IPointe
         TraitUI.ShowTooltip();
     }
 
-    public void UnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void UnSelect(ControllerSelectable controllerSelectable)
     {
         ControllerHighlightImage.SetActive(false);
     }

@@ -1,4 +1,3 @@
-using InGameCursor;
 using UnityEngine;
 using UnityEngine.UI;
 

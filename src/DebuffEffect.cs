@@ -20,12 +20,12 @@ public class DebuffEffect : BaseEffect
     /// </summary>
     public bool NonHostile;
 
-    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetDescription(baseCharacter, null, textManager);
     }
 
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetDescription(null, battleCharacter, textManager);
     }
@@ -64,7 +64,7 @@ public class DebuffEffect : BaseEffect
     /// Only arcane or divine skills can be extended, and potions never are. The extension is looked
     /// up once, before the loop, so every target gets the same bonus.
     /// </summary>
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, AttackResults attackResult = AttackResults.HIT, bool potion = false)
     {
         List<BattleCharacter> usedTargets = new List<BattleCharacter>();
 
@@ -206,7 +206,7 @@ public class DebuffEffect : BaseEffect
     /// Caster-less variant: there is no metamagic extend, no caster source set and no achievement
     /// count.
     /// </summary>
-    public override void TriggerEffect(List<BattleMapTile> targets, AttackResults attackResult, bool potion)
+    public override void TriggerEffect(List<BattleMapTile> targets, AttackResults attackResult = AttackResults.HIT, bool potion = false)
     {
         List<BattleCharacter> usedBattleCharacters = new List<BattleCharacter>();
 
@@ -256,7 +256,7 @@ public class DebuffEffect : BaseEffect
         return false;
     }
 
-    public override int GetPossibleDamage(DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+    public override int GetPossibleDamage(DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         return 0;
     }

@@ -1,5 +1,4 @@
 using System;
-using Febucci.UI.Core.Parsing;
 using MyBox;
 using UnityEngine;
 using Object = System.Object;

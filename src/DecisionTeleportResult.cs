@@ -1,6 +1,7 @@
 using UnityEngine;
 using MyBox;
 using Object = System.Object;
+using Kryz.CharacterStats;
 
 
 [CreateAssetMenu(fileName = "New DecisionTeleportResult", menuName = "WorldEvent/DecisionTeleportResult")]

@@ -17,12 +17,12 @@ public class DelayEffect : BaseEffect
     /// </summary>
     public int DelayAmount;
 
-    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetBaseDescription(textManager);
     }
 
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetBaseDescription(textManager);
     }
@@ -48,7 +48,7 @@ public class DelayEffect : BaseEffect
         return EffectTypes.DELAY;
     }
 
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, AttackResults attackResult = AttackResults.HIT, bool potion = false)
     {
         List<BattleCharacter> alreadyGoneOverBattleCharacters = new List<BattleCharacter>();
         foreach (BattleMapTile target in targets)
@@ -100,7 +100,7 @@ public class DelayEffect : BaseEffect
     /// Same as the caster variant, but it needs no caster, so it reaches the battle manager through
     /// the target.
     /// </summary>
-    public override void TriggerEffect(List<BattleMapTile> targets, AttackResults attackResult, bool potion)
+    public override void TriggerEffect(List<BattleMapTile> targets, AttackResults attackResult = AttackResults.HIT, bool potion = false)
     {
         List<BattleCharacter> alreadyGoneOverBattleCharacters = new List<BattleCharacter>();
         foreach (BattleMapTile target in targets)
@@ -135,7 +135,7 @@ public class DelayEffect : BaseEffect
         return false;
     }
 
-    public override int GetPossibleDamage(DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+    public override int GetPossibleDamage(DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         return 0;
     }

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Kryz.CharacterStats;
 
 public class DoorTile : SkillcheckTile
 {

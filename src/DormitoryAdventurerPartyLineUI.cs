@@ -1,4 +1,4 @@
-using ControllerSelectable;
+using static ControllerSelectable;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -12,7 +12,7 @@ using UnityEngine.UI;
 /// </summary>
 public class DormitoryAdventurerPartyLineUI : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler, IControllerSelectableHandler
 {
-    public ControllerSelectable.ControllerSelectable ControllerSelectable;
+    public ControllerSelectable ControllerSelectable;
     public GameObject ControllerHighlightImage;
     public Image HighlightImage;
     public DormitoryAdventurerPartySide DormitoryAdventurerPartySide;
@@ -127,7 +127,7 @@ public class DormitoryAdventurerPartyLineUI : MonoBehaviour, IPointerClickHandle
         BackgroundImage.color = GlobalVariableTable.GetInstance().GenericLineUnselectedColor;
     }
 
-    public void OnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnSelect(ControllerSelectable controllerSelectable)
     {
         OnSelect();
     }
@@ -136,7 +136,7 @@ public class DormitoryAdventurerPartyLineUI : MonoBehaviour, IPointerClickHandle
     /// Pressing the row on a controller opens management, but only when the manage button is
     /// enabled, i.e. after a row has been selected.
     /// </summary>
-    public void OnPress(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnPress(ControllerSelectable controllerSelectable)
     {
         if (DormitoryAdventurerPartySide.ManageButton.interactable)
         {
@@ -148,7 +148,7 @@ public class DormitoryAdventurerPartyLineUI : MonoBehaviour, IPointerClickHandle
     public void OnControllerStateChanged(bool connected)
     { }
 
-    public void UnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void UnSelect(ControllerSelectable controllerSelectable)
     {
         UnSelect();
     }
@@ -158,19 +158,19 @@ public class DormitoryAdventurerPartyLineUI : MonoBehaviour, IPointerClickHandle
         return true;
     }
 
-    public void OnMoveUp(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveUp(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
     }
 
-    public void OnMoveDown(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveDown(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
     }
 
-    public void OnMoveRight(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveRight(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
     }
 
-    public void OnMoveLeft(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveLeft(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
     }
 

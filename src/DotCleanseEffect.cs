@@ -15,12 +15,12 @@ public class DotCleanseEffect : BaseEffect
     public List<DotTypes> DotTypes = new List<DotTypes>();
     public List<SimpleStatusEffect.SimpleStatusEffectTypes> SimpleStatusEffectTypes = new List<SimpleStatusEffect.SimpleStatusEffectTypes>();
 
-    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetBaseDescription(textManager);
     }
 
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetBaseDescription(textManager);
     }
@@ -52,7 +52,7 @@ public class DotCleanseEffect : BaseEffect
         return EffectTypes.CLEANSE;
     }
 
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, AttackResults attackResult = AttackResults.HIT, bool potion = false)
     {
         List<BattleCharacter> alreadyGoneOverBattleCharacters = new List<BattleCharacter>();
 
@@ -121,7 +121,7 @@ public class DotCleanseEffect : BaseEffect
     /// <summary>
     /// The trigger code never reads the caster, so passing null is enough here.
     /// </summary>
-    public override void TriggerEffect(List<BattleMapTile> targets, AttackResults attackResult, bool potion)
+    public override void TriggerEffect(List<BattleMapTile> targets, AttackResults attackResult = AttackResults.HIT, bool potion = false)
     {
         TriggerEffect(null, targets, attackResult, potion);
     }
@@ -136,7 +136,7 @@ public class DotCleanseEffect : BaseEffect
         return false;
     }
 
-    public override int GetPossibleDamage(DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+    public override int GetPossibleDamage(DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         return 0;
     }

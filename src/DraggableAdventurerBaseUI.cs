@@ -1,5 +1,4 @@
-using ControllerSelectable;
-using InGameCursor;
+using static ControllerSelectable;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;
@@ -12,7 +11,7 @@ public class DraggableAdventurerBaseUI : TooltipHandler, IDragHandler, IBeginDra
 {
     public GameObject ControllerHighlight;
     protected DraggableAdventurersOverview DraggableAdventurersOverview;
-    public ControllerSelectable.ControllerSelectable ControllerSelectable;
+    public ControllerSelectable ControllerSelectable;
     public interface IDraggableAdventurerUIHandler
     {
         public void HandleOnBeginDrag(DraggableAdventurerBaseUI draggableAdventurerBaseUI);
@@ -261,7 +260,7 @@ public class DraggableAdventurerBaseUI : TooltipHandler, IDragHandler, IBeginDra
     /// Scrolls the group so the focused card is in view. The reason tooltip appears only when a
     /// reason string was set.
     /// </summary>
-    public void OnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnSelect(ControllerSelectable controllerSelectable)
     {
         ControllerHighlight.SetActive(true);
         DraggableAdventurersOverview.CheckPosition(RectTransform, DraggableAdventurersOverview.DraggableAdventurersGroupTransform);
@@ -272,7 +271,7 @@ public class DraggableAdventurerBaseUI : TooltipHandler, IDragHandler, IBeginDra
         }
     }
 
-    public void OnPress(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnPress(ControllerSelectable controllerSelectable)
     {
         AutoAssign();
     }
@@ -280,7 +279,7 @@ public class DraggableAdventurerBaseUI : TooltipHandler, IDragHandler, IBeginDra
     {
         return;
     }
-    public void UnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void UnSelect(ControllerSelectable controllerSelectable)
     {
         ControllerHighlight.SetActive(false);
     }
@@ -291,22 +290,22 @@ public class DraggableAdventurerBaseUI : TooltipHandler, IDragHandler, IBeginDra
         return true;
     }
 
-    public void OnMoveUp(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveUp(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
         return;
     }
 
-    public void OnMoveDown(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveDown(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
         return;
     }
 
-    public void OnMoveRight(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveRight(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
         return;
     }
 
-    public void OnMoveLeft(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveLeft(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
         return;
     }

@@ -110,7 +110,7 @@ public class DropAdventurerAreaUI :  DropAdventurerBaseAreaUI, IPointerClickHand
     /// <summary>
     /// Full setup; the cost label shows only on an empty slot that has a gold cost.
     /// </summary>
-    public void SetCharacter(Character character, IDropAdventurerAreaUIHandler dropAdventurerAreaUIHandler, HubManager hubManager, DraggableAdventurersOverview draggableAdventurersOverview, bool GoldCost, int goldCost,bool dismissable)
+    public void SetCharacter(Character character, IDropAdventurerAreaUIHandler dropAdventurerAreaUIHandler, HubManager hubManager, DraggableAdventurersOverview draggableAdventurersOverview, bool GoldCost = false, int goldCost = 0, bool dismissable = false)
     {
         Handler = dropAdventurerAreaUIHandler;
         HubManager = hubManager;

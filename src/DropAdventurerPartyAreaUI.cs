@@ -105,7 +105,7 @@ public class DropAdventurerPartyAreaUI : MonoBehaviour, IDropHandler, IPointerEn
     /// Cost label shows only on an empty slot with a gold cost; dismiss button only on a filled,
     /// dismissable slot.
     /// </summary>
-    public void SetParty(AdventurerParty party, IDropAdventurerPartyAreaUIHandler dropAdventurerPartyAreaUIHandler, HubManager hubManager, DraggableAdventurersOverview draggableAdventurersOverview, bool GoldCost, int goldCost,bool dismissable)
+    public void SetParty(AdventurerParty party, IDropAdventurerPartyAreaUIHandler dropAdventurerPartyAreaUIHandler, HubManager hubManager, DraggableAdventurersOverview draggableAdventurersOverview, bool GoldCost = false, int goldCost = 0, bool dismissable = false)
     {
         Handler = dropAdventurerPartyAreaUIHandler;
         HubManager = hubManager;

@@ -4,6 +4,7 @@ using System.Linq;
 using Cinemachine;
 using MyBox;
 using UnityEngine;
+using Kryz.CharacterStats;
 
 /// <summary>
 /// Implements the dialogue handler so that dialogues opened from the quest map hand their outcomes

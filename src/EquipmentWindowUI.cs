@@ -1,4 +1,3 @@
-using Inventory;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

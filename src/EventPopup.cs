@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using GameText;
+using static GameText;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Localization;

@@ -1,9 +1,9 @@
-using MELRANIAPackages;
 using MyBox;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Random = UnityEngine.Random;
+using Kryz.CharacterStats;
 
 /// <summary>
 /// Map tile that starts the first eligible world event on interaction. It can dissolve into another

@@ -25,7 +25,7 @@ public class ExecutionEffect : BaseEffect
         return list;
     }
 
-    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
 
         string description = "";
@@ -44,7 +44,7 @@ public class ExecutionEffect : BaseEffect
         return textManager.GetTextByID("EXECUTION_EFFECT_DESCRIPTION", new List<VariableReplacer>() { new VariableReplacer("#EFFECTS", description) });
     }
 
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         string description = "";
 
@@ -65,7 +65,7 @@ public class ExecutionEffect : BaseEffect
         return EffectTypes.DAMAGE;
     }
 
-    public override int GetPossibleDamage(DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+    public override int GetPossibleDamage(DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         return 0;
     }
@@ -85,7 +85,7 @@ public class ExecutionEffect : BaseEffect
         return false;
     }
 
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, AttackResults attackResult = AttackResults.HIT, bool potion = false)
     {
         foreach (BattleMapTile targetMapTile in targets)
         {
@@ -106,7 +106,7 @@ public class ExecutionEffect : BaseEffect
     /// <summary>
     /// Without a caster there is nobody to receive the effects.
     /// </summary>
-    public override void TriggerEffect(List<BattleMapTile> targets, AttackResults attackResult, bool potion)
+    public override void TriggerEffect(List<BattleMapTile> targets, AttackResults attackResult = AttackResults.HIT, bool potion = false)
     {
         //Do Nothing
     }

@@ -256,7 +256,7 @@ public class FloatingBarsUI : MonoBehaviour
         CounterObject.SetActive(Character.GetSimplePassiveSkill(SimplePassiveSkill.SimplePassiveTypes.COUNTER) != null || 
                                 Character.GetSimplePassiveSkill(SimplePassiveSkill.SimplePassiveTypes.SPELL_COUNTER) != null);
         CounterText.text = Character.GetCounterAmount().ToString();
-        if (Character.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.HERO)
+        if (Character.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
         {
             MoraleBarObject.SetActive(true);
             MoraleUIWidget.gameObject.SetActive(true);
@@ -302,7 +302,7 @@ public class FloatingBarsUI : MonoBehaviour
         }
         // Morale is filled for bosses too, although only heroes get a morale target in
         // SetTargetValues.
-        if (Character.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.HERO || Character.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ENEMY_BOSS)
+        if (Character.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER || Character.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ENEMY_BOSS)
         {
             MoraleBar.fillAmount = (float)TargetMorale  / (float)Character.GetBaseCharacter().GetMaxMorale();
             MoraleDamageBar.fillAmount = MoraleBar.fillAmount;

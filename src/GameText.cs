@@ -31,7 +31,7 @@ public class GameText : ScriptableObject
     /// <summary>
     /// Gets the localized text of this asset with the variables replaced.
     /// </summary>
-    public string GetText(UtilityClass.Languages language, List<VariableReplacer> variableReplacers)
+    public string GetText(UtilityClass.Languages language, List<VariableReplacer> variableReplacers = null)
     {
 	    // The language parameter is ignored; the text comes from the localized key, with the
 	    // struct passed along.

@@ -320,7 +320,7 @@ public class GlobalSoundManager : MonoBehaviour
     }
 
 
-    public void StopBGM(bool fast)
+    public void StopBGM(bool fast = false)
     {
         if (fast)
         {

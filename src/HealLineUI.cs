@@ -82,7 +82,7 @@ public class HealLineUI : MonoBehaviour, ControllerSelectable.IControllerSelecta
         {
             SetResting();
         }
-        else if (Character.GetCurrentCharacterState() == Character.CharacterStates.OK 
+        else if (Character.GetCurrentCharacterState() == Character.CharacterStates.NORMAL 
                  && GlobalVariableTable.GetInstance().ForcedHealingCost <= healWindow.HubManager.GetGold())
         {
             BackgroundImage.color = globalVariableTable.GenericLineUnselectedColor;
@@ -140,7 +140,7 @@ public class HealLineUI : MonoBehaviour, ControllerSelectable.IControllerSelecta
         InfoText.gameObject.SetActive(true);
         RestingIcon.gameObject.SetActive(false);
         Button.gameObject.SetActive(true);
-        if (Character.GetCurrentCharacterState() != Character.CharacterStates.OK)
+        if (Character.GetCurrentCharacterState() != Character.CharacterStates.NORMAL)
         {
             // A character already under forced healing shows the resting icon and in-healing text
             // instead of a busy message.

@@ -113,7 +113,7 @@ public class HintsUI : MonoBehaviour
 
 
 		//CLASS TRAINING AVAILABLE?
-		levelUpReadyCharacters = HubManager.Database.GetRecruitedCharacters().Where(character => character.HasRetrainableClass() && character.GetCurrentCharacterState() == Character.CharacterState.IDLE && character.CurrentClassTraining == null).ToList();
+		levelUpReadyCharacters = HubManager.Database.GetRecruitedCharacters().Where(character => character.HasRetrainableClass() && character.GetCurrentCharacterState() == Character.CharacterStates.NORMAL && character.CurrentClassTraining == null).ToList();
 
 		List<Character> hasHigherClassAvailable = new List<Character>();
 		List<Character> readyForClassTraining = new List<Character>();

@@ -8,7 +8,6 @@ using MyBox;
 using UnityEngine.Localization;
 using System.Linq.Expressions;
 using UnityEngine.Localization.Settings;
-using UnityEngine.Profiling;
 
 /// <summary>
 /// Presses RelatedButton when its bound key is released. The binding is stored in PlayerPrefs and

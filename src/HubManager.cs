@@ -349,7 +349,7 @@ public class HubManager : MonoBehaviour, IListener, IMessageBoxHandler, Dialogue
 
     public List<Character> GetInjuredCharacters()
     {
-        return Database.GetRecruitedCharacters().Where(character => character.GetInjuryState() != Character.InjuryStates.NONE).ToList();
+        return Database.GetRecruitedCharacters().Where(character => character.GetInjuryState() != Character.InjuryStates.UNINJURED).ToList();
     }
 
     public void OpenAssigmentBoard()
@@ -2133,7 +2133,7 @@ public class HubManager : MonoBehaviour, IListener, IMessageBoxHandler, Dialogue
     /// The item with this ID is taken from Database.Gold instead of the inventory, and null is
     /// returned because there is no stack.
     /// </summary>
-    public ItemStack RemoveItemStackless(BaseItem baseItem, int amount)
+    public ItemStack RemoveItemStackless(BaseItem baseItem, int amount = 1)
     {
         if (baseItem.ID == "6b6e6f54-99b6-4f02-a460-4c020cd222a2")
         {

@@ -211,7 +211,7 @@ public class HubsceneEventManager : MonoBehaviour, IListener
     /// <param name="characterEvent"></param>
     /// <param name="character"></param>
     /// <param name="optionalCharacter"></param>
-    public void AddCharacterEvent(CharacterEvent characterEvent, Character character, Character optionalCharacter)
+    public void AddCharacterEvent(CharacterEvent characterEvent, Character character, Character optionalCharacter = null)
     {
         // Only the first event with the same ID is checked, so a duplicate for the same character
         // is caught only if that character owns the first match; the "&& eve" part skips entries

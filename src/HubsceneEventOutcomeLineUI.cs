@@ -20,7 +20,7 @@ public class HubsceneEventOutcomeLineUI : MonoBehaviour
     /// Hides every optional part first so leftovers from a reused line never show; the trait is
     /// only shown when a character is given.
     /// </summary>
-    public void SetOutcome(Character character, string description, Trait trait, TextManager textManager, Character relatedCharacter)
+    public void SetOutcome(Character character, string description, Trait trait, TextManager textManager, Character relatedCharacter = null)
     {
         CharacterEventObject.SetActive(true);
         GuildEventObject.SetActive(false);

@@ -44,12 +44,12 @@ public class HubsceneEventReport : Report
         return this.HubsceneEvent;
     }
 
-    public override string GetReportDescription(TextManager textManager, List<VariableReplacer> variableReplacers)
+    public override string GetReportDescription(TextManager textManager, List<VariableReplacer> variableReplacers = null)
     {
         return this.HubsceneEvent.GetEventDescription(textManager);
     }
 
-    public override string GetTitleDescription(TextManager textManager, List<VariableReplacer> variableReplacers)
+    public override string GetTitleDescription(TextManager textManager, List<VariableReplacer> variableReplacers = null)
     {
         return this.HubsceneEvent.GetEventTitle(textManager);
     }

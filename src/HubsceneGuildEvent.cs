@@ -1,5 +1,4 @@
 using UnityEngine;
-using GameText;
 using System.Collections.Generic;
 using MyBox;
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Kryz.CharacterStats;
 
 /// <summary>
 /// Object occupying one or more map tiles that an adventurer can interact with from allowed sides.

@@ -15,7 +15,7 @@ public class LifestealEffect : DamageEffect
     /// </summary>
     [Range(0,1)]
     public float LifestealPercentage;
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, AttackResults attackResult = AttackResults.HIT, bool potion = false)
     {
         int totalDamageDone = 0;
         List<BattleCharacter> usedTargets = new List<BattleCharacter>();
@@ -50,7 +50,7 @@ public class LifestealEffect : DamageEffect
         }
     }
 
-    public override string GetEffectDescription(BaseCharacter character, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter character, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return base.GetEffectDescription(character, potion, textManager, activeSkill) + ". " + GetBaseDescription(textManager);
     }
@@ -68,7 +68,7 @@ public class LifestealEffect : DamageEffect
         };
     }
 
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return base.GetEffectDescription(battleCharacter, potion, textManager, activeSkill) + ". " + GetBaseDescription(textManager);
     }

@@ -1,4 +1,3 @@
-using Febucci.DevTools;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;

@@ -408,7 +408,7 @@ public class LootTransferWindowUI : ItemTransferWindowUI, IEquipmentSlotUIHandle
         BaseItem possibleQuestItem = null;
 
         //check if collect quest
-        if (QuestMapManager.GlobalDatabase.CurrentQuest.GetQuestCategory() == Quest.QuestCategories.NORMALQUEST)
+        if (QuestMapManager.GlobalDatabase.CurrentQuest.GetQuestCategory() == BaseQuest.QuestCategories.NORMALQUEST)
         {
             // Assumes every NORMALQUEST is a NormalQuest and every COLLECT type is a CollectQuest.
             // A different type would give null here.
@@ -509,7 +509,7 @@ public class LootTransferWindowUI : ItemTransferWindowUI, IEquipmentSlotUIHandle
             BattleManager.EndBattle();
         }
 
-        if(QuestMapManager.GlobalDatabase.CurrentQuest.GetQuestCategory() == Quest.QuestCategories.NORMALQUEST &&
+        if(QuestMapManager.GlobalDatabase.CurrentQuest.GetQuestCategory() == BaseQuest.QuestCategories.NORMALQUEST &&
             (QuestMapManager.GlobalDatabase.CurrentQuest as NormalQuest).GetQuestType() == NormalQuest.QuestTypes.COLLECT)
         {
             //loot in collect quest, could be done, so trigger event

@@ -3,7 +3,6 @@ using System.Linq;
 using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
-using Assets.Code.Shared;
 
 public class MessageBox : MonoBehaviour
 {

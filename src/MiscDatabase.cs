@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using System.Linq;
-using DialogueSystem;
 
 /// <summary>
 /// Shared ID lookups for miscellaneous game data assets.

@@ -1,12 +1,9 @@
-using DialogueSystem;
-using Events;
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Rendering;
-using UtilityClass = UtilityClasses.UtilityClass;
 
 /// <summary>
 /// Map figure for one enemy group: moves one tile per spent speed point, switches between wandering
@@ -192,7 +189,7 @@ public class MonsterFigure : MonoBehaviour, DialogueSystem.IDialogueSystemHandle
     }
 
     public void Init(TileV2 startTile, TileV2 tile, int wanderingRadius, int detectionRadius, EnemyEncounter enemyEncounter, DungeonV2 dungeonV2,
-                     bool defeated, QuestMapManager questMapManager, float speed,EnemyStates enemyState)
+                     bool defeated, QuestMapManager questMapManager, float speed = 1f, EnemyStates enemyState = EnemyStates.WANDERING)
     {
         Database = questMapManager.GlobalDatabase;
         this.QuestMapManager = questMapManager;
@@ -392,7 +389,7 @@ public class MonsterFigure : MonoBehaviour, DialogueSystem.IDialogueSystemHandle
     /// subtracts speed; calls from a finished move reuse the rest of the timer, so Speed 2 gives
     /// two moves in one turn.
     /// </summary>
-    public void IterateATurn(bool initial)
+    public void IterateATurn(bool initial = true)
     {
         DungeonV2.QuestMapManager.AddLock(this);
         if (Defeated)

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
-using Assets.Code.Shared;
 
 public class MoodTooltip : MonoBehaviour
 {

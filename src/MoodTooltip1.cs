@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using TMPro;
 using UnityEngine;
-using Assets.Code.Shared;
 
 public class MoodTooltip1 : MonoBehaviour
 {

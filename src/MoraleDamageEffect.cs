@@ -14,17 +14,17 @@ public class MoraleDamageEffect : BaseEffect
     public MoraleDamage MoraleDamage;
     public bool NoHitAnimation;
 
-    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetBaseDescription(textManager);
     }
 
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetBaseDescription(textManager);
     }
 
-    public override int GetPossibleDamage(DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+    public override int GetPossibleDamage(DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         return 0;
     }
@@ -56,7 +56,7 @@ public class MoraleDamageEffect : BaseEffect
         return EffectTypes.MORAL_DAMAGE;
     }
 
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, AttackResults attackResult = AttackResults.HIT, bool potion = false)
     {
         int minValue = Mathf.RoundToInt(MoraleDamage.DamageValue * (100 - MoraleDamage.Variance) / 100.0f);
         int maxValue = Mathf.RoundToInt(MoraleDamage.DamageValue * (100 + MoraleDamage.Variance) / 100.0f);
@@ -130,7 +130,7 @@ public class MoraleDamageEffect : BaseEffect
     /// <summary>
     /// Passing a null caster works here because the trigger code never reads the caster.
     /// </summary>
-    public override void TriggerEffect(List<BattleMapTile> targets, AttackResults attackResult, bool potion)
+    public override void TriggerEffect(List<BattleMapTile> targets, AttackResults attackResult = AttackResults.HIT, bool potion = false)
     {
         TriggerEffect(null, targets, attackResult, potion);
     }

@@ -8,7 +8,6 @@ using Febucci.UI;
 using UnityEngine.EventSystems;
 using UnityEngine.Rendering.Universal;
 using Steamworks;
-using UnityEngine.Localization.Components;
 
 /// <summary>
 /// One row in the adventurer list. Its State decides whether the button adds the character to the

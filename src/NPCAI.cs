@@ -1168,7 +1168,7 @@ public partial class NPCAI : ScriptableObject
 
 
             TargetInformations targetInformations = action.ActiveSkill.GetTargetInformations(BattleCharacter);
-            List<Vector2Int> relatedTargets = UtilityClass.getRelatedTargets(BattleCharacter.Size, BattleCharacter.BattleMapTiles, targetInformations, action.SelectedTiles[0], action.SkillRotation);
+            List<BattleMapTile> relatedTargets = UtilityClass.getRelatedTargets(BattleCharacter.Size, BattleCharacter.BattleMapTiles, targetInformations, action.SelectedTiles[0], action.SkillRotation);
             List<BattleMapTile> affectedTiles = UtilityClass.GetAffectedTiles(BattleCharacter, targetInformations, relatedTargets, action.ActiveSkill.TagRestrictions);
             float weight = 2;
             foreach (BattleMapTile battleMapTile in affectedTiles)
@@ -1214,7 +1214,7 @@ public partial class NPCAI : ScriptableObject
                                 {
                                     rotation = UtilityClass.GetRotationBetweenTwoTargets(BattleCharacter.BattleMapTiles, battleMapTile);
                                 }
-                                List<Vector2Int> relatedTargets = UtilityClass.getRelatedTargets(BattleCharacter.Size, BattleCharacter.BattleMapTiles, targetInformations, battleMapTile, rotation);
+                                List<BattleMapTile> relatedTargets = UtilityClass.getRelatedTargets(BattleCharacter.Size, BattleCharacter.BattleMapTiles, targetInformations, battleMapTile, rotation);
                                 List<BattleMapTile> affectedTiles = UtilityClass.GetAffectedTiles(BattleCharacter, targetInformations, relatedTargets, activeSkill.TagRestrictions);
                                 float points = 0;
                                 foreach (BattleMapTile battleMapTileToConsider in affectedTiles)
@@ -1270,7 +1270,7 @@ public partial class NPCAI : ScriptableObject
                                 {
                                     rotation = UtilityClass.GetRotationBetweenTwoTargets(BattleCharacter.BattleMapTiles, battleMapTile);
                                 }
-                                List<Vector2Int> relatedTargets = UtilityClass.getRelatedTargets(BattleCharacter.Size, BattleCharacter.BattleMapTiles, targetInformations, battleMapTile, rotation);
+                                List<BattleMapTile> relatedTargets = UtilityClass.getRelatedTargets(BattleCharacter.Size, BattleCharacter.BattleMapTiles, targetInformations, battleMapTile, rotation);
                                 List<BattleMapTile> affectedTiles = UtilityClass.GetAffectedTiles(BattleCharacter, targetInformations, relatedTargets, activeSkill.TagRestrictions);
                                 float points = 0;
                                 foreach (BattleMapTile battleMapTileToConsider in affectedTiles)
@@ -1333,7 +1333,7 @@ public partial class NPCAI : ScriptableObject
                                 {
                                     rotation = UtilityClass.GetRotationBetweenTwoTargets(BattleCharacter.BattleMapTiles, battleMapTile);
                                 }
-                                List<Vector2Int> relatedTargets = UtilityClass.getRelatedTargets(BattleCharacter.Size, BattleCharacter.BattleMapTiles, targetInformations, battleMapTile, rotation);
+                                List<BattleMapTile> relatedTargets = UtilityClass.getRelatedTargets(BattleCharacter.Size, BattleCharacter.BattleMapTiles, targetInformations, battleMapTile, rotation);
                                 List<BattleMapTile> affectedTiles = UtilityClass.GetAffectedTiles(BattleCharacter, targetInformations, relatedTargets, activeSkill.TagRestrictions);
                                 float points = 0;
                                 foreach (BattleMapTile battleMapTileToConsider in affectedTiles)
@@ -1399,7 +1399,7 @@ public partial class NPCAI : ScriptableObject
                                 {
                                     rotation = UtilityClass.GetRotationBetweenTwoTargets(targetTiles, battleMapTile);
                                 }
-                                List<Vector2Int> relatedTargets = UtilityClass.getRelatedTargets(BattleCharacter.Size, targetTiles, targetInformations, battleMapTile, rotation);
+                                List<BattleMapTile> relatedTargets = UtilityClass.getRelatedTargets(BattleCharacter.Size, targetTiles, targetInformations, battleMapTile, rotation);
                                 List<BattleMapTile> affectedTiles = UtilityClass.GetAffectedTiles(BattleCharacter, targetInformations, relatedTargets, activeSkill.TagRestrictions);
                                 float points = 0;
                                 foreach (BattleMapTile battleMapTileToConsider in affectedTiles)

@@ -1,10 +1,8 @@
-using DialogueSystem;
-using Events;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using UtilityClasses;
 using static BattleManagerV2;
+using Kryz.CharacterStats;
 
 /// <summary>
 /// Blocking tile cleared by a skill check or, when the party holds a shovel, by spending one

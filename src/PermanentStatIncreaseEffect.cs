@@ -11,12 +11,12 @@ public class PermanentStatIncreaseEffect : BaseEffect
     /// </summary>
     public int Amount;
     public UtilityClass.BattleStats BattleStats;
-    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetBaseDescription(textManager);
     }
 
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetBaseDescription(textManager);
     }
@@ -29,7 +29,7 @@ public class PermanentStatIncreaseEffect : BaseEffect
         return textManager.GetTextByID("PERMANENTSTATINCREASE_EFFECT", variableReplacers);
     }
 
-    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         // Never counted as damage in previews, since the effect only changes a stat.
         return 0;
@@ -40,7 +40,7 @@ public class PermanentStatIncreaseEffect : BaseEffect
         return UtilityClass.EffectTypes.BUFF;
     }
 
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         // Tracks characters already raised, so a multi-tile target covered by several tiles gets
         // the bonus once, not once per tile.
@@ -74,7 +74,7 @@ public class PermanentStatIncreaseEffect : BaseEffect
     {
     }
 
-    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         // No caster is needed, because the stat increase never reads it.
         TriggerEffect(null, targets, attackResult, potion);

@@ -47,7 +47,7 @@ public class PopupController : MonoBehaviour
         setUp((Sprite)null, UtilityClass.GetLocalizedStringTextWithVariables(APRecoveredGameTextKey, APRecoveredGameText, new List<VariableReplacer> { new VariableReplacer("#AMOUNT", amount.ToString()) }));
     }
 
-    public void setUp(BattleCharacter.AttackResults attackResult, int amount, DamagePopup.DamageTypes damageType, AudioClip soundEffect)
+    public void setUp(BattleCharacter.AttackResults attackResult, int amount, DamagePopup.DamageTypes damageType, AudioClip soundEffect = null)
     {
         AudioClip sound;
         if (damageType == DamagePopup.DamageTypes.MORALE)
@@ -153,7 +153,7 @@ public class PopupController : MonoBehaviour
         ActivePopups.Clear();
     }
 
-    public void setUp(StatusEffect statusEffect, bool resisted, bool removed)
+    public void setUp(StatusEffect statusEffect, bool resisted, bool removed = false)
     {
         for (int i = 0; i < DamagePopups.Count; i++)
         {

@@ -181,7 +181,7 @@ public class PositionChangeEffect : BaseEffect
     /// Main entry point. It returns at once for an empty target list, even for caster-only types
     /// such as TARGETED_TELEPORT that never read targets.
     /// </summary>
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         if (targets.Count == 0)
         {
@@ -958,7 +958,7 @@ public class PositionChangeEffect : BaseEffect
 
 
     // situations where we only have an target
-    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         if (PositionChangeType == PositionChangeTypes.RANDOM || PositionChangeType == PositionChangeTypes.RANDOM_TELEPORT)
         {
@@ -1066,7 +1066,7 @@ public class PositionChangeEffect : BaseEffect
     /// <summary>
     /// The possible damage is the sum over all follow-up effects. The movement itself adds 0.
     /// </summary>
-    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         int retVal = 0;
         foreach (BaseEffect effect in EffectsToTriggerInTheEnd)

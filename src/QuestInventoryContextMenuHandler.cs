@@ -202,7 +202,7 @@ public class QuestInventoryContextMenuHandler : MonoBehaviour, IContextMenuHandl
                 case BaseItem.ItemTypes.MISC:
 
 
-                    if (QuestMapManager.GlobalDatabase.CurrentQuest.GetQuestCategory() == BaseQuest.QuestCategories.NORMAL_QUEST)
+                    if (QuestMapManager.GlobalDatabase.CurrentQuest.GetQuestCategory() == BaseQuest.QuestCategories.NORMAL)
                     {
                         NormalQuest normalQuest = (QuestMapManager.GlobalDatabase.CurrentQuest as NormalQuest);
                         if (normalQuest.GetQuestType() == NormalQuest.QuestTypes.COLLECT)
@@ -290,7 +290,7 @@ public class QuestInventoryContextMenuHandler : MonoBehaviour, IContextMenuHandl
                 break;
 
             case BaseItem.ItemTypes.MISC:
-                if (QuestMapManager.GlobalDatabase.CurrentQuest.GetQuestCategory() == BaseQuest.QuestCategories.NORMAL_QUEST)
+                if (QuestMapManager.GlobalDatabase.CurrentQuest.GetQuestCategory() == BaseQuest.QuestCategories.NORMAL)
                 {
 
                     NormalQuest normalQuest = (QuestMapManager.GlobalDatabase.CurrentQuest as NormalQuest);
@@ -438,7 +438,7 @@ public class QuestInventoryContextMenuHandler : MonoBehaviour, IContextMenuHandl
 
         if (ItemUI.ItemStack.BaseItem.GetItemType() == BaseItem.ItemTypes.MISC)
         {
-            if (QuestMapManager.GlobalDatabase.CurrentQuest.GetQuestCategory() == BaseQuest.QuestCategories.NORMAL_QUEST)
+            if (QuestMapManager.GlobalDatabase.CurrentQuest.GetQuestCategory() == BaseQuest.QuestCategories.NORMAL)
             {
 
                 NormalQuest normalQuest = (QuestMapManager.GlobalDatabase.CurrentQuest as NormalQuest);

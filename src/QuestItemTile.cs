@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Kryz.CharacterStats;
 
 /// <summary>
 /// Map tile holding the collect quest item. While its pickup animation plays the quest map stays
@@ -32,7 +33,7 @@ public class QuestItemTile : InteractableTile
     {
         base.InitInteractableTile(tileV2, interactionEffect);
         var quest = tileV2.DungeonV2.QuestMapManager.GlobalDatabase.CurrentQuest;
-        if (quest.GetQuestCategory() == BaseQuest.QuestCategories.NORMAL_QUEST)
+        if (quest.GetQuestCategory() == BaseQuest.QuestCategories.NORMAL)
         {
             var normal = quest as NormalQuest;
             if (normal.GetQuestType() == NormalQuest.QuestTypes.COLLECT)
@@ -49,7 +50,7 @@ public class QuestItemTile : InteractableTile
     {
         base.InitInteractableTile(tileV2, interactableTileInformation, interactionEffect);
         var quest = tileV2.DungeonV2.QuestMapManager.GlobalDatabase.CurrentQuest;
-        if (quest.GetQuestCategory() == BaseQuest.QuestCategories.NORMAL_QUEST)
+        if (quest.GetQuestCategory() == BaseQuest.QuestCategories.NORMAL)
         {
             var normal = quest as NormalQuest;
             if (normal.GetQuestType() == NormalQuest.QuestTypes.COLLECT)

@@ -98,7 +98,7 @@ public class QuestLocation : ScriptableObject
     /// Builds a new list each call, so callers can change the result without touching the asset's
     /// serialized list.
     /// </summary>
-    public List<WorldEvent> GetAvailablePointOfInterest(Database database, bool loading)
+    public List<WorldEvent> GetAvailablePointOfInterest(Database database, bool loading = false)
     {
         var availablePoi = new List<WorldEvent>();
         foreach (var poi in PointOfInterestEvents)

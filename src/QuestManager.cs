@@ -158,7 +158,7 @@ public class QuestManager : MonoBehaviour, IListener
             switch (questProgress.QuestGoal.GoalType)
             {
                 case QuestGoal.GoalTypes.CLEAR:
-                    if (GlobalDatabase.CurrentQuest.GetQuestCategory() == BaseQuest.QuestCategories.NORMAL_QUEST)
+                    if (GlobalDatabase.CurrentQuest.GetQuestCategory() == BaseQuest.QuestCategories.NORMAL)
                     {
                         var normalQuest = GlobalDatabase.CurrentQuest as NormalQuest;
                         if (normalQuest.GetQuestType() == NormalQuest.QuestTypes.CLEAR)
@@ -224,7 +224,7 @@ public class QuestManager : MonoBehaviour, IListener
 
 
                 case QuestGoal.GoalTypes.EXPLORE:
-                    if (GlobalDatabase.CurrentQuest.GetQuestCategory() == BaseQuest.QuestCategories.NORMAL_QUEST)
+                    if (GlobalDatabase.CurrentQuest.GetQuestCategory() == BaseQuest.QuestCategories.NORMAL)
                     {
                         var normalQuestExp = GlobalDatabase.CurrentQuest as NormalQuest;
                         if (normalQuestExp.GetQuestType() == NormalQuest.QuestTypes.EXPLORE)

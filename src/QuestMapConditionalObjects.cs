@@ -1,4 +1,3 @@
-using ScriptableObjectEnums;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Rendering;

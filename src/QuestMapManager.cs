@@ -1151,7 +1151,7 @@ public class QuestMapManager : MonoBehaviour, IListener, IMessageBoxHandler, IRe
     /// </summary>
     public void StartBattleEncounter(MonsterFigure monsterFigure, List<BaseNonPlayableCharacter> allies,
         EnemyEncounter enemyEncounter, BattleManagerV2.BattleStarts battleStart, List<ItemStack> additionalRewards,
-        QuestBaseEvent winEvent, QuestBaseEvent fleeEvent)
+        QuestBaseEvent winEvent = null, QuestBaseEvent fleeEvent = null)
     {
         if (!GlobalDatabase.BattleStarted && !QuestIsOver)
         {

@@ -13,7 +13,7 @@ public class QuestTemplate : ScriptableObject
     /// must not be empty and NormalQuestRandomMapModifiers needs an entry for the picked
     /// difficulty.
     /// </summary>
-    public BaseQuest InstantiateARandomQuest(Database.Database database)
+    public BaseQuest InstantiateARandomQuest(Database database)
     {
         var newQuest = BaseQuests[Random.Range(0, BaseQuests.Count)].GetNewInstance() as NormalQuest;
         var maxModifiersForDiff = GlobalVariableTable.GetInstance().NormalQuestRandomMapModifiers
@@ -55,7 +55,7 @@ public class QuestTemplate : ScriptableObject
     /// Takes the last template in list order whose difficulty is at most maxDifficulty, not a
     /// random one; returns null when none qualifies.
     /// </summary>
-    public BaseQuest InstantiateARandomQuest(int maxDifficulty, Database.Database database)
+    public BaseQuest InstantiateARandomQuest(int maxDifficulty, Database database)
     {
         NormalQuest newQuest = null;
         foreach(var quest in BaseQuests){

@@ -1,4 +1,4 @@
-using ControllerSelectable;
+using static ControllerSelectable;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
@@ -11,7 +11,7 @@ using UnityEngine.UI;
 public class RecruitmentLineUI : MonoBehaviour, IControllerSelectableHandler
 {
     public Character Character;
-    public ControllerSelectable.ControllerSelectable ControllerSelectable;
+    public ControllerSelectable ControllerSelectable;
     public GameObject ControllerHighlightImage;
     public TextMeshProUGUI NameText;
     public TextMeshProUGUI ClassText;
@@ -89,12 +89,12 @@ public class RecruitmentLineUI : MonoBehaviour, IControllerSelectableHandler
         RecruitOverview.InitWindow(Character);
     }
 
-    public void OnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnSelect(ControllerSelectable controllerSelectable)
     {
         ControllerHighlightImage.SetActive(true);
     }
 
-    public void OnPress(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnPress(ControllerSelectable controllerSelectable)
     {
         OnDetails();
     }
@@ -102,7 +102,7 @@ public class RecruitmentLineUI : MonoBehaviour, IControllerSelectableHandler
     public void OnControllerStateChanged(bool connected)
     { }
 
-    public void UnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void UnSelect(ControllerSelectable controllerSelectable)
     {
         ControllerHighlightImage.SetActive(false);
     }
@@ -112,16 +112,16 @@ public class RecruitmentLineUI : MonoBehaviour, IControllerSelectableHandler
         return true;
     }
 
-    public void OnMoveUp(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveUp(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     { }
 
-    public void OnMoveDown(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveDown(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     { }
 
-    public void OnMoveRight(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveRight(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     { }
 
-    public void OnMoveLeft(InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveLeft(InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     { }
 
     public void OnButtonNorth()

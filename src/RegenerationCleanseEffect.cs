@@ -11,12 +11,12 @@ using UnityEngine;
 public class RegenerationCleanseEffect : BaseEffect
 {
     public RegenerationEffect.RegenerationTypes RegenerationType;
-    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetBaseDescription(textManager);
     }
 
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetBaseDescription(textManager);
     }
@@ -45,7 +45,7 @@ public class RegenerationCleanseEffect : BaseEffect
         return UtilityClass.EffectTypes.CLEANSE;
     }
 
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         // A multi-tile character can occupy several target tiles, so each character is processed
         // once even if it appears on more than one tile.
@@ -91,7 +91,7 @@ public class RegenerationCleanseEffect : BaseEffect
     {
     }
 
-    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         // The caster-less overload passes a null caster; the cleanse path never reads the caster,
         // so this is the only difference.
@@ -108,7 +108,7 @@ public class RegenerationCleanseEffect : BaseEffect
         return false;
     }
 
-    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         return 0;
     }

@@ -101,7 +101,7 @@ public class RelationshipChangeReport : Report
 
         // The colour tag depends on whether moving from OldStage to the current stage counts as
         // positive.
-        variableReplacer.Replacer = UtilityClass.AddColorTags(variableReplacer.Replacer, RelationShip.PositiveRelationshipChange(OldStage, RelationShip.RelationStage));
+        variableReplacer.Replacer = UtilityClass.AddColorTags(variableReplacer.Replacer, RelationShip.PositiveRelationshipChange(OldStage, RelationShip.RelationStage), false);
         variableReplacers.Add(variableReplacer);
 
         return UtilityClass.GetLocalizedStringTextWithVariables(OutcomeDescriptionKey, OutcomeDescription, variableReplacers);
@@ -116,7 +116,7 @@ public class RelationshipChangeReport : Report
     /// The incoming replacer list is ignored and only the two character names are passed to the
     /// base title.
     /// </summary>
-    public override string GetTitleDescription(TextManager textManager, List<VariableReplacer> variableReplacers)
+    public override string GetTitleDescription(TextManager textManager, List<VariableReplacer> variableReplacers = null)
     {
         List<VariableReplacer> variableReplacers1 = new List<VariableReplacer>();
         variableReplacers1.Add(new VariableReplacer("#CHARACTER1", RelationShip.RelatedCharacter1.GetName(textManager)));
@@ -125,7 +125,7 @@ public class RelationshipChangeReport : Report
         return base.GetTitleDescription(textManager, variableReplacers1);
     }
 
-    public override string GetReportDescription(TextManager textManager, List<VariableReplacer> variableReplacers)
+    public override string GetReportDescription(TextManager textManager, List<VariableReplacer> variableReplacers = null)
     {
         string description = "";
 

@@ -38,12 +38,12 @@ public abstract class Report : BaseScriptableObject, IInfoObject, ISavable
         ASSIGNMENT_REPORT
     }
     
-    public virtual string GetReportDescription(TextManager textManager, List<VariableReplacer> variableReplacers)
+    public virtual string GetReportDescription(TextManager textManager, List<VariableReplacer> variableReplacers = null)
     {
         return ReportDescription.GetText(textManager.CurrentLanguage, variableReplacers);
     }
     
-    public virtual string GetTitleDescription(TextManager textManager, List<VariableReplacer> variableReplacers)
+    public virtual string GetTitleDescription(TextManager textManager, List<VariableReplacer> variableReplacers = null)
     {
         return ReportTitle.GetText(textManager.CurrentLanguage, variableReplacers);
     }

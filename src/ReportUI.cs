@@ -1,4 +1,3 @@
-using Febucci.UI.Core.Parsing;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

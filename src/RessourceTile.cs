@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Kryz.CharacterStats;
 
 /// <summary>
 /// A resource node that plays a gather animation when used; loot is granted later by AddRessources,

@@ -11,7 +11,7 @@ public class RestoreEffect : BaseEffect
     public Restoration Restoration;
     public bool IgnoreUndead;
 
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         // Stays null for non-hero casters, which skips healing statistics, relationship, morale
         // and achievement updates below.
@@ -76,7 +76,7 @@ public class RestoreEffect : BaseEffect
                 alreadyProcessedBattleCharacters.Add(battleMapTile.GetBattleCharacter());
                 Character TargetedCharacter = null;
 
-                if (battleMapTile.GetBattleCharacter().GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.HERO)
+                if (battleMapTile.GetBattleCharacter().GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
                 {
                     TargetedCharacter = (Character)battleMapTile.GetBattleCharacter().GetBaseCharacter();
                 }
@@ -220,7 +220,7 @@ public class RestoreEffect : BaseEffect
         return UtilityClass.EffectTypes.RESTORE;
     }
 
-    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetDescription(baseCharacter, null, potion, textManager);
     }
@@ -337,7 +337,7 @@ public class RestoreEffect : BaseEffect
         });
     }
 
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetDescription(null, battleCharacter, potion, textManager);
     }
@@ -355,7 +355,7 @@ public class RestoreEffect : BaseEffect
     /// Caster-less restore uses magical damage 0 and multiplier 1, so only the base and relative
     /// parts heal; undead are healed here, not damaged.
     /// </summary>
-    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         GlobalVariableTable globalVariableTable = GlobalVariableTable.GetInstance();
         List<BattleCharacter> alreadyProcessedBattleCharacters = new List<BattleCharacter>();
@@ -385,7 +385,7 @@ public class RestoreEffect : BaseEffect
     /// Returns damage as a positive number for undead or MASTER_OF_LIFE_AND_DEATH enemies, and a
     /// heal as a negative number otherwise.
     /// </summary>
-    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         // This is no damage effect, it is a restore effect..
         float multiplier = 1f;

@@ -1,18 +1,17 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UtilityClasses;
 
 [CreateAssetMenu(fileName = "New RestoreManaEffect", menuName = "Effects/RestoreManaEffect")]
 public class RestoreManaEffect : BaseEffect
 {
     public Restoration Restoration;
 
-    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetDescription(baseCharacter, null, textManager);
     }
 
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetDescription(null, battleCharacter, textManager);
     }
@@ -115,7 +114,7 @@ public class RestoreManaEffect : BaseEffect
     /// Each character is restored at most once, even when it stands on several target tiles. Only
     /// heroes are restored, scaled by the caster's current magical damage.
     /// </summary>
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         List<BattleCharacter> battleCharacters = new();
         foreach (var tile in targets)
@@ -156,7 +155,7 @@ public class RestoreManaEffect : BaseEffect
     /// <summary>
     /// With no caster, magical damage counts as 0, so only the base and relative parts apply.
     /// </summary>
-    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         //doesnt regard luck or crit, only for simple triggers like cleansing or walking potions, etc.
         List<BattleCharacter> battleCharacters = new();
@@ -184,7 +183,7 @@ public class RestoreManaEffect : BaseEffect
         return false;
     }
 
-    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         return 0;
     }

@@ -1,13 +1,12 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UtilityClasses;
 
 [CreateAssetMenu(fileName = "New RestoreMoraleEffect", menuName = "Effects/RestoreMoraleEffect")]
 public class RestoreMoraleEffect : BaseEffect
 {
     public MoraleRestoration MoraleRestoration;
 
-    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         // Without a usable character, or for potions, charisma defaults to 5.
         int charisma = 5;
@@ -22,7 +21,7 @@ public class RestoreMoraleEffect : BaseEffect
     /// Unlike the BaseCharacter overload, this one reads GetBaseCharacter without a null check, so
     /// battleCharacter must not be null.
     /// </summary>
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         int charisma = 5;
 
@@ -110,7 +109,7 @@ public class RestoreMoraleEffect : BaseEffect
         return UtilityClass.EffectTypes.RESTORE;
     }
 
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         int charisma = 5;
         Character character = null;
@@ -133,9 +132,9 @@ public class RestoreMoraleEffect : BaseEffect
             if (tile.GetBattleCharacter() != null && !battleCharacters.Contains(tile.GetBattleCharacter()))
             {
                 battleCharacters.Add(tile.GetBattleCharacter());
-                // Only characters of type ENEMY or ENEMY_BOSS get morale. The rest are still
-                // recorded, so none is handled twice.
-                if(tile.GetBattleCharacter().GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ENEMY
+                // Only characters of type BASE_NONPLAYABLE_CHARACTER or ENEMY_BOSS get morale. The
+                // rest are still recorded, so none is handled twice.
+                if(tile.GetBattleCharacter().GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.BASE_NONPLAYABLE_CHARACTER
                    || tile.GetBattleCharacter().GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ENEMY_BOSS)
                 {
                     var lowerAmount = Mathf.RoundToInt(UtilityClass.GetMoraleRestorationAmount(this.MoraleRestoration, charisma, moraleRestoreMultiplier) * ((100 - this.MoraleRestoration.Variance) / 100f));
@@ -177,7 +176,7 @@ public class RestoreMoraleEffect : BaseEffect
     /// <summary>
     /// With no caster, this uses the default charisma 5 and multiplier 1.
     /// </summary>
-    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         //doesnt regard luck or crit, only for simple triggers like cleansing or walking potions, etc.
         int charisma = 5;
@@ -188,7 +187,7 @@ public class RestoreMoraleEffect : BaseEffect
             if (tile.GetBattleCharacter() != null && !battleCharacters.Contains(tile.GetBattleCharacter()))
             {
                 battleCharacters.Add(tile.GetBattleCharacter());
-                if (tile.GetBattleCharacter().GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ENEMY
+                if (tile.GetBattleCharacter().GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.BASE_NONPLAYABLE_CHARACTER
                    || tile.GetBattleCharacter().GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ENEMY_BOSS)
                 {
                     var lowerAmount = Mathf.RoundToInt(UtilityClass.GetMoraleRestorationAmount(this.MoraleRestoration, charisma, 1f) * ((100 - this.MoraleRestoration.Variance) / 100f));
@@ -211,7 +210,7 @@ public class RestoreMoraleEffect : BaseEffect
         return false;
     }
 
-    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         return 0;
     }

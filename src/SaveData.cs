@@ -7,7 +7,7 @@ public class SaveData
     public string SaveName;
     public string CurrentScene;
     public int Days;
-    public SaveDataHubScene SaveDataHubScene;
+    public Database.SaveDataHubScene SaveDataHubScene;
     public SaveDataGeneral SaveDataGeneral;
     public SaveDataQuestMapScene SaveDataQuestMapScene;
     public bool Corrupted;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using UtilityClasses;
 
 /// <summary>
 /// This wraps another effect and turns it onto the caster, adding a prefix text to the inner
@@ -14,12 +13,12 @@ public class SelfEffect : BaseEffect
     /// </summary>
     public BaseEffect BaseEffect;
 
-    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return textManager.GetTextByID("SELF_EFFECT_DESCRIPTION") + this.BaseEffect.GetEffectDescription(baseCharacter, potion, textManager, activeSkill);
     }
 
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return textManager.GetTextByID("SELF_EFFECT_DESCRIPTION") + this.BaseEffect.GetEffectDescription(battleCharacter, potion, textManager, activeSkill);
     }
@@ -29,7 +28,7 @@ public class SelfEffect : BaseEffect
         return UtilityClass.EffectTypes.SELF_EFFECT;
     }
 
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         // Only the caster's first tile is targeted. A caster covering several tiles is still hit
         // once, and the caster must occupy at least one tile.
@@ -52,7 +51,7 @@ public class SelfEffect : BaseEffect
     {
     }
 
-    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
     }
 
@@ -69,7 +68,7 @@ public class SelfEffect : BaseEffect
         return false;
     }
 
-    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         return 0;
     }

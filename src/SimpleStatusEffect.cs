@@ -266,7 +266,7 @@ using Random = UnityEngine.Random;
         /// Takes amount away from one sub-stack only. The sub-stack chosen is the first whose
         /// Duration equals duration. A duration of -1 instead matches the first infinite sub-stack.
         /// </summary>
-        public void ReduceStackAmount(int amount, int duration) {
+        public void ReduceStackAmount(int amount = 1, int duration = -1) {
             
             if (SubStackableSimpleStatusEffects.Count > 0) {
                 SimpleStatusEffect simpleStatusEffect = SubStackableSimpleStatusEffects.FirstOrDefault(durationInfo => durationInfo.Duration == duration || (duration==-1 && durationInfo.Infinite == true));

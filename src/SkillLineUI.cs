@@ -79,14 +79,14 @@ public class SkillLineUI : TooltipHandler, IMessageBoxHandler, ControllerSelecta
         Character charToUse = null;
         if(BattleCharacter != null)
         {
-            if(BattleCharacter.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterType.HERO)
+            if(BattleCharacter.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
             {
                 charToUse = BattleCharacter.GetBaseCharacter() as Character;
             }
         }
         else if(BaseCharacter != null)
         {
-            if(BaseCharacter.GetCharacterType() == BaseCharacter.CharacterType.HERO)
+            if(BaseCharacter.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
             {
                 charToUse = BaseCharacter as Character;
             }
@@ -293,14 +293,14 @@ public class SkillLineUI : TooltipHandler, IMessageBoxHandler, ControllerSelecta
         Character charToUse = null;
         if (BattleCharacter != null)
         {
-            if (BattleCharacter.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterType.HERO)
+            if (BattleCharacter.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
             {
                 charToUse = BattleCharacter.GetBaseCharacter() as Character;
             }
         }
         else if (BaseCharacter != null)
         {
-            if (BaseCharacter.GetCharacterType() == BaseCharacter.CharacterType.HERO)
+            if (BaseCharacter.GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
             {
                 charToUse = BaseCharacter as Character;
             }

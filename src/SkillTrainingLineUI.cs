@@ -1,4 +1,4 @@
-using ControllerSelectable;
+using static ControllerSelectable;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -11,7 +11,7 @@ using static UnityEngine.UI.Image;
 /// </summary>
 public class SkillTrainingLineUI : MonoBehaviour, IPointerClickHandler, IPointerEnterHandler, IPointerExitHandler, IControllerSelectableHandler
 {
-    public ControllerSelectable.ControllerSelectable ControllerSelectable;
+    public ControllerSelectable ControllerSelectable;
     public GameObject ControllerHighlightObject;
 
     public LevelObject LevelObject;
@@ -175,7 +175,7 @@ public class SkillTrainingLineUI : MonoBehaviour, IPointerClickHandler, IPointer
         TrainingsGroundTeachSkillUI.HubManager.AdventurerOverviewUI.InitWindow(Character);
     }
 
-    public void OnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnSelect(ControllerSelectable controllerSelectable)
     {
         ControllerHighlightObject.SetActive(true);
         OnSelect();
@@ -185,7 +185,7 @@ public class SkillTrainingLineUI : MonoBehaviour, IPointerClickHandler, IPointer
     /// The gamepad press on a row teaches straight away, gated on the teach button's own
     /// interactable state rather than on this row's Interactable flag.
     /// </summary>
-    public void OnPress(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnPress(ControllerSelectable controllerSelectable)
     {
         if (TrainingsGroundTeachSkillUI.TeachButton.interactable)
         {
@@ -202,7 +202,7 @@ public class SkillTrainingLineUI : MonoBehaviour, IPointerClickHandler, IPointer
         ControllerHighlightObject.SetActive(false);
     }
 
-    public void UnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void UnSelect(ControllerSelectable controllerSelectable)
     {
         ControllerHighlightObject.SetActive(false);
     }
@@ -212,19 +212,19 @@ public class SkillTrainingLineUI : MonoBehaviour, IPointerClickHandler, IPointer
         return true;
     }
 
-    public void OnMoveUp(UnityEngine.InputSystem.InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveUp(UnityEngine.InputSystem.InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
     }
 
-    public void OnMoveDown(UnityEngine.InputSystem.InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveDown(UnityEngine.InputSystem.InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
     }
 
-    public void OnMoveRight(UnityEngine.InputSystem.InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveRight(UnityEngine.InputSystem.InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
     }
 
-    public void OnMoveLeft(UnityEngine.InputSystem.InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveLeft(UnityEngine.InputSystem.InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
     }
 

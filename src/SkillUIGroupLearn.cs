@@ -1,4 +1,4 @@
-using ControllerSelectable;
+using static ControllerSelectable;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Localization;
@@ -11,7 +11,7 @@ using UnityEngine.UI;
 [System.Serializable]
 public class SkillUIGroupLearn : MonoBehaviour, IMessageBoxHandler, IControllerSelectableHandler
 {
-    public ControllerSelectable.ControllerSelectable ControllerSelectable;
+    public ControllerSelectable ControllerSelectable;
     public GameObject ControllerHighlightObject;
 
     public Material GreyShaderMaterial;
@@ -193,7 +193,7 @@ public class SkillUIGroupLearn : MonoBehaviour, IMessageBoxHandler, IControllerS
     public GameText.GameTextStruct LearnSkillDescriptionText;
 
 
-    public void OnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnSelect(ControllerSelectable controllerSelectable)
     {
         ControllerHighlightObject.SetActive(true);
         // Null until the teaching variant of InitSkill has run, for example after only the
@@ -205,7 +205,7 @@ public class SkillUIGroupLearn : MonoBehaviour, IMessageBoxHandler, IControllerS
     
     }
 
-    public void OnPress(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnPress(ControllerSelectable controllerSelectable)
     {
         if(LearnButton.interactable == true)
         {
@@ -221,7 +221,7 @@ public class SkillUIGroupLearn : MonoBehaviour, IMessageBoxHandler, IControllerS
         }
     }
 
-    public void UnSelect(ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void UnSelect(ControllerSelectable controllerSelectable)
     {
         ControllerHighlightObject.SetActive(false);
     }
@@ -231,19 +231,19 @@ public class SkillUIGroupLearn : MonoBehaviour, IMessageBoxHandler, IControllerS
         return true;
     }
 
-    public void OnMoveUp(UnityEngine.InputSystem.InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveUp(UnityEngine.InputSystem.InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
     }
 
-    public void OnMoveDown(UnityEngine.InputSystem.InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveDown(UnityEngine.InputSystem.InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
     }
 
-    public void OnMoveRight(UnityEngine.InputSystem.InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveRight(UnityEngine.InputSystem.InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
     }
 
-    public void OnMoveLeft(UnityEngine.InputSystem.InputAction.CallbackContext context, ControllerSelectable.ControllerSelectable controllerSelectable)
+    public void OnMoveLeft(UnityEngine.InputSystem.InputAction.CallbackContext context, ControllerSelectable controllerSelectable)
     {
     }
 

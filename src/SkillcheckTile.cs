@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using Kryz.CharacterStats;
 
 /// <summary>
 /// Base for tiles that start a party skill check; subclasses react to the result and to cancelling.

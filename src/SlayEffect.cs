@@ -8,7 +8,7 @@ public class SlayEffect : DamageEffect
 
     public UtilityClass.BattleStats ScalingStat;
 
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         foreach (BattleMapTile battleMapTile in targets)
         {
@@ -75,7 +75,7 @@ public class SlayEffect : DamageEffect
         }
     }
 
-    public override string GetEffectDescription(BaseCharacter character, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter character, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return base.GetEffectDescription(character, potion, textManager, activeSkill) + "\n" + textManager.GetTextByID("SLAY_EFFECT_DESCRIPTION", new List<VariableReplacer>
         {
@@ -87,7 +87,7 @@ public class SlayEffect : DamageEffect
     /// <summary>
     /// This overload builds the same text as the BaseCharacter one, so change both together.
     /// </summary>
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return base.GetEffectDescription(battleCharacter, potion, textManager, activeSkill) + "\n" + textManager.GetTextByID("SLAY_EFFECT_DESCRIPTION", new List<VariableReplacer>
         {

@@ -77,7 +77,7 @@ public class SpecialEffect : BaseEffect
     [ConditionalField(nameof(SpecialEffectType), false, SpecialEffectTypes.BEASTMASTER_SUMMON_ALL)] public SummonEffect WolfSummonEffect;
     [ConditionalField(nameof(SpecialEffectType), false, SpecialEffectTypes.BEASTMASTER_SUMMON_ALL)] public SummonEffect BearSummonEffect;
     [ConditionalField(nameof(SpecialEffectType), false, SpecialEffectTypes.BEASTMASTER_SUMMON_ALL)] public SummonEffect EagleSummonEffect;
-    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         switch (SpecialEffectType)
         {
@@ -122,7 +122,7 @@ public class SpecialEffect : BaseEffect
                 return UtilityClass.GetLocalizedStringTextWithVariables(DescriptionKey, Description, GetVariableReplacers());
         }
     }
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         switch (SpecialEffectType)
         {
@@ -193,7 +193,7 @@ public class SpecialEffect : BaseEffect
         battleCharacter.PlayAnimation("Idle");
         yield break;
     }
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         List<BattleCharacter> relatedCharacters = new List<BattleCharacter>();
         switch (SpecialEffectType)
@@ -279,7 +279,7 @@ public class SpecialEffect : BaseEffect
                 {
                     // Only CHARACTER-type units can hold traits; other units are skipped because
                     // the cast to Character would give null.
-                    if (battleMapTile.GetBattleCharacter() != null && battleMapTile.GetBattleCharacter().GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterType.CHARACTER)
+                    if (battleMapTile.GetBattleCharacter() != null && battleMapTile.GetBattleCharacter().GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
                     {
                         ((battleMapTile.GetBattleCharacter().GetBaseCharacter()) as Character).AddTrait(this.Trait);
                         // Trait changes alter derived stats, so the character's caches must be
@@ -291,7 +291,7 @@ public class SpecialEffect : BaseEffect
             case SpecialEffectTypes.REMOVE_TRAITS:
                 foreach (BattleMapTile battleMapTile in targets)
                 {
-                    if (battleMapTile.GetBattleCharacter() != null && battleMapTile.GetBattleCharacter().GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterType.CHARACTER)
+                    if (battleMapTile.GetBattleCharacter() != null && battleMapTile.GetBattleCharacter().GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
                     {
                         Character characterTarget = ((battleMapTile.GetBattleCharacter().GetBaseCharacter()) as Character);
                         foreach (Trait trait in Traits.Value)
@@ -912,7 +912,7 @@ public class SpecialEffect : BaseEffect
     {
 
     }
-    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         List<BattleCharacter> relatedCharacters = new List<BattleCharacter>();
         switch (SpecialEffectType)
@@ -939,7 +939,7 @@ public class SpecialEffect : BaseEffect
             case SpecialEffectTypes.GIVE_TRAIT:
                 foreach (BattleMapTile battleMapTile in targets)
                 {
-                    if (battleMapTile.GetBattleCharacter() != null && battleMapTile.GetBattleCharacter().GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterType.CHARACTER)
+                    if (battleMapTile.GetBattleCharacter() != null && battleMapTile.GetBattleCharacter().GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
                     {
                         ((battleMapTile.GetBattleCharacter().GetBaseCharacter()) as Character).AddTrait(this.Trait);
                         battleMapTile.GetBattleCharacter().PublicInvalidCaches();
@@ -1010,7 +1010,7 @@ public class SpecialEffect : BaseEffect
         }
         return false;
     }
-    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         int amount = 0;
         switch (SpecialEffectType)
@@ -1047,7 +1047,7 @@ public class SpecialEffect : BaseEffect
                 return SpecialEffectDamageEffect.GetPossibleDamage(damageVariance, attacker, target, activeSkill) * attacker.GetCurrentActionPool();
             case SpecialEffectTypes.WEAPON_IGNITION:
                 bool dummy = false;
-                amount = UtilityClass.calculateDamage(attacker, target, new List<Damage>() { GetDamageForWeaponIgnition(attacker) }, 1, UtilityClass.GetDamageMultiplier(attacker, target, activeSkill), out dummy, damageVariance);
+                amount = UtilityClass.calculateDamage(attacker, target, new List<Damage>() { GetDamageForWeaponIgnition(attacker) }, 1, UtilityClass.GetDamageMultiplier(attacker, target, activeSkill), ref dummy, damageVariance);
                 return amount;
             default:
                 return 0;

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -7,7 +8,7 @@ using UnityEngine;
 public class SpecialStatusEffectStackType : StatusEffect
 {
     /// <summary>
-    /// Nothing in this class writes the count, so it stays 0 unless set elsewhere.
+    /// Only LoadData writes the count, so it stays 0 unless loaded from a save or set elsewhere.
     /// </summary>
     private int StackAmount;
 
@@ -41,12 +42,49 @@ public class SpecialStatusEffectStackType : StatusEffect
         return StatusEffectTypes.SPECIAL_STATUSEFFECT_STACK;
     }
 
+    public override string getStatusDescription(BaseCharacter baseCharacter, BattleCharacter battleCharacter, TextManager textManager)
+    {
+        return UtilityClass.GetLocalizedStringTextWithVariables(DescriptionKey, Description, new List<VariableReplacer>() { new VariableReplacer("#AMOUNT", StackAmount) });
+    }
+
+    public override string GetSimpleTooltipDescription(TextManager textManager)
+    {
+        return getStatusDescription(null, null, textManager);
+    }
+
+    public override bool IsNegative()
+    {
+        return false;
+    }
+
     #region Saving
+    public override SaveDataType SaveData()
+    {
+        SaveDataSpecialStatusEffectStackType saveData = new SaveDataSpecialStatusEffectStackType();
+        saveData.StackAmount = StackAmount;
+        return SaveStatusEffectData(saveData);
+    }
+
+    public override void LoadData(SaveDataType saveDataType, Database globalDatabase)
+    {
+        SaveDataSpecialStatusEffectStackType saveData = saveDataType as SaveDataSpecialStatusEffectStackType;
+        StackAmount = saveData.StackAmount;
+        LoadSaveStatusEffectData(saveData, globalDatabase);
+    }
+
+    public override void LoadReferences(SaveDataType saveDataType, Database globalDatabase)
+    {
+        LoadSaveStatusEffectReferences(saveDataType as SaveDataSpecialStatusEffectStackType, globalDatabase);
+    }
+
     /// <summary>
     /// Loading only creates an empty instance and passes this data to LoadData.
     /// </summary>
-    public class SaveDataSpecialStatusEffectStackType : SaveDataType
+    [System.Serializable]
+    public class SaveDataSpecialStatusEffectStackType : StatusEffect.SaveDataStatusEffect
     {
+        public int StackAmount;
+
         public override ISavable GetLoadedData(Database globalDatabase)
         {
             SpecialStatusEffectStackType statusEffect = ScriptableObject.CreateInstance("SpecialStatusEffectStackType") as SpecialStatusEffectStackType;

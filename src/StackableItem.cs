@@ -1,4 +1,3 @@
-using GameText;
 using UnityEngine;
 using UnityEngine.Localization;
 

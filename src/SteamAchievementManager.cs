@@ -412,7 +412,7 @@ public class SteamAchievementManager : MonoBehaviour, IListener
         }
     }
 
-    public void CheckCharacterClassAchievement(CharacterClass characterClass, bool storeImmediately)
+    public void CheckCharacterClassAchievement(CharacterClass characterClass, bool storeImmediately = true)
     {
         if (SteamManager.Initialized && !SteamAchievementsDisabled)
         {

@@ -18,7 +18,7 @@ public class StringInputWindowUI : MonoBehaviour, ControllerInputWindow.IControl
     /// Resets and opens the window; canCancel decides whether the cancel button and the east button
     /// can close it.
     /// </summary>
-    public void InitWindow(string title, int characterLimit, IStringInputHandler handler, bool canCancel) {
+    public void InitWindow(string title, int characterLimit, IStringInputHandler handler, bool canCancel = true) {
         ControllerInputWindow.SetHandler(this);
         Handler = handler;
         TitleText.text = title;

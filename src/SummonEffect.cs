@@ -45,7 +45,7 @@ public class SummonEffect : BaseEffect
     public int SummonAmount;
 
     #region Non-Battle
-    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetDescription(baseCharacter, null, textManager);
     }
@@ -64,7 +64,7 @@ public class SummonEffect : BaseEffect
     #endregion
 
     #region Battle
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         // Needs at least one target; the other modes ignore what the targets contain.
         if (targets.Count == 0) {
@@ -261,7 +261,7 @@ public class SummonEffect : BaseEffect
 
     }
 
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         return GetDescription(null, battleCharacter, textManager);
     }
@@ -280,7 +280,7 @@ public class SummonEffect : BaseEffect
     /// Summon without a caster: the manager comes from the first target, levels come from the
     /// asset, and there is no summoner.
     /// </summary>
-    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         //First target that is the target circle of the ActionView
         BattleManagerV2 battleManager = null;
@@ -359,7 +359,7 @@ public class SummonEffect : BaseEffect
         return false;
     }
 
-    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         return 0;
     }

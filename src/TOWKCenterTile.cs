@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Kryz.CharacterStats;
 
 /// <summary>
 /// Central tile of the room loop: a START statue opens three portals, each portal leads to a random

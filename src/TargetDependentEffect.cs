@@ -50,7 +50,7 @@ public class TargetDependentEffect : BaseEffect
     /// Each side's sub-descriptions are joined with newlines and put into the #ALLY_EFFECT and
     /// #ENEMY_EFFECT placeholders. An empty list leaves its placeholder empty.
     /// </summary>
-    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         string allyEffectString = "";
         string enemyEffectString = "";
@@ -75,7 +75,7 @@ public class TargetDependentEffect : BaseEffect
         return UtilityClass.GetLocalizedStringTextWithVariables(textManager.TargetDependentEffectText, new List<VariableReplacer>() { new VariableReplacer("#ALLY_EFFECT", allyEffectString), new VariableReplacer("#ENEMY_EFFECT", enemyEffectString) });
     }
 
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         string allyEffectString = "";
         string enemyEffectString = "";
@@ -107,7 +107,7 @@ public class TargetDependentEffect : BaseEffect
     /// Only the list that matches the target's side counts. For example, two enemy sub-effects of 5
     /// and 7 against an enemy target give 12, while the ally list is ignored.
     /// </summary>
-    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+    public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         int possbileDamage = 0;
         if (attacker.BattleManager.AreAllies(attacker, target))
@@ -180,7 +180,7 @@ public class TargetDependentEffect : BaseEffect
         return false;
     }
 
-    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets,  BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets,  BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         // Tiles with no character are dropped here, so neither list of sub-effects ever receives
         // an empty tile.
@@ -302,7 +302,7 @@ public class TargetDependentEffect : BaseEffect
         return null;
     }
 
-    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult, bool potion)
+    public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         //dont use
     }

@@ -1,9 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
-using DialogueSystem;
+using static DialogueSystem;
 
 /// <summary>
 /// Tavern location. It owns recruit generation and switches between the recruitment, entertainment,

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using MyBox;
 using UnityEngine;
 using UnityEngine.Localization;
+using Kryz.CharacterStats;
 
 public class TeleportTile : SkillcheckTile
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Localization;
-using UnityEngine.Localization.Components;
 using UnityEngine.Localization.Settings;
 
 /// <summary>
@@ -483,7 +482,7 @@ public class TextManager : MonoBehaviour
     /// When no GameText has this ID, the ID itself is returned. Missing texts therefore show their
     /// key rather than an empty string.
     /// </summary>
-    public string GetTextByID(string id, List<VariableReplacer> variableReplacers)
+    public string GetTextByID(string id, List<VariableReplacer> variableReplacers = null)
     {
         string returnText = id;
         GameText textByID = AllTexts.FirstOrDefault(text => text.ID == id);
@@ -495,7 +494,7 @@ public class TextManager : MonoBehaviour
         return returnText;
     }
 
-    public List<VariableReplacer> GetPronounReplacers(Character.Genders gender, int count)
+    public List<VariableReplacer> GetPronounReplacers(Character.Genders gender, int count = 1)
     {
         return GetPronounReplacers("", gender, count);
     }

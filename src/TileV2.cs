@@ -1,9 +1,6 @@
 using UnityEngine;
-using TileInformation;
 using MyBox;
 using System.Collections.Generic;
-using DialogueTree;
-using PortalInformation;
 
 /// <summary>
 /// A square tile on the quest map. CompareTo orders tiles by Location, lowest y first and then

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using NorraBex;
 using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -100,7 +99,7 @@ public class TimeLineUI : MonoBehaviour, IPointerEnterHandler, IPointerExitHandl
     /// </summary>
     /// <param name="battleCharacter">the battleCharacter for which we want to add a turnportrait</param>
     /// <param name="addToTurnOrderImmediate">Should the action be immediately added to the TurnOrder (to go next)</param>
-    public void AddAction(BattleCharacter battleCharacter, bool addToTurnOrderImmediate, bool temporary)
+    public void AddAction(BattleCharacter battleCharacter, bool addToTurnOrderImmediate, bool temporary = true)
     {
         TurnPortraitUI turnPortraitUI = Instantiate(TurnPortraitPrefab, Timeline).GetComponent<TurnPortraitUI>();
         turnPortraitUI.SetBattleCharacter(battleCharacter, TextManager, BattleCharacterInfoUI);

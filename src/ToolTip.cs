@@ -233,7 +233,7 @@ public class ToolTip : MonoBehaviour
         // in queue order.
         ShowSpecialStatusEffectTooltip(skill.GetContainingStatusEffects(null, character), textManager, tooltipHandler);
     }
-    public void ShowSkillTooltip(BaseSkill skill, AdventurerParty adventurerParty, TextManager textManager, bool showRequirements, TooltipHandler tooltipHandler, bool showIcon, bool battleContext)
+    public void ShowSkillTooltip(BaseSkill skill, AdventurerParty adventurerParty, TextManager textManager, bool showRequirements, TooltipHandler tooltipHandler, bool showIcon = false, bool battleContext = false)
     {
         if (tooltipHandler != null) tooltipHandler.ShowingTooltip = true;
 
@@ -332,7 +332,7 @@ public class ToolTip : MonoBehaviour
         ShowToolTipBool = true;
     }
 
-    public void ShowActionTooltip(CampingAction campingAction, TextManager textManager, TooltipHandler tooltipHandler, QuestMapManager questMapManagerContext)
+    public void ShowActionTooltip(CampingAction campingAction, TextManager textManager, TooltipHandler tooltipHandler = null, QuestMapManager questMapManagerContext = null)
     {
         if (tooltipHandler != null) tooltipHandler.ShowingTooltip = true;
 

@@ -99,7 +99,7 @@ public class TrainingLineUI : MonoBehaviour, IPointerClickHandler, ControllerSel
         // Training is blocked when the character is not FREE, cannot be afforded, is at or above
         // MaxLevelTraining, or already has a level-up pending. SetText must test the same
         // conditions to pick the message.
-        if (Character.GetCurrentCharacterState() != Character.CharacterStates.FREE || (GlobalVariableTable.GetInstance().TrainingsCostMultiplier * (Character.GetLevel() + 1)) > this.TrainingsGroundTrainingGroupUI.HubManager.GetGold() || Character.GetLevel() >= this.TrainingsGroundTrainingGroupUI.HubManager.Database.MaxLevelTraining || Character.LevelUpReady)
+        if (Character.GetCurrentCharacterState() != Character.CharacterStates.NORMAL || (GlobalVariableTable.GetInstance().TrainingsCostMultiplier * (Character.GetLevel() + 1)) > this.TrainingsGroundTrainingGroupUI.HubManager.GetGold() || Character.GetLevel() >= this.TrainingsGroundTrainingGroupUI.HubManager.Database.MaxLevelTraining || Character.LevelUpReady)
         {
             BackgroundImage.color = table.GenericLineUnSelectableColor;
             TrainButton.interactable = false;
@@ -134,7 +134,7 @@ public class TrainingLineUI : MonoBehaviour, IPointerClickHandler, ControllerSel
 
         // Checks run in the same order as in UpdateUI, so only the first blocking reason is shown.
         // A busy character who is also poor shows only the busy message.
-        if (Character.GetCurrentCharacterState() != Character.CharacterStates.FREE)
+        if (Character.GetCurrentCharacterState() != Character.CharacterStates.NORMAL)
         {
             // A character who is already training gets the icon and white text instead of the red
             // error style.

@@ -93,7 +93,7 @@ public class TrainingsGroundTrainingGroupUI : MonoBehaviour, CharacterFilter.ICh
         {
             // The filter keeps recruits who are available, below the training level cap, and not
             // already waiting on a level-up.
-            characters = characters.Where(character => character.GetCurrentCharacterState() == Character.CharacterStates.AVAILABLE && character.GetLevel() < HubManager.Database.MaxLevelTraining && !character.LevelUpReady).ToList();
+            characters = characters.Where(character => character.GetCurrentCharacterState() == Character.CharacterStates.NORMAL && character.GetLevel() < HubManager.Database.MaxLevelTraining && !character.LevelUpReady).ToList();
         }
         return characters;
     }

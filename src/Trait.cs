@@ -1,4 +1,4 @@
-using GameText;
+using static GameText;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

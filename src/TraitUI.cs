@@ -28,7 +28,7 @@ public class TraitUI : TooltipHandler, ControllerSelectable.IControllerSelectabl
         }
     }
 
-    public void SetTrait(Trait trait, TextManager textManager, Character character, bool localizationFontSize)
+    public void SetTrait(Trait trait, TextManager textManager, Character character = null, bool localizationFontSize = false)
     {
         TextManager = textManager;
         Trait = trait;

@@ -1,4 +1,3 @@
-using NorraBex;
 using UnityEngine;
 using UnityEngine.Localization;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Kryz.CharacterStats;
 
 /// <summary>
 /// A hidden trap. It stays inactive until spotted, and it is either disarmed by a skill check or

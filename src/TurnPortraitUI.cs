@@ -1,5 +1,4 @@
 using System.Collections;
-using NorraBex;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.InputSystem;

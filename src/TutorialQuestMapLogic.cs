@@ -1,11 +1,10 @@
 using System.Collections.Generic;
-using GameText;
+using static GameText;
 using MyBox;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Localization;
 using UnityEngine.UI;
-using Event = Common.Event;
 
 /// <summary>
 /// Tutorial-only companion to QuestMapManager; it does nothing if Start finds no QuestMapManager in

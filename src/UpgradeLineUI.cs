@@ -74,7 +74,7 @@ public class UpgradeLineUI : MonoBehaviour
         UpgradeIcon.gameObject.SetActive(false);
     }
 
-    public float RollStat(int times)
+    public float RollStat(int times = 1)
     {
         float wait = 0;
 

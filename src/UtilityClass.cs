@@ -1,4 +1,3 @@
-using Febucci.UI.Core.Parsing;
 using LeTai.TrueShadow;
 using System;
 using System.Collections;
@@ -9,11 +8,8 @@ using ToolGood.Words;
 using Unity.Mathematics;
 using UnityEngine;
 using UnityEngine.Localization;
-using UnityEngine.Localization.PropertyVariants.LocalizedObjects;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Localization.SmartFormat.PersistentVariables;
-using UnityEngine.TextCore;
-using UnityEngine.TextCore.LowLevel;
 using UnityEngine.UI;
 
 /// <summary>
@@ -2485,7 +2481,7 @@ public static class UtilityClass
     /// Drops affected tiles whose height differs from the origin by more than the skill's height
     /// tolerance.
     /// </summary>
-    public static List<BattleMapTile> getRelatedTargets(int size, List<BattleMapTile> currentPosition, BattleManagerV2.TargetInformations targetInformations, BattleMapTile targetOrigin, int rotation) {
+    public static List<BattleMapTile> getRelatedTargets(int size, List<BattleMapTile> currentPosition, BattleManagerV2.TargetInformations targetInformations, BattleMapTile targetOrigin, int rotation = 0) {
 
         List<BattleMapTile> units = GetRelatedTargetsIgnoreHeight(size, currentPosition, targetInformations, targetOrigin, rotation);
 
@@ -3885,7 +3881,7 @@ public static class UtilityClass
     /// set the occupant itself can still be targeted. Directions are 0 top, 1 right, 2 bottom, 3
     /// left, and -1 means any direction.
     /// </summary>
-    public static void GetReachableTargetsRecursive(BattleCharacter user, BattleMapTile startingTile, int remainingRange, ref HashSet<BattleMapTile> targets, List<BattleCharacter> battleCharactersToIgnore, bool ignoreObstacle, bool onlyStraight, int direction, bool movement, bool targetBattleCharacter) {
+    public static void GetReachableTargetsRecursive(BattleCharacter user, BattleMapTile startingTile, int remainingRange, ref HashSet<BattleMapTile> targets, List<BattleCharacter> battleCharactersToIgnore, bool ignoreObstacle, bool onlyStraight, int direction = -1, bool movement = false, bool targetBattleCharacter = false) {
         if (remainingRange > 0) {
             if (startingTile.TopNeighbor != null
                 && (ignoreObstacle 
@@ -4344,10 +4340,10 @@ public static class UtilityClass
 
     public static bool CanBuyDrink(Character character, Database database) {
         // Drinks are locked until after day 2.
-        return character.GetCurrentCharacterState() == Character.CharacterStates.AVAILABLE && GlobalVariableTable.GetInstance().DrinkingCost <= database.Gold && database.CurrentDay > 2;
+        return character.GetCurrentCharacterState() == Character.CharacterStates.NORMAL && GlobalVariableTable.GetInstance().DrinkingCost <= database.Gold && database.CurrentDay > 2;
     }
 
-    public static string AddColorTags(int value, bool darkBackground) {
+    public static string AddColorTags(int value, bool darkBackground = false) {
         string point = "";
         string colorString = "green";
         string colorRed = LIGHTRED_HEX_COLOR;
@@ -4380,7 +4376,7 @@ public static class UtilityClass
         return point + growth + "</color>";
     }
 
-    public static string AddColorTags(String description, bool positive, bool darkBackground) {
+    public static string AddColorTags(String description, bool positive = true, bool darkBackground = false) {
         string point;
         string colorString = "green";
         string colorRed = LIGHTRED_HEX_COLOR;

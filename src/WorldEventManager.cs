@@ -9,7 +9,7 @@ public class WorldEventManager : MonoBehaviour
     /// Triggers the event on the global database before the popup is filled, so the popup shows the
     /// state after the trigger.
     /// </summary>
-    public void StartEvent(QuestBaseEvent worldEvent, IWorldEventHandler worldEventHandler, TextManager textManager, EventTile eventTile)
+    public void StartEvent(QuestBaseEvent worldEvent, IWorldEventHandler worldEventHandler, TextManager textManager, EventTile eventTile = null)
     {
         worldEvent.OnTriggered(Popup.QuestMapManager.GlobalDatabase);
         Popup.SetEvent(worldEvent, worldEventHandler, textManager, eventTile);

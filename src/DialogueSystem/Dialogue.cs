@@ -2,8 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Localization;
 
-namespace DialogueSystem
-{
     /// <summary>
     /// Dialogue asset that starts at FirstScene and sets background, music and end behaviour.
     /// </summary>
@@ -66,4 +64,3 @@ namespace DialogueSystem
             END_GAME
         }
     }
-}

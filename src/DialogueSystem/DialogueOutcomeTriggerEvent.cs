@@ -1,7 +1,5 @@
 using UnityEngine;
 
-namespace DialogueSystem
-{
     [CreateAssetMenu(fileName = "New DialogueOutcomeTriggerEvent", menuName = "DialogueSystem/DialogueOutcomeTriggerEvent")]
     public class DialogueOutcomeTriggerEvent : EventDialogueOutcome
     {
@@ -26,4 +24,3 @@ namespace DialogueSystem
             eventManager.triggerEvent(EventType);
         }
     }
-}

@@ -3,9 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using MyBox;
 using UnityEngine.Localization;
+using static DialogueSystem;
 
-namespace DialogueSystem
-{
     /// <summary>
     /// One dialogue step: lines, options, outcomes, and links to the following scene.
     /// </summary>
@@ -126,4 +125,3 @@ namespace DialogueSystem
             public bool AutoContinue;
         }
     }
-}

@@ -1,11 +1,8 @@
 using UnityEngine;
 
-namespace DialogueSystem
-{
     /// <summary>
     /// Component with no members.
     /// </summary>
     public class DialogueSystemNPC : MonoBehaviour
     {
     }
-}

@@ -1,7 +1,5 @@
 using UnityEngine;
 
-namespace DialogueSystem
-{
     /// <summary>
     /// Dialogue shown at a hub location when its requirements hold, with an optional removal rule.
     /// </summary>
@@ -65,4 +63,3 @@ namespace DialogueSystem
             DORMITORY
         }
     }
-}

@@ -663,7 +663,7 @@ namespace Kryz.CharacterStats
             CurrentInteractableTiles.Add(interactableTile);
         }
 
-        public void moveToPositionAsync(bool reduceVigor, WorldEvent worldEventToTrigger)
+        public void moveToPositionAsync(bool reduceVigor = true, WorldEvent worldEventToTrigger = null)
         {
             // The lock blocks further input until the move and any world event are done; every
             // path below must release it.

@@ -1,0 +1,6 @@
+/// <summary>
+/// Owner of a list of adventurer lines.
+/// </summary>
+public interface IAdventurerLineHandler
+{
+}

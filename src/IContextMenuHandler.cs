@@ -1,0 +1,6 @@
+/// <summary>
+/// Owner of an open ContextMenuUI.
+/// </summary>
+public interface IContextMenuHandler
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks what can be carried by an InfoObject when an event is triggered.
+/// </summary>
+public interface IInfoObject
+{
+}

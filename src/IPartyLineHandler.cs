@@ -1,0 +1,6 @@
+/// <summary>
+/// Owner of a list of party lines.
+/// </summary>
+public interface IPartyLineHandler
+{
+}

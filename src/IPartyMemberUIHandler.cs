@@ -1,0 +1,7 @@
+/// <summary>
+/// Told when a PartyMemberUI asks to remove its character.
+/// </summary>
+public interface IPartyMemberUIHandler
+{
+    void OnRemove(PartyMemberUI partyMemberUI);
+}

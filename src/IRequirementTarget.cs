@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks what an EventRequirement can be checked against.
+/// </summary>
+public interface IRequirementTarget
+{
+}

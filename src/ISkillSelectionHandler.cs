@@ -1,0 +1,6 @@
+/// <summary>
+/// Owner of a skill selection.
+/// </summary>
+public interface ISkillSelectionHandler
+{
+}

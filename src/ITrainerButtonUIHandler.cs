@@ -1,0 +1,7 @@
+/// <summary>
+/// Told when a TrainerButtonUI is pressed.
+/// </summary>
+public interface ITrainerButtonUIHandler
+{
+    void HandleTrainerButtonPressed(TrainerButtonUI trainerButtonUI);
+}

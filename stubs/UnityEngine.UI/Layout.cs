@@ -1,0 +1,48 @@
+// Stand-in for uGUI's layout, scaling, mask and scroll components (LayoutGroup family, LayoutRebuilder, CanvasScaler, Mask, ScrollRect): settings are kept; no layout is computed.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine.UI
+{
+    public abstract class LayoutGroup : UIBehaviour
+    {
+    }
+
+    public abstract class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    {
+        public float spacing { get; set; }
+    }
+
+    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+    }
+
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+    }
+
+    public class GridLayoutGroup : LayoutGroup
+    {
+    }
+
+    public static class LayoutRebuilder
+    {
+        /// <summary>Nothing is laid out in the stand-in.</summary>
+        public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
+        {
+        }
+    }
+
+    public class CanvasScaler : UIBehaviour
+    {
+        public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
+    }
+
+    public class Mask : UIBehaviour
+    {
+        public bool showMaskGraphic { get; set; } = true;
+    }
+
+    public class ScrollRect : UIBehaviour
+    {
+    }
+}

@@ -1,0 +1,198 @@
+// Stand-in engine internals (no Unity counterpart): Object.Instantiate. A GameObject is copied with its children and components;
+// fields are copied the way Unity serializes them (public or [SerializeField] fields of serializable types in the game's classes,
+// every field of the stand-in's own classes), lists, arrays and [Serializable] objects are copied deeply, and references to objects
+// inside the copied hierarchy are pointed at the copy. A ScriptableObject (or other asset) copy is a field copy of the same kind.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+
+namespace UnityEngine.StandIn
+{
+    internal static class Cloner
+    {
+        const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        const int MaxDepth = 10;
+        static readonly Assembly s_Stubs = typeof(Cloner).Assembly;
+
+        sealed class Context
+        {
+            public readonly Dictionary<object, object> Map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
+        }
+
+        internal static Object Instantiate(Object original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation)
+        {
+            if (Object.IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
+            if (Object.IsNull(parent)) parent = null;
+            switch (original)
+            {
+                case GameObject go:
+                    return CloneGameObject(go, parent, worldSpace, position, rotation, new Context());
+                case Component c:
+                {
+                    var ctx = new Context();
+                    CloneGameObject(c.gameObject, parent, worldSpace, position, rotation, ctx);
+                    return (Object)ctx.Map[c];
+                }
+                default:
+                {
+                    var ctx = new Context();
+                    Object copy = (Object)New(original.GetType());
+                    ctx.Map[original] = copy;
+                    CopyFields(original, copy, ctx, 0);
+                    copy.name = original.name + "(Clone)";
+                    if (copy is ScriptableObject so) Engine.ScriptableObjectCreated(so);
+                    return copy;
+                }
+            }
+        }
+
+        static GameObject CloneGameObject(GameObject original, Transform parent, bool worldSpace, Vector3? position, Quaternion? rotation, Context ctx)
+        {
+            GameObject root = CloneTree(original, ctx);
+            root.name = original.name + "(Clone)";
+            foreach (var pair in ctx.Map.ToArray())
+                if (pair.Key is Component src && !(src is Transform)) CopyFields(src, pair.Value, ctx, 0);
+
+            Transform t = root.transform, o = original.transform;
+            if (parent != null)
+            {
+                t.m_Parent = parent;
+                parent.m_Children.Add(t);
+                if (worldSpace && position == null) { t.rotation = o.rotation; t.position = o.position; }
+            }
+            else
+            {
+                Engine.RegisterRoot(root);
+                t.m_LocalRotation = o.rotation;
+                t.localPosition = o.position;
+            }
+            if (position != null) t.position = position.Value;
+            if (rotation != null) t.rotation = rotation.Value;
+
+            if (root.activeInHierarchy) Engine.Activate(root);
+            return root;
+        }
+
+        /// <summary>Creates the copy's objects, transforms and components (constructors run, no messages yet).</summary>
+        static GameObject CloneTree(GameObject original, Context ctx)
+        {
+            var go = new GameObject(original.name, false) { tag = original.tag, layer = original.layer };
+            go.m_ActiveSelf = original.m_ActiveSelf;
+            ctx.Map[original] = go;
+
+            Transform src = original.transform;
+            Transform dst = src is RectTransform ? Engine.SwapToRectTransform(go) : go.transform;
+            dst.m_LocalPosition = src.m_LocalPosition;
+            dst.m_LocalRotation = src.m_LocalRotation;
+            dst.m_LocalScale = src.m_LocalScale;
+            if (src is RectTransform rs && dst is RectTransform rd)
+            {
+                rd.m_AnchorMin = rs.m_AnchorMin; rd.m_AnchorMax = rs.m_AnchorMax; rd.m_Pivot = rs.m_Pivot;
+                rd.m_SizeDelta = rs.m_SizeDelta; rd.m_AnchoredPosition = rs.m_AnchoredPosition; rd.m_Z = rs.m_Z;
+            }
+            ctx.Map[src] = dst;
+
+            foreach (Component c in original.m_Components.ToArray())
+            {
+                if (c is Transform || c.m_Destroyed) continue;
+                Component copy = Engine.AttachComponent(go, c.GetType());
+                if (c is Behaviour b) ((Behaviour)copy).m_Enabled = b.m_Enabled;
+                ctx.Map[c] = copy;
+            }
+            foreach (Transform child in src.m_Children.ToArray())
+            {
+                if (child.m_Destroyed) continue;
+                GameObject cc = CloneTree(child.gameObject, ctx);
+                cc.transform.m_Parent = dst;
+                dst.m_Children.Add(cc.transform);
+            }
+            return go;
+        }
+
+        static bool IsEngineBase(Type t) =>
+            t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) ||
+            t == typeof(ScriptableObject) || t == typeof(Transform) || t == typeof(RectTransform) || t == typeof(GameObject) || t == typeof(object);
+
+        static void CopyFields(object src, object dst, Context ctx, int depth)
+        {
+            for (Type t = src.GetType(); t != null && !IsEngineBase(t); t = t.BaseType)
+            {
+                bool stub = t.Assembly == s_Stubs;
+                foreach (FieldInfo f in t.GetFields(Fields))
+                {
+                    if (f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
+                    if (!stub && (f.IsInitOnly || !(f.IsPublic || HasAttribute(f, "SerializeField") || HasAttribute(f, "SerializeReference")) || !IsSerializable(f.FieldType, HasAttribute(f, "SerializeReference"))))
+                        continue;
+                    f.SetValue(dst, CopyValue(f.GetValue(src), ctx, depth));
+                }
+            }
+        }
+
+        static bool HasAttribute(FieldInfo f, string name) => f.GetCustomAttributes(false).Any(a => a.GetType().Name == name || a.GetType().Name == name + "Attribute");
+
+        static bool IsSerializable(Type t, bool byReference)
+        {
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal)) return true;
+            if (typeof(Object).IsAssignableFrom(t)) return true;
+            if (typeof(Delegate).IsAssignableFrom(t)) return false;
+            if (t.IsArray) return t.GetArrayRank() == 1 && IsElement(t.GetElementType(), byReference);
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsElement(t.GetGenericArguments()[0], byReference);
+            if (byReference) return !t.IsValueType;
+            if (t.Assembly == s_Stubs) return !typeof(IDictionary).IsAssignableFrom(t);
+            if (t.IsAbstract || t.IsInterface || t.IsGenericTypeDefinition) return false;
+            return t.IsDefined(typeof(SerializableAttribute), false);
+        }
+
+        static bool IsElement(Type e, bool byReference) =>
+            !e.IsArray && !(e.IsGenericType && e.GetGenericTypeDefinition() == typeof(List<>)) && IsSerializable(e, byReference);
+
+        static object CopyValue(object v, Context ctx, int depth)
+        {
+            if (v == null) return null;
+            if (v is Object o) return ctx.Map.TryGetValue(o, out object mapped) ? mapped : o;
+            Type t = v.GetType();
+            if (t.IsPrimitive || t.IsEnum || v is string || v is decimal) return v;
+            if (v is Delegate) return null;
+            if (depth >= MaxDepth) return t.IsValueType ? v : null;
+            if (!t.IsValueType && ctx.Map.TryGetValue(v, out object done)) return done;
+
+            if (v is Array a)
+            {
+                Array na = Array.CreateInstance(t.GetElementType(), a.Length);
+                ctx.Map[v] = na;
+                for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), ctx, depth + 1), i);
+                return na;
+            }
+            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                var nl = (IList)Activator.CreateInstance(t);
+                ctx.Map[v] = nl;
+                if (typeof(Delegate).IsAssignableFrom(t.GetGenericArguments()[0])) return nl;
+                foreach (object item in (IList)v) nl.Add(CopyValue(item, ctx, depth + 1));
+                return nl;
+            }
+            if (t.IsValueType)
+            {
+                if (t.Assembly == s_Stubs || t.IsPrimitive) return v;
+                object boxed = v; // GetValue returned a fresh box
+                CopyFields(v, boxed, ctx, depth + 1);
+                return boxed;
+            }
+            if (!IsSerializable(t, false)) return v;
+            object copy = New(t);
+            ctx.Map[v] = copy;
+            CopyFields(v, copy, ctx, depth + 1);
+            return copy;
+        }
+
+        static object New(Type t)
+        {
+            try { return Activator.CreateInstance(t, true); }
+            catch (MissingMethodException) { return RuntimeHelpers.GetUninitializedObject(t); }
+            catch (TargetInvocationException e) when (e.InnerException != null) { throw e.InnerException; }
+        }
+    }
+}

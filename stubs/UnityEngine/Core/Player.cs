@@ -1,0 +1,50 @@
+// Stand-in only (no Unity counterpart): the player loop that the host and the tests drive. Step() runs one frame in Unity's order
+// (scene loads, Start, FixedUpdate steps, Update, coroutines, Invoke timers, LateUpdate, end-of-frame yields, end-of-frame destroys);
+// Reset() destroys every object and clears scenes, time, timers and registered resources.
+using System;
+using System.Collections.Generic;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine.StandIn
+{
+    public static class Player
+    {
+        /// <summary>Unscaled seconds that one frame lasts (default one FixedUpdate step, 1/50 s).</summary>
+        public static float FrameDeltaTime { get; set; } = 0.02f;
+
+        /// <summary>Scene names in build order (build index = position). Optional; a load by name needs no entry.</summary>
+        public static List<string> BuildScenes { get; } = new List<string>();
+
+        /// <summary>Name of the scene that is active before any load (when BuildScenes is empty).</summary>
+        public static string FirstSceneName { get; set; } = "FirstScene";
+
+        /// <summary>Called while a loaded scene is being made, before sceneLoaded; objects created in it belong to that scene.</summary>
+        public static Action<Scene> SceneLoading;
+
+        /// <summary>True while a LoadScene / LoadSceneAsync has not completed.</summary>
+        public static bool SceneLoadPending => SceneManager.LoadPending;
+
+        public static void Step() => Engine.Step(FrameDeltaTime);
+
+        public static void Step(int frames)
+        {
+            for (int i = 0; i < frames; i++) Step();
+        }
+
+        /// <summary>Steps frames until the condition holds (checked before each frame); false if maxFrames ran out first.</summary>
+        public static bool StepUntil(Func<bool> condition, int maxFrames)
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (condition()) return true;
+                Step();
+            }
+            return condition();
+        }
+
+        /// <summary>Makes an asset available to Resources.Load under a path (as if it sat in a Resources folder).</summary>
+        public static void RegisterResource(string path, Object asset) => Resources.s_Assets[path] = asset;
+
+        public static void Reset() => Engine.Reset();
+    }
+}
