@@ -43,7 +43,7 @@ public class AddInteractableTileEffect : BaseEffect
         string text = "";
         // Reads the effects from the prefab rather than a placed instance, so the text is the same
         // whatever tile it lands on.
-        List<BaseEffect>.Enumerator enumerator = InteractableTile.GetComponent<BattleMapTileInteractable>().EffectsToTrigger.Value.GetEnumerator();
+        List<BaseEffect>.Enumerator enumerator = new List<BaseEffect>(InteractableTile.GetComponent<BattleMapTileInteractable>().EffectsToTrigger.Value).GetEnumerator();
         while (enumerator.MoveNext())
         {
             // Joins the nested descriptions with newlines; with no nested effects the placeholder
@@ -64,7 +64,7 @@ public class AddInteractableTileEffect : BaseEffect
 	public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         string text = "";
-        List<BaseEffect>.Enumerator enumerator = InteractableTile.GetComponent<BattleMapTileInteractable>().EffectsToTrigger.Value.GetEnumerator();
+        List<BaseEffect>.Enumerator enumerator = new List<BaseEffect>(InteractableTile.GetComponent<BattleMapTileInteractable>().EffectsToTrigger.Value).GetEnumerator();
         while (enumerator.MoveNext())
         {
             if (text != "")

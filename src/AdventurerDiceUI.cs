@@ -34,7 +34,7 @@ public class AdventurerDiceUI : MonoBehaviour
     }
     public IEnumerator RollDice()
     {
-        AudioClipScript.PlaySoundOf(AudioClipScript.DiceRollSounds.AudioPair.Sound);
+        AudioClipScript.PlaySoundOf(0);
         float timeStep = TotalTime / MaxSteps;
         for (int j = 0; j < MaxSteps; j++)
         {

@@ -118,7 +118,7 @@ public class AssignmentWindowUI : MonoBehaviour, IDropAdventurerAreaUIHandler, D
         SelectedCharacters = new List<Character>();
         // The overview is initialised with no party areas, so only single adventurers can be
         // dragged here.
-        DraggableAdventurersOverview.Init(DraggableAdventurersOverview.DraggableAdventurersOverviewMode.ASSIGNMENTS, DropAdventurerAreaUIs, new List<DropAdventurerPartyAreaUI>(), HubManager, this);
+        DraggableAdventurersOverview.Init(0, DropAdventurerAreaUIs, new List<DropAdventurerPartyAreaUI>(), HubManager, this);
         if (AssignmentState.Assigned)
         {
             SelectedCharacters.AddRange(assignmentState.AssignedCharacters);
@@ -432,7 +432,7 @@ public class AssignmentWindowUI : MonoBehaviour, IDropAdventurerAreaUIHandler, D
             DraggableAdventurersOverview.UpdateLines();
         } else
         {
-            DraggableAdventurersOverview.Init(DraggableAdventurersOverview.DraggableAdventurersOverviewMode.ASSIGNMENTS, DropAdventurerAreaUIs, new List<DropAdventurerPartyAreaUI>(), HubManager, this);
+            DraggableAdventurersOverview.Init(0, DropAdventurerAreaUIs, new List<DropAdventurerPartyAreaUI>(), HubManager, this);
         }
     }
     #endregion

@@ -171,7 +171,7 @@ public class BaseCharacter : ScriptableObject, IInfoObject, ISavable, IStatObjec
     /// <summary>
     /// Adds up the flat, non-percentile bonuses that equipped passive skills give to one stat. It
     /// runs over GetAllEquippedSkills(true), so subclasses decide which skills count. A passive
-    /// whose type is SIMPLE_STATBUFF must be a SimpleStatbuffPassive, and one whose type is SIMPLE
+    /// whose type is SIMPLE_STATTBUFF must be a SimpleStatbuffPassive, and one whose type is SIMPLE
     /// must be a SimplePassiveSkill, or the casts below give null. Passive types other than these
     /// two add nothing.
     /// </summary>
@@ -184,7 +184,7 @@ public class BaseCharacter : ScriptableObject, IInfoObject, ISavable, IStatObjec
             {
                 PassiveSkill loopPassiveSkill = loopSkill as PassiveSkill;
 
-                if (loopPassiveSkill.GetPassiveType() == PassiveSkill.PassiveTypes.SIMPLE_STATBUFF)
+                if (loopPassiveSkill.GetPassiveType() == PassiveSkill.PassiveTypes.SIMPLE_STATTBUFF)
                 {
                     foreach (var loopStatBonus in (loopPassiveSkill as SimpleStatbuffPassive).StatBonus)
                     {
@@ -1051,7 +1051,7 @@ public class BaseCharacter : ScriptableObject, IInfoObject, ISavable, IStatObjec
             {
                 PassiveSkill loopPassiveSkill = loopSkill as PassiveSkill;
 
-                if (loopPassiveSkill.GetPassiveType() == PassiveSkill.PassiveTypes.SIMPLE_STATBUFF)
+                if (loopPassiveSkill.GetPassiveType() == PassiveSkill.PassiveTypes.SIMPLE_STATTBUFF)
                 {
                     foreach (var loopStatBonus in (loopPassiveSkill as SimpleStatbuffPassive).StatBonus)
                     {

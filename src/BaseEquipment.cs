@@ -257,9 +257,9 @@ public abstract class BaseEquipment : BaseItem
         List<EquipmentBonus> combinedBonus = new List<EquipmentBonus>();
         foreach (EquipmentBonus equipmentBonus in equipmentBonuses)
         {
-            if (equipmentBonus.BonusType == EquipmentBonus.BonusTypes.STATS)
+            if (equipmentBonus.BonusType == EquipmentBonus.BonusTypes.STATBUFF)
             {
-                EquipmentBonus sameBonus = combinedBonus.FirstOrDefault(bonus => bonus.BonusType == EquipmentBonus.BonusTypes.STATS && bonus.AffectedStat == equipmentBonus.AffectedStat && bonus.Percentile == equipmentBonus.Percentile);
+                EquipmentBonus sameBonus = combinedBonus.FirstOrDefault(bonus => bonus.BonusType == EquipmentBonus.BonusTypes.STATBUFF && bonus.AffectedStat == equipmentBonus.AffectedStat && bonus.Percentile == equipmentBonus.Percentile);
                 if (sameBonus != null)
                 {
                     // Safe to change only because sameBonus is a copy made below; the source bonus

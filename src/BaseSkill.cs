@@ -28,7 +28,7 @@ public abstract class BaseSkill : BaseScriptableObject, ISavable
     [SerializeField]
     protected ObjectRequirements.ObjectRequirementStruct TeamworkSkillEquipRequirements;
 
-    public UtilityClass.Tiers Tier = UtilityClass.Tiers.I;
+    public UtilityClass.Tiers Tier = UtilityClass.Tiers.COMMON;
 
     [SerializeField]
     protected Sprite SkillIcon = null;

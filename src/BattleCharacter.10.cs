@@ -884,7 +884,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
 
         foreach (PassiveStatusEffectTrigger passiveStatusEffectTrigger in GetPassiveStatusEffectTriggerCounters())
         {
-            if (passiveStatusEffectTrigger.CheckType == PassiveStatusEffectTrigger.CheckTypes.ROUND)
+            if (passiveStatusEffectTrigger.CheckType == PassiveStatusEffectTrigger.CheckTypes.ON_ROUND_END)
             {
                 passiveStatusEffectTrigger.Check(this);
             }

@@ -324,7 +324,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
     public void AddSingleStatusEffect(StatusEffect effect)
     {
         //If it wears off at the end of the turn, players get +1 on current turn
-        if (effect.DurationType == StatusEffect.DurationTypes.END_TURN && BattleManager.GetCurrentActingCharacter() == this)
+        if (effect.DurationType == StatusEffect.DurationTypes.TURN && BattleManager.GetCurrentActingCharacter() == this)
             effect.SetDuration(effect.GetDuration() + 1);
 
         //Indomitable

@@ -440,7 +440,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
                                 BattleCharacter battleCharacter = infoObject.infoObject as BattleCharacter;
                                 // Lone Wolf is re-checked only during an active battle, and only
                                 // when this character or an ally moved.
-                                if (BattleManager.GetBattleStage() != BattleManagerV2.BattleStates.NONE)
+                                if (BattleManager.GetBattleStage() != BattleManagerV2.BattleMenuStages.NONE)
                                 {
                                     if (battleCharacter == this || BattleManager.AreAllies(battleCharacter, this))
                                     {

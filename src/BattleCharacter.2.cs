@@ -366,7 +366,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
                         ActiveSkillLimited limitedSkill = relSkill as ActiveSkillLimited;
 
                         //Init the character's charges
-                        if (limitedSkill.LimitedType == ActiveSkillLimited.LimitedTypes.CHARGES)
+                        if (limitedSkill.LimitedType == ActiveSkillLimited.LimitedTypes.PER_ENCOUNTER)
                         {
                             limitedSkill.InitCharges(character);                           
 
@@ -715,7 +715,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
         //Spell Savage only works on arcane abilities.
 
         bool spellSavage = activeSkill.ActiveSkillType == ActiveSkillTypes.ARCANE && GetSimplePassiveSkill(SimplePassiveSkill.SimplePassiveTypes.SPELL_SAVAGE) != null;
-        // Crits apply only to MELEE skills, or ARCANE skills when the attacker has SPELL_SAVAGE,
+        // Crits apply only to PHYSICAL skills, or ARCANE skills when the attacker has SPELL_SAVAGE,
         // and only if at least one of the skill's effects is crit relevant. Otherwise the chance
         // is 0.
         if ((activeSkill.ActiveSkillType == ActiveSkillTypes.PHYSICAL || spellSavage)  && critRelevantEffect)

@@ -106,7 +106,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
         // effect through its stack amount.
         foreach (StatusEffect se in StatusEffects)
         {
-            if (se.GetStatusEffectType() == StatusEffect.StatusEffectTypes.SIMPLE_STATUS_EFFECT)
+            if (se.GetStatusEffectType() == StatusEffect.StatusEffectTypes.SIMPLE)
             {
                 switch ((se as SimpleStatusEffect).SimpleStatusEffectType)
                 {
@@ -146,7 +146,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
             // Metamagic and damage-stack buffs are read from the attacker, not from this unit.
             foreach (StatusEffect se in source.StatusEffects)
             {
-                if (se.GetStatusEffectType() == StatusEffect.StatusEffectTypes.SIMPLE_STATUS_EFFECT)
+                if (se.GetStatusEffectType() == StatusEffect.StatusEffectTypes.SIMPLE)
                 {
                     switch ((se as SimpleStatusEffect).SimpleStatusEffectType)
                     {
@@ -404,7 +404,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
 
             if (sleep != null)
             {
-                RemoveStatusEffect(sleep, playParticle: false);
+                RemoveStatusEffect(sleep, noPopup: true);
             }
         }
 
@@ -677,7 +677,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
                         source.GetSimplePassiveSkill(SimplePassiveSkill.SimplePassiveTypes.ASTRAL_COMPASS);
                     if (astralCompass != null)
                     {
-                        List<BaseSkill> resetSkill = astralCompass.RelatedSkills.Value;
+                        List<BaseSkill> resetSkill = new List<BaseSkill>(astralCompass.RelatedSkills.Value);
                         foreach (BaseSkill baseSkill in resetSkill)
                         {
                             ActiveSkill targetActiveSkill =

@@ -30,7 +30,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
                             {
                                 // Shadow cloak blinds only on a landed hit, critical or glancing
                                 // blow; dodges and blocks skip it.
-                                if (attackResult != AttackResults.HIT && attackResult != AttackResults.CRITICAL && attackResult != AttackResults.GLANCING_BLOW)
+                                if (attackResult != AttackResults.HIT && attackResult != AttackResults.CRIT && attackResult != AttackResults.GLANCING_BLOW)
                                     continue;
 
                                 var skill_tags = activeSkill.GetSkillTags(aggressor);
@@ -94,11 +94,11 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
             }
 
             // The plagued effect is only spread to a non-allied aggressor whose skill is
-            // single-target and landed as HIT, CRITICAL or GLANCING_BLOW; area skills never
+            // of melee range and landed as HIT, CRIT or GLANCING_BLOW; other range types never
             // trigger it.
             if (GetSimplePassiveSkill(SimplePassiveSkill.SimplePassiveTypes.PLAGUED)!=null &&
                 IsHitResult(attackResult) &&
-                activeSkill.GetTargetRangeType(aggressor.GetBaseCharacter())== BaseSkill.TargetRangeType.SINGLE_TARGET &&
+                activeSkill.GetTargetRangeType(aggressor.GetBaseCharacter())== ActiveSkill.TargetRangeTypes.MELEE &&
                 !this.BattleManager.AreAllies(aggressor, this))
             {
                 var plagued = Instantiate(GlobalVariableTable.GetInstance().PlaguedPoisonEffect);
@@ -117,7 +117,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
     private bool IsHitResult(AttackResults attackResult)
     {
         return attackResult == AttackResults.HIT || attackResult == AttackResults.GLANCING_BLOW
-            || attackResult == AttackResults.CRITICAL;
+            || attackResult == AttackResults.CRIT;
     }
 
     public void CheckCounter(BattleCharacter aggressor, AttackResults attackResult, ActiveSkill activeSkill)

@@ -609,9 +609,9 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
                     alreadyProcessedBattleCharacters.Add(tile.GetBattleCharacter());
                 }
                 
-                // Overwhelming strikes applies only to single-target melee attacks against a
+                // Overwhelming strikes applies only to physical attacks of melee range against a
                 // non-ally, and once for each tile that holds a character.
-                if (CurrentSkillToExecute.ActiveSkillType == ActiveSkill.ActiveSkillTypes.PHYSICAL && CurrentSkillToExecute.GetTargetRangeType(character) == ActiveSkill.SkillRangeTypes.SINGLE &&
+                if (CurrentSkillToExecute.ActiveSkillType == ActiveSkill.ActiveSkillTypes.PHYSICAL && CurrentSkillToExecute.GetTargetRangeType(character) == ActiveSkill.TargetRangeTypes.MELEE &&
                     tile.GetBattleCharacter() != null && !BattleManager.AreAllies(this, tile.GetBattleCharacter()) && GetSimplePassiveSkill(SimplePassiveSkill.SimplePassiveTypes.OVERWHELMING_STRIKES) != null)
                 {
                     var overwhelmingStrikesEffect = Instantiate(GlobalVariableTable.GetInstance().OverwhelmingStrikesEffect);
@@ -789,7 +789,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
         }
         
         // Computed once before the loop, since the skill and passives do not change during it.
-        var overWhelmingStrikes = CurrentSkillToExecute.ActiveSkillType == ActiveSkill.ActiveSkillTypes.PHYSICAL && CurrentSkillToExecute.GetTargetRangeType(character) == ActiveSkill.SkillRangeTypes.SINGLE &&
+        var overWhelmingStrikes = CurrentSkillToExecute.ActiveSkillType == ActiveSkill.ActiveSkillTypes.PHYSICAL && CurrentSkillToExecute.GetTargetRangeType(character) == ActiveSkill.TargetRangeTypes.MELEE &&
                                   GetSimplePassiveSkill(SimplePassiveSkill.SimplePassiveTypes.OVERWHELMING_STRIKES) != null;
         
         List<BattleCharacter> alreadyProcessedBattleCharacters = new();

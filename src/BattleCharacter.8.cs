@@ -66,7 +66,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
         // type never stack here. Stacking goes through GetStackAmount instead.
         foreach (StatusEffect statusEffect in GetStatusEffects())
         {
-            if (statusEffect.GetStatusEffectType() == StatusEffect.StatusEffectType.SIMPLE)
+            if (statusEffect.GetStatusEffectType() == StatusEffect.StatusEffectTypes.SIMPLE)
             {
                 SimpleStatusEffect simpleStatusEffect = (SimpleStatusEffect)statusEffect;
                 switch (simpleStatusEffect.SimpleStatusEffectType)
@@ -361,13 +361,13 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
 
                 SimplePassiveSkill teamWorkShieldWall = GetSimplePassiveSkill(SimplePassiveTypes.TEAMWORK_SHIELDWALL);
 
-                // The shieldwall bonus needs troop heroes on both sides with the passive. It adds
-                // this fighter's Magnitude once for each qualifying neighbour.
-                if (teamWorkShieldWall != null && IsCharacterHero() && ((Character)character).CharacterClass.WeaponType == CharacterClass.WeaponTypes.TROOP)
+                // The shieldwall bonus needs sword-and-shield heroes on both sides with the passive.
+                // It adds this fighter's Magnitude once for each qualifying neighbour.
+                if (teamWorkShieldWall != null && IsCharacterHero() && ((Character)character).CharacterClass.WeaponType == BaseWeapon.WeaponTypes.SWORDSHIELD)
                 {
                     foreach(BattleCharacter surroundingBattleCharacter in GetSurroundingAllies(true))
                     {
-                        if(surroundingBattleCharacter.IsCharacterHero() && ((Character)surroundingBattleCharacter.GetBaseCharacter()).CharacterClass.WeaponType == CharacterClass.WeaponTypes.TROOP)
+                        if(surroundingBattleCharacter.IsCharacterHero() && ((Character)surroundingBattleCharacter.GetBaseCharacter()).CharacterClass.WeaponType == BaseWeapon.WeaponTypes.SWORDSHIELD)
                         {
                             if(surroundingBattleCharacter.GetSimplePassiveSkill(SimplePassiveTypes.TEAMWORK_SHIELDWALL) != null)
                             {
@@ -560,8 +560,8 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
             case BattleStats.BLEEDING_RESISTANCE:
             case BattleStats.POISON_RESISTANCE:
             case BattleStats.STUN_RESISTANCE:
-            case BattleStats.MAGICAL_RESISTANCE:
-            case BattleStats.SUPERNATURAL_RESISTANCE:
+            case BattleStats.HOLY_RESISTANCE:
+            case BattleStats.DARK_RESISTANCE:
 
                 if (AngelicBlesing != null)
                 {

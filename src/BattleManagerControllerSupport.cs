@@ -343,7 +343,7 @@ public class BattleManagerControllerSupport : MonoBehaviour, ControllerInputWind
         // The right stick pans only when automatic camera movement is turned off and outside the
         // opening, dialogue and post-battle stages.
         if (BattleManagerV2.GlobalDatabase.NoAutomaticCameraMovement && BattleManagerV2.GetBattleStage() != BattleManagerV2.BattleMenuStages.BATTLE_OVER
-            && BattleManagerV2.GetBattleStage() != BattleManagerV2.BattleMenuStages.INITIAL_STATE 
+            && BattleManagerV2.GetBattleStage() != BattleManagerV2.BattleMenuStages.SETUP 
             && BattleManagerV2.GetBattleStage() != BattleManagerV2.BattleMenuStages.BEGINNING_DIALOGUE)
         {
             // Stick input is scaled by 0.2 per call; a full push moves the camera 0.2 units.

@@ -173,8 +173,8 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
         {
             switch (BattleStart)
             {
-                case BattleStarts.SPOT:
-                case BattleStarts.SURPRISE:
+                case BattleStarts.BROKEN_FORMATION:
+                case BattleStarts.AMBUSH:
                 {
                     // Only free tiles on the outer border of the map are used. The edge bounds
                     // come from LowestX/LowestY, so maps that do not start at 0 are handled.

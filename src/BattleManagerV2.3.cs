@@ -238,7 +238,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
     /// The free camera target is moved to the point and followed, so any world position can be
     /// focused without a tile or character there.
     /// </summary>
-    public void SetCameraTargetLocation(Vector3 position, bool ignoreAutoCameraSetting)
+    public void SetCameraTargetLocation(Vector3 position, bool ignoreAutoCameraSetting = false)
     {
         FreeCameraTarget.transform.position = position;
         SetCameraFollow(FreeCameraTarget.transform, ignoreAutoCameraSetting);

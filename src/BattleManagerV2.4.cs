@@ -216,7 +216,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
         BattleCharacter characterToSpawn;
         switch (summonInformation.SummonSide)
         {
-            case SummonSides.ENEMIES_SIDE:
+            case SummonSides.ENEMY_SIDE:
                 characterToSpawn = SetUpEnemy(summonInformation.BaseEnemy, summonInformation.OriginalBattleCharacter, summonInformation.TargetCircle, summonInformation.HiddenCharacterBattlePortrait, summonInformation.SimpleCharacterBattlePortrait);
                 break;
             case SummonSides.HEROES_SIDE:

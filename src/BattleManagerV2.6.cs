@@ -96,7 +96,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
             List<ParticleEffectScript> particleEffectScripts = new List<ParticleEffectScript>();
             switch (consumable.CastEffectType)
             {
-                case ActiveSkill.CastEffectTypes.MULTIPLE_EFFECTS_ON_TARGET_1:
+                case ActiveSkill.CastEffectTypes.SINGLE_EFFECT_PER_TARGET_AT_TARGETPOSITION:
                 case ActiveSkill.CastEffectTypes.SINGLE_EFFECT_DIRECTION_IS_ROTATION:
                     foreach (BattleMapTile battleMapTile in targets)
                     {
@@ -116,7 +116,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
                         }
                     }
                     break;
-                case ActiveSkill.CastEffectTypes.SINGLE_EFFECT:
+                case ActiveSkill.CastEffectTypes.SINGLE_EFFECT_AT_TARGETGROUP:
                 default:
                     Vector3 pos = new Vector3();
                     float amount = 0f;

@@ -271,7 +271,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener,IQuestMapSceneHa
                                         selfCastEffect.transform.position = source.transform.position;
                                         selfCastEffect.transform.localScale = transform.localScale;
 
-                                        if (source.GetCurrentDirection() == BattleMap.Directions.LEFT)
+                                        if (source.GetCurrentDirection() == BattleCharacter.Directions.LEFT)
                                         {
                                             selfCastEffect.transform.eulerAngles = new Vector3(0, 180, 0);
                                         }
@@ -311,7 +311,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener,IQuestMapSceneHa
 
                                         if (particleEffect != null)
                                         {
-                                            if (source.GetCurrentDirection() == BattleMap.Directions.LEFT)
+                                            if (source.GetCurrentDirection() == BattleCharacter.Directions.LEFT)
                                             {
                                                 particleEffect.transform.eulerAngles = new Vector3(0, 180, 0);
                                             }

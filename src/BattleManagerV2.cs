@@ -797,7 +797,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
     /// automatic camera movement is allowed, when the caller forces it, or when a controller is
     /// connected.
     /// </summary>
-    public void SetCameraFollow(Transform transform, bool ignoreAutomaticCameraSetting)
+    public void SetCameraFollow(Transform transform, bool ignoreAutomaticCameraSetting = false)
     {
         if (transform != null)
         {

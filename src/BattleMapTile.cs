@@ -139,7 +139,7 @@ public class BattleMapTile : MonoBehaviour
             switch (attackResult)
             {
                 case BattleCharacter.AttackResults.HIT:
-                case BattleCharacter.AttackResults.CRITICAL_MISCHARGED_DAMAGE:
+                case BattleCharacter.AttackResults.CRIT:
                 case BattleCharacter.AttackResults.GLANCING_BLOW:
                     return true;
             }

@@ -599,7 +599,7 @@ public class BattleMapTileInteractable : MonoBehaviour
             ParticleEffectScript effectScript;
             switch (CastEffectType)
             {
-                case ActiveSkill.CastEffectTypes.INDEPENDENT_EFFECTS:
+                case ActiveSkill.CastEffectTypes.SINGLE_EFFECT_PER_TARGET_AT_TARGETPOSITION:
                 case ActiveSkill.CastEffectTypes.SINGLE_EFFECT_DIRECTION_IS_ROTATION:
                     foreach (var target in targets)
                     {

@@ -12,7 +12,7 @@ public class BossEncounter : EnemyEncounter
         /// The boss is saved apart from the other enemies. Its position is stored as an [x, y]
         /// array.
         /// </summary>
-        public SaveDataEnemyEncounter.Enemy Boss = null;
+        public SaveDataEnemyEncounter.Enemy Boss;
 
         public override ISavable GetLoadedData(Database globalDatabase)
         {

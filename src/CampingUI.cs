@@ -319,7 +319,7 @@ public void OnSupply(SupplyButtonUI supplyButtonUI)
         // positive one.
         if (supplyButtonUI.SupplyType == SupplyButtonUI.SupplyTypes.NONE)
         {
-            AudioClipScript.PlaySoundOf(AudioClipScript.SoundType.NEGATIVE_DAMAGE_EFFECT);
+            AudioClipScript.PlaySoundOf(0);
             foreach (CampingCharacterUI campingCharacterUI in CampingCharacterUIs)
             {
                 if (campingCharacterUI.gameObject.activeSelf)
@@ -328,7 +328,7 @@ public void OnSupply(SupplyButtonUI supplyButtonUI)
         }
         else
         {
-            AudioClipScript.PlaySoundOf(AudioClipScript.SoundType.POSITIVE_MORALE_EFFECT);
+            AudioClipScript.PlaySoundOf(1);
             foreach (CampingCharacterUI campingCharacterUI in CampingCharacterUIs)
             {
                 if (campingCharacterUI.gameObject.activeSelf)
@@ -493,28 +493,28 @@ public void OnSupply(SupplyButtonUI supplyButtonUI)
             {
                 case CampingAction.TargetParticleEffects.HEALING:
                     campingCharacterUI.QuestPortraitUI.PlayHealingEffect();
-                    AudioClipScript.PlaySoundOf(AudioClipScript.SoundType.HEALING_EFFECT);
+                    AudioClipScript.PlaySoundOf(2);
                     break;
                 case CampingAction.TargetParticleEffects.BUFF_EFFECT:
                     campingCharacterUI.QuestPortraitUI.PlayGenericIconEffect(CurrentSelectedCampAction.CampingAction.Icon.GetSprite());
                     campingCharacterUI.QuestPortraitUI.PlayBuffEffect();
-                    AudioClipScript.PlaySoundOf(AudioClipScript.SoundType.MENU_CLICK);
+                    AudioClipScript.PlaySoundOf(3);
                     break;
                 case CampingAction.TargetParticleEffects.MORALE_EFFECT:
                     campingCharacterUI.QuestPortraitUI.PlayPositiveMoraleEffect();
-                    AudioClipScript.PlaySoundOf(AudioClipScript.SoundType.MENU_CLICK);
+                    AudioClipScript.PlaySoundOf(3);
                     break;
                 case CampingAction.TargetParticleEffects.RELATIONSHIP_EFFECT:
                     campingCharacterUI.QuestPortraitUI.PlayRelationshipEffect(CurrentSelectedCampingCharacter.Character);
-                    AudioClipScript.PlaySoundOf(AudioClipScript.SoundType.POSITIVE_DAMAGE_EFFECT);
+                    AudioClipScript.PlaySoundOf(4);
                     break;
                 case CampingAction.TargetParticleEffects.MANA_EFFECT:
                     campingCharacterUI.QuestPortraitUI.PlayManaRestoreEffect();
-                    AudioClipScript.PlaySoundOf(AudioClipScript.SoundType.HEALING_EFFECT);
+                    AudioClipScript.PlaySoundOf(2);
                     break;
                 case CampingAction.TargetParticleEffects.STANDARD:
                     campingCharacterUI.QuestPortraitUI.PlayGenericIconEffect(CurrentSelectedCampAction.CampingAction.Icon.GetSprite());
-                    AudioClipScript.PlaySoundOf(AudioClipScript.SoundType.MENU_CLICK);
+                    AudioClipScript.PlaySoundOf(3);
                     break;
             }
         }

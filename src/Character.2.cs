@@ -56,7 +56,7 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
             {
                 foreach (TraitEffect traitEffect in trait.Effects)
                 {
-                    if (traitEffect.GetTraitEffectType() == TraitEffect.TraitEffectTypes.SIMPLE)
+                    if (traitEffect.GetTraitEffectType() == TraitEffect.TraitEffectTypes.SIMPLE_TRAITEFFECT)
                     {
                         TraitSimpleEffect traitSimpleEffect = (TraitSimpleEffect)traitEffect;
 
@@ -598,7 +598,7 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
         {
             foreach(TraitEffect traitEffect in trait.Effects)
             {
-                if (traitEffect.GetTraitEffectType() == TraitEffect.TraitEffectTypes.SIMPLE)
+                if (traitEffect.GetTraitEffectType() == TraitEffect.TraitEffectTypes.SIMPLE_TRAITEFFECT)
                 {
                     TraitSimpleEffect traitSimpleEffect = (TraitSimpleEffect)traitEffect;
                     if (traitSimpleEffect.SimpleEffectType == TraitSimpleEffect.SimpleEffectTypes.SKILL_TRAIT)
@@ -1044,9 +1044,9 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
         {
             if (equipmentBonus.GetBonusTypes() == EquipmentBonus.BonusTypes.UNIQUE)
             {
-                if (equipmentBonus.UniqueBonusType == EquipmentBonus.UniqueBonusTypes.FAST_LEARNER)
+                if (equipmentBonus.UniqueBonusType == EquipmentBonus.UniqueBonusTypes.MANUAL)
                 {
-                    // Each unique fast-learner equipment bonus adds a flat 50%, and several such
+                    // Each unique MANUAL equipment bonus adds a flat 50%, and several such
                     // bonuses stack.
                     percentage += 0.5f;
                 }

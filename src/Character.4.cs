@@ -409,7 +409,7 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
         {
             // Only plain equipment bonuses are counted. Bonuses of other types carry different
             // effects and are skipped.
-            if(equipmentBonus.GetBonusTypes() != EquipmentBonus.BonusTypes.EQUIPMENTBONUS)
+            if(equipmentBonus.GetBonusTypes() != EquipmentBonus.BonusTypes.STATBUFF)
             {continue;}
             // A flat bonus and a percentile bonus for the same stat are counted separately, once
             // in each mode.
@@ -432,7 +432,7 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
                 {
                     foreach (EquipmentBonus equipmentBonus in (traitEffect as TraitStatBonusEffect).Bonuses)
                     {
-                        if(equipmentBonus.GetBonusTypes() != EquipmentBonus.BonusTypes.EQUIPMENTBONUS)
+                        if(equipmentBonus.GetBonusTypes() != EquipmentBonus.BonusTypes.STATBUFF)
                         {continue;}
                         if (equipmentBonus.AffectedStat == battleStat && equipmentBonus.Percentile == percentile)
                         {
@@ -520,7 +520,7 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
             // Only the bonuses unlocked at the title's current fame stage count.
             foreach (EquipmentBonus equipment in AdventurerTitle.GetUnlockedBonus(AdventurerTitle.GetCurrentFameStage()))
             {
-                if(equipment.GetBonusTypes() != EquipmentBonus.BonusTypes.EQUIPMENTBONUS)
+                if(equipment.GetBonusTypes() != EquipmentBonus.BonusTypes.STATBUFF)
                 {continue;}
                 if (equipment.AffectedStat == battleStat && equipment.Percentile == percentile)
                 {
@@ -547,7 +547,7 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
         // list, its bonus counts twice.
         foreach (Achievement achievement in CompletedAchievements)
         {
-            if(achievement.EquipmentBonus.GetBonusTypes() != EquipmentBonus.BonusTypes.EQUIPMENTBONUS)
+            if(achievement.EquipmentBonus.GetBonusTypes() != EquipmentBonus.BonusTypes.STATBUFF)
             {continue;}
             if (achievement.EquipmentBonus.AffectedStat == battleStat &&
                 achievement.EquipmentBonus.Percentile == percentile)

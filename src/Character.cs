@@ -249,7 +249,7 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
         {
             foreach (StatusEffect s in statusEffect.StatusEffects)
             {
-                if (s.GetStatusEffectType() == StatusEffect.Types.SIMPLE && (s as SimpleStatusEffect).SimpleStatusEffectType == SimpleStatusEffect.SimpleStatusEffectTypes.SHAKEN)
+                if (s.GetStatusEffectType() == StatusEffect.StatusEffectTypes.SIMPLE && (s as SimpleStatusEffect).SimpleStatusEffectType == SimpleStatusEffect.SimpleStatusEffectTypes.SHAKEN)
                 {
                     QuestMapStatusEffects.Remove(statusEffect);
                     break;
@@ -582,7 +582,7 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
         {
             foreach (TraitEffect te in t.Effects)
             {
-                if (te.GetTraitEffectType() == TraitEffect.Types.SIMPLE)
+                if (te.GetTraitEffectType() == TraitEffect.TraitEffectTypes.SIMPLE_TRAITEFFECT)
                 {
                     TraitSimpleEffect TSE = te as TraitSimpleEffect;
                     // Only simple trait effects with a mood change are counted. Other effect types

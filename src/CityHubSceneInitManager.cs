@@ -286,7 +286,7 @@ public class CityHubSceneInitManager : InitSceneManager
         // 499 and the rank below is checked. At most 20 steps are taken.
         UtilityClass.ReputationRanks rank = UtilityClass.GetReputationRank(database.Reputation);
         int tries = 0;
-        while (rank != UtilityClass.ReputationRanks.NOT_KNOWN && tries < 20)
+        while (rank != UtilityClass.ReputationRanks.UNRECOGNIZED && tries < 20)
         {
             // FirstOrDefault is used on a struct, so a rank with no table entry gives default
             // values rather than null.
@@ -306,7 +306,7 @@ public class CityHubSceneInitManager : InitSceneManager
                 // rank but lacks the point gets it.
                 switch (rank)
                 {
-                    case (UtilityClass.ReputationRanks.NOT_KNOWN):
+                    case (UtilityClass.ReputationRanks.UNRECOGNIZED):
                         break;
                     case (UtilityClass.ReputationRanks.BARELY_KNOWN):
                         database.OnStoryPointReached(StoryManager.StoryPoints.REPUTATION_BARELY_KNOWN);

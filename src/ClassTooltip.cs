@@ -39,7 +39,7 @@ public class ClassTooltip : MonoBehaviour
             RequirementsText.gameObject.SetActive(false);
         }
         ClassDescription.rectTransform.sizeDelta = UtilityClass.GetPrefferedValuesGivenWidth(ClassDescription, 160, ClassDescription.text);
-        UtilityClass.SetRectransformPreferredValues(RectTransform, Children, spacingY: 2);
+        UtilityClass.SetRectransformPreferredValues(RectTransform, Children, offset: 2);
     }
 
     public void OpenClassDetails(CharacterClassDetailsUI characterClassDetailsUI){

@@ -336,7 +336,7 @@ public class CombatLog : MonoBehaviour, ControllerInputWindow.IControllerInputWi
     }
 
     /// <summary>
-    /// Only DEFAULT and BUFFBASE effects are logged. Other effect types fall through the switch and
+    /// Only SIMPLE and BUFF effects are logged. Other effect types fall through the switch and
     /// add no line.
     /// </summary>
     public void AddLogStatusEffectResult(BattleCharacter battleCharacter, int roll, int chance, bool resisted, StatusEffect statusEffect)
@@ -346,8 +346,8 @@ public class CombatLog : MonoBehaviour, ControllerInputWindow.IControllerInputWi
         GameText.GameTextStruct gameText = new();
         switch (statusEffect.GetStatusEffectType())
         {
-            case StatusEffect.StatusEffectTypes.DEFAULT:
-            case StatusEffect.StatusEffectTypes.BUFFBASE:
+            case StatusEffect.StatusEffectTypes.SIMPLE:
+            case StatusEffect.StatusEffectTypes.BUFF:
                 if (resisted)
                 {
                     localizedStringKey = StandardStatusEffectResistedGameTextKey;

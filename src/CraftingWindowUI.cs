@@ -243,7 +243,7 @@ public class CraftingWindowUI : MonoBehaviour, OptimizedGridlayout.IOptimizedGri
                             }
                         }
                         break;
-                    case BaseItem.ItemTypes.ENHANCEMENT_GEM:
+                    case BaseItem.ItemTypes.MATERIAL:
                     default:
                         break;
                 }
@@ -266,7 +266,7 @@ public class CraftingWindowUI : MonoBehaviour, OptimizedGridlayout.IOptimizedGri
                         }
                     }
                     break;
-                case BaseItem.ItemTypes.ENHANCEMENT_GEM:
+                case BaseItem.ItemTypes.MATERIAL:
                 default:
                     break;
             }
@@ -302,7 +302,6 @@ public class CraftingWindowUI : MonoBehaviour, OptimizedGridlayout.IOptimizedGri
                 CraftEquipment();
                 break;
             case BaseItem.ItemTypes.CONSUMABLE:
-            case BaseItem.ItemTypes.ENHANCEMENT_GEM:
             case BaseItem.ItemTypes.MATERIAL:
             default:
                 foreach (CraftingIngredient ingredient in CurrentSelectedRecipe.Ingredients)
@@ -504,7 +503,7 @@ public class CraftingWindowUI : MonoBehaviour, OptimizedGridlayout.IOptimizedGri
                     }
                     break;
                 case 2:
-                    if (recipe.baseItem.GetType() == typeof(BaseWeapon) && (recipe.baseItem as BaseWeapon).WeaponType == BaseWeapon.WeaponTypes.AXE)
+                    if (recipe.baseItem.GetType() == typeof(BaseWeapon) && (recipe.baseItem as BaseWeapon).WeaponType == BaseWeapon.WeaponTypes.FISTS)
                     {
                         craftingRecipes.Add(recipe);
                     }

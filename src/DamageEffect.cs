@@ -112,7 +112,7 @@ public class DamageEffect : BaseEffect
     /// resistances apply. The plain damage is dealt even in subclasses, since their extras need a
     /// caster.
     /// </summary>
-    public override void TriggerEffect(List<BattleMapTile> targets, AttackResults attackResult, bool potion)
+    public override void TriggerEffect(List<BattleMapTile> targets, AttackResults attackResult = AttackResults.HIT, bool potion = false)
     {
         DamageTargets(null, targets, attackResult);
     }
@@ -128,13 +128,13 @@ public class DamageEffect : BaseEffect
         character.DamageCharacter(damage);
     }
 
-    public override int GetPossibleDamage(DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill)
+    public override int GetPossibleDamage(DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
         bool reduced = false;
         return calculateDamage(attacker, target, new List<Damage>() { Damage }, 1, GetDamageMultiplier(attacker, target, activeSkill), ref reduced, damageVariance);
     }
 
-    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         if (baseCharacter == null)
         {
@@ -147,7 +147,7 @@ public class DamageEffect : BaseEffect
             baseCharacter.GetDamageMultiplier(BattleStats.HOLY_EMPOWEREMENT), baseCharacter.GetDamageMultiplier(BattleStats.DARK_EMPOWEREMENT), textManager);
     }
 
-    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
+    public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
         if (battleCharacter == null)
         {

@@ -441,11 +441,11 @@ public class Database : MonoBehaviour
 
     public List<QuestManager.QuestProgress> QuestProgresses = new List<QuestManager.QuestProgress>();
 
-    public QuestMapManager.ExhaustionPhases PartyExhaustion = QuestMapManager.ExhaustionPhases.NOTHING;
+    public QuestMapManager.ExhaustionPhases PartyExhaustion = QuestMapManager.ExhaustionPhases.NONE;
     public bool IgnoreExhaustion = false;
     public int CurrentAmbushChance = 0;
-    public QuestMapManager.SwitchStates CurrentSwitchState = QuestMapManager.SwitchStates.NOTHING;
-    public QuestMapManager.MessageStates CurrentMessageState = QuestMapManager.MessageStates.NOTHING;
+    public QuestMapManager.SwitchStates CurrentSwitchState = QuestMapManager.SwitchStates.NONE;
+    public QuestMapManager.MessageStates CurrentMessageState = QuestMapManager.MessageStates.NONE;
     
     
     public List<ItemStack> ItemsToAdd;

@@ -1068,10 +1068,10 @@ public class GlobalSceneManager : MonoBehaviour, ControllerInputWindow.IControll
         LoadingImage.sprite = customLoadingScreen.LoadingImage;
         switch (customLoadingScreen.LoadingScreenType)
         {
-            // PC_ONLY and PC_CONTROLLER always show TriviaTextKey. INPUTTYPE_SPECIFIC_TEXT shows
+            // PC_ONLY and DEFAULT always show TriviaTextKey. INPUTTYPE_SPECIFIC_TEXT shows
             // the controller text only while a controller is connected.
             case CustomLoadingScreen.LoadingScreenTypes.PC_ONLY:
-            case CustomLoadingScreen.LoadingScreenTypes.PC_CONTROLLER:
+            case CustomLoadingScreen.LoadingScreenTypes.DEFAULT:
                 TriviaText.text = customLoadingScreen.TriviaTextKey.GetLocalizedString();
                 break;
             case CustomLoadingScreen.LoadingScreenTypes.INPUTTYPE_SPECIFIC_TEXT:

@@ -99,7 +99,7 @@ public class GlobalSoundManager : MonoBehaviour
     /// Plays a one-shot or looping effect at EffectVolume on a pooled source. Returns null for a
     /// null clip or when no source is available, so callers that keep the result must check it.
     /// </summary>
-    public AudioSource PlayEffectSound(AudioClip audioClip, bool loop)
+    public AudioSource PlayEffectSound(AudioClip audioClip, bool loop = false)
     {
 
             if(audioClip != null)

@@ -13,7 +13,7 @@ using TMPro;
 using UnityEngine.EventSystems;
 
 /// <summary>
-/// One pooled row in the heal window; only characters in the OK state with enough gold may be
+/// One pooled row in the heal window; only characters in the NORMAL state with enough gold may be
 /// force-healed.
 /// </summary>
 public class HealLineUI : MonoBehaviour, ControllerSelectable.IControllerSelectableHandler

@@ -69,7 +69,7 @@ public class HitLineChanceUI : MonoBehaviour
                 return;
             default:
                 // Status effect cases: the first matching effect wins; STUN matches simple stun
-                // effects, BLEEDING matches hemorrhaging damage over time and POISON matches
+                // effects, BLEEDING matches bleeding damage over time and POISON matches
                 // poison.
                 statusEffect = null;
                 foreach (BaseEffect baseEffect in skill.GetSkillEffects(attacker, false))
@@ -80,7 +80,7 @@ public class HitLineChanceUI : MonoBehaviour
                         {
                             if (HitChanceType ==  HitChanceTypes.STUN)
                             {
-                                if (statEffect.GetStatusEffectType() == StatusEffect.StatusEffectTypes.SIMPLE && (statEffect as SimpleStatusEffect).SimpleStatusEffectType == SimpleStatusEffect.SimpleStatusEffectTypes.STUN)
+                                if (statEffect.GetStatusEffectType() == StatusEffect.StatusEffectTypes.SIMPLE && (statEffect as SimpleStatusEffect).SimpleStatusEffectType == SimpleStatusEffect.SimpleStatusEffectTypes.STUNNED)
                                 {
                                     // A copy is made so that SetSource below does not change the
                                     // effect asset shared by the skill.
@@ -90,9 +90,9 @@ public class HitLineChanceUI : MonoBehaviour
                             else if (statEffect.GetStatusEffectType() == StatusEffect.StatusEffectTypes.DOT)
                             {
                                 StatusEffectDot temp = statEffect as StatusEffectDot;
-                                // && binds tighter than ||, so this reads as (hemorrhaging and
+                                // && binds tighter than ||, so this reads as (bleeding and
                                 // BLEEDING) or (poison and POISON).
-                                if (temp.DotType == StatusEffectDot.DotTypes.HEMORRHAGING && HitChanceType == HitChanceTypes.BLEEDING || temp.DotType == StatusEffectDot.DotTypes.POISON && HitChanceType == HitChanceTypes.POISON)
+                                if (temp.DotType == StatusEffectDot.DotTypes.BLEEDING && HitChanceType == HitChanceTypes.BLEEDING || temp.DotType == StatusEffectDot.DotTypes.POISON && HitChanceType == HitChanceTypes.POISON)
                                 {
                                     statusEffect = Instantiate(statEffect);
                                 }

@@ -2017,7 +2017,7 @@ public class HubManager : MonoBehaviour, IListener, IMessageBoxHandler, Dialogue
                             }
                             break;
                         case 2:
-                            if (baseWeapon.WeaponType != BaseWeapon.WeaponTypes.FIST)
+                            if (baseWeapon.WeaponType != BaseWeapon.WeaponTypes.FISTS)
                             {
                                 continue;
                             }

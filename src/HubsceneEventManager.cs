@@ -246,14 +246,14 @@ public class HubsceneEventManager : MonoBehaviour, IListener
         {
             foreach (HubsceneEventOutcome outcome in hubsceneEvent.Outcomes)
             {
-                if (outcome.GetOutcomeType() == GameText.OutcomeTypes.CHARACTER)
+                if (outcome.GetOutcomeType() == HubsceneEventOutcome.OutcomeTypes.SIMPLE)
                 {
                     HubsceneEventSimpleOutcome characterOutcome = outcome as HubsceneEventSimpleOutcome;
 
-                    if(characterOutcome.SimpleOutcomeType == HubsceneEventSimpleOutcome.SimpleOutcomeTypes.DEAD || characterOutcome.SimpleOutcomeType == HubsceneEventSimpleOutcome.SimpleOutcomeTypes.LEFTTOWN)
+                    if(characterOutcome.SimpleOutcomeType == HubsceneEventSimpleOutcome.SimpleOutcomeTypes.DEAD || characterOutcome.SimpleOutcomeType == HubsceneEventSimpleOutcome.SimpleOutcomeTypes.LEFT)
                     {
                         returnEvents.Add(hubsceneEvent);
-                        // One DEAD or LEFTTOWN outcome is enough to mark the event as a gone
+                        // One DEAD or LEFT outcome is enough to mark the event as a gone
                         // event, so the rest of its outcomes are skipped.
                         break;
                     }
@@ -264,7 +264,7 @@ public class HubsceneEventManager : MonoBehaviour, IListener
         foreach (var hubsceneEvent in returnEvents)
         {
             // Gone events are cast to CharacterEvent, so only character events should have DEAD or
-            // LEFTTOWN outcomes.
+            // LEFT outcomes.
             CharacterEvent charEvent = (hubsceneEvent as CharacterEvent);
             charEvent.ExecuteEvent(EventManager, GlobalDatabase);
 

@@ -143,8 +143,8 @@ public class ItemUI : TooltipHandler, IDragHandler, IBeginDragHandler, IEndDragH
         }
 
         if(EnhancementSlots != null) {
-            if(ItemStack.BaseItem.GetItemType() == BaseItem.ItemTypes.EQUIPMENT || ItemStack.BaseItem.GetItemType() == BaseItem.ItemTypes.ARMOR || ItemStack.BaseItem.GetItemType() == BaseItem.ItemTypes.WEAPON) {
-                // The cast assumes every EQUIPMENT, ARMOR or WEAPON item is a BaseEquipment.
+            if(ItemStack.BaseItem.GetItemType() == BaseItem.ItemTypes.ACCESSOIR || ItemStack.BaseItem.GetItemType() == BaseItem.ItemTypes.ARMOR || ItemStack.BaseItem.GetItemType() == BaseItem.ItemTypes.WEAPON) {
+                // The cast assumes every ACCESSOIR, ARMOR or WEAPON item is a BaseEquipment.
                 BaseEquipment baseEquipment = ItemStack.BaseItem as BaseEquipment;
                 EnhancementSlots.SetActive(true);
                 int index = 0;

@@ -408,9 +408,9 @@ public class LootTransferWindowUI : ItemTransferWindowUI, IEquipmentSlotUIHandle
         BaseItem possibleQuestItem = null;
 
         //check if collect quest
-        if (QuestMapManager.GlobalDatabase.CurrentQuest.GetQuestCategory() == BaseQuest.QuestCategories.NORMALQUEST)
+        if (QuestMapManager.GlobalDatabase.CurrentQuest.GetQuestCategory() == BaseQuest.QuestCategories.NORMAL)
         {
-            // Assumes every NORMALQUEST is a NormalQuest and every COLLECT type is a CollectQuest.
+            // Assumes every NORMAL quest is a NormalQuest and every COLLECT type is a CollectQuest.
             // A different type would give null here.
             NormalQuest normalQuest = QuestMapManager.GlobalDatabase.CurrentQuest as NormalQuest;
             if (normalQuest.GetQuestType() == NormalQuest.QuestTypes.COLLECT)
@@ -509,7 +509,7 @@ public class LootTransferWindowUI : ItemTransferWindowUI, IEquipmentSlotUIHandle
             BattleManager.EndBattle();
         }
 
-        if(QuestMapManager.GlobalDatabase.CurrentQuest.GetQuestCategory() == BaseQuest.QuestCategories.NORMALQUEST &&
+        if(QuestMapManager.GlobalDatabase.CurrentQuest.GetQuestCategory() == BaseQuest.QuestCategories.NORMAL &&
             (QuestMapManager.GlobalDatabase.CurrentQuest as NormalQuest).GetQuestType() == NormalQuest.QuestTypes.COLLECT)
         {
             //loot in collect quest, could be done, so trigger event

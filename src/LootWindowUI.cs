@@ -18,7 +18,7 @@ public class LootWindowUI : MonoBehaviour, IMessageBoxHandler
     [SerializeField]
     private List<ItemStack> Loots = new List<ItemStack>();
     [SerializeField]
-    private BattleManagerV2 BattleManager;
+    public BattleManagerV2 BattleManager;
     [SerializeField]
     private GameObject LootGroup;
     [SerializeField]

@@ -25,7 +25,7 @@ public class ObstacleTile : SkillcheckTile, IMessageBoxHandler
         // nothing is said.
         if (!success && characters.Count > 0)
         {
-            AdventurerFigure.DungeonV2.QuestMapManager.CharacterGivesCommentary(Personality.SpeechSitutations.OBSTACLE_FAILED,null as Character,characters[UnityEngine.Random.Range(0, characters.Count)]);
+            AdventurerFigure.DungeonV2.QuestMapManager.CharacterGivesCommentary(Personality.SpeechSitutations.OBSTACLE_FAILED,null,characters[UnityEngine.Random.Range(0, characters.Count)]);
         }
     }
 

@@ -1641,16 +1641,14 @@ public class PreparationWindowUI : MonoBehaviour, IDropAdventurerAreaUIHandler, 
                 bool isSet = false;
                 List<int> yIndices = new List<int>();
                 // Without a party, each character takes the first free cell. Cells are tried from
-                // the centre outwards (0, -1, 1, -2, 2), and the preferred row comes first: SWORD,
-                // STAFF, THROW and CHAKRAM users try row 1 first, everyone else row 0. If all ten
-                // cells are taken, the position is left unchanged.
+                // the centre outwards (0, -1, 1, -2, 2), and the preferred row comes first: STAFF
+                // and BOW users try row 1 first, everyone else row 0. If all ten cells are
+                // taken, the position is left unchanged.
                 List<int> xIndices = new List<int> { 0, -1, 1, -2, 2 };
                 switch (character.CharacterClass.WeaponType)
                 {
-                    case BaseWeapon.WeaponTypes.SWORD:
                     case BaseWeapon.WeaponTypes.STAFF:
-                    case BaseWeapon.WeaponTypes.THROW:
-                    case BaseWeapon.WeaponTypes.CHAKRAM:
+                    case BaseWeapon.WeaponTypes.BOW:
                         yIndices = new List<int> { 1, 0 };
                         break;
                     default:

@@ -62,7 +62,7 @@ public class QuestMapSimpleEffect : QuestMapEffect
 
     public override SaveDataType SaveData()
     {
-        SaveDataQuestMapSimpleEffect saveDataQuestMapEffect = SaveQuestMapEffectDataBase(new SaveDataQuestMapSimpleEffect());
+        SaveDataQuestMapSimpleEffect saveDataQuestMapEffect = SaveQuestMapEffectDataBase(new SaveDataQuestMapSimpleEffect()) as SaveDataQuestMapSimpleEffect;
         return saveDataQuestMapEffect;
     }
 

@@ -108,7 +108,7 @@ public class QuestOverviewUI : MonoBehaviour
             {
                 if (j < list.Count)
                 {
-                    if (list[j].QuestMapEffectType == QuestMapEffect.QuestMapEffectTypes.SIMPLE_EFFECT && ((QuestMapSimpleEffect)(list[j])).SimpleEffectType == QuestMapSimpleEffect.SimpleEffectTypes.NON_LETHAL)
+                    if (list[j].QuestMapEffectType == QuestMapEffect.QuestMapEffectTypes.SIMPLE && ((QuestMapSimpleEffect)(list[j])).SimpleEffectType == QuestMapSimpleEffect.SimpleEffectTypes.NON_LETHAL)
                     {
                         NonLethalBool = true;
                     }

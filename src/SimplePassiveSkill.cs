@@ -225,7 +225,11 @@ public class SimplePassiveSkill : PassiveSkill
         ELEMENTAL_FOCUS,
         SPELL_COUNTER,
         WIZARD_KING,
-        LIGHTNING_WOLF
+        LIGHTNING_WOLF,
+        UNNATURAL_NATURE,
+        BESTIAL_NATURE,
+        CRAB_SPIRIT,
+        CANCER_SPIRIT
     }
     //here the attributes are declared
     public SimplePassiveTypes SimplePassiveType;

@@ -190,9 +190,9 @@ public class SimpleSingleRequirement : SingleRequirement
                                 switch (relationShip.GetCurrentRelationStage())
                                 {
                                     // Any stage other than these three counts as friend or higher.
-                                    case RelationShip.RelationStages.STRANGER:
+                                    case RelationShip.RelationStages.AQUAINTANCE:
                                     case RelationShip.RelationStages.RIVAL:
-                                    case RelationShip.RelationStages.HATES:
+                                    case RelationShip.RelationStages.NEMESIS:
                                         return false;
                                 }
                             }
@@ -240,13 +240,13 @@ public class SimpleSingleRequirement : SingleRequirement
         }
         switch (SimpleRequirementType)
         {
-            // Exactly one member with a warrior weapon and heavy armour is required; zero or two
+            // Exactly one member with sword and shield and heavy armour is required; zero or two
             // guardians both fail.
             case SimpleRequirementTypes.PARTY_SOLE_GUARDIAN_REQUIREMENT:
                 int guardians = 0;
                 foreach (Character character in adventurerParty.Members)
                 {
-                    if (character.CharacterClass.WeaponType == BaseWeapon.WeaponTypes.WARRIOR_WEAPON && character.CharacterClass.ArmorType == BaseArmor.WeightClasses.HEAVY)
+                    if (character.CharacterClass.WeaponType == BaseWeapon.WeaponTypes.SWORDSHIELD && character.CharacterClass.ArmorType == BaseArmor.WeightClasses.HEAVY)
                     {
                         ++guardians;
                     }

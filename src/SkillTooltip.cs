@@ -749,10 +749,10 @@ public class SkillTooltip : MonoBehaviour
                 AccuracyText.text = activeSkill.GetAccuracy(baseCharacter).ToString();
                 CritText.text = activeSkill.CritChance.ToString();
                 CooldownText.text = activeSkill.GetCooldown(baseCharacter).ToString();
-                // Height tolerance reads "selection/effect"; the selection part is "-" when there
-                // is no selection type, the effect part "-" unless the skill is map-wide or has
+                // Height tolerance reads "selection/effect"; the selection part is "-" when the
+                // selection type is SELF, the effect part "-" unless the skill is map-wide or has
                 // related targets.
-                if (activeSkill.SelectionType != BaseSkill.TargetTypes.NONE)
+                if (activeSkill.SelectionType != ActiveSkill.TargetTypes.SELF)
                 {
                     HeightToleranceText.text = activeSkill.MaxHeightDifference.ToString();
                 }

@@ -168,7 +168,7 @@ public class SkillUI : ActionButtonUI, IDragHandler, IBeginDragHandler, IEndDrag
             BattleManager.RightMouseCancel();
             actingCharacter.SetDelayPossible(false);
         }
-        else if (BattleManager.GlobalDatabase.InstantStanceCast && Skill.GetTargetType(BattleManager.GetCurrentActingCharacter().GetBaseCharacter()) == BaseSkill.TargetType.SELF && Skill.SelectionType == BaseSkill.SelectionTypes.SELF)
+        else if (BattleManager.GlobalDatabase.InstantStanceCast && Skill.GetTargetType(BattleManager.GetCurrentActingCharacter().GetBaseCharacter()) == ActiveSkill.TargetTypes.SELF && Skill.SelectionType == ActiveSkill.TargetTypes.SELF)
         {
             BattleManager.RightMouseCancel();
             BattleCharacter actingCharacter = BattleManager.GetCurrentActingCharacter();

@@ -687,7 +687,7 @@ public class SpecialEffect : BaseEffect
                 particleEffect.transform.position = battleMapTile.transform.position;
                 particleEffect.Caster = caster;
                 particleEffect.gameObject.SetActive(true);
-                if (caster.CurrentSkillToExecute != null && caster.CurrentSkillToExecute.PrimaryEffect != ParticleEffectScript.ParticleEffectTypes.NONE)
+                if (caster.CurrentSkillToExecute != null && caster.CurrentSkillToExecute.PrimaryEffect != UtilityClass.ParticleEffects.NONE)
                 {
                     caster.BattleManager.StartCoroutine(battleMapTile.GetBattleCharacter().PlayParticleEffect(caster.CurrentSkillToExecute.PrimaryEffect, attackResult));
                 }
@@ -1033,10 +1033,8 @@ public class SpecialEffect : BaseEffect
                 }
                 return amount;
             case SpecialEffectTypes.HELL_SEEKERS:
-                if (damageVariance == DamageVariances.NONE)
-                    return 0;
-                // The preview returns no damage for the NONE variance; otherwise it assumes three
-                // hits of the inner damage effect, e.g. 12 per hit previews as 36.
+                // The preview assumes three hits of the inner damage effect, e.g. 12 per hit previews
+                // as 36.
                 return SpecialEffectDamageEffect.GetPossibleDamage(damageVariance, attacker, target, activeSkill) * 3;
             case SpecialEffectTypes.CHAIN_LIGHTNING:
             case SpecialEffectTypes.ANACONDA_STRIKE:

@@ -21,9 +21,9 @@ public class SpeechBubbleBattlescene : SpeechBubble
         {
             transform.position = BattleCharacter.SpeechbubblePosition.position;
         }
-        // Facing south-west mirrors the bubble by 180 degrees around Y, and the text is turned as
+        // Facing left mirrors the bubble by 180 degrees around Y, and the text is turned as
         // well; any other direction resets both rotations to zero.
-        if (BattleCharacter.GetCurrentDirection() == BattleCharacter.Direction.SOUTH_WEST)
+        if (BattleCharacter.GetCurrentDirection() == BattleCharacter.Directions.LEFT)
         {
             SpeechBubbleText.transform.localEulerAngles = new Vector3(0f, 180f, 0f);
             transform.localEulerAngles = new Vector3(0, 180f, 0f);

@@ -274,7 +274,7 @@ public class SteamAchievementManager : MonoBehaviour, IListener
                         case StatTypes.TRUE_PARTY_ACHIEVEMENT:
                             {
                                 int counter = 0;
-                                HashSet<AdventurerParty> adventurerParties = database.AdventurerParties;
+                                List<AdventurerParty> adventurerParties = database.AdventurerParties;
                                 foreach (AdventurerParty adventurerParty in adventurerParties)
                                 {
                                     // Both conditions must hold: synergy of at least RequiredInt

@@ -695,7 +695,7 @@ public class TileV2 : MonoBehaviour, System.IComparable, IListener
     /// Static tiles keep their placed Object. Others instantiate either the given prefab, which is
     /// stored on first use, or an earlier stored prefab.
     /// </summary>
-    public void DrawTile(GameObject gameObject, int prefabIndex)
+    public void DrawTile(GameObject gameObject, int prefabIndex = 0)
     {
         if (!Static)
         {

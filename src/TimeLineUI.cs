@@ -296,7 +296,7 @@ public class TimeLineUI : MonoBehaviour, IPointerEnterHandler, IPointerExitHandl
                     {
                         foreach (TraitEffect traitEffect in impatient.Effects)
                         {
-                            if (traitEffect.GetTraitEffectType() == TraitEffect.TraitEffectTypes.SIMPLE)
+                            if (traitEffect.GetTraitEffectType() == TraitEffect.TraitEffectTypes.SIMPLE_TRAITEFFECT)
                             {
                                 if ((traitEffect as TraitSimpleEffect).SimpleEffectType == TraitSimpleEffect.SimpleEffectTypes.IMPATIENT)
                                 {

@@ -96,7 +96,7 @@ public class TrainingLineUI : MonoBehaviour, IPointerClickHandler, ControllerSel
         ClassText.text = Character.CharacterClass.GetClassName(this.TextManager);
         LevelText.text = Character.GetLevel().ToString() + ">" + (Character.GetLevel() + 1).ToString();
 
-        // Training is blocked when the character is not FREE, cannot be afforded, is at or above
+        // Training is blocked when the character is not NORMAL, cannot be afforded, is at or above
         // MaxLevelTraining, or already has a level-up pending. SetText must test the same
         // conditions to pick the message.
         if (Character.GetCurrentCharacterState() != Character.CharacterStates.NORMAL || (GlobalVariableTable.GetInstance().TrainingsCostMultiplier * (Character.GetLevel() + 1)) > this.TrainingsGroundTrainingGroupUI.HubManager.GetGold() || Character.GetLevel() >= this.TrainingsGroundTrainingGroupUI.HubManager.Database.MaxLevelTraining || Character.LevelUpReady)

@@ -13,7 +13,7 @@ public class TraitStatBonusEffect : TraitEffect
         string bonusString = "";
         foreach (EquipmentBonus equipmentBonus in Bonuses)
         {
-            if (equipmentBonus.BonusType == EquipmentBonus.EffectedThings.FLAT_STAT)
+            if (equipmentBonus.BonusType == EquipmentBonus.BonusTypes.STATBUFF)
             {
                 if (bonusString != "")
                 {

@@ -1165,12 +1165,12 @@ public static class UtilityClass
                                 passiveSkillFriendlyFire = simplePassiveSkill;
                                 break;
                             case SimplePassiveSkill.SimplePassiveTypes.TEAMWORK_SOLEGUARDIAN:
-                                // Heavy melee heroes take an extra 0.2 for each ally that has
-                                // SOLEGUARDIAN, which GetAllies may include the target itself in.
+                                // Heavy sword-and-shield heroes take an extra 0.2 for each ally
+                                // that has SOLEGUARDIAN, which GetAllies may include the target itself in.
                                 // Any other hero build takes 0.3 less instead.
                                 if (target.IsCharacterHero()) {
                                     Character firstPlayer = target.GetBaseCharacter() as Character;
-                                    if (firstPlayer.CharacterClass.WeaponType == BaseWeapon.WeaponTypes.MELEE && firstPlayer.CharacterClass.ArmorType == BaseArmor.WeightClasses.HEAVY) {
+                                    if (firstPlayer.CharacterClass.WeaponType == BaseWeapon.WeaponTypes.SWORDSHIELD && firstPlayer.CharacterClass.ArmorType == BaseArmor.WeightClasses.HEAVY) {
                                         foreach (BattleCharacter battleCharacter in target.BattleManager.GetAllies(target)) {
                                             if (battleCharacter.GetSimplePassiveSkill(SimplePassiveSkill.SimplePassiveTypes.TEAMWORK_SOLEGUARDIAN) != null) {
                                                 multiplier += 0.2f;
@@ -1603,7 +1603,7 @@ public static class UtilityClass
     public static int GetSimpleTraitPotency(Trait trait, TraitSimpleEffect.SimpleEffectTypes simpleEffectType) {
         int potency = 0;
         foreach (TraitEffect traitEffect in trait.Effects) {
-            if (traitEffect.GetTraitEffectType() == TraitEffect.TraitEffectTypes.SIMPLE) {
+            if (traitEffect.GetTraitEffectType() == TraitEffect.TraitEffectTypes.SIMPLE_TRAITEFFECT) {
                 TraitSimpleEffect simpleEffect = traitEffect as TraitSimpleEffect;
 
                 if (simpleEffect.SimpleEffectType == simpleEffectType) {
@@ -1926,7 +1926,7 @@ public static class UtilityClass
     /// Fades the window in over 0.6 s while sliding it from its current y to targetHeight. The
     /// tween ignores time scale so it still plays while the game is paused.
     /// </summary>
-    public static LTDescr BlendInWindow(CanvasGroup window, RectTransform windowRectransform, float targetHeight) {
+    public static LTDescr BlendInWindow(CanvasGroup window, RectTransform windowRectransform, float targetHeight = 0f) {
     window.alpha = 0;
     float currentHeight = windowRectransform.anchoredPosition.y;
     float heightDif = targetHeight - currentHeight;
@@ -3308,7 +3308,7 @@ public static class UtilityClass
     /// Stacks active children from the top starting at offset, and sizes the parent with offset on
     /// both sides and offset added once to the height.
     /// </summary>
-    public static void SetRectransformPreferredValues(RectTransform rectTransform, List<RectTransform> children, float offset, bool setChildrenWith) {
+    public static void SetRectransformPreferredValues(RectTransform rectTransform, List<RectTransform> children, float offset = 2f, bool setChildrenWith = true) {
         //prepare
         float height = offset;
         float width = 0;

@@ -140,15 +140,15 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     }
 
     /// <summary>
-    /// Finishes queued operations one frame after the frame that queued them: a hidden object
-    /// (kept across scene loads) takes in the queue at LateUpdate and finishes it at the next Update.
+    /// Finishes queued operations in the first frame after the one that queued them (or, for an
+    /// operation started between frames, in the next frame): a hidden object, kept across scene
+    /// loads, does it in its Update.
     /// </summary>
     internal sealed class AsyncOpDriver : MonoBehaviour
     {
         private static AsyncOpDriver s_Instance;
 
-        private readonly List<AsyncOp> m_Queued = new List<AsyncOp>();
-        private readonly List<AsyncOp> m_Due = new List<AsyncOp>();
+        private readonly List<(AsyncOp op, int frame)> m_Queued = new List<(AsyncOp op, int frame)>();
 
         public static void Queue(AsyncOp op)
         {
@@ -158,23 +158,25 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
                 DontDestroyOnLoad(go);
                 s_Instance = go.AddComponent<AsyncOpDriver>();
             }
-            s_Instance.m_Queued.Add(op);
+            s_Instance.m_Queued.Add((op, Time.frameCount));
         }
 
         private void Update()
         {
-            AsyncOp[] due = m_Due.ToArray();
-            m_Due.Clear();
+            List<AsyncOp> due = new List<AsyncOp>();
+            m_Queued.RemoveAll(q =>
+            {
+                if (q.frame >= Time.frameCount)
+                {
+                    return false;
+                }
+                due.Add(q.op);
+                return true;
+            });
             foreach (AsyncOp op in due)
             {
                 op.Finish();
             }
-        }
-
-        private void LateUpdate()
-        {
-            m_Due.AddRange(m_Queued);
-            m_Queued.Clear();
         }
     }
 

@@ -45,7 +45,7 @@ namespace Febucci.UI.Core
     public abstract class TAnimPlayerBase : MonoBehaviour
     {
         private TextAnimator m_TextAnimator;
-        private Coroutine showing;
+        [NonSerialized] private Coroutine showing;
 
         public UnityEvent onTextShowed = new UnityEvent();
 
@@ -101,30 +101,6 @@ namespace Febucci.UI.Core
         {
             typewriterSpeed = value;
         }
-    }
-}
-
-namespace Febucci.UI.Core.Parsing
-{
-    /// <summary>The package has this namespace; nothing of it is used.</summary>
-    internal static class PackageNamespace
-    {
-    }
-}
-
-namespace Febucci.UI.Effects
-{
-    /// <summary>The package has this namespace; nothing of it is used.</summary>
-    internal static class PackageNamespace
-    {
-    }
-}
-
-namespace Febucci.DevTools
-{
-    /// <summary>The package has this namespace; nothing of it is used.</summary>
-    internal static class PackageNamespace
-    {
     }
 }
 

@@ -29,8 +29,6 @@ namespace UnityEngine.InputSystem
 
         public TValue ReadValue<TValue>() where TValue : struct => default;
         public bool IsPressed() => false;
-        public bool WasPressedThisFrame() => false;
-        public bool WasReleasedThisFrame() => false;
 
         public override string ToString() => name ?? "<Unnamed>";
 

@@ -25,7 +25,7 @@ namespace UnityEngine.Localization
 
         public string Code => m_Code ?? "";
 
-        /// <summary>The culture of the code, or null when .NET knows no culture by that name.</summary>
+        /// <summary>The culture of the code, or null when it names no predefined culture (e.g. "custom").</summary>
         public CultureInfo CultureInfo
         {
             get
@@ -36,7 +36,7 @@ namespace UnityEngine.Localization
                 }
                 try
                 {
-                    return CultureInfo.GetCultureInfo(m_Code);
+                    return CultureInfo.GetCultureInfo(m_Code, true);
                 }
                 catch (CultureNotFoundException)
                 {

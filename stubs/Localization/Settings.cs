@@ -105,9 +105,6 @@ namespace UnityEngine.Localization.Settings
             set => Instance.SetSelectedLocale(value);
         }
 
-        /// <summary>Localization needs no loading here: a done operation.</summary>
-        public static AsyncOperationHandle<LocalizationSettings> InitializationOperation => AsyncOp<LocalizationSettings>.FromResult(Instance).Handle;
-
         public ILocalesProvider GetAvailableLocales()
         {
             if (m_AvailableLocales == null)

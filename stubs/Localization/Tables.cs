@@ -124,8 +124,6 @@ namespace UnityEngine.Localization.Tables
             m_Entries.Add(entry);
             return entry;
         }
-
-        public void RemoveKey(string key) => m_Entries.RemoveAll(e => e.Key == key);
     }
 
     /// <summary>The table of one locale in a table collection.</summary>
@@ -202,10 +200,6 @@ namespace UnityEngine.Localization.Tables
             entry.Value = localized;
             return entry;
         }
-
-        public bool RemoveEntry(long keyId) => m_TableEntries.Remove(keyId);
-
-        public bool RemoveEntry(string key) => SharedData != null && RemoveEntry(SharedData.GetId(key));
     }
 
     /// <summary>One entry of a table: a key id and its localized value.</summary>

@@ -1,5 +1,4 @@
 // Stand-in for UnityEngine.Rendering (engine and SRP core): SortingGroup, CompareFunction and the volume profile with its components, as plain data; nothing is drawn.
-using System;
 using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
@@ -30,24 +29,10 @@ namespace UnityEngine.Rendering
         public bool active = true;
     }
 
-    /// <summary>The list of VolumeComponents of a volume.</summary>
+    /// <summary>The list of VolumeComponents of a volume (a caller fills components).</summary>
     public class VolumeProfile : ScriptableObject
     {
         public List<VolumeComponent> components = new List<VolumeComponent>();
-
-        /// <summary>Adds a new component of type T (one per type) and returns it.</summary>
-        public T Add<T>(bool overrides = false) where T : VolumeComponent
-        {
-            if (Has<T>())
-            {
-                throw new InvalidOperationException("Component already exists in the volume");
-            }
-            T component = ScriptableObject.CreateInstance<T>();
-            components.Add(component);
-            return component;
-        }
-
-        public bool Has<T>() where T : VolumeComponent => components.Exists(c => c is T);
 
         /// <summary>The component of exactly type T, if the profile holds one.</summary>
         public bool TryGet<T>(out T component) where T : VolumeComponent

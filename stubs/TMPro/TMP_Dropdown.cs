@@ -21,14 +21,7 @@ namespace TMPro
                 this.text = text;
             }
 
-            public OptionData(string text, Sprite image)
-            {
-                this.text = text;
-                this.image = image;
-            }
-
             public string text { get; set; }
-            public Sprite image { get; set; }
         }
 
         [Serializable]
@@ -83,13 +76,6 @@ namespace TMPro
         public void AddOptions(List<OptionData> options)
         {
             m_Options.AddRange(options);
-            RefreshShownValue();
-        }
-
-        public void AddOptions(List<string> options)
-        {
-            foreach (string option in options)
-                m_Options.Add(new OptionData(option));
             RefreshShownValue();
         }
 

@@ -1,4 +1,5 @@
 // Stand-in for TextMesh Pro's font asset and its character tables (TMP_FontAsset, TMP_Character): plain lists and a lookup by code point; nothing is rasterized.
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.TextCore;
@@ -18,19 +19,11 @@ namespace TMPro
 
     public class TMP_Character : TMP_TextElement
     {
-        public TMP_Character()
-        {
-        }
-
-        public TMP_Character(uint unicode)
-        {
-            this.unicode = unicode;
-        }
     }
 
     public class TMP_FontAsset : ScriptableObject
     {
-        private Dictionary<uint, TMP_Character> m_CharacterLookupDictionary;
+        [NonSerialized] private Dictionary<uint, TMP_Character> m_CharacterLookupDictionary;
 
         public AtlasPopulationMode atlasPopulationMode { get; set; }
 
@@ -62,6 +55,5 @@ namespace UnityEngine.TextCore
     /// <summary>Stand-in for a TextCore glyph, only held in a font asset's glyph table.</summary>
     public class Glyph
     {
-        public uint index { get; set; }
     }
 }

@@ -83,8 +83,6 @@ namespace TMPro
         {
         }
 
-        public Vector2 GetPreferredValues() => GetPreferredValues(m_Text, 0f, 0f);
-
         public Vector2 GetPreferredValues(string text) => GetPreferredValues(text, 0f, 0f);
 
         /// <summary>

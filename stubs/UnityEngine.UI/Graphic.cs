@@ -3,8 +3,11 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
 {
+    [RequireComponent(typeof(RectTransform))]
     public abstract class Graphic : UIBehaviour
     {
+        private static Material s_DefaultUI;
+
         private Color m_Color = Color.white;
         private Material m_Material;
 
@@ -14,11 +17,7 @@ namespace UnityEngine.UI
             set => m_Color = value;
         }
 
-        public virtual bool raycastTarget { get; set; } = true;
-
         public RectTransform rectTransform => transform as RectTransform;
-
-        private static Material s_DefaultUI;
 
         /// <summary>The shared material a graphic uses while none is set.</summary>
         public static Material defaultGraphicMaterial => s_DefaultUI ??= new Material("Default UI Material");
@@ -42,19 +41,9 @@ namespace UnityEngine.UI
 
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
-
         private float m_FillAmount = 1f;
 
         public Sprite sprite { get; set; }
-
-        public Type type { get; set; }
 
         public float fillAmount
         {

@@ -131,22 +131,6 @@ namespace UnityEngine.UI
                     other.SetIsOnWithoutNotify(false);
             }
         }
-
-        public void SetAllTogglesOff(bool sendCallback = true)
-        {
-            bool oldAllowSwitchOff = allowSwitchOff;
-            allowSwitchOff = true;
-            foreach (Toggle toggle in toggles.ToArray())
-            {
-                if (toggle == null)
-                    continue;
-                if (sendCallback)
-                    toggle.isOn = false;
-                else
-                    toggle.SetIsOnWithoutNotify(false);
-            }
-            allowSwitchOff = oldAllowSwitchOff;
-        }
     }
 
     public class Toggle : Selectable, IPointerClickHandler
@@ -254,12 +238,6 @@ namespace UnityEngine.UI
             set => Set(value, true);
         }
 
-        public float normalizedValue
-        {
-            get => Mathf.Approximately(m_MinValue, m_MaxValue) ? 0f : Mathf.InverseLerp(m_MinValue, m_MaxValue, value);
-            set => this.value = Mathf.Lerp(m_MinValue, m_MaxValue, value);
-        }
-
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
         private void Set(float input, bool sendCallback)
@@ -284,20 +262,13 @@ namespace UnityEngine.UI
 
         private float m_Value;
         private float m_Size = 0.2f;
-        private int m_NumberOfSteps;
 
         public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
 
-        /// <summary>Kept within 0..1 (snapped to the steps when numberOfSteps is above 1); a change raises onValueChanged.</summary>
+        /// <summary>Kept within 0..1; a change raises onValueChanged.</summary>
         public float value
         {
-            get
-            {
-                float val = m_Value;
-                if (m_NumberOfSteps > 1)
-                    val = Mathf.Round(val * (m_NumberOfSteps - 1)) / (m_NumberOfSteps - 1);
-                return val;
-            }
+            get => m_Value;
             set => Set(value, true);
         }
 
@@ -307,22 +278,16 @@ namespace UnityEngine.UI
             set => m_Size = Mathf.Clamp01(value);
         }
 
-        public int numberOfSteps
-        {
-            get => m_NumberOfSteps;
-            set { m_NumberOfSteps = value; Set(m_Value, true); }
-        }
-
         public virtual void SetValueWithoutNotify(float input) => Set(input, false);
 
         private void Set(float input, bool sendCallback)
         {
-            float previous = value;
-            m_Value = Mathf.Clamp01(input);
-            if (previous == value)
+            float newValue = Mathf.Clamp01(input);
+            if (m_Value == newValue)
                 return;
+            m_Value = newValue;
             if (sendCallback)
-                onValueChanged.Invoke(value);
+                onValueChanged.Invoke(newValue);
         }
     }
 }

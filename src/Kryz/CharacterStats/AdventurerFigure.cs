@@ -615,7 +615,7 @@ namespace Kryz.CharacterStats
             }
         }
 
-        public void TeleportToTile(TileV2 tileV2, WorldEvent worldEventToTrigger)
+        public void TeleportToTile(TileV2 tileV2, WorldEvent worldEventToTrigger = null)
         {
             // A teleport does not advance a turn or cost vigor; the reduceVigor argument below is
             // false.
@@ -821,7 +821,7 @@ namespace Kryz.CharacterStats
             MoraleLossObject.SetActive(true);
         }
 
-        public void TeleportTo(int length, Directions direction, WorldEvent worldEventToTrigger)
+        public void TeleportTo(int length, Directions direction, WorldEvent worldEventToTrigger = null)
         {
             var targetTile = CurrentTile;
             // The walk stops at the map edge, so the target is the furthest tile reached, up to

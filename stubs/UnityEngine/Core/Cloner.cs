@@ -4,6 +4,7 @@
 // inside the copied hierarchy are pointed at the copy. A ScriptableObject (or other asset) copy is a field copy of the same kind.
 using System;
 using System.Collections;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
@@ -116,9 +117,19 @@ namespace UnityEngine.StandIn
             t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) ||
             t == typeof(ScriptableObject) || t == typeof(Transform) || t == typeof(RectTransform) || t == typeof(GameObject) || t == typeof(object);
 
+        static readonly ConcurrentDictionary<Type, FieldInfo[]> s_Copied = new ConcurrentDictionary<Type, FieldInfo[]>();
+
         static void CopyFields(object src, object dst, Context ctx, int depth)
         {
-            for (Type t = src.GetType(); t != null && !IsEngineBase(t); t = t.BaseType)
+            foreach (FieldInfo f in s_Copied.GetOrAdd(src.GetType(), CopiedFields))
+                f.SetValue(dst, CopyValue(f.GetValue(src), ctx, depth));
+        }
+
+        /// <summary>The fields a copy takes over: all of the stand-in's own classes, the serialized ones of the game's classes.</summary>
+        static FieldInfo[] CopiedFields(Type type)
+        {
+            var list = new List<FieldInfo>();
+            for (Type t = type; t != null && !IsEngineBase(t); t = t.BaseType)
             {
                 bool stub = t.Assembly == s_Stubs;
                 foreach (FieldInfo f in t.GetFields(Fields))
@@ -126,9 +137,10 @@ namespace UnityEngine.StandIn
                     if (f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
                     if (!stub && (f.IsInitOnly || !(f.IsPublic || HasAttribute(f, "SerializeField") || HasAttribute(f, "SerializeReference")) || !IsSerializable(f.FieldType, HasAttribute(f, "SerializeReference"))))
                         continue;
-                    f.SetValue(dst, CopyValue(f.GetValue(src), ctx, depth));
+                    list.Add(f);
                 }
             }
+            return list.ToArray();
         }
 
         static bool HasAttribute(FieldInfo f, string name) => f.GetCustomAttributes(false).Any(a => a.GetType().Name == name || a.GetType().Name == name + "Attribute");

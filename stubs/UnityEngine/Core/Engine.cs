@@ -306,6 +306,8 @@ namespace UnityEngine.StandIn
                 case Transform tr: LogError("Destroying the transform component is not allowed."); break;
                 case Component c: DestroyComponent(c); break;
                 case ScriptableObject so:
+                    if (so.m_BeingDestroyed) break;
+                    so.m_BeingDestroyed = true;
                     if (so.m_OnEnableCalled) { so.m_OnEnableCalled = false; Messages.Call(so, Messages.For(so.GetType()).OnDisable); }
                     Messages.Call(so, Messages.For(so.GetType()).OnDestroy);
                     so.DestroyCore();
@@ -316,8 +318,10 @@ namespace UnityEngine.StandIn
 
         static void DestroyGameObject(GameObject go)
         {
-            if (go.activeInHierarchy) Deactivate(go);
+            if (go.m_BeingDestroyed) return;
             var tree = Descendants(go.transform, true).Select(t => t.gameObject).ToList();
+            foreach (GameObject g in tree) g.m_BeingDestroyed = true;
+            if (go.activeInHierarchy) Deactivate(go);
             foreach (GameObject g in tree)
             {
                 foreach (Component c in g.m_Components.ToArray())
@@ -340,6 +344,8 @@ namespace UnityEngine.StandIn
 
         static void DestroyComponent(Component c)
         {
+            if (c.m_BeingDestroyed) return;
+            c.m_BeingDestroyed = true;
             if (c is MonoBehaviour mb)
             {
                 CallOnDisable(mb);
@@ -580,9 +586,15 @@ namespace UnityEngine.StandIn
         internal static void Reset()
         {
             if (s_InStep) throw new InvalidOperationException("Player.Reset was called from inside a frame.");
-            foreach (GameObject go in s_GameObjects.ToArray())
-                if (!go.m_Destroyed && ReferenceEquals(go.transform.m_Parent, null)) DestroyGameObject(go);
-            foreach (ScriptableObject so in s_ScriptableObjects.ToArray()) DestroyNow(so);
+            // OnDestroy may create objects; a few passes take those too
+            for (int pass = 0; pass < 3; pass++)
+            {
+                GameObject[] roots = s_GameObjects.Where(g => !g.m_Destroyed && ReferenceEquals(g.transform.m_Parent, null)).ToArray();
+                ScriptableObject[] assets = s_ScriptableObjects.Where(so => !so.m_Destroyed).ToArray();
+                if (roots.Length == 0 && assets.Length == 0) break;
+                foreach (GameObject go in roots) DestroyGameObject(go);
+                foreach (ScriptableObject so in assets) DestroyNow(so);
+            }
             s_GameObjects.Clear();
             s_Behaviours.Clear();
             s_ScriptableObjects.Clear();

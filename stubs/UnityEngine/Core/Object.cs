@@ -15,6 +15,7 @@ namespace UnityEngine
         string m_Name = "";
         internal bool m_Destroyed;
         internal bool m_DestroyPending;
+        internal bool m_BeingDestroyed;
 
         public string name { get => GetName(); set => SetName(value); }
         internal virtual string GetName() => m_Name;

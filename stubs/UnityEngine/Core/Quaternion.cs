@@ -48,20 +48,25 @@ namespace UnityEngine
             get
             {
                 // inverse of Euler(): R = Ry * Rx * Rz
-                float sx = 2f * (w * x - y * z);
-                float ex = Math.Abs(sx) >= 1f ? 90f * Math.Sign(sx) : (float)Math.Asin(sx) * Mathf.Rad2Deg;
-                float ey, ez;
-                if (Math.Abs(sx) < 0.9999f)
+                double qx = x, qy = y, qz = z, qw = w;
+                double n = qx * qx + qy * qy + qz * qz + qw * qw;
+                if (n > 0) { n = Math.Sqrt(n); qx /= n; qy /= n; qz /= n; qw /= n; }
+                double sx = 2 * (qw * qx - qy * qz);
+                double ex, ey, ez;
+                if (Math.Abs(sx) < 0.999999)
                 {
-                    ey = (float)Math.Atan2(2f * (w * y + x * z), 1f - 2f * (x * x + y * y)) * Mathf.Rad2Deg;
-                    ez = (float)Math.Atan2(2f * (w * z + x * y), 1f - 2f * (x * x + z * z)) * Mathf.Rad2Deg;
+                    ex = Math.Asin(sx);
+                    ey = Math.Atan2(2 * (qw * qy + qx * qz), 1 - 2 * (qx * qx + qy * qy));
+                    ez = Math.Atan2(2 * (qw * qz + qx * qy), 1 - 2 * (qx * qx + qz * qz));
                 }
                 else
                 {
-                    ey = (float)Math.Atan2(-2f * (x * z - w * y), 1f - 2f * (y * y + z * z)) * Mathf.Rad2Deg;
-                    ez = 0f;
+                    ex = Math.PI / 2 * Math.Sign(sx);
+                    ey = Math.Atan2(-2 * (qx * qz - qw * qy), 1 - 2 * (qy * qy + qz * qz));
+                    ez = 0;
                 }
-                return new Vector3(Wrap(ex), Wrap(ey), Wrap(ez));
+                const double r2d = 180.0 / Math.PI;
+                return new Vector3(Wrap((float)(ex * r2d)), Wrap((float)(ey * r2d)), Wrap((float)(ez * r2d)));
             }
             set => this = Euler(value);
         }
