@@ -10,7 +10,7 @@ public class BootManager
     /// Runs automatically on startup, so saved resolution applies before any scene code reads the
     /// screen size.
     /// </summary>
-    [RuntimeInitializeOnLoadMethod]
+    [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.BeforeSceneLoad)]
     public static void SetupResolution()
     {
         // Defaults to a 1280x720 window when nothing has been saved; fullscreen is stored as 1 or

@@ -1,32 +1,13 @@
-using System;
 using System.IO;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
 using UnityEngine.Localization.Tables;
 using UnityEngine.SceneManagement;
-using UnityEngine.StandIn;
 using Xunit;
 
 // The boot from the first scene to the main menu, in a fresh data folder.
-public class BootTests : IDisposable
+public class BootTests : WorldTest
 {
-    readonly string m_Folder = Path.Combine(Path.GetTempPath(), "boot-" + Guid.NewGuid().ToString("N"));
-
-    public BootTests()
-    {
-        Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Path.Combine(m_Folder, "Data"));
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(m_Folder, "Persistent"));
-        Player.Reset();
-    }
-
-    public void Dispose()
-    {
-        Player.Reset();
-        Environment.SetEnvironmentVariable("UNITY_DATA_PATH", null);
-        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", null);
-        Directory.Delete(m_Folder, true);
-    }
-
     [Fact]
     public void BootAppliesSavedSettingsExportsTemplatesAndLoadsMainMenu()
     {
