@@ -297,9 +297,9 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
 
     public bool IsEquipabble(BaseItem baseItem)
     {
-        if (baseItem.GetItemType() == BaseItem.ItemTypes.MISC || baseItem.GetItemType() == BaseItem.ItemTypes.ARMOR || baseItem.GetItemType() == BaseItem.ItemTypes.WEAPON)
+        if (baseItem.GetItemType() == BaseItem.ItemTypes.ACCESSOIR || baseItem.GetItemType() == BaseItem.ItemTypes.ARMOR || baseItem.GetItemType() == BaseItem.ItemTypes.WEAPON)
         {
-            // MISC, ARMOR and WEAPON items are all assumed to be BaseEquipment. Any other item
+            // ACCESSOIR, ARMOR and WEAPON items are all assumed to be BaseEquipment. Any other item
             // type is never equipable.
             return (baseItem as BaseEquipment).CanEquip(this);
         }

@@ -194,7 +194,7 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
     {
         if (character != null)
             return RelationShips.FirstOrDefault(relationship => relationship.GetRelatedCharacter(this) != null 
-            && relationship.GetRelatedCharacter(this).ID == character.ID);
+            && relationship.GetRelatedCharacter(this).GetID() == character.GetID());
 
         return null;
     }

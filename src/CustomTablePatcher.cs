@@ -53,6 +53,7 @@ public class CustomTablePatcher : ITablePostprocessor
                                 catch (System.Exception ex)
                                 {
                                     Debug.Log(ex);
+                                    continue;
                                 }
                             }
                             else

@@ -2238,6 +2238,7 @@ public class Database : MonoBehaviour
         UnlockedBlacksmithRecipes = saveDataHubScene.UnlockedBlacksmithRecipes;
         AlchemistUnlocked = saveDataHubScene.AlchemistUnlocked;
         AlchemistCurrentTier = saveDataHubScene.AlchemistCurrentTier;
+        UnlockedAlchemistRecipes = saveDataHubScene.UnlockedAlchemistRecipes;
 
         PartyTutorialPlayed = saveDataHubScene.PartyTutorialPlayed;
         PartyUnlockedNotified = saveDataHubScene.PartyUnlockedNotified;

@@ -1502,7 +1502,7 @@ public class QuestMapManager : MonoBehaviour, IListener, IMessageBoxHandler, IRe
     /// <summary>
     /// Called to resolve characters at zero or fewer hitpoints. Each one first gets a bravery-based
     /// survival roll that heals a share of max HP. If that fails, the character dies when
-    /// permadeath is on or when the NON_LETHAL map effect is present. Otherwise the character
+    /// permadeath is on and the NON_LETHAL map effect is absent. Otherwise the character
     /// flees. The quest fails once nobody is left.
     /// </summary>
     public void CheckCharacterStates()
@@ -1521,7 +1521,7 @@ public class QuestMapManager : MonoBehaviour, IListener, IMessageBoxHandler, IRe
                         character.GetBattleStat(UtilityClass.BattleStats.HITPOINTS));
                     GetQuestPortraitUI(character).PlayHealingEffect();
                 }
-                else if (!GlobalDatabase.CurrentDifficultySetting.NoPermaDeath || HasQuestMapEffect(QuestMapSimpleEffect.SimpleEffectTypes.NON_LETHAL))
+                else if (!GlobalDatabase.CurrentDifficultySetting.NoPermaDeath && !HasQuestMapEffect(QuestMapSimpleEffect.SimpleEffectTypes.NON_LETHAL))
                 {
                     //sets state to dead
                     character.SetCharacterState(Character.CharacterStates.DEAD);

@@ -64,9 +64,9 @@ public class SlayEffect : DamageEffect
                     damage.TrueSpellDamageScale += bonus;
                 }
             }
-            // A HIT passes true as the third argument. Every other result passes false and sets
+            // A CRIT passes true as the third argument. Every other result passes false and sets
             // the glancing-blow flag only for GLANCING_BLOW.
-            if (attackResult == BattleCharacter.AttackResults.HIT)
+            if (attackResult == BattleCharacter.AttackResults.CRIT)
             {
                 battleMapTile.GetBattleCharacter().DamageCharacter(Caster, damage, true, null, true, this.IgnoreBarrier, false, false, false, false);
                 continue;

@@ -1751,9 +1751,9 @@ public static class UtilityClass
                 fireResistance = 0;
             }
         }
-        if (waterResistance > 0 || ignoreResistance) {
+        if (waterResistance > 0) {
             waterResistance -= source.GetCurrentBattleStat(UtilityClass.BattleStats.WATER_PENETRATION) + source.GetCurrentBattleStat(UtilityClass.BattleStats.MAGICAL_PENETRATION);
-            if (waterResistance < 0) {
+            if (waterResistance < 0 || ignoreResistance) {
                 waterResistance = 0;
             }
         }
@@ -1763,9 +1763,9 @@ public static class UtilityClass
                 darkResistance = 0;
             }
         }
-        if (holyResistance > 0 || ignoreResistance) {
+        if (holyResistance > 0) {
             holyResistance -= source.GetCurrentBattleStat(UtilityClass.BattleStats.MAGICAL_PENETRATION);
-            if (holyResistance < 0) {
+            if (holyResistance < 0 || ignoreResistance) {
                 holyResistance = 0;
             }
         }

@@ -1,0 +1,933 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using TMPro;
+using UnityEngine;
+using UnityEngine.Localization;
+using UnityEngine.StandIn;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>
+/// The objects a running game keeps across scenes for saving and loading, made as the scenes hold
+/// them (inactive, fields set, then activated): the GlobalVariableTable asset, the sound manager,
+/// the text manager, the global Database with its sub-databases, the controller input manager and
+/// the GlobalSceneManager with its SaveSystem and loading screen. The content is one material item
+/// and one class with its looks; adventurers are built from save records.
+/// </summary>
+public abstract class SaveWorldTest : WorldTest
+{
+    protected readonly GlobalVariableTable Table;
+    protected readonly Database Db;
+    protected readonly GlobalSceneManager Gsm;
+    protected readonly SaveSystem Saves;
+    protected readonly TextManager Texts;
+    protected readonly ItemMaterial Herb;
+    protected readonly CharacterClass Knight;
+    /// <summary>What the game wrote to the log (the stand-in's Debug writes to standard output).</summary>
+    protected readonly StringWriter Log = new StringWriter();
+    readonly TextWriter m_Console = Console.Out;
+
+    protected SaveWorldTest()
+    {
+        Console.SetOut(Log);
+        Table = ScriptableObject.CreateInstance<GlobalVariableTable>();
+        Table.name = nameof(GlobalVariableTable);
+        Table.BasicCharacter = ScriptableObject.CreateInstance<Character>();
+        Table.PossibleSkinColors = new List<Character.SkinColorStruct> { new Character.SkinColorStruct { ID = "skin" } };
+        Table.MerchantMerchandiseTier1 = new List<ItemStack.ItemStackStruct>();
+        Player.RegisterResource(nameof(GlobalVariableTable), Table);
+
+        GameObject sound = Inactive("GlobalSoundManager");
+        GlobalSoundManager soundManager = sound.AddComponent<GlobalSoundManager>();
+        soundManager.BGMAudioSource = sound.AddComponent<AudioSource>();
+        soundManager.EffectAudioSources = new List<AudioSource> { sound.AddComponent<AudioSource>() };
+        sound.SetActive(true);
+
+        Texts = new GameObject("TextManager").AddComponent<TextManager>();
+        Texts.AllTexts = new List<GameText>();
+        new GameObject("EventManager").AddComponent<EventManager>().Events = new List<Event>();
+
+        Herb = Asset<ItemMaterial>("herb");
+        Herb.MaxStackInventory = 99;
+        Knight = Asset<CharacterClass>("knight");
+        CharactersDB characters = ScriptableObject.CreateInstance<CharactersDB>();
+        characters.AllCharacterClasses.Add(Knight);
+        characters.AllFaces.Add(Asset<Face>("face"));
+        characters.AllPersonalities.Add(Asset<Personality>("calm"));
+        HairDatabase hair = ScriptableObject.CreateInstance<HairDatabase>();
+        hair.AllHairs = new List<Hair> { Asset<Hair>("short") };
+        hair.AllBeards = new List<Beard> { Asset<Beard>("none") };
+        ItemDatabase items = ScriptableObject.CreateInstance<ItemDatabase>();
+        items.AllItems.Add(Herb);
+
+        GameObject database = Inactive("GlobalDataBase");
+        Db = database.AddComponent<Database>();
+        Db.SteamAchievementManager = database.AddComponent<SteamAchievementManager>();
+        Db.CharactersDB = characters;
+        Db.HairDB = hair;
+        Db.ItemDB = items;
+        Db.BattleNPCDatabase = ScriptableObject.CreateInstance<BattleNPCDatabase>();
+        Db.SkillsDB = ScriptableObject.CreateInstance<SkillsDatabase>();
+        Db.MiscDatabase = ScriptableObject.CreateInstance<MiscDatabase>();
+        Db.QuestsDatabase = ScriptableObject.CreateInstance<QuestsDatabase>();
+        Db.QuestInventory = Asset<Inventory>("questbag");
+        database.SetActive(true);
+
+        ControllerInputManager input = new GameObject("ControllerInputManager").AddComponent<ControllerInputManager>();
+
+        GameObject scenes = Inactive("GlobalSceneManager");
+        Gsm = scenes.AddComponent<GlobalSceneManager>();
+        Saves = scenes.AddComponent<SaveSystem>();
+        Saves.GlobalSceneManager = Gsm;
+        Gsm.SaveSystem = Saves;
+        Gsm.Database = Db;
+        Gsm.ControllerInputManager = input;
+        Gsm.ControllerInputWindow = Child<ControllerInputWindow>("ControllerInputWindow", scenes);
+        Gsm.ControllerInputWindow.ControllerInputManager = input;
+        Gsm.BlackImage = Child<CanvasGroup>("BlackImage", scenes);
+        Gsm.LoadingImage = Child<Image>("LoadingImage", scenes);
+        Gsm.TriviaText = Child<TextMeshProUGUI>("TriviaText", scenes);
+        CustomLoadingScreen loadingScreen = ScriptableObject.CreateInstance<CustomLoadingScreen>();
+        loadingScreen.TriviaTextKey = new LocalizedString();
+        Gsm.LoadingScreens = new List<CustomLoadingScreen> { loadingScreen };
+        Gsm.LoadingDatabaseString = new LocalizedString();
+        Gsm.LoadingAssetsString = new LocalizedString();
+        Gsm.InitializingSceneString = new LocalizedString();
+        Gsm.LoadingSceneString = new LocalizedString();
+        LoadingScreen screen = Child<LoadingScreen>("LoadingScreen", scenes);
+        screen.gameObject.SetActive(false);
+        screen.RectTransform = screen.gameObject.AddComponent<RectTransform>();
+        screen.GlobalSceneManager = Gsm;
+        screen.LoadingImage = Child<Image>("Image", screen.gameObject);
+        screen.ProgressBar = Child<Image>("ProgressBar", screen.gameObject);
+        screen.LoadingText = Child<TextMeshProUGUI>("Text", screen.gameObject);
+        Gsm.LoadingScreen = screen;
+        scenes.SetActive(true);
+
+        Gsm.QuestsToRemove = new List<SpecialQuest>();
+        Player.SceneLoading = scene => new GameObject("InitSceneManager").AddComponent<SceneInitStandIn>();
+
+        // A session in the hub, as after a scene load.
+        Gsm.CurrentScene = GlobalSceneManager.CITY_HUB_SCENE;
+        Gsm.LastTimeStamp = DateTime.Now;
+    }
+
+    public override void Dispose()
+    {
+        Console.SetOut(m_Console);
+        Player.SceneLoading = null;
+        base.Dispose();
+    }
+
+    protected static GameObject Inactive(string name)
+    {
+        GameObject go = new GameObject(name);
+        go.SetActive(false);
+        return go;
+    }
+
+    protected static T Child<T>(string name, GameObject parent) where T : Component
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go.AddComponent<T>();
+    }
+
+    protected static T Asset<T>(string id) where T : BaseScriptableObject
+    {
+        T asset = ScriptableObject.CreateInstance<T>();
+        asset.ID = id;
+        return asset;
+    }
+
+    /// <summary>An adventurer made from its save record, as the game makes the recruits it loads.</summary>
+    protected Character Adventurer(string id, string name, int level)
+    {
+        SaveDataCharacter record = new SaveDataCharacter
+        {
+            ID = id, Name = name, Level = level, Strength = 12, CharacterClass = Knight.ID,
+            Face = "face", Hair = "short", Beard = "none", SkinColor = "skin", PersonalityID = "calm",
+            Position = new int[2], EyeColor = new float[] { 0, 0, 1, 1 }, HairColor = new float[] { 1, 1, 0, 1 },
+            BaseMood = new MoodChange.SaveDataMoodChange { ID = "base" },
+        };
+        Character character = record.GetLoadedData(Db) as Character;
+        character.LoadReferences(record, Db);
+        return character;
+    }
+
+    protected string SavePath(string name) => Application.persistentDataPath + "/" + name + ".save";
+
+    protected static SaveData ReadSave(string path)
+    {
+        using FileStream file = File.OpenRead(path);
+        return new BinaryFormatter().Deserialize(file) as SaveData;
+    }
+
+    /// <summary>
+    /// Runs the game's load of a save until the loaded scene is up, then continues from the loading
+    /// screen as the player does with a button press.
+    /// </summary>
+    protected void LoadAndWait(SaveData saveData)
+    {
+        Gsm.LoadSave(saveData);
+        WaitForLoad();
+    }
+
+    /// <summary>Steps through a load the game has started, then continues from the loading screen.</summary>
+    protected void WaitForLoad()
+    {
+        Player.StepUntil(() => Gsm.LoadingState == GlobalSceneManager.LoadingStates.LOADING_DONE, 400);
+        Assert.False(Gsm.LoadingSave, "the save did not load: " + Log);
+        Assert.Equal(GlobalSceneManager.LoadingStates.LOADING_DONE, Gsm.LoadingState);
+        Assert.True(Gsm.NextScene == UnityEngine.SceneManagement.SceneManager.GetActiveScene().name, Log.ToString());
+        Gsm.OnSouthButton();
+        Player.Step();
+        Assert.Equal(GlobalSceneManager.LoadingStates.NO_LOADING, Gsm.LoadingState);
+    }
+
+    /// <summary>Clears the run state the way a fresh start of the game holds it, so a load has to bring it all back.</summary>
+    protected void ForgetRun()
+    {
+        Db.Gold = 0;
+        Db.CurrentDay = 0;
+        Db.GuildMasterName = null;
+        Db.AllCharacters.Clear();
+        Db.SetCharacters(new List<Character>());
+        Db.GuildInventory.Clear();
+        Db.GuildInventoryAmount.Clear();
+        Db.UnlockedAlchemistRecipes = new List<string>();
+        Db.UnlockedBlacksmithRecipes = new List<string>();
+    }
+}
+
+/// <summary>
+/// Stands in for the init manager of the scene a save loads into (hub or quest map), whose own set-up
+/// is not part of saving and loading: it reports its init done, as every scene's manager does.
+/// </summary>
+public class SceneInitStandIn : InitSceneManager
+{
+    public override void LoadAssetsForScene(GlobalSceneManager globalSceneManager) { }
+
+    public override System.Collections.IEnumerator InitScene(GlobalSceneManager globalSceneManager, GlobalSoundManager globalSoundManager)
+    {
+        globalSceneManager.OnInitDone();
+        yield return null;
+    }
+
+    public override void UnloadScene() { }
+    public override void PlayIntro(GlobalSceneManager globalSceneManager, GlobalSoundManager globalSoundManager) { }
+    public override void OnFeedbackFormOpened() { }
+    public override void OnFeedbackFormClosed() { }
+    public override void OnLoadNextScene() { }
+}
+
+/// <summary>Saving a run into a file and loading it back: the save system and the Database's save data.</summary>
+public class SaveGameTests : SaveWorldTest
+{
+    void SetUpRun()
+    {
+        Db.GuildMasterName = "Edda";
+        Db.Gold = 1234;
+        Db.CurrentDay = 17;
+        Db.Reputation = 40;
+        Db.AddGuildItem(Herb, 5);
+        Db.RecruitCharacter(Adventurer("c1", "Brann", 3));
+        Db.RecruitCharacter(Adventurer("c2", "Sefa", 5));
+    }
+
+    [Fact]
+    public void SavingWritesTheRunIntoTheNamedSlot()
+    {
+        SetUpRun();
+
+        Gsm.SaveGame("slot one");
+
+        SaveData onDisk = ReadSave(SavePath("slot one"));
+        Assert.Equal("slot one", onDisk.SaveName);
+        Assert.Equal(GlobalSceneManager.CITY_HUB_SCENE, onDisk.CurrentScene);
+        Assert.Equal(17, onDisk.Days);
+        Assert.Equal(1234, onDisk.SaveDataHubScene.Gold);
+        Assert.Equal("Edda", onDisk.SaveDataGeneral.GuildMasterName);
+        Assert.Equal(Application.version, onDisk.SaveDataGeneral.Version);
+        Assert.False(File.Exists(Application.persistentDataPath + "/slot one.temp"));
+    }
+
+    [Fact]
+    public void LoadingASaveBringsBackGoldDayAdventurersAndInventory()
+    {
+        SetUpRun();
+        Gsm.SaveGame("slot one");
+        ForgetRun();
+
+        SaveData listed = Saves.LoadSaveList().Single();
+        LoadAndWait(listed);
+
+        Assert.Equal("Edda", Db.GuildMasterName);
+        Assert.Equal(1234, Db.Gold);
+        Assert.Equal(17, Db.CurrentDay);
+        Assert.Equal(40, Db.Reputation);
+        Assert.Equal(new[] { "Brann", "Sefa" }, Db.GetRecruitedCharacters().Select(c => c.Name));
+        Assert.Equal(new[] { 3, 5 }, Db.GetRecruitedCharacters().Select(c => c.GetLevel()));
+        Assert.Same(Knight, Db.GetRecruitedCharacters()[0].CharacterClass);
+        ItemStack herbs = Assert.Single(Db.GuildInventory);
+        Assert.Equal("herb", herbs.BaseItem.ID);
+        Assert.Equal(5, herbs.Amount);
+        Assert.Equal(5, Db.GuildInventoryAmount["herb"]);
+        Assert.Equal(GlobalSceneManager.CITY_HUB_SCENE, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void StartingANewGameWritesItsFirstSaveAndLoadsIntoTheTutorial()
+    {
+        Table.StartingGold = 500;
+        Table.StartingPartyLimit = 2;
+        Table.NormalDifficultyTemplate.DifficultySetting.EnemyHealthModifier = 1.5f;
+        Database.DifficultySettings chosen = new Database.DifficultySettings { EnemyHealthModifier = 3f };
+
+        Gsm.StartNewGame("hero", false, false, Database.Difficulties.NORMAL, chosen);
+        Assert.True(Player.StepUntil(() => Gsm.LoadingState == GlobalSceneManager.LoadingStates.LOADING_DONE, 400));
+
+        SaveData onDisk = ReadSave(SavePath("hero"));
+        Assert.Equal(GlobalSceneManager.INTRO_SCENE, onDisk.CurrentScene);
+        Assert.Equal(500, onDisk.SaveDataHubScene.Gold);
+        Assert.Equal(500, Db.Gold);
+        Assert.Equal(2, Db.PartyLimit);
+        Assert.Equal(4, Db.MaxPartySize);
+        Assert.Equal("????", Db.GuildMasterName);
+        // A preset difficulty takes the current template, not the settings passed in.
+        Assert.Equal(1.5f, Db.CurrentDifficultySetting.EnemyHealthModifier);
+        // A save made in the intro goes to the quest map when the tutorial is played.
+        Assert.Equal(GlobalSceneManager.QUEST_MAP_SCENE, Gsm.NextScene);
+    }
+
+    [Fact]
+    public void TheSaveListIsNewestFirstAndMarksUnreadableFilesCorrupted()
+    {
+        Gsm.SaveGame("old");
+        Gsm.SaveGame("new");
+        File.WriteAllText(SavePath("broken"), "not a save");
+        File.SetLastWriteTime(SavePath("old"), DateTime.Now.AddHours(-2));
+        File.SetLastWriteTime(SavePath("broken"), DateTime.Now.AddHours(-1));
+
+        List<SaveData> list = Saves.LoadSaveList();
+
+        Assert.Equal(new[] { "new", "broken", "old" }, list.Select(save => save.SaveName));
+        Assert.Equal(new[] { false, true, false }, list.Select(save => save.Corrupted));
+    }
+
+    [Fact]
+    public void DeletingASlotThatIsGoneLogsAnErrorAndLeavesTheOthers()
+    {
+        Gsm.SaveGame("kept");
+
+        Gsm.DeleteSave("ghost");
+
+        Assert.Contains("Error: Save file not found", Log.ToString());
+        Assert.True(File.Exists(SavePath("kept")));
+    }
+
+    [Fact]
+    public void LoadingANormalSaveContinuesInTheNextAutosaveSlot()
+    {
+        Db.Gold = 100;
+        Gsm.SaveGame("my run");
+        LoadAndWait(Saves.LoadSaveList().Single());
+        Db.Gold = 250;
+
+        Gsm.SaveGame();
+
+        Assert.Equal("autosave", Gsm.CurrentSaveName);
+        Assert.Equal(250, ReadSave(SavePath("autosave")).SaveDataHubScene.Gold);
+        Assert.Equal(100, ReadSave(SavePath("my run")).SaveDataHubScene.Gold);
+    }
+
+    [Fact]
+    public void LoadingAnIronManSaveKeepsSavingIntoIt()
+    {
+        Db.IronMan = true;
+        Db.Gold = 100;
+        Gsm.SaveGame("hardcore");
+        LoadAndWait(Saves.LoadSaveList().Single());
+        Db.Gold = 250;
+
+        Gsm.SaveGame();
+
+        Assert.Equal(250, ReadSave(SavePath("hardcore")).SaveDataHubScene.Gold);
+        Assert.Equal(new[] { "hardcore" }, Saves.LoadSaveList().Select(save => save.SaveName));
+    }
+
+    [Fact]
+    public void AutosavesRotateThroughTheSlotsOverwritingTheOldest()
+    {
+        Db.AutoSaveSlots = 3;
+        for (int i = 1; i <= 3; i++)
+        {
+            Db.Gold = i;
+            Gsm.SaveGame();
+            // Saves made an hour apart.
+            File.SetLastWriteTime(SavePath(Gsm.CurrentSaveName), DateTime.Now.AddHours(i - 4));
+        }
+        Db.Gold = 4;
+
+        Gsm.SaveGame();
+
+        Assert.Equal(new[] { "autosave", "autosave2", "autosave3" }, Saves.GetAutoSaves().Select(save => save.SaveName).OrderBy(name => name));
+        Assert.Equal(4, ReadSave(SavePath("autosave")).SaveDataHubScene.Gold);
+        Assert.Equal(2, ReadSave(SavePath("autosave2")).SaveDataHubScene.Gold);
+        Assert.Equal(3, ReadSave(SavePath("autosave3")).SaveDataHubScene.Gold);
+    }
+
+    [Fact]
+    public void PlayTimeAddsTheSessionToTheTimeLoadedWithTheSave()
+    {
+        Db.Timeplayed = 100f;
+        Gsm.LastTimeStamp = DateTime.Now.AddSeconds(-60);
+
+        SaveData saved = Gsm.SaveGame("timed");
+
+        Assert.InRange(saved.SaveDataGeneral.Timeplayed, 160f, 170f);
+        Db.Timeplayed = 0f;
+        LoadAndWait(Saves.LoadSaveList().Single());
+        Assert.Equal(saved.SaveDataGeneral.Timeplayed, Db.Timeplayed);
+    }
+
+    [Fact]
+    public void QuickLoadStartsOnlyWhenAQuickSaveExists()
+    {
+        Gsm.LoadQuickSave();
+        Assert.False(Gsm.LoadingSave);
+
+        Db.Gold = 77;
+        Gsm.SaveGame("quickSave");
+        Db.Gold = 0;
+        Gsm.LoadQuickSave();
+
+        Assert.True(Player.StepUntil(() => Gsm.LoadingState == GlobalSceneManager.LoadingStates.LOADING_DONE, 400));
+        Assert.Equal(77, Db.Gold);
+    }
+
+    [Fact]
+    public void SavesOlderThanVersion142TakeTheirSuccessCountFromTheCompletedQuests()
+    {
+        Db.HubSceneIntroductionPlayed = true;
+        Db.CompletedQuests = 7;
+        Db.CompletedQuestsSuccess = 2;
+        SaveData saved = Gsm.SaveGame("old version");
+        saved.SaveDataGeneral.Version = "1.30";
+
+        LoadAndWait(saved);
+
+        Assert.Equal(7, Db.CompletedQuests);
+        Assert.Equal(7, Db.CompletedQuestsSuccess);
+        // The repairs also raise the training level cap to its base of 2.
+        Assert.Equal(2, Db.MaxLevelTraining);
+    }
+
+    [Fact]
+    public void ASaveFromBeforeAContentUpdateGetsTheUpdatesContentOnce()
+    {
+        GameObjective objective = Asset<GameObjective>("find the saint");
+        Db.QuestsDatabase.AllObjectives.Add(objective);
+        Gsm.SideGameObjectivesToAdd.Add(objective);
+        Gsm.SaveGame("before update");
+
+        LoadAndWait(Saves.LoadSaveList().Single());
+        Assert.True(Db.SaintUpdate);
+        Assert.Equal(new[] { "find the saint" }, Db.SideObjectivesLeft.Select(o => o.ID));
+
+        Gsm.SaveGame("after update");
+        LoadAndWait(ReadSave(SavePath("after update")));
+        Assert.Equal(new[] { "find the saint" }, Db.SideObjectivesLeft.Select(o => o.ID));
+    }
+
+    [Fact]
+    public void UnlockedCraftingRecipesSurviveALoad()
+    {
+        Db.UnlockedBlacksmithRecipes.Add("steel sword");
+        Db.UnlockedAlchemistRecipes.Add("elixir");
+        Gsm.SaveGame("crafter");
+        ForgetRun();
+
+        LoadAndWait(Saves.LoadSaveList().Single());
+
+        Assert.Equal(new[] { "steel sword" }, Db.UnlockedBlacksmithRecipes);
+        Assert.Equal(new[] { "elixir" }, Db.UnlockedAlchemistRecipes);
+    }
+}
+
+/// <summary>
+/// The save-slot window as the main menu and the game menu hold it: a list of slot rows, the
+/// delete/overwrite message box, the naming window, and the main menu's continue button.
+/// </summary>
+public class SaveSlotWindowTests : SaveWorldTest
+{
+    readonly SaveSlotWindowUI m_Window;
+    readonly List<SaveSlotUI> m_Rows = new List<SaveSlotUI>();
+    readonly MessageBox m_MessageBox;
+    readonly NameSaveWindow m_NameWindow;
+    readonly MainMenuSceneInitManager m_MainMenuInit;
+    readonly MainMenu m_MainMenu;
+
+    public SaveSlotWindowTests()
+    {
+        ControllerInputManager input = Gsm.ControllerInputManager;
+        GameObject canvas = new GameObject("Canvas");
+
+        GameObject windowObject = new GameObject("SaveSlotWindow");
+        windowObject.transform.SetParent(canvas.transform, false);
+        windowObject.SetActive(false);
+        m_Window = windowObject.AddComponent<SaveSlotWindowUI>();
+        m_Window.ControllerInputWindow = Window(windowObject, input);
+        m_Window.ButtonControllerInputWindow = Window(windowObject, input);
+        m_Window.BlackImage = Child<CanvasGroup>("BlackImage", windowObject);
+        m_Window.WindowObject = new GameObject("Window");
+        m_Window.WindowObject.transform.SetParent(windowObject.transform, false);
+        m_Window.LoadingWindow = new GameObject("LoadingWindow");
+        m_Window.LoadingWindow.transform.SetParent(windowObject.transform, false);
+        m_Window.SaveslotTransform = Child<RectTransform>("Content", m_Window.WindowObject);
+        m_Window.SaveslotsGroup = m_Window.SaveslotTransform;
+        m_Window.SaveOrLoadText = Child<TextMeshProUGUI>("Title", m_Window.WindowObject);
+        m_Window.MainSaveLoadButton = Child<Button>("SaveLoadButton", m_Window.WindowObject);
+        m_Window.DeleteButton = Child<Button>("DeleteButton", m_Window.WindowObject);
+        m_Window.NGPlusButton = Child<Button>("NGPlusButton", m_Window.WindowObject);
+        ControllerScrollviewSupport scroll = Inactive("Scrollview").AddComponent<ControllerScrollviewSupport>();
+        scroll.transform.SetParent(m_Window.WindowObject.transform, false);
+        scroll.ControllerInputWindowInputListener = scroll.gameObject.AddComponent<ControllerInputWindowInputListeners>();
+        m_Window.ControllerScrollviewSupport = scroll;
+        m_Window.SaveSlotUIs = new List<SaveSlotUI>();
+        for (int i = 0; i < 4; i++)
+        {
+            SaveSlotUI row = Row("Slot" + i, m_Window.SaveslotTransform.gameObject);
+            m_Rows.Add(row);
+            m_Window.SaveSlotUIs.Add(row);
+            m_Window.ControllerInputWindow.ControllerSelectables.Add(row.ControllerSelectable);
+            scroll.ControllerSelectables.Add(row.ControllerSelectable);
+        }
+        scroll.gameObject.SetActive(true);
+
+        GameObject boxObject = Inactive("MessageBox");
+        boxObject.transform.SetParent(canvas.transform, false);
+        m_MessageBox = boxObject.AddComponent<MessageBox>();
+        m_MessageBox.Title = Child<TextMeshProUGUI>("Title", boxObject);
+        m_MessageBox.Message = Child<TextMeshProUGUI>("Message", boxObject);
+        m_MessageBox.ImageObject = Child<Image>("Image", boxObject).gameObject;
+        m_MessageBox.EnemyGroup = Child<RectTransform>("Enemies", boxObject).gameObject;
+        m_MessageBox.CharacterGroup = Child<RectTransform>("Characters", boxObject).gameObject;
+        m_MessageBox.ItemGroupObject = Child<RectTransform>("Items", boxObject).gameObject;
+        m_MessageBox.ConfirmButton = ButtonUI("Confirm", boxObject);
+        m_MessageBox.Buttons = new List<GeneralButtonUI> { ButtonUI("Option0", boxObject), ButtonUI("Option1", boxObject) };
+        m_MessageBox.Hotkeys = m_MessageBox.Buttons.Select(button =>
+        {
+            Hotkey hotkey = button.gameObject.AddComponent<Hotkey>();
+            hotkey.RelatedButton = button.Button;
+            return hotkey;
+        }).ToList();
+
+        GameObject nameObject = Inactive("NameSaveWindow");
+        nameObject.transform.SetParent(canvas.transform, false);
+        m_NameWindow = nameObject.AddComponent<NameSaveWindow>();
+        m_NameWindow.SaveSlotWindowUI = m_Window;
+        m_NameWindow.ControllerInputWindow = Window(nameObject, input);
+        m_NameWindow.InputField = Child<TMP_InputField>("Input", nameObject);
+        m_NameWindow.InputField.gameObject.AddComponent<RectTransform>();
+        m_NameWindow.InputField.onValueChanged.AddListener(m_NameWindow.OnChangeValue);
+        m_NameWindow.AcceptButton = Child<Button>("Accept", nameObject);
+        m_NameWindow.AcceptButton.onClick.AddListener(m_NameWindow.Accept);
+        m_NameWindow.AcceptPrompt = Child<ControllerPrompt>("AcceptPrompt", nameObject);
+        m_NameWindow.AcceptPrompt.ButtonImage = m_NameWindow.AcceptPrompt.gameObject.AddComponent<Image>();
+        m_Window.NameSaveWindow = m_NameWindow;
+
+        GameObject menu = new GameObject("MainMenu");
+        m_MainMenu = menu.AddComponent<MainMenu>();
+        m_MainMenu.DifficultyDropDown = Child<TMP_Dropdown>("Difficulty", menu);
+        m_MainMenu.NewGameControllerInputWindow = Window(menu, input);
+        m_MainMenu.CustomDifficultyInputWindow = Window(menu, input);
+        m_MainMenu.LetterControllerInputWindow = Window(menu, input);
+        GameObject detected = Inactive("ControllerDetected");
+        m_MainMenu.MainMenuControllerDetectedWindow = detected.AddComponent<MainMenuControllerDetectedWindow>();
+        m_MainMenu.MainMenuControllerDetectedWindow.ControllerInputWindow = Window(detected, input);
+        m_MainMenu.Init(Gsm, UnityEngine.Object.FindObjectOfType<GlobalSoundManager>(), Texts, null, input);
+        m_MainMenuInit = Inactive("MainMenuInit").AddComponent<MainMenuSceneInitManager>();
+        m_MainMenuInit.MainMenu = m_MainMenu;
+        m_MainMenuInit.ContinueButton = Child<Button>("Continue", menu).gameObject;
+        m_Window.MainMenuSceneInitManager = m_MainMenuInit;
+        windowObject.SetActive(true);
+        windowObject.SetActive(false);
+    }
+
+    static ControllerInputWindow Window(GameObject parent, ControllerInputManager input)
+    {
+        ControllerInputWindow window = Child<ControllerInputWindow>("InputWindow", parent);
+        window.ControllerInputManager = input;
+        return window;
+    }
+
+    static GeneralButtonUI ButtonUI(string name, GameObject parent)
+    {
+        GameObject go = Inactive(name);
+        go.transform.SetParent(parent.transform, false);
+        GeneralButtonUI button = go.AddComponent<GeneralButtonUI>();
+        button.ButtonType = GeneralButtonUI.ButtonTypes.SIMPLIFIED;
+        button.Button = go.AddComponent<Button>();
+        button.ButtonText = Child<TextMeshProUGUI>("Text", go);
+        go.SetActive(true);
+        return button;
+    }
+
+    SaveSlotUI Row(string name, GameObject parent)
+    {
+        GameObject go = Inactive(name);
+        go.transform.SetParent(parent.transform, false);
+        SaveSlotUI row = go.AddComponent<SaveSlotUI>();
+        row.ControllerSelectable = go.AddComponent<ControllerSelectable>();
+        row.GeneralButtonUI = go.AddComponent<GeneralButtonUI>();
+        row.GeneralButtonUI.ButtonType = GeneralButtonUI.ButtonTypes.SIMPLIFIED;
+        row.ButtonPart = go.AddComponent<Button>();
+        row.GeneralButtonUI.Button = row.ButtonPart;
+        row.BackgroundImage = go.AddComponent<Image>();
+        row.SaveFileText = Child<TextMeshProUGUI>("SaveFile", go);
+        row.DaysText = Child<TextMeshProUGUI>("Days", go);
+        row.SceneText = Child<TextMeshProUGUI>("Scene", go);
+        row.GuildMasterNameText = Child<TextMeshProUGUI>("GuildMaster", go);
+        row.TimePlayedText = Child<TextMeshProUGUI>("TimePlayed", go);
+        row.NGAmountText = Child<TextMeshProUGUI>("NGAmount", go);
+        row.StampText = Child<TextMeshProUGUI>("Stamp", go);
+        row.IncompatibleStamp = row.StampText.gameObject;
+        row.NGReadyStamp = Child<Image>("NGReady", go).gameObject;
+        row.NGAmountStamp = row.NGAmountText.gameObject;
+        row.NoSaveFile = ScriptableObject.CreateInstance<GameText>();
+        row.Days = ScriptableObject.CreateInstance<GameText>();
+        row.InTheHub = ScriptableObject.CreateInstance<GameText>();
+        row.OnTheField = ScriptableObject.CreateInstance<GameText>();
+        go.SetActive(true);
+        return row;
+    }
+
+    void Open(SaveSlotWindowUI.Modes mode)
+    {
+        m_Window.OpenWindow(mode, Gsm, Texts, m_MessageBox, UnityEngine.Object.FindObjectOfType<GlobalSoundManager>());
+        // The window fades in, then reads the slot files one by one.
+        bool shown = Player.StepUntil(() => m_Window.WindowObject.activeSelf && m_Rows.All(row => !row.gameObject.activeSelf || row.SaveFileText.text != "Loading..."), 200);
+        Assert.True(shown, Log.ToString());
+    }
+
+    /// <summary>The saves the shown rows hold, top to bottom as on screen; null for the empty "new save" row.</summary>
+    string[] ShownSlots() => m_Rows.Where(row => row.gameObject.activeSelf).OrderBy(row => row.transform.GetSiblingIndex())
+        .Select(row => row.SaveData?.SaveName).ToArray();
+
+    void SaveAt(string name, int gold, int hoursAgo)
+    {
+        Db.Gold = gold;
+        Gsm.SaveGame(name);
+        File.SetLastWriteTime(SavePath(name), DateTime.Now.AddHours(-hoursAgo));
+    }
+
+    [Fact]
+    public void TheLoadWindowListsTheSavesNewestFirst()
+    {
+        Db.GuildMasterName = "Edda";
+        SaveAt("oldest", 10, 3);
+        SaveAt("newest", 30, 1);
+        File.WriteAllText(SavePath("broken"), "not a save");
+        File.SetLastWriteTime(SavePath("broken"), DateTime.Now.AddHours(-2));
+
+        Open(SaveSlotWindowUI.Modes.LOAD);
+
+        Assert.Equal(new[] { "newest", "broken", "oldest" }, ShownSlots());
+        Assert.Equal("Edda", m_Rows[0].GuildMasterNameText.text);
+        Assert.False(m_Rows[0].IncompatibleStamp.activeSelf);
+        Assert.True(m_Rows[1].IncompatibleStamp.activeSelf);
+        Assert.False(m_Rows[1].GuildMasterNameText.gameObject.activeSelf);
+    }
+
+    [Fact]
+    public void ACorruptedSlotCanBeDeletedButNotLoaded()
+    {
+        File.WriteAllText(SavePath("broken"), "not a save");
+        Open(SaveSlotWindowUI.Modes.LOAD);
+
+        m_Rows[0].OnPressSave();
+
+        Assert.Same(m_Rows[0], m_Window.CurrentSelectedSlotUI);
+        Assert.False(m_Window.MainSaveLoadButton.interactable);
+        Assert.True(m_Window.DeleteButton.interactable);
+    }
+
+    [Fact]
+    public void LoadingFromTheWindowContinuesTheSelectedSave()
+    {
+        SaveAt("older", 10, 2);
+        SaveAt("newer", 20, 1);
+        Open(SaveSlotWindowUI.Modes.LOAD);
+        Db.Gold = 0;
+
+        m_Rows[1].OnPressSave();
+        Assert.True(m_Window.MainSaveLoadButton.interactable);
+        m_Window.OnMainSaveOrLoadButton();
+        WaitForLoad();
+
+        Assert.Equal(10, Db.Gold);
+    }
+
+    [Fact]
+    public void SavingIntoTheEmptySlotAsksForANameAndAddsTheSave()
+    {
+        SaveAt("earlier", 10, 1);
+        Open(SaveSlotWindowUI.Modes.SAVE);
+        Db.Gold = 55;
+
+        m_Rows[0].OnPressSave();
+        Assert.True(m_NameWindow.gameObject.activeSelf);
+        Assert.False(m_NameWindow.AcceptButton.interactable);
+        // Characters that cannot be in a file name are dropped as the player types.
+        m_NameWindow.InputField.text = "My/Save:1";
+        Assert.Equal("MySave1", m_NameWindow.InputField.text);
+        m_NameWindow.AcceptButton.onClick.Invoke();
+
+        Assert.False(m_NameWindow.gameObject.activeSelf);
+        Assert.Equal(55, ReadSave(SavePath("MySave1")).SaveDataHubScene.Gold);
+        Assert.Equal(new[] { null, "MySave1", "earlier" }, ShownSlots());
+        Assert.Equal(new[] { "MySave1", "earlier" }, Saves.LoadSaveList().Select(save => save.SaveName));
+    }
+
+    [Fact]
+    public void ANameMadeOnlyOfForbiddenCharactersCannotBeAccepted()
+    {
+        Open(SaveSlotWindowUI.Modes.SAVE);
+        m_Rows[0].OnPressSave();
+
+        m_NameWindow.InputField.text = "/:*?";
+
+        Assert.Equal("", m_NameWindow.InputField.text);
+        Assert.False(m_NameWindow.AcceptButton.interactable);
+    }
+
+    [Fact]
+    public void OverwritingASlotRewritesItsFileWithTheCurrentRun()
+    {
+        SaveAt("second", 10, 2);
+        SaveAt("first", 20, 1);
+        Open(SaveSlotWindowUI.Modes.SAVE);
+        Db.Gold = 99;
+
+        m_Rows[2].OnPressSave();
+        m_Window.OnMainSaveOrLoadButton();
+        Assert.True(m_MessageBox.gameObject.activeSelf);
+        m_MessageBox.OnOptionButton(0);
+
+        Assert.False(m_MessageBox.gameObject.activeSelf);
+        Assert.Equal(99, ReadSave(SavePath("second")).SaveDataHubScene.Gold);
+        // The rewritten slot moves to the top of the list, below the empty slot.
+        Assert.Equal(new[] { null, "second", "first" }, ShownSlots());
+        Assert.Null(m_Window.CurrentSelectedSlotUI);
+    }
+
+    [Fact]
+    public void DeletingASlotAsksFirstThenRemovesItsFileAndTheContinueOption()
+    {
+        SaveAt("only", 10, 1);
+        m_MainMenuInit.CheckContinue();
+        Assert.True(m_MainMenuInit.ContinueButton.activeSelf);
+        Open(SaveSlotWindowUI.Modes.LOAD);
+        m_Rows[0].OnPressSave();
+
+        m_Window.OnDeleteButton();
+        m_MessageBox.OnOptionButton(1);
+        Assert.True(File.Exists(SavePath("only")));
+
+        m_Window.OnDeleteButton();
+        m_MessageBox.OnOptionButton(0);
+
+        Assert.False(File.Exists(SavePath("only")));
+        Assert.Empty(ShownSlots());
+        Assert.False(m_MainMenuInit.ContinueButton.activeSelf);
+    }
+
+    [Fact]
+    public void ContinueLoadsTheNewestSaveThatCanBeRead()
+    {
+        SaveAt("older", 10, 3);
+        SaveAt("newer", 20, 2);
+        File.WriteAllText(SavePath("broken"), "not a save");
+        Db.Gold = 0;
+
+        m_MainMenuInit.CheckContinue();
+        Assert.True(m_MainMenuInit.ContinueButton.activeSelf);
+        m_MainMenu.ContinueGame();
+        WaitForLoad();
+
+        Assert.Equal(20, Db.Gold);
+    }
+}
+
+/// <summary>
+/// Settings that outlive a session: the options window's PlayerPrefs, a toggle kept in the save,
+/// and the one-time patch of an old save.
+/// </summary>
+public class SaveSettingsTests : SaveWorldTest
+{
+    OptionsMenuUI m_Options;
+
+    public SaveSettingsTests()
+    {
+        UnityEngine.Localization.Settings.LocalizationSettings.Instance = null;
+        Table.SupportedLanguageCodes.AddRange(new[] { "en", "de", "ja", "zh" });
+        new GameObject("InitSceneManager").AddComponent<SceneInitStandIn>();
+    }
+
+    public override void Dispose()
+    {
+        // The selected locale lives in the localization settings, outside the world.
+        UnityEngine.Localization.Settings.LocalizationSettings.Instance = null;
+        base.Dispose();
+    }
+
+    /// <summary>The options window with every control the scene gives it; dropdowns hold five entries.</summary>
+    OptionsMenuUI OpenOptions()
+    {
+        GameObject go = Inactive("OptionsMenu");
+        m_Options = go.AddComponent<OptionsMenuUI>();
+        foreach (var field in typeof(OptionsMenuUI).GetFields().Where(f => f.GetValue(m_Options) == null))
+        {
+            if (field.FieldType == typeof(GameObject))
+            {
+                field.SetValue(m_Options, Child<RectTransform>(field.Name, go).gameObject);
+            }
+            else if (new[] { typeof(Toggle), typeof(Slider), typeof(TMP_Dropdown), typeof(Button), typeof(TMP_InputField), typeof(Image), typeof(TextMeshProUGUI) }.Contains(field.FieldType))
+            {
+                Component control = (Component)typeof(SaveWorldTest).GetMethod(nameof(Child), System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+                    .MakeGenericMethod(field.FieldType).Invoke(null, new object[] { field.Name, go });
+                if (control is TMP_Dropdown dropdown)
+                {
+                    dropdown.AddOptions(new[] { "1", "2", "3", "4", "5" }.Select(text => new TMP_Dropdown.OptionData(text)).ToList());
+                }
+                field.SetValue(m_Options, control);
+            }
+        }
+        m_Options.Tabs = new GeneralButtonUI[0];
+        m_Options.AllKeybindingUIs = new KeybindingUI[0];
+        m_Options.AddableSpecialQuests = new List<SpecialQuest>();
+        m_Options.DebugSpecialQuestsAddables = new List<DebugSpecialQuestsAddable>();
+        m_Options.ControllerCategoryGroup = Child<ControllerCategoryGroup>("Categories", go);
+        m_Options.ControllerCategoryGroup.ControllerSelectables.Add(Child<ControllerSelectable>("General", go));
+        m_Options.ResolutionDropdown.onValueChanged.AddListener(m_Options.OnChangeResolution);
+        m_Options.InitWindow(UnityEngine.Object.FindObjectOfType<GlobalSoundManager>(), Db, Gsm, Texts, null, false);
+        return m_Options;
+    }
+
+    [Fact]
+    public void AppliedOptionsAreReadBackOnTheNextStart()
+    {
+        OptionsMenuUI options = OpenOptions();
+        options.EndTurnWarningToggle.isOn = true;
+        options.AutoSaveSlotDropDown.value = 2;
+        options.TooltipDropdown.value = 3;
+        options.BGMSlider.value = 0.6f;
+
+        options.OnApply();
+
+        // The next start: a fresh world over the same data folder.
+        Player.Reset();
+        Player.RegisterResource(nameof(GlobalVariableTable), ScriptableObject.CreateInstance<GlobalVariableTable>());
+        GameObject sound = Inactive("GlobalSoundManager");
+        GlobalSoundManager soundManager = sound.AddComponent<GlobalSoundManager>();
+        sound.SetActive(true);
+        Database database = new GameObject("GlobalDataBase").AddComponent<Database>();
+        Assert.True(database.WarnSkipTurnAPLeft);
+        Assert.Equal(3, database.AutoSaveSlots);
+        Assert.Equal(0.75f, database.TooltipDelay);
+        Assert.Equal(0.6f, soundManager.BGMVolume);
+    }
+
+    [Fact]
+    public void ANewResolutionIsStoredOnlyOnceItIsConfirmed()
+    {
+        OptionsMenuUI options = OpenOptions();
+        options.ResolutionDropdown.value = 1;
+
+        options.OnApply();
+
+        Assert.Equal((1366, 768), (Screen.width, Screen.height));
+        Assert.True(options.NewResolutionWindow.activeSelf);
+        Assert.False(PlayerPrefs.HasKey("SCREEN_WIDTH"));
+        options.AcceptNewResolution();
+        Assert.Equal(1366, PlayerPrefs.GetInt("SCREEN_WIDTH"));
+        Assert.Equal(768, PlayerPrefs.GetInt("SCREEN_HEIGHT"));
+    }
+
+    [Fact]
+    public void AResolutionNotConfirmedWithinTheCountdownIsUndone()
+    {
+        OptionsMenuUI options = OpenOptions();
+        options.ResolutionDropdown.value = 1;
+        options.OnApply();
+
+        // Fifteen seconds pass without an answer.
+        Assert.True(Player.StepUntil(() => !options.NewResolutionWindow.activeSelf, 20 * 50));
+
+        Assert.Equal((1280, 720), (Screen.width, Screen.height));
+        Assert.Equal(0, options.ResolutionDropdown.value);
+        Assert.False(PlayerPrefs.HasKey("SCREEN_WIDTH"));
+    }
+
+    [Fact]
+    public void ALanguageIsKeptOnlyWhenApplied()
+    {
+        PlayerPrefs.SetString("LANGUAGE", "en");
+        OptionsMenuUI options = OpenOptions();
+
+        options.OnChangeLanguage(1);
+        Assert.Equal("de", UnityEngine.Localization.Settings.LocalizationSettings.SelectedLocale.Identifier.Code);
+        options.Close();
+        Assert.Equal("en", UnityEngine.Localization.Settings.LocalizationSettings.SelectedLocale.Identifier.Code);
+        Assert.Equal("en", PlayerPrefs.GetString("LANGUAGE"));
+
+        options = OpenOptions();
+        options.OnChangeLanguage(1);
+        options.OnApply();
+        options.Close();
+        Assert.Equal("de", UnityEngine.Localization.Settings.LocalizationSettings.SelectedLocale.Identifier.Code);
+        Assert.Equal("de", PlayerPrefs.GetString("LANGUAGE"));
+    }
+
+    [Fact]
+    public void AToggleSettingTravelsWithTheSave()
+    {
+        GameObject hub = new GameObject("HubToggle");
+        SavedToggleSetting setting = hub.AddComponent<SavedToggleSetting>();
+        setting.ID = "hide finished quests";
+        setting.Toggle = hub.AddComponent<Toggle>();
+        setting.Toggle.onValueChanged.AddListener(setting.OnValueChanged);
+        setting.Init(Db);
+
+        setting.Toggle.isOn = true;
+        Gsm.SaveGame("with toggle");
+        Db.ToggleSettings.Clear();
+        LoadAndWait(Saves.LoadSaveList().Single());
+
+        Toggle shown = new GameObject("LoadedToggle").AddComponent<Toggle>();
+        SavedToggleSetting loaded = shown.gameObject.AddComponent<SavedToggleSetting>();
+        loaded.ID = "hide finished quests";
+        loaded.Toggle = shown;
+        loaded.Init(Db);
+        Assert.True(shown.isOn);
+    }
+
+    [Fact]
+    public void TheOneTimeScriptMarksTheHubIntroductionPlayedInTheFirstSlot()
+    {
+        Db.Gold = 321;
+        Gsm.SaveGame("Save1");
+        Assert.False(ReadSave(SavePath("Save1")).SaveDataGeneral.HubSceneIntroductionPlayed);
+
+        new GameObject("OneTimeScript").AddComponent<OneTimeScript>();
+        Player.Step();
+
+        SaveData patched = ReadSave(SavePath("Save1"));
+        Assert.True(patched.SaveDataGeneral.HubSceneIntroductionPlayed);
+        Assert.Equal(321, patched.SaveDataHubScene.Gold);
+    }
+}
