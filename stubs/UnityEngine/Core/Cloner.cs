@@ -1,5 +1,5 @@
 // Stand-in engine internals (no Unity counterpart): Object.Instantiate. A GameObject is copied with its children and components;
-// fields are copied the way Unity serializes them (public or [SerializeField] fields of serializable types in the game's classes,
+// fields are copied the way Unity serializes them (the serialized fields of the game's classes, by the rule in Serializer.cs;
 // every field of the stand-in's own classes), lists, arrays and [Serializable] objects are copied deeply, and references to objects
 // inside the copied hierarchy are pointed at the copy. A ScriptableObject (or other asset) copy is a field copy of the same kind.
 using System;
@@ -8,15 +8,13 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 
 namespace UnityEngine.StandIn
 {
     internal static class Cloner
     {
         const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        const int MaxDepth = 10;
-        static readonly Assembly s_Stubs = typeof(Cloner).Assembly;
+        const int MaxDepth = Serializer.MaxDepth;
 
         sealed class Context
         {
@@ -40,7 +38,7 @@ namespace UnityEngine.StandIn
                 default:
                 {
                     var ctx = new Context();
-                    Object copy = (Object)New(original.GetType());
+                    Object copy = (Object)Serializer.New(original.GetType());
                     ctx.Map[original] = copy;
                     CopyFields(original, copy, ctx, 0);
                     copy.name = original.name + "(Clone)";
@@ -131,35 +129,15 @@ namespace UnityEngine.StandIn
             var list = new List<FieldInfo>();
             for (Type t = type; t != null && !IsEngineBase(t); t = t.BaseType)
             {
-                bool stub = t.Assembly == s_Stubs;
+                bool stub = Serializer.IsStub(t);
                 foreach (FieldInfo f in t.GetFields(Fields))
                 {
                     if (f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-                    if (!stub && (f.IsInitOnly || !(f.IsPublic || HasAttribute(f, "SerializeField") || HasAttribute(f, "SerializeReference")) || !IsSerializable(f.FieldType, HasAttribute(f, "SerializeReference"))))
-                        continue;
-                    list.Add(f);
+                    if (stub || Serializer.IsSerializedField(f)) list.Add(f);
                 }
             }
             return list.ToArray();
         }
-
-        static bool HasAttribute(FieldInfo f, string name) => f.GetCustomAttributes(false).Any(a => a.GetType().Name == name || a.GetType().Name == name + "Attribute");
-
-        static bool IsSerializable(Type t, bool byReference)
-        {
-            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || t == typeof(decimal)) return true;
-            if (typeof(Object).IsAssignableFrom(t)) return true;
-            if (typeof(Delegate).IsAssignableFrom(t)) return false;
-            if (t.IsArray) return t.GetArrayRank() == 1 && IsElement(t.GetElementType(), byReference);
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return IsElement(t.GetGenericArguments()[0], byReference);
-            if (byReference) return !t.IsValueType;
-            if (t.Assembly == s_Stubs) return !typeof(IDictionary).IsAssignableFrom(t);
-            if (t.IsAbstract || t.IsInterface || t.IsGenericTypeDefinition) return false;
-            return t.IsDefined(typeof(SerializableAttribute), false);
-        }
-
-        static bool IsElement(Type e, bool byReference) =>
-            !e.IsArray && !(e.IsGenericType && e.GetGenericTypeDefinition() == typeof(List<>)) && IsSerializable(e, byReference);
 
         static object CopyValue(object v, Context ctx, int depth)
         {
@@ -178,7 +156,7 @@ namespace UnityEngine.StandIn
                 for (int i = 0; i < a.Length; i++) na.SetValue(CopyValue(a.GetValue(i), ctx, depth + 1), i);
                 return na;
             }
-            if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+            if (Serializer.IsList(t))
             {
                 var nl = (IList)Activator.CreateInstance(t);
                 ctx.Map[v] = nl;
@@ -188,23 +166,16 @@ namespace UnityEngine.StandIn
             }
             if (t.IsValueType)
             {
-                if (t.Assembly == s_Stubs || t.IsPrimitive) return v;
+                if (Serializer.IsStub(t) || t.IsPrimitive) return v;
                 object boxed = v; // GetValue returned a fresh box
                 CopyFields(v, boxed, ctx, depth + 1);
                 return boxed;
             }
-            if (!IsSerializable(t, false)) return v;
-            object copy = New(t);
+            if (!Serializer.IsSerializable(t, false)) return v;
+            object copy = Serializer.New(t);
             ctx.Map[v] = copy;
             CopyFields(v, copy, ctx, depth + 1);
             return copy;
-        }
-
-        static object New(Type t)
-        {
-            try { return Activator.CreateInstance(t, true); }
-            catch (MissingMethodException) { return RuntimeHelpers.GetUninitializedObject(t); }
-            catch (TargetInvocationException e) when (e.InnerException != null) { throw e.InnerException; }
         }
     }
 }

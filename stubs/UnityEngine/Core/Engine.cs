@@ -1,5 +1,6 @@
 // Stand-in engine internals (no Unity counterpart): the registries of live objects, the MonoBehaviour lifecycle, coroutines,
-// Invoke timers, deferred destruction and the frame step that StandIn.Player exposes.
+// Invoke timers, deferred destruction and the frame step that StandIn.Player exposes. AddComponent gives the new component its
+// serialized defaults (Serializer.FillNew) before Awake/OnEnable.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -133,6 +134,7 @@ namespace UnityEngine.StandIn
                 if (go.GetComponent(required) == null) AddComponent(go, required);
 
             Component c = AttachComponent(go, type);
+            Serializer.FillNew(c);
             if (c is MonoBehaviour mb) ActivateBehaviour(mb);
             return c;
         }

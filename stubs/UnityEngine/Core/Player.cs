@@ -1,6 +1,6 @@
 // Stand-in only (no Unity counterpart): the player loop that the host and the tests drive. Step() runs one frame in Unity's order
 // (scene loads, Start, FixedUpdate steps, Update, coroutines, Invoke timers, LateUpdate, end-of-frame yields, end-of-frame destroys);
-// Reset() destroys every object and clears scenes, time, timers and registered resources.
+// Reset() destroys every object and clears scenes, time, timers, registered resources and the platform state.
 using System;
 using System.Collections.Generic;
 using UnityEngine.SceneManagement;
@@ -45,6 +45,10 @@ namespace UnityEngine.StandIn
         /// <summary>Makes an asset available to Resources.Load under a path (as if it sat in a Resources folder).</summary>
         public static void RegisterResource(string path, Object asset) => Resources.s_Assets[path] = asset;
 
-        public static void Reset() => Engine.Reset();
+        public static void Reset()
+        {
+            Engine.Reset();
+            Platform.Reset();
+        }
     }
 }

@@ -186,7 +186,8 @@ namespace UnityEngine.SceneManagement
             finally { s_Creation = creation; }
 
             if (load.Mode == LoadSceneMode.Single && previous.m_Data != scene) activeSceneChanged?.Invoke(previous, new Scene(scene));
-            sceneLoaded?.Invoke(new Scene(scene), load.Mode);
+            try { sceneLoaded?.Invoke(new Scene(scene), load.Mode); }
+            catch (Exception e) { Debug.LogException(e); }
             load.Operation.Finish();
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.ScriptableObject: data objects made with CreateInstance (by type or by class name in any loaded assembly);
-// Awake and OnEnable run on creation, OnDisable and OnDestroy on destruction.
+// its serialized fields get Unity's defaults (Serializer.FillNew), then Awake and OnEnable run; OnDisable and OnDestroy on destruction.
 using System;
 using System.Collections.Concurrent;
 using UnityEngine.StandIn;
@@ -26,6 +26,7 @@ namespace UnityEngine
         {
             if (type == null || !typeof(ScriptableObject).IsAssignableFrom(type) || type.IsAbstract) return null;
             var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Serializer.FillNew(so);
             Engine.ScriptableObjectCreated(so);
             return so;
         }
