@@ -56,7 +56,7 @@ public sealed class HubEconomyScene
             db.GuildIntroductionDone = true;
         });
         Table.GoldItem = Item<ItemMiscallenous>(0, GoldID);
-        EventManager = Make<EventManager>("EventManager", null, em => em.Events = new List<Event>());
+        EventManager = Make<EventManager>("EventManager", null);
         Sound = Make<GlobalSoundManager>("GlobalSoundManager", null);
         ControllerInputManager input = Make<ControllerInputManager>("ControllerInputManager", null);
         GlobalSceneManager = Make<GlobalSceneManager>("GlobalSceneManager", null, gsm =>
@@ -65,7 +65,7 @@ public sealed class HubEconomyScene
             gsm.ControllerInputWindow = Make<ControllerInputWindow>("GlobalInput", gsm.transform);
         });
         ToolTip = Make<ToolTip>("ToolTip", null);
-        TextManager = Make<TextManager>("TextManager", null, tm => tm.ReputationDescriptions = new TextManager.ReputationDescription[0]);
+        TextManager = Make<TextManager>("TextManager", null);
 
         Root = new GameObject("CityHub");
         Transform ui = Root.transform;
@@ -75,7 +75,6 @@ public sealed class HubEconomyScene
             hub.GoldChangeText = Make<TextMeshProUGUI>("GoldChange", ui);
             hub.CurrentDayText = Make<TextMeshProUGUI>("Day", ui);
             hub.DayText = ScriptableObject.CreateInstance<GameText>();
-            hub.DayLightGem = new List<DayGem>();
             hub.AssignmentCounterText = Make<TextMeshProUGUI>("Assignments", ui);
             hub.TavernLocation = Building("Tavern", ui);
             hub.MemorialLocation = Building("Memorial", ui);
@@ -85,10 +84,8 @@ public sealed class HubEconomyScene
             hub.AlchemistLocation = Building("Alchemist", ui);
             hub.MarketplaceLocation = Building("Marketplace", ui);
             hub.ChurchLocation = Building("Church", ui);
-            hub.ProposalButton = new GameObject("Proposals");
-            hub.ProposalButton.transform.SetParent(ui);
-            hub.MainObjective = Make<ObjectiveUI>("MainObjective", ui, o => o.SubObjectiveUIs = new List<ObjectiveUI>());
-            hub.SideObjectives = new List<ObjectiveUI>();
+            hub.ProposalButton = Child("Proposals", ui);
+            hub.MainObjective = Make<ObjectiveUI>("MainObjective", ui);
             hub.SideStoryButton = Make<Button>("SideStories", ui);
             hub.ReputationMeterUI = Make<ReputationMeterUI>("Reputation", ui, r =>
             {
@@ -96,28 +93,13 @@ public sealed class HubEconomyScene
                 r.ReputationText = Make<TextMeshProUGUI>("Text", r.transform);
             });
             hub.ReputationMeterUI.Init(TextManager, Database);
-            hub.LevelCapObject = new GameObject("LevelCap");
-            hub.LevelCapObject.transform.SetParent(ui);
-            hub.EnemyStrengthModifierObject = new GameObject("EnemyStrength");
-            hub.EnemyStrengthModifierObject.transform.SetParent(ui);
+            hub.LevelCapObject = Child("LevelCap", ui);
+            hub.EnemyStrengthModifierObject = Child("EnemyStrength", ui);
             hub.ReportBoardUI = Make<ReportBoardUI>("Reports", ui, r => r.RectTransform = r.gameObject.AddComponent<RectTransform>());
-            hub.ProposalCounter = new GameObject("ProposalCounter");
-            hub.ProposalCounter.transform.SetParent(ui);
+            hub.ProposalCounter = Child("ProposalCounter", ui);
             hub.ProposalCounterText = Make<TextMeshProUGUI>("ProposalCounterText", hub.ProposalCounter.transform);
-            hub.ProposalAttentionIcon = new GameObject("ProposalAttention");
-            hub.ProposalAttentionIcon.transform.SetParent(ui);
-            hub.GuildUpgradeWindowUI = Make<GuildUpgradeWindowUI>("GuildUpgrades", ui, w =>
-            {
-                w.HubManager = hub;
-                w.BarelyKnownUpgradesLinesUI = new List<GuildUpgradeLineUI>();
-                w.RecognizedUpgradesLinesUI = new List<GuildUpgradeLineUI>();
-                w.AcknowledgedUpgradesLinesUI = new List<GuildUpgradeLineUI>();
-                w.RespectedUpgradesLinesUI = new List<GuildUpgradeLineUI>();
-                w.WellKnownUpgradesLinesUI = new List<GuildUpgradeLineUI>();
-                w.WidelyKnownUpgradesLinesUI = new List<GuildUpgradeLineUI>();
-                w.GloriousUpgradesLinesUI = new List<GuildUpgradeLineUI>();
-                w.LegendaryUpgradesLinesUI = new List<GuildUpgradeLineUI>();
-            }, active: false);
+            hub.ProposalAttentionIcon = Child("ProposalAttention", ui);
+            hub.GuildUpgradeWindowUI = Make<GuildUpgradeWindowUI>("GuildUpgrades", ui, w => w.HubManager = hub, active: false);
             hub.HubAdventurersOverviewUI = Make<HubAdventurersOverviewUI>("Adventurers", ui, o =>
             {
                 o.HubManager = hub;
@@ -139,7 +121,6 @@ public sealed class HubEconomyScene
             hub.EndTurnButton = Make<Button>("EndTurn", ui);
             hub.EndTurnTooltip = Make<SimpleToolTipUIV2>("EndTurnTooltip", ui);
             hub.QuestButton = Make<Button>("Quests", ui);
-            hub.GuildEffectUIs = new List<GuildEffectUI>();
             hub.ControllerButtonLinkGroup = Make<ControllerButtonLinkGroup>("ControllerLinks", ui);
             hub.GameMenu = Make<GameMenu>("GameMenu", ui);
         });
@@ -170,7 +151,6 @@ public sealed class HubEconomyScene
             grid.Content = Rect("Content", grid.transform);
             grid.Viewport = Rect("Viewport", grid.transform);
             grid.Items = rows.Select(row => row.gameObject.AddComponent<RectTransform>()).ToList();
-            grid.ItemSlots = new List<RectTransform>();
             grid.MaxColumns = 1;
             grid.VisibleRowsAmount = grid.Items.Count;
             grid.ItemHeight = 10;
@@ -181,14 +161,13 @@ public sealed class HubEconomyScene
     {
         return Make<ItemFilterUI>(name, parent, filter =>
         {
-            filter.FilterButtons = Enumerable.Range(0, 8).Select(i => Make<Button>("Filter" + i, filter.transform)).ToList();
+            filter.FilterButtons = MakeList<Button>("Filter", 8, filter.transform);
             filter.AudioClipScript = Make<AudioClipScript>("Sound", filter.transform);
             filter.ControllerInputWindowInputListener = Make<ControllerInputWindowInputListeners>("Listener", filter.transform);
             filter.ControllerAutoSortButton = Make<GeneralButtonUI>("AutoSort", filter.transform, active: false);
             filter.SortingContextMenu = Rect("SortMenu", filter.transform);
             filter.SubSortingContextMenu = Rect("SubSortMenu", filter.transform);
             filter.SortButton = Make<Button>("Sort", filter.transform);
-            filter.SortingOptions = new List<RectTransform>();
         });
     }
 
@@ -210,7 +189,7 @@ public sealed class HubEconomyScene
             w.MerchantItemFilter = NewFilter("MerchantFilter", w.transform);
             w.GuildItemsFilter = NewFilter("GuildFilter", w.transform);
             w.ControllerInputWindow = Make<ControllerInputWindow>("Input", w.transform);
-            w.BuyPrompt = Make<ControllerPrompt>("BuyPrompt", w.transform, p => p.ButtonImage = Make<Image>("Image", p.transform));
+            w.BuyPrompt = Prompt("BuyPrompt", w.transform);
         }, active: false);
         Marketplace market = Make<Marketplace>("Marketplace", Root.transform, m => m.TradingWindowUI = window, active: false);
         Hub.Marketplace = market;
@@ -246,7 +225,6 @@ public sealed class HubEconomyScene
     {
         return Make<HubEffectScreenUI>("EffectScreen", Root.transform, e =>
         {
-            e.IconUIs = new List<GameObject>();
             e.ItemUI = NewItemUI("Item", e.transform);
             e.EffectBody = Child("Body", e.transform);
             e.EffectSound = Make<AudioClipScript>("Sound", e.transform);
@@ -268,9 +246,9 @@ public sealed class HubEconomyScene
             w.HubEffectScreenUI = NewEffectScreen();
             w.AmountInputField = Make<TMP_InputField>("Amount", w.transform);
             w.AmountLeftButton = Make<Button>("Less", w.transform);
-            w.FilterButtons = Enumerable.Range(0, 9).Select(i => Make<Button>("Filter" + i, w.transform)).ToList();
-            w.ControllerInputWindow = Make<ControllerInputWindow>("Input", w.transform, c => c.ControllerInputManager = input);
-            w.CraftPrompt = Make<ControllerPrompt>("CraftPrompt", w.transform, p => p.ButtonImage = Make<Image>("Image", p.transform));
+            w.FilterButtons = MakeList<Button>("Filter", 9, w.transform);
+            w.ControllerInputWindow = InputWindow("Input", w.transform);
+            w.CraftPrompt = Prompt("CraftPrompt", w.transform);
             w.ShowOnlyCraftableToggle = Make<Toggle>("OnlyCraftable", w.transform);
             w.ShowOnlyCraftableToggle.onValueChanged.AddListener(w.OnOnlyCraftableToggle);
             w.SelectedItem = NewItemUI("Selected", w.transform);
@@ -295,11 +273,11 @@ public sealed class HubEconomyScene
             row.ControllerHighlightImage = Child("Highlight", row.transform);
             row.ItemUI = NewItemUI("Item", row.transform);
             // Slot 0 shows the gold cost, the others the ingredients.
-            row.IngredientUIs = Enumerable.Range(0, 3).Select(i => Make<IngredientUI>("Ingredient" + i, row.transform, ing =>
+            row.IngredientUIs = MakeList<IngredientUI>("Ingredient", 3, row.transform, ing =>
             {
                 ing.IngredientImage = Make<Image>("Image", ing.transform);
                 ing.Amount = Make<TextMeshProUGUI>("Amount", ing.transform);
-            })).ToList();
+            });
             row.NameBackGround = Make<Image>("NameBack", row.transform);
             row.IngredientBackGround = Make<Image>("IngredientBack", row.transform);
             row.HighlightImage = Make<Image>("Highlight", row.transform);
@@ -391,17 +369,16 @@ public sealed class HubEconomyScene
     /// <summary>The blacksmith's enhancement window with its gear rows, gem slots and gem picker, opened.</summary>
     public EnhancementWindowUI OpenEnhancement(int rows = 3)
     {
-        ControllerInputManager input = GlobalSceneManager.ControllerInputManager;
         EnhancementWindowUI window = Make<EnhancementWindowUI>("EnhancementWindow", Root.transform, w =>
         {
             w.HubManager = Hub;
-            w.ControllerInputWindow = Make<ControllerInputWindow>("Input", w.transform, c => c.ControllerInputManager = input);
-            w.SelectItemWindow = Make<ControllerInputWindow>("SelectInput", w.transform, c => c.ControllerInputManager = input);
+            w.ControllerInputWindow = InputWindow("Input", w.transform);
+            w.SelectItemWindow = InputWindow("SelectInput", w.transform);
             w.ItemFilterCategoryGroup = Make<ControllerCategoryGroup>("Categories", w.transform);
-            w.ConfirmEnhancementPrompt = Make<ControllerPrompt>("ConfirmPrompt", w.transform, p => p.ButtonImage = Make<Image>("Image", p.transform));
+            w.ConfirmEnhancementPrompt = Prompt("ConfirmPrompt", w.transform);
             w.ItemUI = NewItemUI("Selected", w.transform);
             w.EnhancementLinesGroup = Rect("Lines", w.transform);
-            w.EnhancementItemLineUIs = Enumerable.Range(0, rows).Select(i => Make<EnhancementItemLineUI>("Line" + i, w.EnhancementLinesGroup, line =>
+            w.EnhancementItemLineUIs = MakeList<EnhancementItemLineUI>("Line", rows, w.EnhancementLinesGroup, line =>
             {
                 line.ControllerSelectable = Make<ControllerSelectable>("Selectable", line.transform);
                 line.ControllerHighlightImage = Child("ControllerHighlight", line.transform);
@@ -415,9 +392,9 @@ public sealed class HubEconomyScene
                 line.BackGround = Make<Image>("Back", line.transform);
                 line.HighlightImage = Child("Highlight", line.transform);
                 line.AudioClipScript = Make<AudioClipScript>("Sound", line.transform);
-            })).ToList();
+            });
             w.OptimizedGridlayout = NewGrid("Grid", w.transform, w.EnhancementItemLineUIs);
-            w.EnhancementSlotUIs = Enumerable.Range(0, 2).Select(i => Make<BlacksmithEnhancementSlotUI>("Slot" + i, w.transform, slot =>
+            w.EnhancementSlotUIs = MakeList<BlacksmithEnhancementSlotUI>("Slot", 2, w.transform, slot =>
             {
                 slot.ControllerSelectable = Make<ControllerSelectable>("Selectable", slot.transform);
                 slot.ControllerHighlightImage = Child("ControllerHighlight", slot.transform);
@@ -428,17 +405,17 @@ public sealed class HubEconomyScene
                 slot.EnhancementGemDescription = Child("Description", slot.transform);
                 slot.LockObject = Child("Lock", slot.transform);
                 slot.EnhancementWindowUI = w;
-            })).ToList();
+            });
             w.NoEnhancableItemsText = Child("Nothing", w.transform);
             w.ConfirmEnhancementButton = Make<Button>("Confirm", w.transform);
             w.ConfirmEnhancementButton.onClick.AddListener(w.Confirm);
             w.HubEffectScreenUI = NewEffectScreen();
-            w.FilterButtons = Enumerable.Range(0, 10).Select(i => Make<Button>("Filter" + i, w.transform)).ToList();
+            w.FilterButtons = MakeList<Button>("Filter", 10, w.transform);
             w.EnhancementGemSelectionWindowUI = Make<EnhancementGemSelectionWindowUI>("GemPicker", w.transform, g =>
             {
                 g.HubManager = Hub;
-                g.ControllerInputWindow = Make<ControllerInputWindow>("Input", g.transform, c => c.ControllerInputManager = input);
-                g.EnhancementGemSelectionLines = Enumerable.Range(0, rows).Select(i => Make<EnhancementGemSelectionLineUI>("Gem" + i, g.transform, line =>
+                g.ControllerInputWindow = InputWindow("Input", g.transform);
+                g.EnhancementGemSelectionLines = MakeList<EnhancementGemSelectionLineUI>("Gem", rows, g.transform, line =>
                 {
                     line.ControllerSelectable = Make<ControllerSelectable>("Selectable", line.transform);
                     line.ControllerHighlightImage = Child("ControllerHighlight", line.transform);
@@ -447,7 +424,7 @@ public sealed class HubEconomyScene
                     line.BackGround = Make<Image>("Back", line.transform);
                     line.HighlightImage = Child("Highlight", line.transform);
                     line.AudioClipScript = Make<AudioClipScript>("Sound", line.transform);
-                })).ToList();
+                });
                 g.OptimizedGridlayout = NewGrid("Grid", g.transform, g.EnhancementGemSelectionLines);
                 g.ConfirmButton = Make<Button>("Confirm", g.transform);
                 g.ConfirmButton.onClick.AddListener(g.Confirm);
@@ -463,6 +440,17 @@ public sealed class HubEconomyScene
         GameObject go = new GameObject(name);
         go.transform.SetParent(parent);
         return go;
+    }
+
+    /// <summary>A window's controller input, run by the scene's input manager.</summary>
+    ControllerInputWindow InputWindow(string name, Transform parent)
+    {
+        return Make<ControllerInputWindow>(name, parent, c => c.ControllerInputManager = GlobalSceneManager.ControllerInputManager);
+    }
+
+    static ControllerPrompt Prompt(string name, Transform parent)
+    {
+        return Make<ControllerPrompt>(name, parent, p => p.ButtonImage = Make<Image>("Image", p.transform));
     }
 
     /// <summary>A guild upgrade asset of the misc database.</summary>
@@ -482,7 +470,7 @@ public sealed class HubEconomyScene
     public GuildUpgradeWindowUI OpenProposals(GuildUpgrade[] barelyKnown, GuildUpgrade[] recognized = null)
     {
         GuildUpgradeWindowUI window = Hub.GuildUpgradeWindowUI;
-        window.ControllerInputWindow = Make<ControllerInputWindow>("Input", window.transform, c => c.ControllerInputManager = GlobalSceneManager.ControllerInputManager);
+        window.ControllerInputWindow = InputWindow("Input", window.transform);
         window.Content = Rect("Content", window.transform);
         window.BarelyKnownUpgradesLinesUI.AddRange(barelyKnown.Select(u => NewUpgradeLine(u, window.Content)));
         window.RecognizedUpgradesLinesUI.AddRange((recognized ?? new GuildUpgrade[0]).Select(u => NewUpgradeLine(u, window.Content)));
@@ -519,8 +507,7 @@ public sealed class HubEconomyScene
         return Make<ShopItemUI>(name, parent, row =>
         {
             row.ControllerSelectable = Make<ControllerSelectable>("Selectable", row.transform);
-            row.ControllerHighlightImage = new GameObject("Highlight");
-            row.ControllerHighlightImage.transform.SetParent(row.transform);
+            row.ControllerHighlightImage = Child("Highlight", row.transform);
             row.ItemUI = NewItemUI("Item", row.transform);
             row.BuyButton = Make<Button>("Button", row.transform);
             row.ValueText = Make<TextMeshProUGUI>("Value", row.transform);
@@ -536,23 +523,23 @@ public sealed class HubEconomyScene
     /// <summary>A scene object: created inactive, wired, then activated (as a scene loads: fields first, then Awake).</summary>
     public static T Make<T>(string name, Transform parent, Action<T> wire = null, bool active = true) where T : Component
     {
-        GameObject go = new GameObject(name);
+        GameObject go = Child(name, parent);
         go.SetActive(false);
-        if (parent != null)
-        {
-            go.transform.SetParent(parent);
-        }
         T component = go.AddComponent<T>();
         wire?.Invoke(component);
         go.SetActive(active);
         return component;
     }
 
+    /// <summary>Scene objects made alike, named with a running number.</summary>
+    public static List<T> MakeList<T>(string name, int count, Transform parent, Action<T> wire = null) where T : Component
+    {
+        return Enumerable.Range(0, count).Select(i => Make(name + i, parent, wire)).ToList();
+    }
+
     public static RectTransform Rect(string name, Transform parent)
     {
-        GameObject go = new GameObject(name);
-        go.transform.SetParent(parent);
-        return go.AddComponent<RectTransform>();
+        return Child(name, parent).AddComponent<RectTransform>();
     }
 
     static InteractableBuilding Building(string name, Transform parent)

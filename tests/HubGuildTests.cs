@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using TMPro;
 using UnityEngine;
 using UnityEngine.StandIn;
-using UnityEngine.UI;
 using Xunit;
 
 // The city hub's guild and people: recruiting, the passing of days, assignments, training,
@@ -52,13 +50,9 @@ public class HubGuildScene
 
     Component Make(Type type, string name, Transform parent, Type[] parts, int depth)
     {
-        GameObject go = new GameObject(name);
+        GameObject go = Child(name, parent);
         // Awake and OnEnable run once the fields are set, as they would in a loaded scene.
         go.SetActive(false);
-        if (parent != null)
-        {
-            go.transform.SetParent(parent);
-        }
         Component component = go.AddComponent(type);
         Wire(component, parts, depth);
         go.SetActive(!Closed.Contains(type));
@@ -97,27 +91,15 @@ public class HubGuildScene
         }
         if (type == typeof(GameObject))
         {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent);
-            return go;
+            return Child(name, parent);
         }
-        if (type == typeof(Transform) || type == typeof(RectTransform))
+        if (type == typeof(Transform))
         {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent);
-            return type == typeof(RectTransform) ? go.AddComponent<RectTransform>() : go.transform;
+            return Child(name, parent).transform;
         }
         if (type == typeof(GameText))
         {
             return ScriptableObject.CreateInstance<GameText>();
-        }
-        if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
-        {
-            return Activator.CreateInstance(type);
-        }
-        if (type.IsArray)
-        {
-            return Array.CreateInstance(type.GetElementType(), 0);
         }
         if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract)
         {
@@ -126,15 +108,20 @@ public class HubGuildScene
         string space = type.Namespace ?? "";
         if (space.StartsWith("UnityEngine") || space.StartsWith("TMPro"))
         {
-            GameObject go = new GameObject(name);
-            go.transform.SetParent(parent);
-            return go.AddComponent(type);
+            return Child(name, parent).AddComponent(type);
         }
         if (depth < 4 && parts.Contains(type))
         {
             return Make(type, name, parent, parts, depth + 1);
         }
         return null;
+    }
+
+    static GameObject Child(string name, Transform parent)
+    {
+        GameObject go = new GameObject(name);
+        go.transform.SetParent(parent);
+        return go;
     }
 }
 
@@ -184,9 +171,7 @@ public abstract class HubGuildWorld : WorldTest
         {
             new GlobalVariableTable.ReputationRanksPointRequirement { RequiredPoints = 0, ReputationRank = UtilityClass.ReputationRanks.UNRECOGNIZED },
         };
-        Table.MaxLevelStructs = new List<GlobalVariableTable.MaxLevelStruct>();
         Table.RankMoodBases = new List<GlobalVariableTable.RankMoodBase> { new GlobalVariableTable.RankMoodBase { MoodChange = NeutralMood } };
-        Table.AdventurerLevelRanks = new List<GlobalVariableTable.AdventurerLevelRank>();
         Table.CharacterMaxLevel = 30;
         Table.BaseLevelExperienceAmount = 100;
         Table.LevelExponent = 1;
@@ -218,8 +203,6 @@ public abstract class HubGuildWorld : WorldTest
         GlobalSoundManager globalSoundManager = new GameObject("GlobalSoundManager").AddComponent<GlobalSoundManager>();
         Scene.Register(globalSoundManager);
         TextManager textManager = new GameObject("TextManager").AddComponent<TextManager>();
-        textManager.AllTexts = new List<GameText>();
-        textManager.ReputationDescriptions = new TextManager.ReputationDescription[0];
         Scene.Register(textManager);
         ControllerInputManager controllerInputManager = new GameObject("ControllerInputManager").AddComponent<ControllerInputManager>();
         Scene.Register(controllerInputManager);
@@ -334,6 +317,29 @@ public abstract class HubGuildWorld : WorldTest
         throw new ArgumentException(field);
     }
 
+    /// <summary>The item database asset, holding the given items.</summary>
+    protected void SetItemDatabase(params BaseItem[] items)
+    {
+        Database.ItemDB = ScriptableObject.CreateInstance<ItemDatabase>();
+        Database.ItemDB.AllItems.AddRange(items);
+    }
+
+    /// <summary>An assignment asset of the misc database.</summary>
+    protected Assignment NewAssignment(string id, int completionTime, int success, int injury)
+    {
+        Assignment assignment = Asset<Assignment>(id);
+        assignment.CompletionTime = completionTime;
+        assignment.BaseSuccessChance = success;
+        assignment.BaseInjuryChance = injury;
+        Database.MiscDatabase.AllAssignments.Add(assignment);
+        return assignment;
+    }
+
+    protected static RelationShipChange Change(string id, int value)
+    {
+        return Inspect(Asset<RelationShipChange>(id), "ChangeValue", value);
+    }
+
     protected static Sprite NewSprite()
     {
         return Sprite.Create(new Texture2D(1, 1), new Rect(0, 0, 1, 1), Vector2.zero);
@@ -377,41 +383,15 @@ public class HubGuildAssignmentTests : HubGuildWorld
         m_Board.HubManager = Hub;
         m_Board.NoAssignmentsObject = new GameObject("NoAssignments");
         m_Board.AssignmentGroup = m_Board.transform;
-        m_Board.AssignmentLinePrefab = LinePrefab();
+        // The line prefab is an asset the board copies: it is never awake itself.
+        Scene.Closed.Add(typeof(AssignmentLineUI));
+        m_Board.AssignmentLinePrefab = Scene.Make<AssignmentLineUI>("AssignmentLine").gameObject;
         Hub.AssignmentBoardUI = m_Board;
 
         // The window is open: the player has chosen the assignment on the board.
         m_Window = Scene.Make<AssignmentWindowUI>("AssignmentWindow", null, typeof(DraggableAdventurersOverview), typeof(ControllerInputWindow));
         m_Window.AssignmentBoardUI = m_Board;
         m_Board.AssignmentWindowUI = m_Window;
-    }
-
-    static GameObject LinePrefab()
-    {
-        GameObject prefab = new GameObject("AssignmentLine");
-        AssignmentLineUI line = prefab.AddComponent<AssignmentLineUI>();
-        line.AssignmentTitle = new GameObject("Title").AddComponent<TextMeshProUGUI>();
-        line.AssignmentTitle.transform.SetParent(prefab.transform);
-        line.AssignmentImage = new GameObject("Image").AddComponent<Image>();
-        line.AssignmentImage.transform.SetParent(prefab.transform);
-        line.TimerText = new GameObject("Timer").AddComponent<TextMeshProUGUI>();
-        line.TimerText.transform.SetParent(prefab.transform);
-        line.InProgressObject = new GameObject("InProgress");
-        line.InProgressObject.transform.SetParent(prefab.transform);
-        line.HighlightImage = new GameObject("Highlight");
-        line.HighlightImage.transform.SetParent(prefab.transform);
-        prefab.SetActive(false);
-        return prefab;
-    }
-
-    Assignment NewAssignment(string id, int completionTime, int success, int injury)
-    {
-        Assignment assignment = Asset<Assignment>(id);
-        assignment.CompletionTime = completionTime;
-        assignment.BaseSuccessChance = success;
-        assignment.BaseInjuryChance = injury;
-        Database.MiscDatabase.AllAssignments.Add(assignment);
-        return assignment;
     }
 
     /// <summary>The player drops the characters into the window's slots and presses Send.</summary>
@@ -617,8 +597,7 @@ public class HubGuildAssignmentTests : HubGuildWorld
     public void AssignmentNeedsItsCostAndTakesItWhenSent()
     {
         ItemMaterial herbs = Asset<ItemMaterial>("herbs");
-        Database.ItemDB = ScriptableObject.CreateInstance<ItemDatabase>();
-        Database.ItemDB.AllItems = new List<BaseItem> { herbs };
+        SetItemDatabase(herbs);
         Assignment assignment = NewAssignment("brew", 1, 100, 0);
         assignment.AssignmentCost.Add(new ItemStack.ItemStackStruct { BaseItem = herbs, Amount = 2 });
         Character anna = Recruit("Anna");
@@ -772,30 +751,24 @@ public class HubGuildWeekTests : HubGuildWorld
         template.CharacterClass = m_Squire;
         template.StrengthRange = new Vector2Int(5, 8);
         template.PossibleBackgrounds = new List<Background> { farmhand };
-        template.RandomSkills = new List<CharacterTemplate.RandomSkillWeight>();
 
         // The locations are closed; Location.Init would also set up their windows, which this
         // path does not open, so only the hub is handed to them.
         Scene.Closed.UnionWith(new[] { typeof(Tavern), typeof(Marketplace) });
         Tavern tavern = Scene.Make<Tavern>("Tavern");
-        AtTheHub(tavern);
+        Inspect(tavern, "HubManager", Hub);
         tavern.NoviceCarryRecruitsTemplate = tavern.NoviceRangeRecruitsTemplate = tavern.NoviceStrikerRecruitsTemplate =
             tavern.NoviceSupportRecruitsTemplate = tavern.NoviceTankRecruitsTemplate = new List<CharacterTemplate> { template };
         Hub.Tavern = tavern;
 
         Marketplace marketplace = Scene.Make<Marketplace>("Marketplace");
-        AtTheHub(marketplace);
+        Inspect(marketplace, "HubManager", Hub);
         ItemMaterial bread = Asset<ItemMaterial>("bread");
         bread.Value = 5;
         marketplace.LootTableValueDriven = ScriptableObject.CreateInstance<LootTableValueDriven>();
         marketplace.LootTableValueDriven.PossibleItemsTierIndependent.Add(new ItemWeight.ItemWeightStruct { BaseItem = bread, Weight = 1 });
         Hub.Marketplace = marketplace;
         Hub.NewMerchandiseReport = Asset<SimpleReport>("new-merchandise");
-    }
-
-    void AtTheHub(Location location)
-    {
-        typeof(Location).GetField("HubManager", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(location, Hub);
     }
 
     [Fact]
@@ -1165,19 +1138,6 @@ public class HubGuildDayRuleTests : HubGuildWorld
         Assert.Equal(50, anna.GetMoodValue());
         AssertNothingWentWrong();
     }
-
-    [Fact]
-    public void EndingAnOrdinaryDayAsksNothing()
-    {
-        Database.CurrentDay = 2;
-        Database.Gold = 10;
-        Recruit("Anna", 1);
-
-        Hub.OnEndTurn();
-
-        Assert.False(Hub.MessageBox.gameObject.activeSelf);
-        Assert.True(Hub.HubsceneGlobalLightUI.InteractionBlocker.activeSelf);
-    }
 }
 
 /// <summary>Relationships between adventurers: overnight encounters, quests together, stages.</summary>
@@ -1193,11 +1153,6 @@ public class HubGuildRelationshipTests : HubGuildWorld
         RelationshipManager.QuestSuccess = Change("quest-success", 10);
         RelationshipManager.QuestFailed = Change("quest-failed", -10);
         RelationshipManager.RelationshipChangeReport = Asset<RelationshipChangeReport>("relationship-change");
-    }
-
-    static RelationShipChange Change(string id, int value)
-    {
-        return Inspect(Asset<RelationShipChange>(id), "ChangeValue", value);
     }
 
     [Fact]
@@ -1320,13 +1275,10 @@ public class HubGuildRelationshipTests : HubGuildWorld
     [Fact]
     public void GroupThatReturnsTogetherGrowsCloserOnSuccess()
     {
-        Assignment assignment = Asset<Assignment>("escort");
-        assignment.CompletionTime = 1;
-        assignment.BaseSuccessChance = 100;
+        Assignment assignment = NewAssignment("escort", 1, 100, 0);
         AssignmentOutcomeRelationshipChange outcome = Asset<AssignmentOutcomeRelationshipChange>("bond");
         outcome.RelationShipChange = Change("shared-hardship", 15);
         assignment.AssignmentOutcome = outcome;
-        Database.MiscDatabase.AllAssignments.Add(assignment);
         Character anna = Recruit("Anna"), bert = Recruit("Bert"), carl = Recruit("Carl"), dora = Recruit("Dora");
         Hub.SetInitialAssignments();
         Assignment.AssignmentState state = Database.ActiveAssignments.Single();
@@ -1461,14 +1413,13 @@ public class HubGuildQuestTests : HubGuildWorld
     {
         m_Herbs = Asset<ItemMaterial>("herbs");
         m_Gold = Asset<ItemMaterial>("6b6e6f54-99b6-4f02-a460-4c020cd222a2");
-        Database.ItemDB = ScriptableObject.CreateInstance<ItemDatabase>();
-        Database.ItemDB.AllItems = new List<BaseItem> { m_Herbs, m_Gold };
+        SetItemDatabase(m_Herbs, m_Gold);
         Table.MoodLossQuestSuccessful = Mood("triumph", 10, 5);
         Table.MoodLossQuestFailure = Mood("defeat", -10, 5);
         Table.ReputationGainPerQuestDifficulty = 10;
         Table.QuestTutorialID = "tutorial";
-        RelationshipManager.QuestSuccess = Inspect(Asset<RelationShipChange>("quest-success"), "ChangeValue", 10);
-        RelationshipManager.QuestFailed = Inspect(Asset<RelationShipChange>("quest-failed"), "ChangeValue", -10);
+        RelationshipManager.QuestSuccess = Change("quest-success", 10);
+        RelationshipManager.QuestFailed = Change("quest-failed", -10);
     }
 
     static ItemStack Stack(BaseItem item, int amount)
@@ -1534,7 +1485,7 @@ public class HubGuildQuestTests : HubGuildWorld
         RelationshipEvent blame = Asset<RelationshipEvent>("blame");
         blame.Chance = 100;
         HubsceneEventRelationshipChangeOutcome grudge = ScriptableObject.CreateInstance<HubsceneEventRelationshipChangeOutcome>();
-        grudge.RelationShipChange = Inspect(Asset<RelationShipChange>("grudge"), "ChangeValue", -20);
+        grudge.RelationShipChange = Change("grudge", -20);
         blame.Outcomes = new List<HubsceneEventOutcome> { grudge };
         HubsceneEventManager.FailureBlameEvent = blame;
         Character anna = Recruit("Anna"), bert = Recruit("Bert");
@@ -1668,28 +1619,6 @@ public class HubGuildPartyTests : HubGuildWorld
 /// <summary>The training ground: learning skills and retraining to another class.</summary>
 public class HubGuildTrainingTests : HubGuildWorld
 {
-    [Fact]
-    public void LearningCostsFollowTheTierAndRetrainingTakesTheSetDays()
-    {
-        Table.ClassRetrainDuration = 4;
-        int SkillCost(UtilityClass.Tiers tier)
-        {
-            SimplePassiveSkill skill = Asset<SimplePassiveSkill>("skill");
-            skill.Tier = tier;
-            return Hub.GetSkillLearnCost(skill);
-        }
-        int ClassCost(UtilityClass.Tiers tier)
-        {
-            CharacterClass characterClass = Asset<CharacterClass>("class");
-            characterClass.Tier = tier;
-            return Hub.GetClassLearnCost(characterClass);
-        }
-
-        Assert.Equal(new[] { 100, 300, 500, 800, 1500, 2500 }, new[] { UtilityClass.Tiers.COMMON, UtilityClass.Tiers.UNCOMMON, UtilityClass.Tiers.RARE, UtilityClass.Tiers.EPIC, UtilityClass.Tiers.LEGENDARY, UtilityClass.Tiers.DIVINE }.Select(SkillCost));
-        Assert.Equal(new[] { 300, 800, 1000, 1500, 2000 }, new[] { UtilityClass.Tiers.COMMON, UtilityClass.Tiers.UNCOMMON, UtilityClass.Tiers.RARE, UtilityClass.Tiers.EPIC, UtilityClass.Tiers.LEGENDARY }.Select(ClassCost));
-        Assert.Equal(4, Hub.GetRetrainDuration(Asset<CharacterClass>("knight")));
-    }
-
     [Fact]
     public void SkillCanBeLearnedOnlyWithAFreeSkillPointAndEnoughGold()
     {

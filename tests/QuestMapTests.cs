@@ -37,10 +37,12 @@ public abstract class QuestMapTest : WorldTest
     protected void Settle(int maxFrames = 500)
     {
         Assert.True(Player.StepUntil(() => !Manager.IsLocked(), maxFrames),
-            "the quest map stayed locked by " + string.Join(", ", QuestMapKit.Get<List<Object>>(Manager, "Locks").Select(o => o == null ? "null" : o.name)) + "\n" + Scene.Log);
+            "the quest map stayed locked by " + string.Join(", ", Locks.Select(o => o == null ? "null" : o.name)) + "\n" + Scene.Log);
     }
 
-    protected bool LockedBy(Object owner) => QuestMapKit.Get<List<Object>>(Manager, "Locks").Contains(owner);
+    protected bool LockedBy(Object owner) => Locks.Contains(owner);
+
+    List<Object> Locks => QuestMapKit.Get<List<Object>>(Manager, "Locks");
 
     protected void NoErrorsLogged()
     {
@@ -363,9 +365,7 @@ public class QuestMapTrapTests : QuestMapTest
         Scene.TakeQuest();
         Character first = Scene.AddAdventurer(hitpoints: 50);
         Character second = Scene.AddAdventurer(hitpoints: 50);
-        TrapTile prefab = Trap(0.2f, 100);
-        TrapTile trap = null;
-        Scene.Enter(place: () => trap = Scene.Place(4, 5, TileV2.TilesTypes.TRAP_TILE, prefab));
+        TrapTile trap = Scene.Enter(4, 5, TileV2.TilesTypes.TRAP_TILE, Trap(0.2f, 100));
         Assert.False(trap.gameObject.activeSelf);
 
         Figure.MoveTo((int)AdventurerFigure.Directions.UP);
@@ -393,9 +393,7 @@ public class QuestMapTrapTests : QuestMapTest
     {
         Scene.TakeQuest();
         Character scout = Scene.AddAdventurer(wisdom: 15);
-        TrapTile prefab = Trap(0.2f, 1);
-        TrapTile trap = null;
-        Scene.Enter(place: () => trap = Scene.Place(4, 6, TileV2.TilesTypes.TRAP_TILE, prefab));
+        TrapTile trap = Scene.Enter(4, 6, TileV2.TilesTypes.TRAP_TILE, Trap(0.2f, 1));
 
         Figure.MoveTo((int)AdventurerFigure.Directions.UP);
         Settle();
@@ -426,9 +424,7 @@ public class QuestMapTrapTests : QuestMapTest
         Scene.TakeQuest();
         Character downed = Scene.AddAdventurer(hitpoints: 50);
         Character standing = Scene.AddAdventurer(hitpoints: 50);
-        TrapTile prefab = Trap(0.5f, 100);
-        TrapTile trap = null;
-        Scene.Enter(place: () => trap = Scene.Place(4, 5, TileV2.TilesTypes.TRAP_TILE, prefab));
+        TrapTile trap = Scene.Enter(4, 5, TileV2.TilesTypes.TRAP_TILE, Trap(0.5f, 100));
         downed.setCurrentHitpoints(20);
 
         Figure.MoveTo((int)AdventurerFigure.Directions.UP);
@@ -474,9 +470,7 @@ public class QuestMapTrapTests : QuestMapTest
     {
         Scene.TakeQuest();
         Scene.AddAdventurer(wisdom: 0);
-        TrapTile prefab = Trap(0.2f, 100);
-        TrapTile trap = null;
-        Scene.Enter(place: () => trap = Scene.Place(4, 7, TileV2.TilesTypes.TRAP_TILE, prefab));
+        TrapTile trap = Scene.Enter(4, 7, TileV2.TilesTypes.TRAP_TILE, Trap(0.2f, 100));
 
         Figure.MoveTo((int)AdventurerFigure.Directions.UP);
         Settle();
@@ -508,9 +502,7 @@ public class QuestMapInteractionTests : QuestMapTest
         Scene.TakeQuest();
         Scene.AddAdventurer();
         ItemMiscallenous gold = Scene.Item("gold");
-        ChestTile prefab = Chest(new ItemStack.ItemStackStruct { BaseItem = gold, Amount = 7 });
-        ChestTile chest = null;
-        Scene.Enter(place: () => chest = Scene.Place(4, 5, TileV2.TilesTypes.CHEST_TILE, prefab));
+        ChestTile chest = Scene.Enter(4, 5, TileV2.TilesTypes.CHEST_TILE, Chest(new ItemStack.ItemStackStruct { BaseItem = gold, Amount = 7 }));
         Assert.Contains(chest, Figure.CurrentInteractableTiles);
 
         Figure.Interact(chest);
@@ -535,13 +527,8 @@ public class QuestMapInteractionTests : QuestMapTest
         Scene.TakeQuest();
         Scene.AddAdventurer();
         ItemMiscallenous gem = Scene.Item("gem");
-        ChestTile prefab = Chest(new ItemStack.ItemStackStruct { BaseItem = gem, Amount = 1 });
-        ChestTile chest = null;
-        Scene.Enter(place: () =>
-        {
-            chest = Scene.Place(4, 5, TileV2.TilesTypes.CHEST_TILE, prefab);
-            chest.ChestTier = UtilityClass.Tiers.RARE;
-        });
+        ChestTile chest = Scene.Enter(4, 5, TileV2.TilesTypes.CHEST_TILE, Chest(new ItemStack.ItemStackStruct { BaseItem = gem, Amount = 1 }),
+            placed => placed.ChestTier = UtilityClass.Tiers.RARE);
         Db.PartyInventory.addItem(Scene.Table.ChestKeyUncommon, 1);
         Db.PartyInventory.addItem(Scene.Table.ChestKeyEpic, 1);
         Db.PartyInventory.addItem(Scene.Table.ChestKeyLegendary, 1);
@@ -566,13 +553,7 @@ public class QuestMapInteractionTests : QuestMapTest
     {
         Scene.TakeQuest();
         Scene.AddAdventurer();
-        ChestTile prefab = Chest();
-        ChestTile chest = null;
-        Scene.Enter(place: () =>
-        {
-            chest = Scene.Place(4, 5, TileV2.TilesTypes.CHEST_TILE, prefab);
-            chest.ChestTier = UtilityClass.Tiers.UNCOMMON;
-        });
+        ChestTile chest = Scene.Enter(4, 5, TileV2.TilesTypes.CHEST_TILE, Chest(), placed => placed.ChestTier = UtilityClass.Tiers.UNCOMMON);
         Db.PartyInventory.addItem(Scene.Table.ChestKeyUncommon, 1);
 
         Figure.Interact(chest);
@@ -588,13 +569,7 @@ public class QuestMapInteractionTests : QuestMapTest
     {
         Scene.TakeQuest();
         Character thief = Scene.AddAdventurer();
-        ChestTile prefab = Chest();
-        ChestTile chest = null;
-        Scene.Enter(place: () =>
-        {
-            chest = Scene.Place(4, 5, TileV2.TilesTypes.CHEST_TILE, prefab);
-            chest.ChestTier = UtilityClass.Tiers.RARE;
-        });
+        ChestTile chest = Scene.Enter(4, 5, TileV2.TilesTypes.CHEST_TILE, Chest(), placed => placed.ChestTier = UtilityClass.Tiers.RARE);
 
         // No key: the party picks the lock; the skill check window reports a failure.
         Figure.Interact(chest);
@@ -617,9 +592,8 @@ public class QuestMapInteractionTests : QuestMapTest
         Scene.Location.HerbsRessourceTable = QuestMapKit.Asset<LootTableValueDriven>("HerbLoot");
         Scene.Location.HerbsRessourceTable.ValueLimit = 10;
         Scene.Location.HerbsRessourceTable.PossibleItemsTierIndependent.Add(new ItemWeight.ItemWeightStruct { BaseItem = herb, Weight = 1, MinAmount = 2 });
-        RessourceTile prefab = Scene.Interactable<RessourceTile>("Herbs", r => r.RessourceType = RessourceTile.RessourceTypes.HERBS);
-        RessourceTile herbs = null;
-        Scene.Enter(place: () => herbs = Scene.Place(4, 5, TileV2.TilesTypes.HERBS_TILE, prefab));
+        RessourceTile herbs = Scene.Enter(4, 5, TileV2.TilesTypes.HERBS_TILE,
+            Scene.Interactable<RessourceTile>("Herbs", r => r.RessourceType = RessourceTile.RessourceTypes.HERBS));
 
         Figure.Interact(herbs);
         Assert.True(Manager.IsLocked());
@@ -641,9 +615,7 @@ public class QuestMapInteractionTests : QuestMapTest
     {
         Scene.TakeQuest();
         Character hero = Scene.AddAdventurer(morale: 50);
-        ObstacleTile prefab = Scene.Interactable<ObstacleTile>("Rubble", o => o.FailureCost = 20);
-        ObstacleTile rubble = null;
-        Scene.Enter(place: () => rubble = Scene.Place(4, 5, TileV2.TilesTypes.OBSTACLE_TILE, prefab));
+        ObstacleTile rubble = Scene.Enter(4, 5, TileV2.TilesTypes.OBSTACLE_TILE, Rubble());
         Db.PartyInventory.addItem(Scene.Table.ShovelItem, 2);
         int vigor = Db.CurrentVigor;
 
@@ -664,9 +636,8 @@ public class QuestMapInteractionTests : QuestMapTest
     {
         Scene.TakeQuest();
         Scene.AddAdventurer();
-        DoorTile prefab = Scene.Interactable<DoorTile>("Door", d => d.UnlockDoorSound = QuestMapKit.Make<AudioClipScript>("Unlock", d.transform));
-        DoorTile door = null;
-        Scene.Enter(place: () => door = Scene.Place(4, 5, TileV2.TilesTypes.BLOCKED_TILE, prefab));
+        DoorTile door = Scene.Enter(4, 5, TileV2.TilesTypes.BLOCKED_TILE,
+            Scene.Interactable<DoorTile>("Door", d => d.UnlockDoorSound = QuestMapKit.Make<AudioClipScript>("Unlock", d.transform)));
         Figure.MoveTo((int)AdventurerFigure.Directions.UP);
         Settle();
         Assert.Equal(new Vector2Int(4, 4), Figure.CurrentTile.Location);
@@ -679,6 +650,8 @@ public class QuestMapInteractionTests : QuestMapTest
         Assert.False(door.gameObject.activeSelf);
         Assert.Equal(new Vector2Int(4, 5), Figure.CurrentTile.Location);
     }
+
+    ObstacleTile Rubble() => Scene.Interactable<ObstacleTile>("Rubble", o => o.FailureCost = 20);
 
     TeleportTile Portal(TeleportTile.FailResults failResult) => Scene.Interactable<TeleportTile>("Portal", t =>
     {
@@ -693,9 +666,7 @@ public class QuestMapInteractionTests : QuestMapTest
     {
         Scene.TakeQuest();
         Character hero = Scene.AddAdventurer();
-        TeleportTile prefab = Portal(TeleportTile.FailResults.LOSE_VIGOR);
-        TeleportTile portal = null;
-        Scene.Enter(place: () => portal = Scene.Place(4, 5, TileV2.TilesTypes.BLOCKED_TILE, prefab));
+        TeleportTile portal = Scene.Enter(4, 5, TileV2.TilesTypes.BLOCKED_TILE, Portal(TeleportTile.FailResults.LOSE_VIGOR));
         int vigor = Db.CurrentVigor;
 
         // The party uses the portal; the skill check window reports a success.
@@ -715,9 +686,7 @@ public class QuestMapInteractionTests : QuestMapTest
         Scene.TakeQuest();
         Character hero = Scene.AddAdventurer();
         Character helper = Scene.AddAdventurer();
-        TeleportTile prefab = Portal(TeleportTile.FailResults.LOSE_VIGOR);
-        TeleportTile portal = null;
-        Scene.Enter(place: () => portal = Scene.Place(4, 5, TileV2.TilesTypes.BLOCKED_TILE, prefab));
+        TeleportTile portal = Scene.Enter(4, 5, TileV2.TilesTypes.BLOCKED_TILE, Portal(TeleportTile.FailResults.LOSE_VIGOR));
         int vigor = Db.CurrentVigor;
 
         Figure.Interact(portal);
@@ -738,9 +707,7 @@ public class QuestMapInteractionTests : QuestMapTest
     {
         Scene.TakeQuest();
         Character hero = Scene.AddAdventurer(morale: 50);
-        ObstacleTile prefab = Scene.Interactable<ObstacleTile>("Rubble", o => o.FailureCost = 20);
-        ObstacleTile rubble = null;
-        Scene.Enter(place: () => rubble = Scene.Place(4, 5, TileV2.TilesTypes.OBSTACLE_TILE, prefab));
+        ObstacleTile rubble = Scene.Enter(4, 5, TileV2.TilesTypes.OBSTACLE_TILE, Rubble());
         int vigor = Db.CurrentVigor;
 
         // No shovel: the party clears it by hand; the skill check window reports a failure.
@@ -1089,13 +1056,8 @@ public class QuestMapGoalTests : QuestMapTest
     {
         Scene.TakeQuest();
         Scene.AddAdventurer();
-        QuestItemTile prefab = Scene.Interactable<QuestItemTile>("Relic");
-        QuestItemTile relic = null;
-        Scene.Enter(place: () =>
-        {
-            relic = Scene.Place(4, 5, TileV2.TilesTypes.QUESTITEM_TILE, prefab);
-            Scene.Dungeon.QuestItemTiles.Add(relic);
-        });
+        QuestItemTile relic = Scene.Enter(4, 5, TileV2.TilesTypes.QUESTITEM_TILE, Scene.Interactable<QuestItemTile>("Relic"),
+            placed => Scene.Dungeon.QuestItemTiles.Add(placed));
         // Goal updates are heard once the intro has played.
         Scene.Events.addListener(Scene.Quests, Event.EventTypes.UPDATE_QUESTGOALS);
         Assert.False(Db.QuestProgresses[0].Completed);
@@ -1613,13 +1575,8 @@ public class QuestMapScene
                 ui.PlayerTile = QuestMapKit.Make<QuestMapTileUI>("PlayerTile", ui.transform, wire: true);
                 ui.MapTilePrefab = Prefab<QuestMapTileUI>("MapTile", wire: true).gameObject;
             });
-            foreach (string text in new[] { "ExhaustionMessageTitle", "ExhaustionMessageDescription", "ExhaustionMessageOption1", "ExhaustionMessageOption2",
-                         "AquiredItemsText", "AquiredItemsDescriptionText", "AmbushTitleText", "AmushMessageText", "ConfirmText", "CancelText" })
-            {
-                GameText gameText = QuestMapKit.Asset<GameText>(text);
-                gameText.ID = text;
-                QuestMapKit.Set(m, text, gameText);
-            }
+            Texts(m, "ExhaustionMessageTitle", "ExhaustionMessageDescription", "ExhaustionMessageOption1", "ExhaustionMessageOption2",
+                "AquiredItemsText", "AquiredItemsDescriptionText", "AmbushTitleText", "AmushMessageText", "ConfirmText", "CancelText");
         });
         Quests = QuestMapKit.Make<QuestManager>("QuestManager", root.transform, setup: q => q.QuestMapManager = Manager);
         WorldEvents = QuestMapKit.Make<WorldEventManager>("WorldEventManager", root.transform, setup: w => w.Popup = EventPopup(w.transform));
@@ -1644,10 +1601,8 @@ public class QuestMapScene
         Quests.Dungeon = Dungeon;
 
         Manager.Init(Events, Sound, Text, Db, Scenes);
-        foreach (string text in new[] { "AchievementQuickMessage", "CharacterDiedMessage", "LockJammedMessage", "VigourLostMessage", "ExperienceEarnedMessage", "CharacterReceivedExpMessage" })
-        {
-            QuestMapKit.Set(Manager.QuickMessageManager, text, QuestMapKit.Asset<GameText>(text));
-        }
+        Texts(Manager.QuickMessageManager, "AchievementQuickMessage", "CharacterDiedMessage", "LockJammedMessage", "VigourLostMessage", "ExperienceEarnedMessage",
+            "CharacterReceivedExpMessage");
         Manager.QuickMessageManager.Init(Text, Events, Sound);
         WorldEvents.Popup.Init(Db, Events, Text);
         Quests.Init(Events, Db);
@@ -1662,6 +1617,17 @@ public class QuestMapScene
     }
 
     public QuestMapSceneInitSceneManager Init;
+
+    /// <summary>The text assets a component's text fields point at, each with the field's name as its ID.</summary>
+    static void Texts(Component target, params string[] fields)
+    {
+        foreach (string field in fields)
+        {
+            GameText gameText = QuestMapKit.Asset<GameText>(field);
+            gameText.ID = field;
+            QuestMapKit.Set(target, field, gameText);
+        }
+    }
 
     /// <summary>
     /// The party enters the quest map: the rooms are drawn (free floor unless the layout says
@@ -1680,6 +1646,18 @@ public class QuestMapScene
         Init.CoroutineDone = false;
         Scenes.StartCoroutine(Manager.QuestMapUI.CreateMap(Dungeon, Init));
         Assert.True(Player.StepUntil(() => Init.CoroutineDone && !Manager.IsLocked(), 500), "the quest map did not open");
+    }
+
+    /// <summary>The party enters with one map object drawn on a tile (and set up) before the figure is spawned.</summary>
+    public T Enter<T>(int x, int y, TileV2.TilesTypes type, T prefab, Action<T> setup = null) where T : InteractableTile
+    {
+        T placed = null;
+        Enter(place: () =>
+        {
+            placed = Place(x, y, type, prefab);
+            setup?.Invoke(placed);
+        });
+        return placed;
     }
 
     public TileV2 Tile(int x, int y) => Dungeon.GetTile(new Vector2Int(x, y));
@@ -1781,7 +1759,7 @@ public class QuestMapScene
     public EventDecisionResult Result(params EventDecisionResult.EventDecisionResultEffect[] effects)
     {
         EventDecisionResult result = QuestMapKit.Asset<EventDecisionResult>("Result");
-        result.EventDecisionResults.AddRange(effects.Select(QuestMapKit.Loaded));
+        result.EventDecisionResults.AddRange(effects);
         return result;
     }
 
@@ -1877,7 +1855,7 @@ public class QuestMapScene
             GameObject outfit = Prefab<BattleCharacter>("Outfit", wire: true, setup: b =>
             {
                 b.gameObject.AddComponent<Animator>();
-                AppearanceManager looks = QuestMapKit.Loaded(b.gameObject.AddComponent<AppearanceManager>());
+                AppearanceManager looks = b.gameObject.AddComponent<AppearanceManager>();
                 looks.Face = new GameObject("Face");
                 looks.Face.transform.SetParent(b.transform, false);
                 looks.Hair = new GameObject("Hair");
@@ -1917,80 +1895,23 @@ public static class QuestMapKit
     static int s_Ids;
 
     /// <summary>Sets a serialized field (public or not) as an asset or prefab would hold it.</summary>
-    public static void Set(object target, string field, object value)
+    public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
+
+    public static T Get<T>(object target, string field) => (T)Field(target, field).GetValue(target);
+
+    static FieldInfo Field(object target, string field)
     {
         for (Type t = target.GetType(); t != null; t = t.BaseType)
         {
             FieldInfo f = t.GetField(field, All | BindingFlags.DeclaredOnly);
-            if (f != null) { f.SetValue(target, value); return; }
+            if (f != null) return f;
         }
         throw new ArgumentException(field);
-    }
-
-    public static T Get<T>(object target, string field)
-    {
-        for (Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, All | BindingFlags.DeclaredOnly);
-            if (f != null) return (T)f.GetValue(target);
-        }
-        throw new ArgumentException(field);
-    }
-
-    /// <summary>
-    /// Gives the serialized fields the values a loaded asset or prefab has in Unity: no null
-    /// strings, lists, arrays or [Serializable] objects.
-    /// </summary>
-    public static T Loaded<T>(T target)
-    {
-        Fill(target, 0);
-        return target;
-    }
-
-    static void Fill(object target, int depth)
-    {
-        if (target == null || depth > 6) return;
-        for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject) && t != typeof(Component) && t != typeof(Object) && t != typeof(object); t = t.BaseType)
-        {
-            foreach (FieldInfo f in t.GetFields(All | BindingFlags.DeclaredOnly))
-            {
-                if (f.IsLiteral || f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-                if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
-                object v = f.GetValue(target);
-                Type ft = f.FieldType;
-                if (v == null)
-                {
-                    v = Default(ft);
-                    if (v == null) continue;
-                    f.SetValue(target, v);
-                }
-                if (ft.IsValueType && !ft.IsPrimitive && !ft.IsEnum && ft.IsDefined(typeof(SerializableAttribute), false))
-                {
-                    Fill(v, depth + 1);
-                    f.SetValue(target, v);
-                }
-                else if (!ft.IsValueType && !(v is Object) && !(v is string) && !(v is System.Collections.IList) && ft.IsDefined(typeof(SerializableAttribute), false))
-                {
-                    Fill(v, depth + 1);
-                }
-            }
-        }
-    }
-
-    static object Default(Type ft)
-    {
-        if (ft == typeof(string)) return "";
-        if (ft.IsArray && ft.GetArrayRank() == 1) return Array.CreateInstance(ft.GetElementType(), 0);
-        if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(ft);
-        if (typeof(Object).IsAssignableFrom(ft) || ft.IsAbstract || ft.IsInterface || ft.IsValueType) return null;
-        if (!ft.IsDefined(typeof(SerializableAttribute), false) || ft.IsGenericTypeDefinition) return null;
-        // Unity's serializer makes such objects without running a constructor.
-        return ft.GetConstructor(Type.EmptyTypes) != null ? Activator.CreateInstance(ft) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(ft);
     }
 
     public static T Asset<T>(string name = null) where T : ScriptableObject
     {
-        T asset = Loaded(ScriptableObject.CreateInstance<T>());
+        T asset = ScriptableObject.CreateInstance<T>();
         asset.name = name ?? typeof(T).Name;
         // Assets carry their own ID, which the database and the save files look them up by.
         if (asset is BaseScriptableObject withId) withId.ID = asset.name + "-" + ++s_Ids;
@@ -1998,9 +1919,9 @@ public static class QuestMapKit
     }
 
     /// <summary>
-    /// A scene object: the component is added while the object is inactive, its serialized fields
-    /// are given loaded values (and, with wire, its engine-typed references are given child
-    /// objects, as a prefab holds them), then the setup runs and the object wakes.
+    /// A scene object: the component is added while the object is inactive (with wire, its
+    /// engine-typed references are given child objects, as a prefab holds them), then the setup
+    /// runs and the object wakes.
     /// </summary>
     public static T Make<T>(string name, Transform parent = null, bool wire = false, Action<T> setup = null, bool active = true) where T : Component
     {
@@ -2008,7 +1929,6 @@ public static class QuestMapKit
         go.SetActive(false);
         if (parent != null) go.transform.SetParent(parent, false);
         T c = go.AddComponent<T>();
-        Loaded(c);
         if (wire) Wire(c);
         setup?.Invoke(c);
         if (active) go.SetActive(true);
@@ -2024,17 +1944,11 @@ public static class QuestMapKit
             {
                 if (f.IsLiteral || f.IsInitOnly || f.GetValue(c) is Object o && o != null) continue;
                 Type ft = f.FieldType;
-                if (ft == typeof(GameObject))
+                if (ft == typeof(GameObject) || typeof(Component).IsAssignableFrom(ft) && ft.Assembly == Stubs && !ft.IsAbstract)
                 {
                     var child = new GameObject(f.Name);
                     child.transform.SetParent(c.transform, false);
-                    f.SetValue(c, child);
-                }
-                else if (typeof(Component).IsAssignableFrom(ft) && ft.Assembly == Stubs && !ft.IsAbstract)
-                {
-                    var child = new GameObject(f.Name);
-                    child.transform.SetParent(c.transform, false);
-                    f.SetValue(c, child.GetComponent(ft) ?? child.AddComponent(ft));
+                    f.SetValue(c, ft == typeof(GameObject) ? child : child.GetComponent(ft) ?? child.AddComponent(ft));
                 }
             }
         }

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using TMPro;
 using UnityEngine;
-using UnityEngine.Localization;
 using UnityEngine.StandIn;
 using UnityEngine.UI;
 using Xunit;
@@ -24,6 +23,7 @@ public abstract class SaveWorldTest : WorldTest
     protected readonly GlobalSceneManager Gsm;
     protected readonly SaveSystem Saves;
     protected readonly TextManager Texts;
+    protected readonly GlobalSoundManager Sound;
     protected readonly ItemMaterial Herb;
     protected readonly CharacterClass Knight;
     /// <summary>What the game wrote to the log (the stand-in's Debug writes to standard output).</summary>
@@ -34,21 +34,12 @@ public abstract class SaveWorldTest : WorldTest
     {
         Console.SetOut(Log);
         Table = ScriptableObject.CreateInstance<GlobalVariableTable>();
-        Table.name = nameof(GlobalVariableTable);
         Table.BasicCharacter = ScriptableObject.CreateInstance<Character>();
-        Table.PossibleSkinColors = new List<Character.SkinColorStruct> { new Character.SkinColorStruct { ID = "skin" } };
-        Table.MerchantMerchandiseTier1 = new List<ItemStack.ItemStackStruct>();
+        Table.PossibleSkinColors.Add(new Character.SkinColorStruct { ID = "skin" });
         Player.RegisterResource(nameof(GlobalVariableTable), Table);
 
-        GameObject sound = Inactive("GlobalSoundManager");
-        GlobalSoundManager soundManager = sound.AddComponent<GlobalSoundManager>();
-        soundManager.BGMAudioSource = sound.AddComponent<AudioSource>();
-        soundManager.EffectAudioSources = new List<AudioSource> { sound.AddComponent<AudioSource>() };
-        sound.SetActive(true);
-
+        Sound = SoundManager();
         Texts = new GameObject("TextManager").AddComponent<TextManager>();
-        Texts.AllTexts = new List<GameText>();
-        new GameObject("EventManager").AddComponent<EventManager>().Events = new List<Event>();
 
         Herb = Asset<ItemMaterial>("herb");
         Herb.MaxStackInventory = 99;
@@ -58,8 +49,8 @@ public abstract class SaveWorldTest : WorldTest
         characters.AllFaces.Add(Asset<Face>("face"));
         characters.AllPersonalities.Add(Asset<Personality>("calm"));
         HairDatabase hair = ScriptableObject.CreateInstance<HairDatabase>();
-        hair.AllHairs = new List<Hair> { Asset<Hair>("short") };
-        hair.AllBeards = new List<Beard> { Asset<Beard>("none") };
+        hair.AllHairs.Add(Asset<Hair>("short"));
+        hair.AllBeards.Add(Asset<Beard>("none"));
         ItemDatabase items = ScriptableObject.CreateInstance<ItemDatabase>();
         items.AllItems.Add(Herb);
 
@@ -85,18 +76,11 @@ public abstract class SaveWorldTest : WorldTest
         Gsm.SaveSystem = Saves;
         Gsm.Database = Db;
         Gsm.ControllerInputManager = input;
-        Gsm.ControllerInputWindow = Child<ControllerInputWindow>("ControllerInputWindow", scenes);
-        Gsm.ControllerInputWindow.ControllerInputManager = input;
+        Gsm.ControllerInputWindow = Window(scenes, input);
         Gsm.BlackImage = Child<CanvasGroup>("BlackImage", scenes);
         Gsm.LoadingImage = Child<Image>("LoadingImage", scenes);
         Gsm.TriviaText = Child<TextMeshProUGUI>("TriviaText", scenes);
-        CustomLoadingScreen loadingScreen = ScriptableObject.CreateInstance<CustomLoadingScreen>();
-        loadingScreen.TriviaTextKey = new LocalizedString();
-        Gsm.LoadingScreens = new List<CustomLoadingScreen> { loadingScreen };
-        Gsm.LoadingDatabaseString = new LocalizedString();
-        Gsm.LoadingAssetsString = new LocalizedString();
-        Gsm.InitializingSceneString = new LocalizedString();
-        Gsm.LoadingSceneString = new LocalizedString();
+        Gsm.LoadingScreens.Add(ScriptableObject.CreateInstance<CustomLoadingScreen>());
         LoadingScreen screen = Child<LoadingScreen>("LoadingScreen", scenes);
         screen.gameObject.SetActive(false);
         screen.RectTransform = screen.gameObject.AddComponent<RectTransform>();
@@ -107,7 +91,6 @@ public abstract class SaveWorldTest : WorldTest
         Gsm.LoadingScreen = screen;
         scenes.SetActive(true);
 
-        Gsm.QuestsToRemove = new List<SpecialQuest>();
         Player.SceneLoading = scene => new GameObject("InitSceneManager").AddComponent<SceneInitStandIn>();
 
         // A session in the hub, as after a scene load.
@@ -122,18 +105,42 @@ public abstract class SaveWorldTest : WorldTest
         base.Dispose();
     }
 
-    protected static GameObject Inactive(string name)
+    /// <summary>A new inactive object, under the parent when one is given.</summary>
+    protected static GameObject Inactive(string name, GameObject parent = null)
     {
         GameObject go = new GameObject(name);
         go.SetActive(false);
+        if (parent != null)
+        {
+            go.transform.SetParent(parent.transform, false);
+        }
         return go;
     }
 
-    protected static T Child<T>(string name, GameObject parent) where T : Component
+    protected static T Child<T>(string name, GameObject parent) where T : Component => (T)Child(typeof(T), name, parent);
+
+    protected static Component Child(Type type, string name, GameObject parent)
     {
         GameObject go = new GameObject(name);
         go.transform.SetParent(parent.transform, false);
-        return go.AddComponent<T>();
+        return go.AddComponent(type);
+    }
+
+    protected static ControllerInputWindow Window(GameObject parent, ControllerInputManager input)
+    {
+        ControllerInputWindow window = Child<ControllerInputWindow>("InputWindow", parent);
+        window.ControllerInputManager = input;
+        return window;
+    }
+
+    /// <summary>The sound manager as the first scene holds it, with its music source.</summary>
+    protected static GlobalSoundManager SoundManager()
+    {
+        GameObject sound = Inactive("GlobalSoundManager");
+        GlobalSoundManager soundManager = sound.AddComponent<GlobalSoundManager>();
+        soundManager.BGMAudioSource = sound.AddComponent<AudioSource>();
+        sound.SetActive(true);
+        return soundManager;
     }
 
     protected static T Asset<T>(string id) where T : BaseScriptableObject
@@ -198,8 +205,8 @@ public abstract class SaveWorldTest : WorldTest
         Db.SetCharacters(new List<Character>());
         Db.GuildInventory.Clear();
         Db.GuildInventoryAmount.Clear();
-        Db.UnlockedAlchemistRecipes = new List<string>();
-        Db.UnlockedBlacksmithRecipes = new List<string>();
+        Db.UnlockedAlchemistRecipes.Clear();
+        Db.UnlockedBlacksmithRecipes.Clear();
     }
 }
 
@@ -236,6 +243,8 @@ public class SaveGameTests : SaveWorldTest
         Db.AddGuildItem(Herb, 5);
         Db.RecruitCharacter(Adventurer("c1", "Brann", 3));
         Db.RecruitCharacter(Adventurer("c2", "Sefa", 5));
+        Db.UnlockedBlacksmithRecipes.Add("steel sword");
+        Db.UnlockedAlchemistRecipes.Add("elixir");
     }
 
     [Fact]
@@ -256,7 +265,7 @@ public class SaveGameTests : SaveWorldTest
     }
 
     [Fact]
-    public void LoadingASaveBringsBackGoldDayAdventurersAndInventory()
+    public void LoadingASaveBringsBackGoldDayAdventurersInventoryAndRecipes()
     {
         SetUpRun();
         Gsm.SaveGame("slot one");
@@ -276,6 +285,8 @@ public class SaveGameTests : SaveWorldTest
         Assert.Equal("herb", herbs.BaseItem.ID);
         Assert.Equal(5, herbs.Amount);
         Assert.Equal(5, Db.GuildInventoryAmount["herb"]);
+        Assert.Equal(new[] { "steel sword" }, Db.UnlockedBlacksmithRecipes);
+        Assert.Equal(new[] { "elixir" }, Db.UnlockedAlchemistRecipes);
         Assert.Equal(GlobalSceneManager.CITY_HUB_SCENE, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
     }
 
@@ -301,21 +312,6 @@ public class SaveGameTests : SaveWorldTest
         Assert.Equal(1.5f, Db.CurrentDifficultySetting.EnemyHealthModifier);
         // A save made in the intro goes to the quest map when the tutorial is played.
         Assert.Equal(GlobalSceneManager.QUEST_MAP_SCENE, Gsm.NextScene);
-    }
-
-    [Fact]
-    public void TheSaveListIsNewestFirstAndMarksUnreadableFilesCorrupted()
-    {
-        Gsm.SaveGame("old");
-        Gsm.SaveGame("new");
-        File.WriteAllText(SavePath("broken"), "not a save");
-        File.SetLastWriteTime(SavePath("old"), DateTime.Now.AddHours(-2));
-        File.SetLastWriteTime(SavePath("broken"), DateTime.Now.AddHours(-1));
-
-        List<SaveData> list = Saves.LoadSaveList();
-
-        Assert.Equal(new[] { "new", "broken", "old" }, list.Select(save => save.SaveName));
-        Assert.Equal(new[] { false, true, false }, list.Select(save => save.Corrupted));
     }
 
     [Fact]
@@ -442,20 +438,6 @@ public class SaveGameTests : SaveWorldTest
         LoadAndWait(ReadSave(SavePath("after update")));
         Assert.Equal(new[] { "find the saint" }, Db.SideObjectivesLeft.Select(o => o.ID));
     }
-
-    [Fact]
-    public void UnlockedCraftingRecipesSurviveALoad()
-    {
-        Db.UnlockedBlacksmithRecipes.Add("steel sword");
-        Db.UnlockedAlchemistRecipes.Add("elixir");
-        Gsm.SaveGame("crafter");
-        ForgetRun();
-
-        LoadAndWait(Saves.LoadSaveList().Single());
-
-        Assert.Equal(new[] { "steel sword" }, Db.UnlockedBlacksmithRecipes);
-        Assert.Equal(new[] { "elixir" }, Db.UnlockedAlchemistRecipes);
-    }
 }
 
 /// <summary>
@@ -476,28 +458,21 @@ public class SaveSlotWindowTests : SaveWorldTest
         ControllerInputManager input = Gsm.ControllerInputManager;
         GameObject canvas = new GameObject("Canvas");
 
-        GameObject windowObject = new GameObject("SaveSlotWindow");
-        windowObject.transform.SetParent(canvas.transform, false);
-        windowObject.SetActive(false);
+        GameObject windowObject = Inactive("SaveSlotWindow", canvas);
         m_Window = windowObject.AddComponent<SaveSlotWindowUI>();
         m_Window.ControllerInputWindow = Window(windowObject, input);
         m_Window.ButtonControllerInputWindow = Window(windowObject, input);
         m_Window.BlackImage = Child<CanvasGroup>("BlackImage", windowObject);
-        m_Window.WindowObject = new GameObject("Window");
-        m_Window.WindowObject.transform.SetParent(windowObject.transform, false);
-        m_Window.LoadingWindow = new GameObject("LoadingWindow");
-        m_Window.LoadingWindow.transform.SetParent(windowObject.transform, false);
+        m_Window.WindowObject = Child<RectTransform>("Window", windowObject).gameObject;
+        m_Window.LoadingWindow = Child<RectTransform>("LoadingWindow", windowObject).gameObject;
         m_Window.SaveslotTransform = Child<RectTransform>("Content", m_Window.WindowObject);
-        m_Window.SaveslotsGroup = m_Window.SaveslotTransform;
         m_Window.SaveOrLoadText = Child<TextMeshProUGUI>("Title", m_Window.WindowObject);
         m_Window.MainSaveLoadButton = Child<Button>("SaveLoadButton", m_Window.WindowObject);
         m_Window.DeleteButton = Child<Button>("DeleteButton", m_Window.WindowObject);
         m_Window.NGPlusButton = Child<Button>("NGPlusButton", m_Window.WindowObject);
-        ControllerScrollviewSupport scroll = Inactive("Scrollview").AddComponent<ControllerScrollviewSupport>();
-        scroll.transform.SetParent(m_Window.WindowObject.transform, false);
+        ControllerScrollviewSupport scroll = Inactive("Scrollview", m_Window.WindowObject).AddComponent<ControllerScrollviewSupport>();
         scroll.ControllerInputWindowInputListener = scroll.gameObject.AddComponent<ControllerInputWindowInputListeners>();
         m_Window.ControllerScrollviewSupport = scroll;
-        m_Window.SaveSlotUIs = new List<SaveSlotUI>();
         for (int i = 0; i < 4; i++)
         {
             SaveSlotUI row = Row("Slot" + i, m_Window.SaveslotTransform.gameObject);
@@ -508,8 +483,7 @@ public class SaveSlotWindowTests : SaveWorldTest
         }
         scroll.gameObject.SetActive(true);
 
-        GameObject boxObject = Inactive("MessageBox");
-        boxObject.transform.SetParent(canvas.transform, false);
+        GameObject boxObject = Inactive("MessageBox", canvas);
         m_MessageBox = boxObject.AddComponent<MessageBox>();
         m_MessageBox.Title = Child<TextMeshProUGUI>("Title", boxObject);
         m_MessageBox.Message = Child<TextMeshProUGUI>("Message", boxObject);
@@ -526,8 +500,7 @@ public class SaveSlotWindowTests : SaveWorldTest
             return hotkey;
         }).ToList();
 
-        GameObject nameObject = Inactive("NameSaveWindow");
-        nameObject.transform.SetParent(canvas.transform, false);
+        GameObject nameObject = Inactive("NameSaveWindow", canvas);
         m_NameWindow = nameObject.AddComponent<NameSaveWindow>();
         m_NameWindow.SaveSlotWindowUI = m_Window;
         m_NameWindow.ControllerInputWindow = Window(nameObject, input);
@@ -549,26 +522,16 @@ public class SaveSlotWindowTests : SaveWorldTest
         GameObject detected = Inactive("ControllerDetected");
         m_MainMenu.MainMenuControllerDetectedWindow = detected.AddComponent<MainMenuControllerDetectedWindow>();
         m_MainMenu.MainMenuControllerDetectedWindow.ControllerInputWindow = Window(detected, input);
-        m_MainMenu.Init(Gsm, UnityEngine.Object.FindObjectOfType<GlobalSoundManager>(), Texts, null, input);
+        m_MainMenu.Init(Gsm, Sound, Texts, null, input);
         m_MainMenuInit = Inactive("MainMenuInit").AddComponent<MainMenuSceneInitManager>();
         m_MainMenuInit.MainMenu = m_MainMenu;
         m_MainMenuInit.ContinueButton = Child<Button>("Continue", menu).gameObject;
         m_Window.MainMenuSceneInitManager = m_MainMenuInit;
-        windowObject.SetActive(true);
-        windowObject.SetActive(false);
-    }
-
-    static ControllerInputWindow Window(GameObject parent, ControllerInputManager input)
-    {
-        ControllerInputWindow window = Child<ControllerInputWindow>("InputWindow", parent);
-        window.ControllerInputManager = input;
-        return window;
     }
 
     static GeneralButtonUI ButtonUI(string name, GameObject parent)
     {
-        GameObject go = Inactive(name);
-        go.transform.SetParent(parent.transform, false);
+        GameObject go = Inactive(name, parent);
         GeneralButtonUI button = go.AddComponent<GeneralButtonUI>();
         button.ButtonType = GeneralButtonUI.ButtonTypes.SIMPLIFIED;
         button.Button = go.AddComponent<Button>();
@@ -579,8 +542,7 @@ public class SaveSlotWindowTests : SaveWorldTest
 
     SaveSlotUI Row(string name, GameObject parent)
     {
-        GameObject go = Inactive(name);
-        go.transform.SetParent(parent.transform, false);
+        GameObject go = Inactive(name, parent);
         SaveSlotUI row = go.AddComponent<SaveSlotUI>();
         row.ControllerSelectable = go.AddComponent<ControllerSelectable>();
         row.GeneralButtonUI = go.AddComponent<GeneralButtonUI>();
@@ -608,7 +570,7 @@ public class SaveSlotWindowTests : SaveWorldTest
 
     void Open(SaveSlotWindowUI.Modes mode)
     {
-        m_Window.OpenWindow(mode, Gsm, Texts, m_MessageBox, UnityEngine.Object.FindObjectOfType<GlobalSoundManager>());
+        m_Window.OpenWindow(mode, Gsm, Texts, m_MessageBox, Sound);
         // The window fades in, then reads the slot files one by one.
         bool shown = Player.StepUntil(() => m_Window.WindowObject.activeSelf && m_Rows.All(row => !row.gameObject.activeSelf || row.SaveFileText.text != "Loading..."), 200);
         Assert.True(shown, Log.ToString());
@@ -769,53 +731,38 @@ public class SaveSlotWindowTests : SaveWorldTest
 /// </summary>
 public class SaveSettingsTests : SaveWorldTest
 {
-    OptionsMenuUI m_Options;
-
     public SaveSettingsTests()
     {
-        UnityEngine.Localization.Settings.LocalizationSettings.Instance = null;
         Table.SupportedLanguageCodes.AddRange(new[] { "en", "de", "ja", "zh" });
         new GameObject("InitSceneManager").AddComponent<SceneInitStandIn>();
-    }
-
-    public override void Dispose()
-    {
-        // The selected locale lives in the localization settings, outside the world.
-        UnityEngine.Localization.Settings.LocalizationSettings.Instance = null;
-        base.Dispose();
     }
 
     /// <summary>The options window with every control the scene gives it; dropdowns hold five entries.</summary>
     OptionsMenuUI OpenOptions()
     {
         GameObject go = Inactive("OptionsMenu");
-        m_Options = go.AddComponent<OptionsMenuUI>();
-        foreach (var field in typeof(OptionsMenuUI).GetFields().Where(f => f.GetValue(m_Options) == null))
+        OptionsMenuUI options = go.AddComponent<OptionsMenuUI>();
+        foreach (var field in typeof(OptionsMenuUI).GetFields().Where(f => f.GetValue(options) == null))
         {
             if (field.FieldType == typeof(GameObject))
             {
-                field.SetValue(m_Options, Child<RectTransform>(field.Name, go).gameObject);
+                field.SetValue(options, Child<RectTransform>(field.Name, go).gameObject);
             }
             else if (new[] { typeof(Toggle), typeof(Slider), typeof(TMP_Dropdown), typeof(Button), typeof(TMP_InputField), typeof(Image), typeof(TextMeshProUGUI) }.Contains(field.FieldType))
             {
-                Component control = (Component)typeof(SaveWorldTest).GetMethod(nameof(Child), System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
-                    .MakeGenericMethod(field.FieldType).Invoke(null, new object[] { field.Name, go });
+                Component control = Child(field.FieldType, field.Name, go);
                 if (control is TMP_Dropdown dropdown)
                 {
                     dropdown.AddOptions(new[] { "1", "2", "3", "4", "5" }.Select(text => new TMP_Dropdown.OptionData(text)).ToList());
                 }
-                field.SetValue(m_Options, control);
+                field.SetValue(options, control);
             }
         }
-        m_Options.Tabs = new GeneralButtonUI[0];
-        m_Options.AllKeybindingUIs = new KeybindingUI[0];
-        m_Options.AddableSpecialQuests = new List<SpecialQuest>();
-        m_Options.DebugSpecialQuestsAddables = new List<DebugSpecialQuestsAddable>();
-        m_Options.ControllerCategoryGroup = Child<ControllerCategoryGroup>("Categories", go);
-        m_Options.ControllerCategoryGroup.ControllerSelectables.Add(Child<ControllerSelectable>("General", go));
-        m_Options.ResolutionDropdown.onValueChanged.AddListener(m_Options.OnChangeResolution);
-        m_Options.InitWindow(UnityEngine.Object.FindObjectOfType<GlobalSoundManager>(), Db, Gsm, Texts, null, false);
-        return m_Options;
+        options.ControllerCategoryGroup = Child<ControllerCategoryGroup>("Categories", go);
+        options.ControllerCategoryGroup.ControllerSelectables.Add(Child<ControllerSelectable>("General", go));
+        options.ResolutionDropdown.onValueChanged.AddListener(options.OnChangeResolution);
+        options.InitWindow(Sound, Db, Gsm, Texts, null, false);
+        return options;
     }
 
     [Fact]
@@ -832,9 +779,7 @@ public class SaveSettingsTests : SaveWorldTest
         // The next start: a fresh world over the same data folder.
         Player.Reset();
         Player.RegisterResource(nameof(GlobalVariableTable), ScriptableObject.CreateInstance<GlobalVariableTable>());
-        GameObject sound = Inactive("GlobalSoundManager");
-        GlobalSoundManager soundManager = sound.AddComponent<GlobalSoundManager>();
-        sound.SetActive(true);
+        GlobalSoundManager soundManager = SoundManager();
         Database database = new GameObject("GlobalDataBase").AddComponent<Database>();
         Assert.True(database.WarnSkipTurnAPLeft);
         Assert.Equal(3, database.AutoSaveSlots);

@@ -62,7 +62,6 @@ public abstract class TextTest : WorldTest
     protected static GlobalVariableTable Settings(params string[] codes)
     {
         GlobalVariableTable settings = ScriptableObject.CreateInstance<GlobalVariableTable>();
-        settings.name = nameof(GlobalVariableTable);
         settings.SupportedLanguageCodes.AddRange(codes);
         Player.RegisterResource(nameof(GlobalVariableTable), settings);
         return settings;
@@ -174,7 +173,7 @@ public class TextManagerTests : TextTest
     static TextManager Manager(params GameText[] texts)
     {
         TextManager textManager = new GameObject("TextManager").AddComponent<TextManager>();
-        textManager.AllTexts = new List<GameText>(texts);
+        textManager.AllTexts.AddRange(texts);
         return textManager;
     }
 
@@ -183,7 +182,10 @@ public class TextManagerTests : TextTest
         GameText gameText = ScriptableObject.CreateInstance<GameText>();
         gameText.ID = id;
         gameText.Text = text;
-        gameText.TextKey = key == null ? new LocalizedString() : new LocalizedString("Texts", key);
+        if (key != null)
+        {
+            gameText.TextKey = new LocalizedString("Texts", key);
+        }
         return gameText;
     }
 
@@ -305,7 +307,6 @@ public class TextLanguageOptionsTests : TextTest
         options.AcceptButton = Child<Button>(window, "AcceptButton");
         options.ControllerConfirmButto = Child<Image>(window, "ControllerConfirm");
         options.ControllerConfirmButtonText = Child<TextMeshProUGUI>(window, "ControllerConfirmText");
-        options.AllKeybindingUIs = new KeybindingUI[0];
 
         language = Dropdown(window, "LanguageDropdown");
         DropDownLocalizedOptionsLanguage languageOptions = language.gameObject.AddComponent<DropDownLocalizedOptionsLanguage>();
@@ -313,14 +314,12 @@ public class TextLanguageOptionsTests : TextTest
         languageOptions.Options = new[] { "LANG_EN", "LANG_DE", "LANG_JA", "LANG_ZH" }.Select(key => new LocalizedString("UI", key)).ToList();
         languageOptions.CustomLanguage = new LocalizedString("UI", "LANG_CUSTOM");
         options.LanguageDropdown = language;
-        options.LanguageLocalizedDropDown = languageOptions;
         language.onValueChanged.AddListener(options.OnChangeLanguage);
 
         speed = Dropdown(window, "DialogueSpeedDropdown");
         DropDownLocalizedOptions speedOptions = speed.gameObject.AddComponent<DropDownLocalizedOptions>();
         speedOptions.TMP_Dropdown = speed;
         speedOptions.Options = new List<LocalizedString> { new LocalizedString("UI", "SPEED_SLOW"), new LocalizedString("UI", "SPEED_FAST") };
-        options.DialogueSpeedDropdown = speed;
         options.DropDownLocalizedOptions = new List<DropDownLocalizedOptions> { languageOptions, speedOptions };
 
         window.SetActive(true);
@@ -342,7 +341,7 @@ public class TextLanguageOptionsTests : TextTest
         m_Hanzi = Font("Hanzi", '慢', '快');
         m_Static = ScriptableObject.CreateInstance<TMP_FontAsset>();
         m_Static.fallbackFontAssetTable = new List<TMP_FontAsset> { m_Latin, m_Hanzi };
-        settings.StaticFontAssets = new List<TMP_FontAsset> { m_Static };
+        settings.StaticFontAssets.Add(m_Static);
         settings.AllFonts.Add(new GlobalVariableTable.LanguageFonts { LanguageCode = "en#de", FontAsset = m_Latin });
         settings.AllFonts.Add(new GlobalVariableTable.LanguageFonts { LanguageCode = "zh", FontAsset = m_Hanzi });
     }
