@@ -25,11 +25,8 @@ namespace UnityEngine
             m_States.TryGetValue(layerIndex, out var s) ? new AnimatorStateInfo(s.name, s.time) : new AnimatorStateInfo(null, 0f);
 
         public void SetBool(string name, bool value) => m_Parameters[name] = value;
-        public bool GetBool(string name) => m_Parameters.TryGetValue(name, out object v) && v is bool b && b;
         public void SetFloat(string name, float value) => m_Parameters[name] = value;
-        public float GetFloat(string name) => m_Parameters.TryGetValue(name, out object v) && v is float f ? f : 0f;
         public void SetInteger(string name, int value) => m_Parameters[name] = value;
-        public int GetInteger(string name) => m_Parameters.TryGetValue(name, out object v) && v is int i ? i : 0;
         public void SetTrigger(string name) => m_Parameters[name] = true;
         public void ResetTrigger(string name) => m_Parameters[name] = false;
     }

@@ -22,12 +22,8 @@ namespace UnityEngine
         }
 
         public void SetFloat(string name, float value) => m_Floats[name] = value;
-        public float GetFloat(string name) => m_Floats.TryGetValue(name, out float v) ? v : 0f;
         public void SetInt(string name, int value) => m_Ints[name] = value;
-        public int GetInt(string name) => m_Ints.TryGetValue(name, out int v) ? v : 0;
         public void SetColor(string name, Color value) => m_Colors[name] = value;
-        public Color GetColor(string name) => m_Colors.TryGetValue(name, out Color v) ? v : Color.white;
         public void SetVector(string name, Vector4 value) => m_Vectors[name] = value;
-        public Vector4 GetVector(string name) => m_Vectors.TryGetValue(name, out Vector4 v) ? v : Vector4.zero;
     }
 }
