@@ -15,7 +15,6 @@ namespace UnityEngine.AddressableAssets
     public interface IKeyEvaluator
     {
         object RuntimeKey { get; }
-        bool RuntimeKeyIsValid();
     }
 
     /// <summary>Raised (as a failed operation's exception) for a key with no asset of the asked type.</summary>
@@ -24,12 +23,7 @@ namespace UnityEngine.AddressableAssets
         public InvalidKeyException(object key, Type type)
             : base("No Addressable asset of type " + type + " is registered under the key '" + key + "'.")
         {
-            Key = key;
-            Type = type;
         }
-
-        public object Key { get; }
-        public Type Type { get; }
     }
 
     public static class Addressables
@@ -89,11 +83,6 @@ namespace UnityEngine.AddressableAssets
                 }
                 return found[0];
             });
-        }
-
-        public static AsyncOperationHandle<IList<TObject>> LoadAssetsAsync<TObject>(object key, Action<TObject> callback)
-        {
-            return LoadAssetsAsync(new[] { key }, callback, MergeMode.None);
         }
 
         /// <summary>Loads the assets of several keys, merged by mode; callback is called for each asset loaded.</summary>

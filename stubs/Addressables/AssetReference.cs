@@ -7,7 +7,6 @@ namespace UnityEngine.AddressableAssets
     public class AssetReference : IKeyEvaluator
     {
         [SerializeField] private string m_AssetGUID = "";
-        [SerializeField] private string m_SubObjectName;
 
         public AssetReference()
         {
@@ -18,35 +17,11 @@ namespace UnityEngine.AddressableAssets
             m_AssetGUID = guid;
         }
 
-        public virtual string AssetGUID => m_AssetGUID;
+        /// <summary>The GUID.</summary>
+        public virtual object RuntimeKey => m_AssetGUID ?? "";
 
-        public virtual string SubObjectName
-        {
-            get => m_SubObjectName;
-            set => m_SubObjectName = value;
-        }
-
-        /// <summary>The GUID, followed by [SubObjectName] when a sub-object is referenced.</summary>
-        public virtual object RuntimeKey
-        {
-            get
-            {
-                string guid = m_AssetGUID ?? "";
-                return string.IsNullOrEmpty(m_SubObjectName) ? guid : guid + "[" + m_SubObjectName + "]";
-            }
-        }
-
-        /// <summary>True when the key's GUID part is a well-formed GUID, i.e. an asset was assigned.</summary>
-        public virtual bool RuntimeKeyIsValid()
-        {
-            string key = RuntimeKey.ToString();
-            int subObjectStart = key.IndexOf('[');
-            if (subObjectStart >= 0)
-            {
-                key = key.Substring(0, subObjectStart);
-            }
-            return Guid.TryParse(key, out _);
-        }
+        /// <summary>True when the key is a well-formed GUID, i.e. an asset was assigned.</summary>
+        public virtual bool RuntimeKeyIsValid() => Guid.TryParse(RuntimeKey.ToString(), out _);
 
         public override string ToString() => "[" + m_AssetGUID + "]";
     }

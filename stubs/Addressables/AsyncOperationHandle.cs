@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.ResourceManagement.AsyncOperations (com.unity.addressables' ResourceManager): operation handles with status, result, Completed callbacks and WaitForCompletion. A handle is an IEnumerator, so a coroutine can yield it and goes on once the operation is done.
+// Stand-in for UnityEngine.ResourceManagement.AsyncOperations (com.unity.addressables' ResourceManager): operation handles with result, Completed callbacks and WaitForCompletion. A handle is an IEnumerator, so a coroutine can yield it and goes on once the operation is done.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,44 +15,12 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     /// <summary>The state of one operation, shared by all copies of its handles.</summary>
     internal abstract class AsyncOp
     {
-        private readonly List<Action<AsyncOperationHandle>> m_CompletedTypeless = new List<Action<AsyncOperationHandle>>();
-
         public AsyncOperationStatus Status { get; protected set; }
-        public Exception OperationException { get; protected set; }
         public bool IsDone => Status != AsyncOperationStatus.None;
         public bool Released { get; set; }
-        public abstract object ResultObject { get; }
 
         /// <summary>Does the operation's work now, unless it is done already, and raises Completed.</summary>
         public abstract void Finish();
-
-        public void AddCompletedTypeless(Action<AsyncOperationHandle> callback)
-        {
-            if (callback == null)
-            {
-                return;
-            }
-            if (IsDone)
-            {
-                Invoke(callback, new AsyncOperationHandle(this));
-            }
-            else
-            {
-                m_CompletedTypeless.Add(callback);
-            }
-        }
-
-        public void RemoveCompletedTypeless(Action<AsyncOperationHandle> callback) => m_CompletedTypeless.Remove(callback);
-
-        protected void RaiseCompletedTypeless()
-        {
-            Action<AsyncOperationHandle>[] callbacks = m_CompletedTypeless.ToArray();
-            m_CompletedTypeless.Clear();
-            foreach (Action<AsyncOperationHandle> callback in callbacks)
-            {
-                Invoke(callback, new AsyncOperationHandle(this));
-            }
-        }
 
         /// <summary>A callback that throws is logged, as Unity's ResourceManager does, and the others still run.</summary>
         protected static void Invoke<THandle>(Action<THandle> callback, THandle handle)
@@ -88,7 +56,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         }
 
         public T Result { get; private set; }
-        public override object ResultObject => Result;
         public AsyncOperationHandle<T> Handle => new AsyncOperationHandle<T>(this);
 
         public override void Finish()
@@ -107,7 +74,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             catch (Exception e)
             {
                 Result = default;
-                OperationException = e;
                 Status = AsyncOperationStatus.Failed;
                 Debug.LogError(e.Message);
             }
@@ -117,7 +83,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             {
                 Invoke(callback, Handle);
             }
-            RaiseCompletedTypeless();
         }
 
         public void AddCompleted(Action<AsyncOperationHandle<T>> callback)
@@ -195,10 +160,7 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public bool IsValid() => m_InternalOp != null && !m_InternalOp.Released;
 
         public bool IsDone => !IsValid() || m_InternalOp.IsDone;
-        public AsyncOperationStatus Status => InternalOp.Status;
         public TObject Result => InternalOp.Result;
-        public Exception OperationException => InternalOp.OperationException;
-        public float PercentComplete => IsDone ? 1f : 0f;
 
         public event Action<AsyncOperationHandle<TObject>> Completed
         {
@@ -237,41 +199,9 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             m_InternalOp = op;
         }
 
-        private AsyncOp InternalOp => IsValid() ? m_InternalOp : throw new Exception("Attempting to use an invalid operation handle");
-
         public bool IsValid() => m_InternalOp != null && !m_InternalOp.Released;
 
         public bool IsDone => !IsValid() || m_InternalOp.IsDone;
-        public AsyncOperationStatus Status => InternalOp.Status;
-        public object Result => InternalOp.ResultObject;
-        public Exception OperationException => InternalOp.OperationException;
-        public float PercentComplete => IsDone ? 1f : 0f;
-
-        public event Action<AsyncOperationHandle> Completed
-        {
-            add => InternalOp.AddCompletedTypeless(value);
-            remove => InternalOp.RemoveCompletedTypeless(value);
-        }
-
-        public object WaitForCompletion()
-        {
-            if (!IsValid())
-            {
-                return null;
-            }
-            m_InternalOp.Finish();
-            return m_InternalOp.ResultObject;
-        }
-
-        /// <summary>The typed handle of the same operation; throws when the type is not the operation's.</summary>
-        public AsyncOperationHandle<T> Convert<T>()
-        {
-            if (m_InternalOp != null && !(m_InternalOp is AsyncOp<T>))
-            {
-                throw new InvalidCastException("The operation's result is not of type " + typeof(T));
-            }
-            return new AsyncOperationHandle<T>((AsyncOp<T>)m_InternalOp);
-        }
 
         object IEnumerator.Current => null;
         bool IEnumerator.MoveNext() => !IsDone;

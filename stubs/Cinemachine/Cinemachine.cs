@@ -13,43 +13,34 @@ namespace Cinemachine
     public sealed class CinemachineCore
     {
         /// <summary>The stages of a virtual camera's pipeline.</summary>
-        public enum Stage { Body, Aim, Noise, Finalize }
+        public enum Stage { Body }
     }
 
     /// <summary>The camera state that a virtual camera's pipeline computes.</summary>
     public struct CameraState
     {
-        public LensSettings Lens;
         public Vector3 RawPosition;
-        public Quaternion RawOrientation;
     }
 
     [Serializable]
     public struct LensSettings
     {
-        public float FieldOfView;
         public float OrthographicSize;
-        public float NearClipPlane;
-        public float FarClipPlane;
-        public float Dutch;
 
-        public static LensSettings Default => new LensSettings { FieldOfView = 40f, OrthographicSize = 10f, NearClipPlane = 0.1f, FarClipPlane = 5000f };
+        public static LensSettings Default => new LensSettings { OrthographicSize = 10f };
     }
 
     public abstract class CinemachineVirtualCameraBase : MonoBehaviour
     {
         public abstract Transform Follow { get; set; }
-        public abstract Transform LookAt { get; set; }
     }
 
     public class CinemachineVirtualCamera : CinemachineVirtualCameraBase
     {
         public LensSettings m_Lens = LensSettings.Default;
         public Transform m_Follow;
-        public Transform m_LookAt;
 
         public override Transform Follow { get => m_Follow; set => m_Follow = value; }
-        public override Transform LookAt { get => m_LookAt; set => m_LookAt = value; }
 
         /// <summary>
         /// The pipeline component of type T: a component on this camera's object or its children
@@ -63,11 +54,10 @@ namespace Cinemachine
     {
     }
 
-    /// <summary>Camera-shake noise; only its gains are kept.</summary>
+    /// <summary>Camera-shake noise; only its amplitude gain is kept.</summary>
     public class CinemachineBasicMultiChannelPerlin : CinemachineComponentBase
     {
         public float m_AmplitudeGain = 1f;
-        public float m_FrequencyGain = 1f;
     }
 
     /// <summary>Base of the components that post-process a virtual camera's state after each pipeline stage.</summary>

@@ -17,11 +17,6 @@ namespace Febucci.UI
 
         public TMP_Text tmproText => GetComponent<TMP_Text>();
 
-        public void SetText(string text, bool hideText)
-        {
-            tmproText.text = text;
-        }
-
         /// <summary>Raises onEvent for each event tag of the shown text, in order.</summary>
         internal void TriggerEvents()
         {
@@ -51,8 +46,6 @@ namespace Febucci.UI.Core
 
         public bool isShowingText { get; private set; }
 
-        public float typewriterSpeed { get; private set; } = 1f;
-
         public TextAnimator textAnimator
         {
             get
@@ -61,12 +54,6 @@ namespace Febucci.UI.Core
                     m_TextAnimator = GetComponent<TextAnimator>();
                 return m_TextAnimator;
             }
-        }
-
-        public void ShowText(string text)
-        {
-            textAnimator.SetText(text, true);
-            StartShowingText(true);
         }
 
         public void StartShowingText(bool restart = false)
@@ -97,10 +84,8 @@ namespace Febucci.UI.Core
             onTextShowed.Invoke();
         }
 
-        public void SetTypewriterSpeed(float value)
-        {
-            typewriterSpeed = value;
-        }
+        // The typewriter is not animated, so its speed is not kept.
+        public void SetTypewriterSpeed(float value) { }
     }
 }
 

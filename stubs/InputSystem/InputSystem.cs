@@ -18,14 +18,13 @@ namespace UnityEngine.InputSystem
         }
 
         public string name { get; }
-        public bool enabled { get; private set; }
 
-        public event Action<CallbackContext> started;
         public event Action<CallbackContext> performed;
         public event Action<CallbackContext> canceled;
 
-        public void Enable() => enabled = true;
-        public void Disable() => enabled = false;
+        // With no device bound, enabling changes nothing.
+        public void Enable() { }
+        public void Disable() { }
 
         public TValue ReadValue<TValue>() where TValue : struct => default;
         public bool IsPressed() => false;
@@ -35,13 +34,6 @@ namespace UnityEngine.InputSystem
         /// <summary>What a callback of an action is told.</summary>
         public struct CallbackContext
         {
-            internal InputAction m_Action;
-
-            public InputAction action => m_Action;
-            public bool started => false;
-            public bool performed => false;
-            public bool canceled => false;
-            public TValue ReadValue<TValue>() where TValue : struct => default;
         }
     }
 
@@ -54,9 +46,6 @@ namespace UnityEngine.InputSystem
     {
         /// <summary>The attached gamepads: none here.</summary>
         public static ReadOnlyArray<Gamepad> all => new ReadOnlyArray<Gamepad>(Array.Empty<Gamepad>());
-
-        /// <summary>The gamepad last used: none here.</summary>
-        public static Gamepad current => null;
     }
 }
 

@@ -15,10 +15,6 @@ namespace UnityEngine.Localization
             m_Code = code;
         }
 
-        public LocaleIdentifier(CultureInfo culture) : this(culture == null ? null : culture.Name)
-        {
-        }
-
         public LocaleIdentifier(SystemLanguage systemLanguage) : this(CodeOf(systemLanguage))
         {
         }
@@ -46,14 +42,11 @@ namespace UnityEngine.Localization
         }
 
         public static implicit operator LocaleIdentifier(string code) => new LocaleIdentifier(code);
-        public static implicit operator LocaleIdentifier(CultureInfo culture) => new LocaleIdentifier(culture);
         public static implicit operator LocaleIdentifier(SystemLanguage systemLanguage) => new LocaleIdentifier(systemLanguage);
 
         public bool Equals(LocaleIdentifier other) => Code == other.Code;
         public override bool Equals(object obj) => obj is LocaleIdentifier other && Equals(other);
         public override int GetHashCode() => Code.GetHashCode();
-        public static bool operator ==(LocaleIdentifier a, LocaleIdentifier b) => a.Equals(b);
-        public static bool operator !=(LocaleIdentifier a, LocaleIdentifier b) => !a.Equals(b);
         public override string ToString() => Code;
 
         /// <summary>The ISO code of a system language ("" for Unknown).</summary>
@@ -120,18 +113,10 @@ namespace UnityEngine.Localization
             set => m_Identifier = value;
         }
 
-        public string LocaleName
-        {
-            get => name;
-            set => name = value;
-        }
-
         /// <summary>Formats numbers and plurals of this locale's strings; the invariant culture when the code names no culture.</summary>
         public IFormatProvider Formatter => Identifier.CultureInfo ?? CultureInfo.InvariantCulture;
 
         public static Locale CreateLocale(string code) => CreateLocale(new LocaleIdentifier(code));
-
-        public static Locale CreateLocale(SystemLanguage language) => CreateLocale(new LocaleIdentifier(language));
 
         public static Locale CreateLocale(LocaleIdentifier identifier)
         {

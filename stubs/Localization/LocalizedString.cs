@@ -49,7 +49,7 @@ namespace UnityEngine.Localization
     /// <summary>
     /// A localized text. GetLocalizedString looks the entry up in the table of the selected locale
     /// (or LocaleOverride); a smart entry is formatted with the local variables (by name) and the
-    /// Arguments (by index). A missing table entry gives an empty string.
+    /// arguments given (by index). A missing table entry gives an empty string.
     /// </summary>
     [Serializable]
     public class LocalizedString : LocalizedReference
@@ -65,12 +65,7 @@ namespace UnityEngine.Localization
             SetReference(tableReference, entryReference);
         }
 
-        /// <summary>Arguments for {0}, {1} ... of a smart string or of string.Format.</summary>
-        public IList<object> Arguments { get; set; }
-
-        public string GetLocalizedString() => GetLocalizedString(Arguments);
-
-        public string GetLocalizedString(params object[] arguments) => GetLocalizedString((IList<object>)arguments);
+        public string GetLocalizedString() => GetLocalizedString(null);
 
         public string GetLocalizedString(IList<object> arguments)
         {
@@ -79,10 +74,6 @@ namespace UnityEngine.Localization
 
         #region Local variables
 
-        public int Count => m_LocalVariables.Count;
-        public ICollection<string> Keys => m_LocalVariables.Keys;
-        public ICollection<IVariable> Values => m_LocalVariables.Values;
-
         public IVariable this[string name]
         {
             get => m_LocalVariables[name];
@@ -90,10 +81,7 @@ namespace UnityEngine.Localization
         }
 
         public void Add(string name, IVariable variable) => m_LocalVariables.Add(name, variable);
-        public bool Remove(string name) => m_LocalVariables.Remove(name);
-        public bool ContainsKey(string name) => m_LocalVariables.ContainsKey(name);
         public bool TryGetValue(string name, out IVariable variable) => m_LocalVariables.TryGetValue(name, out variable);
-        public void Clear() => m_LocalVariables.Clear();
 
         #endregion
     }

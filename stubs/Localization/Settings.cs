@@ -2,7 +2,7 @@
 //
 // Stand-in specifics:
 // - AvailableLocales starts with the locales that the game names: en, de, ja, zh and, last, the
-//   player-translation locale "custom". "en" is selected at start. Callers may add or remove locales.
+//   player-translation locale "custom". "en" is selected at start.
 // - Tables hold only what is put in them: LocalizedStringDatabase.RegisterTable(table) adds a table
 //   that a caller built, and a table that is asked for but was never registered starts empty (its
 //   collection and shared keys are created with it), as the project's table of that name would be
@@ -29,8 +29,6 @@ namespace UnityEngine.Localization.Settings
     {
         List<Locale> Locales { get; }
         Locale GetLocale(LocaleIdentifier id);
-        void AddLocale(Locale locale);
-        bool RemoveLocale(Locale locale);
     }
 
     public class LocalesProvider : ILocalesProvider
@@ -56,8 +54,6 @@ namespace UnityEngine.Localization.Settings
                 Locales.Add(locale);
             }
         }
-
-        public bool RemoveLocale(Locale locale) => Locales.Remove(locale);
     }
 
     public class LocalizationSettings : ScriptableObject
@@ -84,9 +80,6 @@ namespace UnityEngine.Localization.Settings
             }
             set => s_Instance = value;
         }
-
-        /// <summary>Raised when another locale is selected.</summary>
-        public static event Action<Locale> SelectedLocaleChanged;
 
         public static ILocalesProvider AvailableLocales
         {
@@ -139,12 +132,7 @@ namespace UnityEngine.Localization.Settings
 
         public void SetSelectedLocale(Locale locale)
         {
-            if (ReferenceEquals(m_SelectedLocale, locale))
-            {
-                return;
-            }
             m_SelectedLocale = locale;
-            SelectedLocaleChanged?.Invoke(locale);
         }
     }
 
@@ -168,9 +156,6 @@ namespace UnityEngine.Localization.Settings
 
         /// <summary>Called for each table when it first loads.</summary>
         public ITablePostprocessor TablePostprocessor { get; set; }
-
-        /// <summary>The table collection used by references that name none.</summary>
-        public TableReference DefaultTable { get; set; }
 
         /// <summary>
         /// Stand-in entry point: adds a table that a caller built (its SharedData names the
@@ -197,10 +182,6 @@ namespace UnityEngine.Localization.Settings
         /// </summary>
         public TTable GetTable(TableReference tableReference, Locale locale = null)
         {
-            if (tableReference.IsEmpty)
-            {
-                tableReference = DefaultTable;
-            }
             if (locale == null)
             {
                 locale = LocalizationSettings.SelectedLocale;
@@ -230,11 +211,6 @@ namespace UnityEngine.Localization.Settings
                 }
             }
             return table;
-        }
-
-        public AsyncOperationHandle<TTable> GetTableAsync(TableReference tableReference, Locale locale = null)
-        {
-            return AsyncOp<TTable>.FromResult(GetTable(tableReference, locale)).Handle;
         }
 
         /// <summary>The table of every known collection for a locale (the selected one when null).</summary>
@@ -284,16 +260,6 @@ namespace UnityEngine.Localization.Settings
         {
             get => m_SmartFormatter ?? (m_SmartFormatter = new SmartFormatter());
             set => m_SmartFormatter = value;
-        }
-
-        public string GetLocalizedString(TableReference tableReference, TableEntryReference tableEntryReference, Locale locale = null)
-        {
-            return GetLocalizedString(tableReference, tableEntryReference, null, locale, null);
-        }
-
-        public string GetLocalizedString(TableReference tableReference, TableEntryReference tableEntryReference, IList<object> arguments, Locale locale = null)
-        {
-            return GetLocalizedString(tableReference, tableEntryReference, arguments, locale, null);
         }
 
         internal string GetLocalizedString(TableReference tableReference, TableEntryReference tableEntryReference, IList<object> arguments, Locale locale, IReadOnlyDictionary<string, IVariable> localVariables)

@@ -39,10 +39,6 @@ namespace UnityEngine.Localization.SmartFormat
             return names;
         }
 
-        public string Format(string format, params object[] args) => Format(null, format, args);
-
-        public string Format(IFormatProvider provider, string format, params object[] args) => m_Formatter.Format(provider, format, args ?? Array.Empty<object>());
-
         internal string FormatWithVariables(IFormatProvider provider, string format, IList<object> args, IReadOnlyDictionary<string, IVariable> localVariables)
         {
             IReadOnlyDictionary<string, IVariable> outer = m_LocalVariables.Current;
@@ -170,21 +166,10 @@ namespace UnityEngine.Localization.SmartFormat.PersistentVariables
     {
         [SerializeField] private T m_Value;
 
-        [field: NonSerialized]
-        public event Action<IVariable> ValueChanged;
-
         public T Value
         {
             get => m_Value;
-            set
-            {
-                if (EqualityComparer<T>.Default.Equals(m_Value, value))
-                {
-                    return;
-                }
-                m_Value = value;
-                ValueChanged?.Invoke(this);
-            }
+            set => m_Value = value;
         }
 
         public object GetSourceValue(global::SmartFormat.Core.Extensions.ISelectorInfo selector) => Value;

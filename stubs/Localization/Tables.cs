@@ -23,40 +23,23 @@ namespace UnityEngine.Localization.Tables
         public override string ToString() => "TableReference(" + TableCollectionName + ")";
     }
 
-    /// <summary>Names an entry of a table collection, by key or by key id.</summary>
+    /// <summary>Names an entry of a table collection by its key.</summary>
     [Serializable]
     public struct TableEntryReference : IEquatable<TableEntryReference>
     {
-        public enum Type { Empty, Name, Id }
+        public enum Type { Empty, Name }
 
         [SerializeField] private string m_Key;
-        [SerializeField] private long m_KeyId;
 
-        public Type ReferenceType => m_KeyId != SharedTableData.EmptyId ? Type.Id : string.IsNullOrEmpty(m_Key) ? Type.Empty : Type.Name;
+        public Type ReferenceType => string.IsNullOrEmpty(m_Key) ? Type.Empty : Type.Name;
         public string Key => m_Key;
-        public long KeyId => m_KeyId;
 
         public static implicit operator TableEntryReference(string key) => new TableEntryReference { m_Key = key };
-        public static implicit operator TableEntryReference(long keyId) => new TableEntryReference { m_KeyId = keyId };
 
-        /// <summary>The key this reference names, looked up in the shared data for a reference by id.</summary>
-        public string ResolveKeyName(SharedTableData sharedData)
-        {
-            if (ReferenceType == Type.Name)
-            {
-                return m_Key;
-            }
-            if (ReferenceType == Type.Id)
-            {
-                return sharedData == null ? null : sharedData.GetKey(m_KeyId);
-            }
-            return null;
-        }
-
-        public bool Equals(TableEntryReference other) => ReferenceType == other.ReferenceType && m_Key == other.m_Key && m_KeyId == other.m_KeyId;
+        public bool Equals(TableEntryReference other) => ReferenceType == other.ReferenceType && m_Key == other.m_Key;
         public override bool Equals(object obj) => obj is TableEntryReference other && Equals(other);
-        public override int GetHashCode() => ReferenceType == Type.Id ? m_KeyId.GetHashCode() : (m_Key ?? "").GetHashCode();
-        public override string ToString() => ReferenceType == Type.Id ? "TableEntryReference(" + m_KeyId + ")" : "TableEntryReference(" + m_Key + ")";
+        public override int GetHashCode() => (m_Key ?? "").GetHashCode();
+        public override string ToString() => "TableEntryReference(" + m_Key + ")";
     }
 
     /// <summary>The keys of a table collection, shared by its table of each locale.</summary>
@@ -154,9 +137,6 @@ namespace UnityEngine.Localization.Tables
     {
         private readonly Dictionary<long, TEntry> m_TableEntries = new Dictionary<long, TEntry>();
 
-        public int Count => m_TableEntries.Count;
-        public ICollection<TEntry> Values => m_TableEntries.Values;
-
         public TEntry GetEntry(long keyId) => m_TableEntries.TryGetValue(keyId, out TEntry entry) ? entry : null;
 
         public TEntry GetEntry(string key) => SharedData == null ? null : GetEntry(SharedData.GetId(key));
@@ -165,7 +145,6 @@ namespace UnityEngine.Localization.Tables
         {
             switch (entryReference.ReferenceType)
             {
-                case TableEntryReference.Type.Id: return GetEntry(entryReference.KeyId);
                 case TableEntryReference.Type.Name: return GetEntry(entryReference.Key);
                 default: return null;
             }
@@ -208,7 +187,6 @@ namespace UnityEngine.Localization.Tables
         public LocalizationTable Table { get; internal set; }
         public long KeyId { get; internal set; }
         public string Key => Table == null || Table.SharedData == null ? null : Table.SharedData.GetKey(KeyId);
-        public SharedTableData.SharedTableEntry SharedEntry => Table == null || Table.SharedData == null ? null : Table.SharedData.GetEntry(KeyId);
 
         public string LocalizedValue => Value;
 
@@ -223,19 +201,10 @@ namespace UnityEngine.Localization.Tables
         /// <summary>When set, the value is a smart string: its placeholders are formatted with SmartFormat.</summary>
         public bool IsSmart { get; set; }
 
-        public string GetLocalizedString() => GetLocalizedString(null, null);
-
-        public string GetLocalizedString(params object[] args) => GetLocalizedString(null, args);
-
         /// <summary>
         /// The value formatted for the table's locale (or formatProvider): a smart string by the string
         /// database's smart formatter, any other string by string.Format when there are arguments.
         /// </summary>
-        public string GetLocalizedString(IFormatProvider formatProvider, IList<object> args)
-        {
-            return GetLocalizedString(formatProvider, args, null);
-        }
-
         internal string GetLocalizedString(IFormatProvider formatProvider, IList<object> args, IReadOnlyDictionary<string, SmartFormat.PersistentVariables.IVariable> localVariables)
         {
             if (formatProvider == null)

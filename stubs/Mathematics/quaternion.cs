@@ -20,6 +20,5 @@ namespace Unity.Mathematics
         public static readonly quaternion identity = new quaternion(0f, 0f, 0f, 1f);
 
         public static implicit operator UnityEngine.Quaternion(quaternion q) => new UnityEngine.Quaternion(q.value.x, q.value.y, q.value.z, q.value.w);
-        public static implicit operator quaternion(UnityEngine.Quaternion q) => new quaternion(q.x, q.y, q.z, q.w);
     }
 }

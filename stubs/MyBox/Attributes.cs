@@ -6,16 +6,7 @@ namespace MyBox
     /// <summary>Shows a field in the inspector only when another field has one of the given values.</summary>
     public class ConditionalFieldAttribute : Attribute
     {
-        public readonly string FieldToCheck;
-        public readonly bool Inverse;
-        public readonly object[] CompareValues;
-
-        public ConditionalFieldAttribute(string fieldToCheck = null, bool inverse = false, params object[] compareValues)
-        {
-            FieldToCheck = fieldToCheck;
-            Inverse = inverse;
-            CompareValues = compareValues;
-        }
+        public ConditionalFieldAttribute(string fieldToCheck = null, bool inverse = false, params object[] compareValues) { }
     }
 
     /// <summary>Marks a field that must be set in the inspector.</summary>

@@ -6,14 +6,7 @@ namespace UnityEngine.Rendering
     public enum CompareFunction
     {
         Disabled = 0,
-        Never = 1,
-        Less = 2,
-        Equal = 3,
-        LessEqual = 4,
-        Greater = 5,
         NotEqual = 6,
-        GreaterEqual = 7,
-        Always = 8,
     }
 
     /// <summary>Sorts a renderer hierarchy as one unit; only its sorting values are kept.</summary>

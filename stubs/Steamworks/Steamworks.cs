@@ -33,18 +33,13 @@ namespace Steamworks
         public static bool ShowFloatingGamepadTextInput(EFloatingGamepadTextInputMode eKeyboardMode, int nTextFieldXPosition, int nTextFieldYPosition, int nTextFieldWidth, int nTextFieldHeight) => false;
     }
 
-    /// <summary>A registration for one kind of Steam callback; it keeps the handler, which Steam never calls here.</summary>
+    /// <summary>A registration for one kind of Steam callback; Steam never calls the handler here, so it is not kept.</summary>
     public sealed class Callback<T>
     {
         public delegate void DispatchDelegate(T param);
 
-        readonly DispatchDelegate func;
+        Callback() { }
 
-        Callback(DispatchDelegate func)
-        {
-            this.func = func;
-        }
-
-        public static Callback<T> Create(DispatchDelegate func) => new Callback<T>(func);
+        public static Callback<T> Create(DispatchDelegate func) => new Callback<T>();
     }
 }

@@ -50,19 +50,16 @@ namespace TMPro
         public int value
         {
             get => m_Value;
-            set => Set(value, true);
+            set => Set(value);
         }
 
-        public void SetValueWithoutNotify(int input) => Set(input, false);
-
-        private void Set(int input, bool sendCallback)
+        private void Set(int input)
         {
             if (input == m_Value || m_Options.Count == 0)
                 return;
             m_Value = Mathf.Clamp(input, 0, m_Options.Count - 1);
             RefreshShownValue();
-            if (sendCallback)
-                onValueChanged.Invoke(m_Value);
+            onValueChanged.Invoke(m_Value);
         }
 
         /// <summary>Shows the chosen option's text in the caption.</summary>

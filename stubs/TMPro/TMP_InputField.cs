@@ -20,24 +20,19 @@ namespace TMPro
         private string m_Text = "";
 
         public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
-        public SubmitEvent onSubmit { get; set; } = new SubmitEvent();
         public OnChangeEvent onValueChanged { get; set; } = new OnChangeEvent();
 
         /// <summary>Zero for no limit.</summary>
         public int characterLimit { get; set; }
 
-        public bool isFocused { get; private set; }
-
         /// <summary>Setting a different text (cut to characterLimit) raises onValueChanged.</summary>
         public string text
         {
             get => m_Text;
-            set => SetText(value, true);
+            set => SetText(value);
         }
 
-        public void SetTextWithoutNotify(string input) => SetText(input, false);
-
-        private void SetText(string value, bool sendCallback)
+        private void SetText(string value)
         {
             value ??= "";
             if (characterLimit > 0 && value.Length > characterLimit)
@@ -45,10 +40,10 @@ namespace TMPro
             if (m_Text == value)
                 return;
             m_Text = value;
-            if (sendCallback)
-                onValueChanged.Invoke(m_Text);
+            onValueChanged.Invoke(m_Text);
         }
 
-        public void ActivateInputField() => isFocused = true;
+        // No typing here, so there is no focus to keep.
+        public void ActivateInputField() { }
     }
 }

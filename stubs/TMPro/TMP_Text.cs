@@ -12,30 +12,14 @@ namespace TMPro
         Normal = 0,
         Bold = 1,
         Italic = 2,
-        Underline = 4,
-        LowerCase = 8,
-        UpperCase = 16,
-        SmallCaps = 32,
-        Strikethrough = 64,
-        Superscript = 128,
-        Subscript = 256,
-        Highlight = 512
+        Strikethrough = 64
     }
 
     public enum TextAlignmentOptions
     {
         TopLeft = 257,
-        Top = 258,
-        TopRight = 260,
-        Left = 513,
-        Center = 514,
-        Right = 516,
-        BottomLeft = 1025,
-        Bottom = 1026,
-        BottomRight = 1028,
         MidlineLeft = 4097,
-        Midline = 4098,
-        MidlineRight = 4100
+        Midline = 4098
     }
 
     public abstract class TMP_Text : MaskableGraphic
@@ -61,11 +45,9 @@ namespace TMPro
             }
         }
 
-        public TMP_FontAsset font { get; set; }
         public float fontSize { get; set; } = 36f;
         public float fontSizeMin { get; set; } = 18f;
         public float fontSizeMax { get; set; } = 72f;
-        public bool enableAutoSizing { get; set; }
         public FontStyles fontStyle { get; set; }
         public TextAlignmentOptions alignment { get; set; } = TextAlignmentOptions.TopLeft;
         public float outlineWidth { get; set; }

@@ -1,6 +1,5 @@
-// Stand-in for UnityEngine.UI Selectable, ColorBlock, Button, Toggle, ToggleGroup, Slider and Scrollbar (uGUI): values and their UnityEvents; no transitions are drawn.
+// Stand-in for UnityEngine.UI Selectable, ColorBlock, Button, Toggle, Slider and Scrollbar (uGUI): values and their UnityEvents; no transitions are drawn.
 using System;
-using System.Collections.Generic;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 
@@ -10,22 +9,10 @@ namespace UnityEngine.UI
     public struct ColorBlock
     {
         public Color normalColor;
-        public Color highlightedColor;
-        public Color pressedColor;
-        public Color selectedColor;
-        public Color disabledColor;
-        public float colorMultiplier;
-        public float fadeDuration;
 
         public static ColorBlock defaultColorBlock => new ColorBlock
         {
-            normalColor = new Color(1f, 1f, 1f, 1f),
-            highlightedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f),
-            pressedColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 1f),
-            selectedColor = new Color(0.9607843f, 0.9607843f, 0.9607843f, 1f),
-            disabledColor = new Color(0.7843137f, 0.7843137f, 0.7843137f, 0.5019608f),
-            colorMultiplier = 1f,
-            fadeDuration = 0.1f
+            normalColor = new Color(1f, 1f, 1f, 1f)
         };
     }
 
@@ -102,37 +89,6 @@ namespace UnityEngine.UI
         }
     }
 
-    public class ToggleGroup : UIBehaviour
-    {
-        private readonly List<Toggle> toggles = new List<Toggle>();
-
-        public bool allowSwitchOff { get; set; }
-
-        internal void Register(Toggle toggle)
-        {
-            if (!toggles.Contains(toggle))
-                toggles.Add(toggle);
-        }
-
-        internal void Unregister(Toggle toggle) => toggles.Remove(toggle);
-
-        public bool AnyTogglesOn() => toggles.Exists(t => t != null && t.isOn);
-
-        /// <summary>Turns every other toggle of the group off.</summary>
-        public void NotifyToggleOn(Toggle toggle, bool sendCallback = true)
-        {
-            foreach (Toggle other in toggles.ToArray())
-            {
-                if (other == null || other == toggle)
-                    continue;
-                if (sendCallback)
-                    other.isOn = false;
-                else
-                    other.SetIsOnWithoutNotify(false);
-            }
-        }
-    }
-
     public class Toggle : Selectable, IPointerClickHandler
     {
         [Serializable]
@@ -141,53 +97,23 @@ namespace UnityEngine.UI
         }
 
         private bool m_IsOn;
-        private ToggleGroup m_Group;
 
         public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 
-        public ToggleGroup group
-        {
-            get => m_Group;
-            set
-            {
-                m_Group?.Unregister(this);
-                m_Group = value;
-                m_Group?.Register(this);
-                if (m_Group != null && m_IsOn && IsActive())
-                    m_Group.NotifyToggleOn(this);
-            }
-        }
-
-        /// <summary>Setting a new value raises onValueChanged; in a group, turning one on turns the others off and the last one on stays on unless the group allows none.</summary>
+        /// <summary>Setting a new value raises onValueChanged.</summary>
         public bool isOn
         {
             get => m_IsOn;
-            set => Set(value, true);
+            set => Set(value);
         }
 
-        public void SetIsOnWithoutNotify(bool value) => Set(value, false);
-
-        private void Set(bool value, bool sendCallback)
+        private void Set(bool value)
         {
             if (m_IsOn == value)
                 return;
-            bool previous = m_IsOn;
             m_IsOn = value;
-            if (m_Group != null && m_Group.isActiveAndEnabled && IsActive())
-            {
-                if (m_IsOn || (!m_Group.AnyTogglesOn() && !m_Group.allowSwitchOff))
-                {
-                    m_IsOn = true;
-                    m_Group.NotifyToggleOn(this, sendCallback);
-                }
-            }
-            if (sendCallback && m_IsOn != previous)
-                onValueChanged.Invoke(m_IsOn);
+            onValueChanged.Invoke(m_IsOn);
         }
-
-        protected virtual void OnEnable() => m_Group?.Register(this);
-
-        protected virtual void OnDisable() => m_Group?.Unregister(this);
 
         /// <summary>A left click on an active, interactable toggle flips it.</summary>
         public virtual void OnPointerClick(PointerEventData eventData)
@@ -216,31 +142,29 @@ namespace UnityEngine.UI
         public float minValue
         {
             get => m_MinValue;
-            set { m_MinValue = value; Set(m_Value, true); }
+            set { m_MinValue = value; Set(m_Value); }
         }
 
         public float maxValue
         {
             get => m_MaxValue;
-            set { m_MaxValue = value; Set(m_Value, true); }
+            set { m_MaxValue = value; Set(m_Value); }
         }
 
         public bool wholeNumbers
         {
             get => m_WholeNumbers;
-            set { m_WholeNumbers = value; Set(m_Value, true); }
+            set { m_WholeNumbers = value; Set(m_Value); }
         }
 
         /// <summary>Kept within minValue..maxValue (rounded with wholeNumbers); a change raises onValueChanged.</summary>
         public virtual float value
         {
             get => m_WholeNumbers ? Mathf.Round(m_Value) : m_Value;
-            set => Set(value, true);
+            set => Set(value);
         }
 
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-
-        private void Set(float input, bool sendCallback)
+        private void Set(float input)
         {
             float newValue = Mathf.Clamp(input, Mathf.Min(m_MinValue, m_MaxValue), Mathf.Max(m_MinValue, m_MaxValue));
             if (m_WholeNumbers)
@@ -248,8 +172,7 @@ namespace UnityEngine.UI
             if (m_Value == newValue)
                 return;
             m_Value = newValue;
-            if (sendCallback)
-                onValueChanged.Invoke(newValue);
+            onValueChanged.Invoke(newValue);
         }
     }
 
@@ -269,7 +192,7 @@ namespace UnityEngine.UI
         public float value
         {
             get => m_Value;
-            set => Set(value, true);
+            set => Set(value);
         }
 
         public float size
@@ -278,16 +201,13 @@ namespace UnityEngine.UI
             set => m_Size = Mathf.Clamp01(value);
         }
 
-        public virtual void SetValueWithoutNotify(float input) => Set(input, false);
-
-        private void Set(float input, bool sendCallback)
+        private void Set(float input)
         {
             float newValue = Mathf.Clamp01(input);
             if (m_Value == newValue)
                 return;
             m_Value = newValue;
-            if (sendCallback)
-                onValueChanged.Invoke(newValue);
+            onValueChanged.Invoke(newValue);
         }
     }
 }

@@ -7,8 +7,6 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0>(T0 arg0);
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
-    public delegate void UnityAction<T0, T1, T2>(T0 arg0, T1 arg1, T2 arg2);
-    public delegate void UnityAction<T0, T1, T2, T3>(T0 arg0, T1 arg1, T2 arg2, T3 arg3);
 
     /// <summary>Holds the runtime listeners.</summary>
     [Serializable]
@@ -33,17 +31,12 @@ namespace UnityEngine.Events
 
         // A snapshot, so a listener may add or remove listeners while the event runs.
         protected Delegate[] Listeners => listeners == null ? Array.Empty<Delegate>() : listeners.ToArray();
-
-        public void RemoveAllListeners() => listeners?.Clear();
-
-        public int GetListenerCount() => listeners?.Count ?? 0;
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-        public void RemoveListener(UnityAction call) => Remove(call);
 
         public void Invoke()
         {
@@ -62,19 +55,6 @@ namespace UnityEngine.Events
         {
             foreach (Delegate d in Listeners)
                 ((UnityAction<T0>)d)(arg0);
-        }
-    }
-
-    [Serializable]
-    public class UnityEvent<T0, T1> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0, T1> call) => Add(call);
-        public void RemoveListener(UnityAction<T0, T1> call) => Remove(call);
-
-        public void Invoke(T0 arg0, T1 arg1)
-        {
-            foreach (Delegate d in Listeners)
-                ((UnityAction<T0, T1>)d)(arg0, arg1);
         }
     }
 }

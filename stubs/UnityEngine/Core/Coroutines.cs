@@ -12,8 +12,6 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour m_Owner;
-        internal IEnumerator m_Routine;
-        internal string m_MethodName;
         internal readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
         internal object m_Wait;           // what it waits for (null = next frame)
         internal int m_WaitFrame;         // frame in which it yielded
@@ -77,26 +75,15 @@ namespace UnityEngine
     {
         internal float m_Progress;
         internal bool m_IsDone;
-        Action<AsyncOperation> m_Completed;
 
         public bool isDone => m_IsDone;
         public float progress => m_Progress;
         public bool allowSceneActivation { get; set; } = true;
-        public int priority { get; set; }
-
-        public event Action<AsyncOperation> completed
-        {
-            add { if (m_IsDone) value(this); else m_Completed += value; }
-            remove => m_Completed -= value;
-        }
 
         internal void Finish()
         {
             m_Progress = 1f;
             m_IsDone = true;
-            Action<AsyncOperation> c = m_Completed;
-            m_Completed = null;
-            c?.Invoke(this);
         }
     }
 }

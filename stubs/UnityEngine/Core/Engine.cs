@@ -37,7 +37,6 @@ namespace UnityEngine.StandIn
         [ThreadStatic] static GameObject s_ConstructingFor;
         internal static GameObject ConstructingFor => s_ConstructingFor;
 
-        internal static void Log(object message) => Debug.Log(message);
         internal static void LogError(object message) => Debug.LogError(message);
 
         // ---------------------------------------------------------------- registries
@@ -282,13 +281,6 @@ namespace UnityEngine.StandIn
             Messages.Call(so, m.OnEnable);
         }
 
-        internal static void SendMessage(GameObject go, string method, object value, bool withArg)
-        {
-            foreach (Component c in go.m_Components.ToArray())
-                if (c is MonoBehaviour mb && !mb.m_Destroyed)
-                    Messages.Call(mb, Messages.FindMethod(mb.GetType(), method, withArg) ?? (withArg ? null : Messages.FindMethod(mb.GetType(), method, true)), value);
-        }
-
         // ---------------------------------------------------------------- destruction
 
         internal static void ScheduleDestroy(Object obj, float t)
@@ -387,7 +379,7 @@ namespace UnityEngine.StandIn
 
         // ---------------------------------------------------------------- coroutines
 
-        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine, string methodName)
+        internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator routine)
         {
             if (routine == null) { LogError("Coroutine couldn't be started because the routine is null."); return null; }
             if (mb.m_Destroyed || !mb.m_GameObject.activeInHierarchy)
@@ -395,7 +387,7 @@ namespace UnityEngine.StandIn
                 LogError("Coroutine couldn't be started because the the game object '" + mb.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine { m_Owner = mb, m_Routine = routine, m_MethodName = methodName };
+            var co = new Coroutine { m_Owner = mb };
             co.m_Stack.Push(routine);
             s_Coroutines.Add(co);
             Advance(co);
@@ -444,16 +436,6 @@ namespace UnityEngine.StandIn
         {
             if (co != null && ReferenceEquals(co.m_Owner, mb)) Stop(co);
         }
-        internal static void StopCoroutine(MonoBehaviour mb, IEnumerator routine)
-        {
-            foreach (Coroutine co in s_Coroutines.ToArray())
-                if (!co.m_Done && ReferenceEquals(co.m_Owner, mb) && ReferenceEquals(co.m_Routine, routine)) Stop(co);
-        }
-        internal static void StopCoroutine(MonoBehaviour mb, string methodName)
-        {
-            foreach (Coroutine co in s_Coroutines.ToArray())
-                if (!co.m_Done && ReferenceEquals(co.m_Owner, mb) && co.m_MethodName == methodName) Stop(co);
-        }
         internal static void StopAllCoroutines(MonoBehaviour mb)
         {
             foreach (Coroutine co in s_Coroutines.ToArray())
@@ -487,8 +469,6 @@ namespace UnityEngine.StandIn
                 if (Ready(co, phase)) Advance(co);
             }
         }
-
-        internal static bool HasRunningCoroutines => s_Coroutines.Any(c => !c.m_Done);
 
         // ---------------------------------------------------------------- Invoke
 
@@ -531,7 +511,6 @@ namespace UnityEngine.StandIn
             {
                 Time.s_FrameCount++;
                 Time.s_UnscaledDeltaTime = unscaledDelta;
-                Time.s_UnscaledTime += unscaledDelta;
                 Time.s_Realtime += unscaledDelta;
                 float dt = Math.Min(unscaledDelta, Time.maximumDeltaTime) * Time.timeScale;
                 Time.s_DeltaTime = dt;

@@ -13,12 +13,7 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         internal SceneData m_Scene;   // scene of a root object (children use their root's)
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
-        public GameObject(string name, params Type[] components) : this(name, true)
-        {
-            foreach (Type t in components) AddComponent(t);
-        }
 
         internal GameObject(string name, bool register)
         {
@@ -32,8 +27,6 @@ namespace UnityEngine
         public GameObject gameObject => this;
         public string tag { get; set; } = "Untagged";
         public int layer { get; set; }
-        public bool isStatic { get; set; }
-        public Scene scene => new Scene(transform.root.gameObject.m_Scene);
 
         public bool activeSelf => m_ActiveSelf;
         public bool activeInHierarchy
@@ -54,8 +47,6 @@ namespace UnityEngine
             Engine.HierarchyActiveChanged(this, was);
         }
 
-        public bool CompareTag(string t) => tag == t;
-
         // ---- components ----
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
@@ -63,42 +54,15 @@ namespace UnityEngine
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
         public Component GetComponent(Type type) => m_Components.FirstOrDefault(c => type.IsInstanceOfType(c) && !IsNull(c));
-        public Component GetComponent(string type) => m_Components.FirstOrDefault(c => c.GetType().Name == type && !IsNull(c));
-        public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-        public bool TryGetComponent(Type type, out Component component) { component = GetComponent(type); return component != null; }
 
-        public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
-        public Component[] GetComponents(Type type) => m_Components.Where(c => type.IsInstanceOfType(c) && !IsNull(c)).ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
-
-        public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
         public T GetComponentInChildren<T>(bool includeInactive) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
         public Component GetComponentInChildren(Type type, bool includeInactive) => Engine.ComponentsInChildren(this, type, includeInactive).FirstOrDefault();
 
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => Engine.ComponentsInChildren(this, typeof(T), includeInactive).Cast<T>().ToArray();
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-        public void GetComponentsInChildren<T>(List<T> results) => GetComponentsInChildren(false, results);
-        public Component[] GetComponentsInChildren(Type type) => GetComponentsInChildren(type, false);
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive) => Engine.ComponentsInChildren(this, type, includeInactive).ToArray();
-
-        public T GetComponentInParent<T>() => GetComponentInParent<T>(false);
-        public T GetComponentInParent<T>(bool includeInactive) => (T)(object)GetComponentInParent(typeof(T), includeInactive);
-        public Component GetComponentInParent(Type type) => GetComponentInParent(type, false);
-        public Component GetComponentInParent(Type type, bool includeInactive) => Engine.ComponentsInParent(this, type, includeInactive).FirstOrDefault();
 
         public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
         public T[] GetComponentsInParent<T>(bool includeInactive) => Engine.ComponentsInParent(this, typeof(T), includeInactive).Cast<T>().ToArray();
-        public Component[] GetComponentsInParent(Type type) => GetComponentsInParent(type, false);
-        public Component[] GetComponentsInParent(Type type, bool includeInactive) => Engine.ComponentsInParent(this, type, includeInactive).ToArray();
-
-        public void SendMessage(string methodName) => Engine.SendMessage(this, methodName, null, false);
-        public void SendMessage(string methodName, object value) => Engine.SendMessage(this, methodName, value, true);
-        public void BroadcastMessage(string methodName)
-        {
-            foreach (Transform t in Engine.Descendants(transform, true).ToList()) Engine.SendMessage(t.gameObject, methodName, null, false);
-        }
 
         // ---- finding ----
 
@@ -120,9 +84,5 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
-        public static GameObject FindGameObjectWithTag(string tag) => Engine.AllGameObjects().FirstOrDefault(g => g.activeInHierarchy && g.tag == tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Engine.AllGameObjects().Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
     }
 }

@@ -47,7 +47,7 @@ namespace UnityEngine.StandIn
             try
             {
                 object r = m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 1 ? new[] { arg } : null, null);
-                if (r is IEnumerator e && m.Name == "Start" && target is MonoBehaviour mb) Engine.StartCoroutine(mb, e, null);
+                if (r is IEnumerator e && m.Name == "Start" && target is MonoBehaviour mb) Engine.StartCoroutine(mb, e);
             }
             catch (Exception e)
             {

@@ -2,7 +2,6 @@
 // (scene loads, Start, FixedUpdate steps, Update, coroutines, Invoke timers, LateUpdate, end-of-frame yields, end-of-frame destroys);
 // Reset() destroys every object and clears scenes, time, timers, registered resources and the platform state.
 using System;
-using System.Collections.Generic;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine.StandIn
@@ -12,10 +11,7 @@ namespace UnityEngine.StandIn
         /// <summary>Unscaled seconds that one frame lasts (default one FixedUpdate step, 1/50 s).</summary>
         public static float FrameDeltaTime { get; set; } = 0.02f;
 
-        /// <summary>Scene names in build order (build index = position). Optional; a load by name needs no entry.</summary>
-        public static List<string> BuildScenes { get; } = new List<string>();
-
-        /// <summary>Name of the scene that is active before any load (when BuildScenes is empty).</summary>
+        /// <summary>Name of the scene that is active before any load.</summary>
         public static string FirstSceneName { get; set; } = "FirstScene";
 
         /// <summary>Called while a loaded scene is being made, before sceneLoaded; objects created in it belong to that scene.</summary>

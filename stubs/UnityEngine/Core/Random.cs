@@ -24,7 +24,6 @@ namespace UnityEngine
         }
 
         public static void InitState(int seed) => s_State = Seeded(seed);
-        public static State state { get => s_State; set => s_State = value; }
 
         static uint NextUInt()
         {
@@ -45,20 +44,5 @@ namespace UnityEngine
             if (minInclusive > maxExclusive) return minInclusive - (int)(NextUInt() % (uint)(minInclusive - maxExclusive));
             return minInclusive;
         }
-
-        public static Vector2 insideUnitCircle
-        {
-            get { float ang = Range(0f, 2f * Mathf.PI), rad = Mathf.Sqrt(value); return new Vector2(Mathf.Cos(ang) * rad, Mathf.Sin(ang) * rad); }
-        }
-        public static Vector3 insideUnitSphere
-        {
-            get { Vector3 d = onUnitSphere; return d * (float)Math.Pow(value, 1.0 / 3.0); }
-        }
-        public static Vector3 onUnitSphere
-        {
-            get { float zz = Range(-1f, 1f), ang = Range(0f, 2f * Mathf.PI), r = Mathf.Sqrt(1f - zz * zz); return new Vector3(r * Mathf.Cos(ang), r * Mathf.Sin(ang), zz); }
-        }
-        public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
-        public static Color ColorHSV() => Color.HSVToRGB(value, value, value);
     }
 }

@@ -2,7 +2,6 @@
 // nothing is invented. UnloadUnusedAssets completes at once.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -11,14 +10,10 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Object> s_Assets = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
 
         public static Object Load(string path) => Load(path, typeof(Object));
-        public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         public static Object Load(string path, Type systemTypeInstance)
         {
             return s_Assets.TryGetValue(path, out Object o) && o != null && systemTypeInstance.IsInstanceOfType(o) ? o : null;
         }
-        public static T[] LoadAll<T>(string path) where T : Object =>
-            s_Assets.Where(kv => kv.Key.StartsWith(path.TrimEnd('/'), StringComparison.OrdinalIgnoreCase) && kv.Value is T && kv.Value != null).Select(kv => (T)kv.Value).ToArray();
-        public static T[] FindObjectsOfTypeAll<T>() where T : Object => StandIn.Engine.FindObjects(typeof(T), true).Cast<T>().ToArray();
 
         public static AsyncOperation UnloadUnusedAssets()
         {
@@ -26,6 +21,5 @@ namespace UnityEngine
             op.Finish();
             return op;
         }
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 }

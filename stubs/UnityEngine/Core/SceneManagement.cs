@@ -3,7 +3,6 @@
 // active and raises sceneLoaded; an Additive load adds the scene. StandIn.Player.SceneLoading may fill a scene as it loads.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine.Events;
 using UnityEngine.StandIn;
 
@@ -16,8 +15,6 @@ namespace UnityEngine.SceneManagement
         static int s_NextHandle;
         public readonly int Handle = ++s_NextHandle;
         public string Name;
-        public int BuildIndex;
-        public bool IsLoaded;
         public readonly List<Transform> RootTransforms = new List<Transform>();
     }
 
@@ -28,13 +25,6 @@ namespace UnityEngine.SceneManagement
 
         public int handle => m_Data?.Handle ?? 0;
         public string name => m_Data?.Name;
-        public string path => m_Data == null ? null : "Assets/Scenes/" + m_Data.Name + ".unity";
-        public int buildIndex => m_Data?.BuildIndex ?? -1;
-        public bool isLoaded => m_Data != null && m_Data.IsLoaded;
-        public bool IsValid() => m_Data != null;
-        public int rootCount => m_Data?.RootTransforms.Count(t => !t.m_Destroyed) ?? 0;
-        public GameObject[] GetRootGameObjects() => m_Data?.RootTransforms.Where(t => !t.m_Destroyed).Select(t => t.gameObject).ToArray() ?? new GameObject[0];
-        public void GetRootGameObjects(List<GameObject> roots) { roots.Clear(); roots.AddRange(GetRootGameObjects()); }
 
         public static bool operator ==(Scene a, Scene b) => ReferenceEquals(a.m_Data, b.m_Data);
         public static bool operator !=(Scene a, Scene b) => !(a == b);
@@ -49,7 +39,6 @@ namespace UnityEngine.SceneManagement
         sealed class PendingLoad
         {
             public string Name;
-            public int BuildIndex;
             public LoadSceneMode Mode;
             public AsyncOperation Operation;
             public int FramesLeft;
@@ -65,49 +54,14 @@ namespace UnityEngine.SceneManagement
         static SceneManager() => ResetScenes();
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
 
-        public static int sceneCount => s_Loaded.Count;
-        public static int sceneCountInBuildSettings => Player.BuildScenes.Count;
         public static Scene GetActiveScene() => new Scene(s_Active);
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (scene.m_Data == null || !scene.m_Data.IsLoaded || scene.m_Data == s_DontDestroy) return false;
-            Scene old = GetActiveScene();
-            s_Active = scene.m_Data;
-            if (old != scene) activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
-        public static Scene GetSceneAt(int index) => new Scene(s_Loaded[index]);
-        public static Scene GetSceneByName(string name) => new Scene(s_Loaded.FirstOrDefault(s => s.Name == name));
-        public static Scene GetSceneByBuildIndex(int buildIndex) => new Scene(s_Loaded.FirstOrDefault(s => s.BuildIndex == buildIndex));
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
-        public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(sceneName, IndexOf(sceneName), mode, 0);
-        public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
-        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) { string n = NameOf(sceneBuildIndex); if (n != null) Queue(n, sceneBuildIndex, mode, 0); }
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode, 0);
 
         public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Queue(sceneName, IndexOf(sceneName), mode, AsyncLoadFrames);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode)
-        {
-            string n = NameOf(sceneBuildIndex);
-            return n == null ? null : Queue(n, sceneBuildIndex, mode, AsyncLoadFrames);
-        }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            if (scene.m_Data == null || !scene.m_Data.IsLoaded || scene.m_Data == s_DontDestroy || s_Loaded.Count(s => s != s_DontDestroy) <= 1) return null;
-            Unload(scene.m_Data);
-            if (s_Active == scene.m_Data) SetActiveScene(new Scene(s_Loaded.First(s => s != s_DontDestroy)));
-            var op = new AsyncOperation();
-            op.Finish();
-            return op;
-        }
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) => Queue(sceneName, mode, AsyncLoadFrames);
 
         public static void MoveGameObjectToScene(GameObject go, Scene scene)
         {
@@ -127,23 +81,15 @@ namespace UnityEngine.SceneManagement
             if (root.m_Scene == s_DontDestroy) return;
             if (s_DontDestroy == null)
             {
-                s_DontDestroy = new SceneData { Name = "DontDestroyOnLoad", BuildIndex = -1, IsLoaded = true };
+                s_DontDestroy = new SceneData { Name = "DontDestroyOnLoad" };
                 s_Loaded.Add(s_DontDestroy);
             }
             MoveGameObjectToScene(root, new Scene(s_DontDestroy));
         }
 
-        static int IndexOf(string name) => Player.BuildScenes.IndexOf(name);
-        static string NameOf(int index)
+        static AsyncOperation Queue(string name, LoadSceneMode mode, int frames)
         {
-            if (index >= 0 && index < Player.BuildScenes.Count) return Player.BuildScenes[index];
-            Debug.LogError("Scene with build index " + index + " couldn't be loaded because it is not in the build settings.");
-            return null;
-        }
-
-        static AsyncOperation Queue(string name, int buildIndex, LoadSceneMode mode, int frames)
-        {
-            var load = new PendingLoad { Name = name, BuildIndex = buildIndex, Mode = mode, Operation = new AsyncOperation(), FramesLeft = frames };
+            var load = new PendingLoad { Name = name, Mode = mode, Operation = new AsyncOperation(), FramesLeft = frames };
             s_Pending.Add(load);
             return load.Operation;
         }
@@ -170,14 +116,12 @@ namespace UnityEngine.SceneManagement
 
         static void Complete(PendingLoad load)
         {
-            var scene = new SceneData { Name = load.Name, BuildIndex = load.BuildIndex };
+            var scene = new SceneData { Name = load.Name };
             if (load.Mode == LoadSceneMode.Single)
                 foreach (SceneData old in s_Loaded.ToArray())
                     if (old != s_DontDestroy) Unload(old);
-            scene.IsLoaded = true;
             s_Loaded.Add(scene);
-            Scene previous = GetActiveScene();
-            if (load.Mode == LoadSceneMode.Single) { s_Active = scene; Time.s_LevelLoadTime = Time.s_Time; }
+            if (load.Mode == LoadSceneMode.Single) s_Active = scene;
 
             SceneData creation = s_Creation;
             s_Creation = scene;
@@ -185,7 +129,6 @@ namespace UnityEngine.SceneManagement
             catch (Exception e) { Debug.LogException(e); }
             finally { s_Creation = creation; }
 
-            if (load.Mode == LoadSceneMode.Single && previous.m_Data != scene) activeSceneChanged?.Invoke(previous, new Scene(scene));
             try { sceneLoaded?.Invoke(new Scene(scene), load.Mode); }
             catch (Exception e) { Debug.LogException(e); }
             load.Operation.Finish();
@@ -196,9 +139,7 @@ namespace UnityEngine.SceneManagement
             foreach (Transform t in scene.RootTransforms.ToArray())
                 if (!t.m_Destroyed) Object.DestroyImmediate(t.gameObject);
             scene.RootTransforms.Clear();
-            scene.IsLoaded = false;
             s_Loaded.Remove(scene);
-            sceneUnloaded?.Invoke(new Scene(scene));
         }
 
         internal static void ResetScenes()
@@ -208,10 +149,7 @@ namespace UnityEngine.SceneManagement
             s_DontDestroy = null;
             s_Creation = null;
             sceneLoaded = null;
-            sceneUnloaded = null;
-            activeSceneChanged = null;
-            string first = Player.BuildScenes.Count > 0 ? Player.BuildScenes[0] : Player.FirstSceneName;
-            s_Active = new SceneData { Name = first, BuildIndex = Math.Max(0, Player.BuildScenes.IndexOf(first)), IsLoaded = true };
+            s_Active = new SceneData { Name = Player.FirstSceneName };
             s_Loaded.Add(s_Active);
         }
     }

@@ -42,7 +42,5 @@ namespace UnityEngine
             }
             return null;
         }
-
-        public void SetDirty() { }
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in engine internals (no Unity counterpart): Unity's rule for which fields it serializes (shared with Instantiate's copy), and the
-// state it gives them on an object made at runtime (AddComponent, new GameObject(name, types), CreateInstance): in the game's classes a
+// state it gives them on an object made at runtime (AddComponent, CreateInstance): in the game's classes a
 // null serialized string becomes "", a null list or array an empty one, a null [Serializable] class (not a UnityEngine.Object, not a .NET
 // library type) a new instance filled the same way, down to a nesting depth of 10; [Serializable] structs are filled in place. The
 // stand-in's own classes are created when null but never filled (their fields are engine-internal). Values already set are kept.

@@ -30,20 +30,6 @@ namespace UnityEngine
 
         public AnimationCurve() { }
 
-        public AnimationCurve(params Keyframe[] keys)
-        {
-            if (keys != null) foreach (Keyframe k in keys) Insert(k);
-        }
-
-        public Keyframe[] keys
-        {
-            get => m_Keys.ToArray();
-            set { m_Keys.Clear(); if (value != null) foreach (Keyframe k in value) Insert(k); }
-        }
-
-        public int length => m_Keys.Count;
-        public Keyframe this[int index] => m_Keys[index];
-
         // Keys stay sorted by time; a key at a time already taken is refused (-1), as in Unity.
         int Insert(Keyframe key)
         {
@@ -53,9 +39,6 @@ namespace UnityEngine
             m_Keys.Insert(i, key);
             return i;
         }
-
-        public int AddKey(Keyframe key) => Insert(key);
-
         // The new key gets a smooth tangent: the slope between its neighbours (flat at either end).
         public int AddKey(float time, float value)
         {
@@ -89,21 +72,5 @@ namespace UnityEngine
             float m0 = a.outTangent * dt, m1 = b.inTangent * dt;
             return (2f * s3 - 3f * s2 + 1f) * a.value + (s3 - 2f * s2 + s) * m0 + (-2f * s3 + 3f * s2) * b.value + (s3 - s2) * m1;
         }
-
-        public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            float slope = (valueEnd - valueStart) / (timeEnd - timeStart);
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, slope), new Keyframe(timeEnd, valueEnd, slope, 0f));
-        }
-
-        public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd)
-        {
-            if (timeStart == timeEnd) return new AnimationCurve(new Keyframe(timeStart, valueStart));
-            return new AnimationCurve(new Keyframe(timeStart, valueStart, 0f, 0f), new Keyframe(timeEnd, valueEnd, 0f, 0f));
-        }
-
-        public static AnimationCurve Constant(float timeStart, float timeEnd, float value) =>
-            Linear(timeStart, value, timeEnd, value);
     }
 }

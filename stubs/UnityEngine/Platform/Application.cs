@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application and UnityEngine.SystemLanguage: folders on this machine (or from the environment), version, language, quit request.
+// Stand-in for UnityEngine.Application and UnityEngine.SystemLanguage: folders on this machine (or from the environment), version, language.
 using System;
 using System.Globalization;
 using System.IO;
@@ -98,17 +98,8 @@ namespace UnityEngine
             }
         }
 
-        // Raised by Quit; the process is not ended (the host watches StandIn.Platform.QuitRequested).
-        public static event Action quitting;
-
-        public static void Quit() => Quit(0);
-
-        public static void Quit(int exitCode)
-        {
-            StandIn.Platform.QuitRequested = true;
-            StandIn.Platform.ExitCode = exitCode;
-            quitting?.Invoke();
-        }
+        // No player to end here: the request is ignored.
+        public static void Quit() { }
 
         // No browser here: the request is ignored.
         public static void OpenURL(string url) { }

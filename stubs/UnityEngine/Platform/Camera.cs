@@ -3,12 +3,10 @@ namespace UnityEngine
 {
     public class Camera : Behaviour
     {
-        public bool orthographic { get; set; } = true;
         public float orthographicSize { get; set; } = 5f;
         // The viewport, normalised to the screen.
         public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 
-        public int pixelWidth => (int)(Screen.width * rect.width);
         public int pixelHeight => (int)(Screen.height * rect.height);
 
         // The first active, enabled camera tagged MainCamera; failing that, the first active, enabled camera.

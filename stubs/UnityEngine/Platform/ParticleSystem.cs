@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public enum ParticleSystemStopBehavior { StopEmittingAndClear = 0, StopEmitting = 1 }
 
-    public enum ParticleSystemSimulationSpace { Local = 0, World = 1, Custom = 2 }
+    public enum ParticleSystemSimulationSpace { Local = 0, World = 1 }
 
     public class ParticleSystemRenderer : Renderer { }
 
@@ -20,8 +20,6 @@ namespace UnityEngine
         MinMaxCurve m_SizeY = new MinMaxCurve(1f);
 
         public bool isPlaying { get; private set; }
-        public bool isPaused { get; private set; }
-        public bool isStopped => !isPlaying && !isPaused;
         public float time { get; set; }
 
         public MainModule main => new MainModule(this);
@@ -35,48 +33,36 @@ namespace UnityEngine
         }
 
         public void Play() => Play(true);
-        public void Play(bool withChildren) => ForEach(withChildren, s => { s.isPlaying = true; s.isPaused = false; });
+        public void Play(bool withChildren) => ForEach(withChildren, s => s.isPlaying = true);
 
-        public void Stop() => Stop(true, ParticleSystemStopBehavior.StopEmitting);
-        public void Stop(bool withChildren) => Stop(withChildren, ParticleSystemStopBehavior.StopEmitting);
         public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) =>
-            ForEach(withChildren, s => { s.isPlaying = false; s.isPaused = false; s.time = 0f; });
+            ForEach(withChildren, s => { s.isPlaying = false; s.time = 0f; });
 
         public void Clear() => Clear(true);
         public void Clear(bool withChildren) { }
 
         // Fast-forwards the system by t seconds and leaves it paused, as Unity does.
-        public void Simulate(float t) => Simulate(t, true, true);
-        public void Simulate(float t, bool withChildren) => Simulate(t, withChildren, true);
         public void Simulate(float t, bool withChildren, bool restart) =>
-            ForEach(withChildren, s => { s.time = restart ? t : s.time + t; s.isPlaying = false; s.isPaused = true; });
+            ForEach(withChildren, s => { s.time = restart ? t : s.time + t; s.isPlaying = false; });
 
         // No particles are alive in the stand-in.
         public int GetParticles(Particle[] particles) => 0;
         public void SetParticles(Particle[] particles, int size) { }
-        public void SetParticles(Particle[] particles) { }
 
         public struct Particle
         {
             public Vector3 position { get; set; }
-            public Vector3 velocity { get; set; }
             public float remainingLifetime { get; set; }
-            public float startLifetime { get; set; }
         }
 
         [Serializable]
         public struct MinMaxCurve
         {
             public float constant { get; set; }
-            public AnimationCurve curve { get; set; }
-            public float curveMultiplier { get; set; }
 
-            public MinMaxCurve(float constant) { this.constant = constant; curve = null; curveMultiplier = 0f; }
-            public MinMaxCurve(float multiplier, AnimationCurve curve) { constant = 0f; this.curve = curve; curveMultiplier = multiplier; }
-
-            public float Evaluate(float time) => curve != null ? curve.Evaluate(time) * curveMultiplier : constant;
-
-            public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
+            public MinMaxCurve(float constant) { this.constant = constant; }
+            // The curve is not kept: nothing evaluates it here.
+            public MinMaxCurve(float multiplier, AnimationCurve curve) { constant = 0f; }
         }
 
         [Serializable]

@@ -7,7 +7,6 @@ namespace UnityEngine
     {
         ExclusiveFullScreen = 0,
         FullScreenWindow = 1,
-        MaximizedWindow = 2,
         Windowed = 3,
     }
 
@@ -46,7 +45,6 @@ namespace UnityEngine
 
         public static int width => s_Width;
         public static int height => s_Height;
-        public static Resolution currentResolution => s_Modes[s_Modes.Length - 1];
         public static Resolution[] resolutions => (Resolution[])s_Modes.Clone();
 
         public static FullScreenMode fullScreenMode { get => s_Mode; set => s_Mode = value; }

@@ -1,9 +1,7 @@
-// Stand-in for UnityEngine.Texture / Texture2D / ImageConversion and TextureWrapMode: size and pixels as data; LoadImage reads the size from a PNG or JPEG header (no decoding, no GPU).
-using System;
-
+// Stand-in for UnityEngine.Texture / Texture2D / ImageConversion and TextureWrapMode: size as data (pixels are not kept); LoadImage reads the size from a PNG or JPEG header (no decoding, no GPU).
 namespace UnityEngine
 {
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
+    public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
 
     public class Texture : Object
     {
@@ -14,8 +12,6 @@ namespace UnityEngine
 
     public class Texture2D : Texture
     {
-        Color[] m_Pixels;
-
         public Texture2D(int width, int height)
         {
             this.width = width;
@@ -26,35 +22,13 @@ namespace UnityEngine
         {
             width = w;
             height = h;
-            m_Pixels = null;
         }
 
-        // Pixels are kept only once one is set; an untouched texture reads as white.
-        public void SetPixel(int x, int y, Color color)
-        {
-            if (x < 0 || y < 0 || x >= width || y >= height) return;
-            m_Pixels ??= NewPixels();
-            m_Pixels[y * width + x] = color;
-        }
-
-        public Color GetPixel(int x, int y)
-        {
-            if (m_Pixels == null || width <= 0 || height <= 0) return Color.white;
-            x = Math.Clamp(x, 0, width - 1);
-            y = Math.Clamp(y, 0, height - 1);
-            return m_Pixels[y * width + x];
-        }
-
-        Color[] NewPixels()
-        {
-            var p = new Color[Math.Max(0, width * height)];
-            Array.Fill(p, Color.white);
-            return p;
-        }
+        // Nothing reads pixels back here: they are not kept.
+        public void SetPixel(int x, int y, Color color) { }
 
         // Uploading to the GPU: nothing to do here.
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
     }
 
     public static class ImageConversion
