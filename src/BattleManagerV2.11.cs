@@ -66,28 +66,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
 
         if (unstatic)
         {
-            // The ally anchor is (round(w/2), floor(h/2)-4), and offsets are added to it. The
-            // enemy anchor sits 4 rows the other way and subtracts offsets, so the two sides start
-            // apart. On a 10x10 map the ally rows are y = 1 and 2.
-            var middlePoint = new Vector2Int(
-                    Mathf.RoundToInt(BattleMap.MapSize.x / 2f), 
-                    Mathf.FloorToInt(BattleMap.MapSize.y / 2f)-4);
-            var availablePosition = new List<BattleMapTile>();
-
-
-            for (var i = -Mathf.FloorToInt(BattleMap.MapSize.x / 2f); i < Mathf.CeilToInt(BattleMap.MapSize.x / 2f); i++)
-            {
-                for (int j = 0; j < 2; j++)
-                {
-                    var tile = BattleMap.BattleMapTiles.FirstOrDefault(tile => 
-                        tile.Location == (middlePoint + new Vector2Int(i, j)) && !tile.IsOccupied());
-
-                    if (tile != null)
-                    {
-                        availablePosition.Add(tile);
-                    }
-                }
-            }
+            var availablePosition = GetFreeAlliesBandTiles(out _);
 
             foreach (var ally in allies)
             {
@@ -103,6 +82,38 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
         }
     }
     
+    /// <summary>
+    /// The free tiles of the allies' two-row band, which heroes share.
+    /// </summary>
+    private List<BattleMapTile> GetFreeAlliesBandTiles(out Vector2Int middlePoint)
+    {
+        // The ally anchor is (round(w/2), floor(h/2)-4), and offsets are added to it. The
+        // enemy anchor sits 4 rows the other way and subtracts offsets, so the two sides start
+        // apart. On a 10x10 map the ally rows are y = 1 and 2.
+        var anchor = new Vector2Int(
+                Mathf.RoundToInt(BattleMap.MapSize.x / 2f), 
+                Mathf.FloorToInt(BattleMap.MapSize.y / 2f)-4);
+        middlePoint = anchor;
+        var availablePosition = new List<BattleMapTile>();
+
+
+        for (var i = -Mathf.FloorToInt(BattleMap.MapSize.x / 2f); i < Mathf.CeilToInt(BattleMap.MapSize.x / 2f); i++)
+        {
+            for (int j = 0; j < 2; j++)
+            {
+                var tile = BattleMap.BattleMapTiles.FirstOrDefault(tile => 
+                    tile.Location == (anchor + new Vector2Int(i, j)) && !tile.IsOccupied());
+
+                if (tile != null)
+                {
+                    availablePosition.Add(tile);
+                }
+            }
+        }
+
+        return availablePosition;
+    }
+
     public BattleMapEffect GetBattleMapEffect(BattleMapEffect.BattleMapEffectTypes battleMapEffectType)
     {
         return BattleMapEffects.FirstOrDefault(effect => effect.BattleMapEffectType == battleMapEffectType);

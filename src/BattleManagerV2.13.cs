@@ -43,24 +43,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
 
         if (unstatic)
         {
-            var middlePoint = new Vector2Int(
-                Mathf.RoundToInt(BattleMap.MapSize.x / 2f),
-                Mathf.FloorToInt(BattleMap.MapSize.y / 2f) - 4);
-            var availablePosition = new List<BattleMapTile>();
-
-            for (var i = -Mathf.FloorToInt(BattleMap.MapSize.x / 2f); i < Mathf.CeilToInt(BattleMap.MapSize.x / 2f); i++)
-            {
-                for (int j = 0; j < 2; j++)
-                {
-                    var tile = BattleMap.BattleMapTiles.FirstOrDefault(tile =>
-                        tile.Location == (middlePoint + new Vector2Int(i, j)) && !tile.IsOccupied());
-
-                    if (tile != null)
-                    {
-                        availablePosition.Add(tile);
-                    }
-                }
-            }
+            var availablePosition = GetFreeAlliesBandTiles(out var middlePoint);
 
             foreach (var character in characters)
             {
