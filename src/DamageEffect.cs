@@ -38,7 +38,7 @@ public class DamageEffect : BaseEffect
         DamageTargets(Caster, targets, attackResult);
     }
 
-    private void DamageTargets(BattleCharacter Caster, List<BattleMapTile> targets, AttackResults attackResult)
+    private void DamageTargets(BattleCharacter Caster, List<BattleMapTile> targets, AttackResults attackResult, bool onceEach = true)
     {
         List<BattleCharacter> usedTargets = new List<BattleCharacter>();
 
@@ -46,7 +46,7 @@ public class DamageEffect : BaseEffect
         {
             if (mapTile.GetBattleCharacter() != null)
             {
-                if (!usedTargets.Contains(mapTile.GetBattleCharacter()))
+                if (!onceEach || !usedTargets.Contains(mapTile.GetBattleCharacter()))
                 {
                     usedTargets.Add(mapTile.GetBattleCharacter());
                     DamageTarget(Caster, mapTile.GetBattleCharacter(), attackResult);
@@ -65,29 +65,12 @@ public class DamageEffect : BaseEffect
     /// </summary>
     public void TriggerEffectIncludeSameTargets(BattleCharacter Caster, List<BattleMapTile> targets, AttackResults attackResult, bool potion)
     {
-        foreach (BattleMapTile mapTile in targets)
-        {
-            if (mapTile.GetBattleCharacter() != null)
-            {
-                DamageTarget(Caster, mapTile.GetBattleCharacter(), attackResult);
-            }
-            else if (Caster != null)
-            {
-                DamageInteractables(Caster, mapTile);
-            }
-        }
+        DamageTargets(Caster, targets, attackResult, false);
     }
 
     private void DamageTarget(BattleCharacter caster, BattleCharacter target, AttackResults attackResult)
     {
-        if (attackResult == AttackResults.CRIT)
-        {
-            target.DamageCharacter(caster, Damage, true, null, true, IgnoreBarrier, false, false, false, IgnoreLifeSteal);
-        }
-        else
-        {
-            target.DamageCharacter(caster, Damage, false, null, true, IgnoreBarrier, false, false, attackResult == AttackResults.GLANCING_BLOW, IgnoreLifeSteal);
-        }
+        target.DamageCharacter(caster, Damage, attackResult == AttackResults.CRIT, null, true, IgnoreBarrier, false, false, attackResult == AttackResults.GLANCING_BLOW, IgnoreLifeSteal);
     }
 
     /// <summary>
