@@ -41,7 +41,7 @@ public class GuildInventoryContextMenuHandler : MonoBehaviour, IContextMenuHandl
     {
         Character character = AdventurerOverviewEquipment.GetCharacter();
         BaseItem item = ItemUI.ItemStack.BaseItem;
-        if (eventData.button == PointerEventData.InputButton.Right && character.IsEquipabble(item))
+        if (eventData.button == PointerEventData.InputButton.Right && (character.IsEquipabble(item) || item.GetItemType() == BaseItem.ItemTypes.SKILLBOOK || item.GetItemType() == BaseItem.ItemTypes.CLASSBOOK))
         {
             switch (ItemUI.ItemStack.BaseItem.GetItemType())
             {
@@ -141,7 +141,7 @@ public class GuildInventoryContextMenuHandler : MonoBehaviour, IContextMenuHandl
     {
         Character character = AdventurerOverviewEquipment.GetCharacter();
         BaseItem item = ItemUI.ItemStack.BaseItem;
-        if (character.IsEquipabble(item))
+        if (character.IsEquipabble(item) || item.GetItemType() == BaseItem.ItemTypes.SKILLBOOK || item.GetItemType() == BaseItem.ItemTypes.CLASSBOOK)
         {
             switch (ItemUI.ItemStack.BaseItem.GetItemType())
             {

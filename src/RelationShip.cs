@@ -192,6 +192,7 @@ public class RelationShip : ScriptableObject, ISavable
         }
         TotalValue += ReturnValue.GetChangeValue();
         CheckTotalValue();
+        eventManager.triggerEvent(Event.EventTypes.RELATIONSHIP_CHANGE_ADDED, new List<InfoObject>() { new InfoObject(InfoObject.InfoTypes.RELATIONSHIP_CHANGE, ReturnValue) });
         return ReturnValue;
     }    
 

@@ -109,6 +109,7 @@ public class TavernSpreadingNameGroup : MonoBehaviour, IMessageBoxHandler, IList
             CurrentSelectedAdventurerLineUI = null;
         }
         CurrentSelectedCharacter = null;
+        ConfirmSelectedAdventurerPart.interactable = false;
         SelectCharacterPart.gameObject.SetActive(true);
         SelectTitlePart.SetActive(false);
         LoadAdventurers();

@@ -338,6 +338,32 @@ public sealed class HubEconomyScene
         return window;
     }
 
+    /// <summary>
+    /// The equipment tab of the adventurer overview: the guild inventory (one row per stack, each
+    /// with its context menu handler) beside the equipment panel, showing one adventurer.
+    /// </summary>
+    public AdventurerOverviewEquipment OpenGuildInventory(Character character, int rows = 3)
+    {
+        AdventurerOverviewEquipment overview = Make<AdventurerOverviewEquipment>("EquipmentTab", Root.transform, o =>
+        {
+            o.EquipmentWindowUI = OpenEquipment(character);
+            o.ItemUIs = Enumerable.Range(0, rows).Select(i => NewItemUI("InventoryItem" + i, o.transform)).ToList();
+            foreach (ItemUI item in o.ItemUIs)
+            {
+                item.gameObject.SetActive(false);
+                GuildInventoryContextMenuHandler handler = item.gameObject.AddComponent<GuildInventoryContextMenuHandler>();
+                handler.ItemUI = item;
+                handler.ControllerSelectable = Make<ControllerSelectable>("Selectable", item.transform);
+                item.gameObject.SetActive(true);
+            }
+            o.ItemFilterUI = NewFilter("Filter", o.transform);
+            o.OptimizedGridlayout = NewGrid("Grid", o.transform, o.ItemUIs);
+        });
+        overview.Init(TextManager, EventManager, Sound, Database);
+        overview.SetCharacter(character, Database.GuildInventory, 0);
+        return overview;
+    }
+
     EquipmentSlotUI NewSlot(string name, Transform parent, EquipmentSlotUI.EquipmentSlotTypes type)
     {
         return Make<EquipmentSlotUI>(name, parent, slot =>
@@ -1121,6 +1147,34 @@ public class HubEconomyEquipmentTests : HubEconomyTest
 
         Assert.Null(knight.EquippedWeapon);
         Assert.Equal(1, Scene.Held(staff));
+        AssertNothingLogged();
+    }
+}
+
+/// <summary>Reading books from the guild inventory of the adventurer overview.</summary>
+public class HubEconomyBookTests : HubEconomyTest
+{
+    [Fact]
+    public void ARightClickOnASkillBookTeachesTheSkillOnceAndTakesOneBookFromTheGuild()
+    {
+        SkillBook book = Scene.Item<SkillBook>(30);
+        book.Skill = ScriptableObject.CreateInstance<ActiveSkill>();
+        book.Skill.ID = "fireball";
+        Hub.AddItem(book, 2);
+        Character mage = Scene.Adventurer(BaseWeapon.WeaponTypes.STAFF, BaseArmor.WeightClasses.LIGHT);
+        AdventurerOverviewEquipment overview = Scene.OpenGuildInventory(mage);
+        var rightClick = new UnityEngine.EventSystems.PointerEventData(null) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Right };
+
+        overview.ItemUIs[0].GetComponent<GuildInventoryContextMenuHandler>().OnPointerClick(rightClick);
+
+        Assert.Equal(new[] { "fireball" }, mage.GetLearnedSkills().Select(skill => skill.ID));
+        Assert.Equal(1, Scene.Held(book));
+
+        // The skill is known now, so the second book is not read.
+        overview.ItemUIs[0].GetComponent<GuildInventoryContextMenuHandler>().OnPointerClick(rightClick);
+
+        Assert.Single(mage.GetLearnedSkills());
+        Assert.Equal(1, Scene.Held(book));
         AssertNothingLogged();
     }
 }

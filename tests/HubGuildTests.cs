@@ -245,6 +245,7 @@ public abstract class HubGuildWorld : WorldTest
         }
         Hub.AssignmentSuccededReport = Asset<AssignmentReport>("assignment-succeeded");
         Hub.AssignmentFailedReport = Asset<AssignmentReport>("assignment-failed");
+        Hub.RelationshipReport = Asset<RelationshipReport>("relationships");
 
         // The night's blocker is one object, hidden while the day runs.
         Hub.HubsceneGlobalLightUI.InteractionBlocker = Hub.InteractionBlocker;
@@ -934,6 +935,37 @@ public class HubGuildRecruitTests : HubGuildWorld
     }
 }
 
+/// <summary>The tavern's titles tab, where the guild spreads an adventurer's name.</summary>
+public class HubGuildTitleTests : HubGuildWorld
+{
+    [Fact]
+    public void ComingBackToTheTabLeavesConfirmOffUntilSomeoneIsSelected()
+    {
+        Recruit("Anna");
+        TavernSpreadingNameGroup group = Scene.Make<TavernSpreadingNameGroup>("Titles", null,
+            typeof(OptimizedGridlayout), typeof(ControllerInputWindow), typeof(ControllerPrompt), typeof(AdventurerTitleLineUI), typeof(PortraitUI), typeof(PartyBackgroundUI), typeof(ControllerSelectable));
+        // Only a selection sets the selected line.
+        group.CurrentSelectedAdventurerLineUI = null;
+        group.AdventurersOptimizedGridLayout.MaxColumns = 1;
+        AdventurerTitleLineUI line = Scene.Make<AdventurerTitleLineUI>("Line", group.AdventurerTitleLinesGroup, typeof(PortraitUI), typeof(PartyBackgroundUI), typeof(ControllerSelectable));
+        group.AdventurerTitleLineUIs = new List<AdventurerTitleLineUI> { line };
+        group.AdventurersOptimizedGridLayout.Items = new List<RectTransform> { line.gameObject.AddComponent<RectTransform>() };
+        group.ConfirmSelectedAdventurerPart.onClick.AddListener(group.ConfirmSelectedAdventurer);
+        group.Init(Hub.TextManager, Hub.GlobalSoundManager, Database, EventManager);
+        group.InitWindow();
+        line.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });
+        Assert.True(group.ConfirmSelectedAdventurerPart.interactable);
+
+        group.InitWindow();
+        group.ConfirmSelectedAdventurerPart.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });
+
+        Assert.False(group.ConfirmSelectedAdventurerPart.interactable);
+        Assert.True(group.SelectCharacterPart.activeSelf);
+        Assert.False(group.SelectTitlePart.activeSelf);
+        AssertNothingWentWrong();
+    }
+}
+
 /// <summary>What a day does to each adventurer: healing, forced states, retraining, gone adventurers.</summary>
 public class HubGuildDayRuleTests : HubGuildWorld
 {
@@ -1172,6 +1204,8 @@ public class HubGuildRelationshipTests : HubGuildWorld
         RelationshipChangeReport report = Assert.Single(Log.Reports<RelationshipChangeReport>());
         Assert.Equal(RelationShip.RelationStages.AQUAINTANCE, report.OldStage);
         Assert.Equal(RelationShip.RelationStages.FRIEND, report.RelationShip.RelationStage);
+        RelationshipReport dayReport = Assert.Single(Log.Reports<RelationshipReport>());
+        Assert.Equal("nice", Assert.Single(dayReport.RelationShipChanges).ID);
         AssertNothingWentWrong();
     }
 
