@@ -953,11 +953,11 @@ public class HubGuildTitleTests : HubGuildWorld
         group.ConfirmSelectedAdventurerPart.onClick.AddListener(group.ConfirmSelectedAdventurer);
         group.Init(Hub.TextManager, Hub.GlobalSoundManager, Database, EventManager);
         group.InitWindow();
-        line.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });
+        HubEconomyScene.Click(line);
         Assert.True(group.ConfirmSelectedAdventurerPart.interactable);
 
         group.InitWindow();
-        group.ConfirmSelectedAdventurerPart.OnPointerClick(new UnityEngine.EventSystems.PointerEventData(null) { button = UnityEngine.EventSystems.PointerEventData.InputButton.Left });
+        HubEconomyScene.Click(group.ConfirmSelectedAdventurerPart);
 
         Assert.False(group.ConfirmSelectedAdventurerPart.interactable);
         Assert.True(group.SelectCharacterPart.activeSelf);
