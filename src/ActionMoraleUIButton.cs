@@ -206,7 +206,7 @@ public class ActionMoraleUIButton : ActionButtonUI
             }
         }
         
-        if (!IsInteractable())
+        if (BattleManager.GetCurrentActingCharacter() == null || !IsInteractable())
         {
             Shade.gameObject.SetActive(true);
         }
