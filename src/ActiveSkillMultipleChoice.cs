@@ -191,13 +191,17 @@ public class ActiveSkillMultipleChoice : ActiveSkill
 
                 if (activeSkillSave != null)
                 {
-                    // Nothing here calls SetParentSkill on restored choices, unlike
+                    // Restored choices get this skill as their parent, as in
                     // GetNewInstance.
-                    SkillChoices.Add(activeSkillSave.GetLoadedData(globalDatabase) as ActiveSkill);
+                    ActiveSkill restoredSkill = activeSkillSave.GetLoadedData(globalDatabase) as ActiveSkill;
+                    restoredSkill.SetParentSkill(this);
+                    SkillChoices.Add(restoredSkill);
                 }
                 else
                 {
-                    SkillChoices.Add(activeSkill.GetNewInstance() as ActiveSkill);
+                    ActiveSkill newActiveSkill = activeSkill.GetNewInstance() as ActiveSkill;
+                    newActiveSkill.SetParentSkill(this);
+                    SkillChoices.Add(newActiveSkill);
                 }
             }
         }
