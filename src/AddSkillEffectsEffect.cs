@@ -119,6 +119,7 @@ public class AddSkillEffectsEffect : StatusEffect
 	public void LoadSaveDataAddSkillEffect(AddSkillEffectsEffect.SaveDataAddSkillEffectsEffect saveDataAddSkillEffectsEffect, Database database)
 	{
 		base.LoadSaveStatusEffectData(saveDataAddSkillEffectsEffect, database);
+		this.ID = saveDataAddSkillEffectsEffect.ID;
 		// Effect lists, tags and OnSelf are not saved; they are copied from the database asset
 		// found by ID. With no match the fields stay empty.
 		AddSkillEffectsEffect addSkillEffectsEffect = database.GetAddSkillEffectsEffect(saveDataAddSkillEffectsEffect.ID);
