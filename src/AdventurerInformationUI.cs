@@ -133,8 +133,11 @@ public class AdventurerInformationUI : MonoBehaviour
         TotalDamageDealt.text = character.DamageDealt.ToString();
         TotalHealing.text = character.AmountHealed.ToString();
 
-       // With no recorded killer the text is left unchanged, which can be the previous character's
-       // killer.
+       // The text is cleared first so the previous character's killer never stays visible.
+       if (KilledByEnemy != null)
+       {
+           KilledByEnemy.text = "";
+       }
        if(KilledByEnemy != null && !string.IsNullOrEmpty(character.DeathInformation.Source))
         {
             KilledByEnemy.text = "";
