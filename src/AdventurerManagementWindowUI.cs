@@ -72,7 +72,7 @@ public class AdventurerManagementWindowUI : MonoBehaviour, IListener, IAdventure
 
     /// <summary>
     /// Reuses existing circles and instantiates only for extra characters. Circles beyond the
-    /// current count are neither hidden nor cleared, so they keep showing former characters.
+    /// current count are hidden.
     /// </summary>
     public void loadAdventurerList()
     {
@@ -82,6 +82,7 @@ public class AdventurerManagementWindowUI : MonoBehaviour, IListener, IAdventure
             if (i < AdventurerUICircles.Count)
             {
                 AdventurerUICircles[i].SetCharacter(character, this.HubManager.TextManager, this.HubManager, this.AdventurerOverviewUI);
+                AdventurerUICircles[i].gameObject.SetActive(true);
             }
             else
             {
@@ -91,6 +92,10 @@ public class AdventurerManagementWindowUI : MonoBehaviour, IListener, IAdventure
                 AdventurerUICircles.Add(adventurerUICircle);
             }
             i++;
+        }
+        for (; i < AdventurerUICircles.Count; i++)
+        {
+            AdventurerUICircles[i].gameObject.SetActive(false);
         }
     }
 
