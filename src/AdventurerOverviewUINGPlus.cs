@@ -13,6 +13,9 @@ public class AdventurerOverviewUINGPlus : AdventurerOverviewUI
 		if (AdventurerTitleInfoObject != null) AdventurerTitleInfoObject.SetActive(false);
 		Character = character;
 		InitCharacter(Character);
+		AdventurerOverviewCO.Character = character;
+		AdventurerOverviewSO.Character = character;
+		AdventurerOverviewRelations.Character = character;
 		// The first tab opens on every open, while the stat window reopens at StatwindowCounter,
 		// so the last stat page is kept between openings.
 		OpenTab(0);
