@@ -31,6 +31,8 @@ public class AdventurerParty : IInfoObject, ISavable
         public BaseSkill.SaveDataBaseSkill[] TeamworkSkills = new BaseSkill.SaveDataBaseSkill[5];
         public List<HistoricEvent.SaveDataHistoricEvent> History = new List<HistoricEvent.SaveDataHistoricEvent>();
         public float PartyExperienceSynergy;
+        public int TotalEarnedReputationPoints;
+        public int ReputationPoints;
 
         public override ISavable GetLoadedData(Database globalDatabase)
         {
@@ -315,6 +317,8 @@ public class AdventurerParty : IInfoObject, ISavable
             saveData.StrongestFoeSlain = StrongestFoeSlain.GetID();
         }
         saveData.PartyExperienceSynergy = PartyExperienceSynergy;
+        saveData.TotalEarnedReputationPoints = TotalEarnedReputationPoints;
+        saveData.ReputationPoints = ReputationPoints;
         saveData.TeamworkSkills = new BaseSkill.SaveDataBaseSkill[5];
         if (TeamworkSkills != null)
         {
@@ -410,6 +414,8 @@ public class AdventurerParty : IInfoObject, ISavable
             }
         }
         PartyExperienceSynergy = saveData.PartyExperienceSynergy;
+        TotalEarnedReputationPoints = saveData.TotalEarnedReputationPoints;
+        ReputationPoints = saveData.ReputationPoints;
     }
 
     public void LoadReferences(SaveDataType saveDataType, Database globalDatabase)
