@@ -276,7 +276,7 @@ public class AdventurerTitle : BaseScriptableObject, ISavable, IInfoObject, Char
         if (stage == 2)
         {
             GameText.GameTextStruct text;
-            if (gender == Character.Genders.MALE)
+            if (gender != Character.Genders.MALE)
             {
                 text = EndRankTitleFemaleNameText;
             }
@@ -289,7 +289,7 @@ public class AdventurerTitle : BaseScriptableObject, ISavable, IInfoObject, Char
         else if (stage == 1)
         {
             GameText.GameTextStruct text;
-            if (gender == Character.Genders.MALE)
+            if (gender != Character.Genders.MALE)
             {
                 text = IntermediateRankTitleFemaleNameText;
             }
@@ -302,7 +302,7 @@ public class AdventurerTitle : BaseScriptableObject, ISavable, IInfoObject, Char
         else
         {
             GameText.GameTextStruct text;
-            if (gender == Character.Genders.MALE)
+            if (gender != Character.Genders.MALE)
             {
                 text = TitleNameFemaleText;
             }
