@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -42,8 +43,8 @@ public class AppearanceManager : MonoBehaviour
 
     /// <summary>
     /// Rebuilds only the face and registers its new renderers with the battle character.
-    /// RemoveNullSpriteRenderers is called after adding, so entries for the replaced face objects
-    /// are dropped.
+    /// RemoveNullSpriteRenderers is called on the next frame, once the replaced face objects are
+    /// destroyed, so their entries are dropped.
     /// </summary>
     public void UpdateFace(BattleCharacter battleCharacter)
     {
@@ -52,6 +53,12 @@ public class AppearanceManager : MonoBehaviour
         {
             battleCharacter.AddSpriteRenderer(spriteRenderer);
         }
+        StartCoroutine(RemoveNullSpriteRenderersNextFrame(battleCharacter));
+    }
+
+    private IEnumerator RemoveNullSpriteRenderersNextFrame(BattleCharacter battleCharacter)
+    {
+        yield return null;
         battleCharacter.RemoveNullSpriteRenderers();
     }
 
