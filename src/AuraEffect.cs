@@ -88,8 +88,7 @@ public class AuraEffect : StatusEffect
     }
 
     /// <summary>
-    /// Removes shared copies from living holders; stolen copies on the carrier are not removed
-    /// here.
+    /// Removes shared copies from living holders and stolen copies from the carrier.
     /// </summary>
     public override void OnRemove(BattleCharacter battleCharacter)
     {
@@ -104,6 +103,10 @@ public class AuraEffect : StatusEffect
                     {
                         sharedStatusEffectsStruct.BattleCharacter.RemoveStatusEffect(statusEffect, true, true);
                     }
+                }
+                foreach (StatusEffect statusEffect2 in sharedStatusEffectsStruct.StolenEffects)
+                {
+                    Carrier.RemoveStatusEffect(statusEffect2, true, true);
                 }
             }
         }
