@@ -191,8 +191,16 @@ public class BarUI : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
 
     public void UpdateBarNewValue(int value, int newMaxValue)
     {
+        bool maxChanged = newMaxValue != MaxValue;
         MaxValue = newMaxValue;
         CurrentTargetValue = value;
+        if (maxChanged && value == CurrentValue)
+        {
+            LeanTween.cancel(gameObject);
+            UpdateBarInstantly();
+            BarDamageImage.fillAmount = BarImage.fillAmount;
+            return;
+        }
         UpdateBar();
     }
 
