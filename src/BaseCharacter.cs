@@ -648,6 +648,7 @@ public class BaseCharacter : ScriptableObject, IInfoObject, ISavable, IStatObjec
     public virtual void RemoveSkill(BaseSkill baseSkill)
     {
         Skills.Remove(baseSkill);
+        InvalidCaches();
     }
 
     public int GetBaseAccuracy()
