@@ -411,7 +411,7 @@ public class BaseNonPlayableCharacter : BaseCharacter, IComparable
 
     /// <summary>
     /// Keeps the current HP fraction when the difficulty health modifier changes. Example: 50/100
-    /// HP with the modifier moving from 0 to 0.5 gives 75. Elite and NGP terms are left out here.
+    /// HP with the modifier moving from 0 to 0.5 gives 75. Elite and NGP terms are included here.
     /// </summary>
     public void UpdateHealth(float previousModifier)
     {
@@ -420,6 +420,11 @@ public class BaseNonPlayableCharacter : BaseCharacter, IComparable
         {
             GlobalVariableTable globalVariableTable = GlobalVariableTable.GetInstance();
             float statBonusMultiplier = GetStatbonusMultiplier(UtilityClass.BattleStats.HITPOINTS);
+            if (Elite)
+            {
+                statBonusMultiplier += 0.5f;
+            }
+            statBonusMultiplier += Database.NGPSetting.NPGTimes * 0.1f;
 
             BonusStatsPerLevelStruct bonusPerLevel = BonusStatsPerLevel.FirstOrDefault(bonus => bonus.BattleStat == UtilityClass.BattleStats.HITPOINTS);
             Database.DifficultySettings difficultySettings = new Database.DifficultySettings();
@@ -427,6 +432,18 @@ public class BaseNonPlayableCharacter : BaseCharacter, IComparable
             difficultySettings = Database.CurrentDifficultySetting;
 
             int flatBonus = Mathf.RoundToInt(bonusPerLevel.BonusStatsPerLevel * (GetLevel() - BaseLevel)) + GetFlatPassiveBonus(UtilityClass.BattleStats.HITPOINTS);
+            Database.StatModifierStruct statModifier;
+            if (Database.NGPSetting.StatModifiers != null && Database.NGPSetting.StatModifiers.TryGetValue(UtilityClass.BattleStats.HITPOINTS, out statModifier))
+            {
+                if (statModifier.Percentile)
+                {
+                    statBonusMultiplier += statModifier.Amount * 0.01f;
+                }
+                else
+                {
+                    flatBonus += statModifier.Amount;
+                }
+            }
             int hpAmount = Mathf.RoundToInt((base.GetBattleStat(UtilityClass.BattleStats.HITPOINTS) + flatBonus) * statBonusMultiplier * (1f + previousModifier));
             int newHpAmount = Mathf.RoundToInt((base.GetBattleStat(UtilityClass.BattleStats.HITPOINTS) + flatBonus) * statBonusMultiplier * (1f + difficultySettings.EnemyHealthModifier));
 
