@@ -174,7 +174,6 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
 				SimpleStatusEffect obj = GameObject.Instantiate(elementalFocus.LightningFocusEffect);
 				obj.SetSource(this);
 				AddEffects(new List<StatusEffect> { obj }, false);
-				BattleManager.AddBattleMapEffect(elementalFocus.LightningFocusEffect.RelatedBattleMapEffect.GetNewInstance() as BattleMapEffect);
 				BattleMapEffect newMapEffect = elementalFocus.LightningFocusEffect.RelatedBattleMapEffect.GetNewInstance() as BattleMapEffect;
 				newMapEffect.Temporary = false;
 				BattleManager.AddBattleMapEffect(newMapEffect);
