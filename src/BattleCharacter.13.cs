@@ -585,6 +585,10 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
 
                                         ReduceMoraleBase(Mathf.RoundToInt(baseMoraleLoss * multiplierMoraleLossRel), false);
                                     }
+                                    else if (relatedBattleCharacter.GetBattleCharacterTypeTrue() == BattleCharacterTypes.ENEMY)
+                                    {
+                                        RestoreMorale(Random.Range(globalVariableTable.AdventurerMoraleGainDefeatEnemy.MinValue / 2, globalVariableTable.AdventurerMoraleGainDefeatEnemy.MaxExclValue / 2));
+                                    }
                                 }
                                 else
                                 {
