@@ -252,14 +252,14 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
                 }
             }
 
-            if (diffVector.y < 0)
+            if (diffVector.y > 0)
             {
                 if (BattleMapTiles[0].TopNeighbor != null && BattleMapTiles[0].TopNeighbor.IsOccupied(blackList))
                 {
                     return BattleMapTiles[0].TopNeighbor;
                 }
             }
-            else if (diffVector.y > 0)
+            else if (diffVector.y < 0)
             {
                 if (BattleMapTiles[0].BottomNeighbor != null && BattleMapTiles[0].BottomNeighbor.IsOccupied(blackList))
                 {
@@ -272,7 +272,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
     }
 
     /// <summary>
-    /// Returns the offset from the nearest tile in the group to battleMapTile, by Manhattan
+    /// Returns the offset from battleMapTile to the nearest tile in the group, by Manhattan
     /// distance. Ties keep the first tile found. An empty group returns (0,0), so no neighbor is
     /// checked.
     /// </summary>
@@ -285,7 +285,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
         // Loop through all positions in battleMapTiles
         foreach (BattleMapTile battleMapTileSelf in battleMapTiles)
         {
-            Vector2Int diff = battleMapTile.Location - battleMapTileSelf.Location;
+            Vector2Int diff = battleMapTileSelf.Location - battleMapTile.Location;
 
             int d = Mathf.Abs(diff.x) + Mathf.Abs(diff.y);
 
