@@ -283,8 +283,8 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
         {
             // With no attacker, an empty stat object stands in for the source, with a crit
             // multiplier of 1 and neutral modifiers, so only this unit's resistances and the
-            // multiplier matter. This path uses the raw damage rather than finalDamage, so the
-            // elemental handling and guardian halving above are not included.
+            // multiplier matter. This path uses finalDamage, so the elemental handling and
+            // guardian halving above are included.
             totalDamage = UtilityClass.calculateDamage(
                 new IStatObject.EmptyStatObject(), GetCurrentBattleStat(UtilityClass.BattleStats.PHYSICAL_RESISTANCE),
                 GetCurrentBattleStat(UtilityClass.BattleStats.AIR_RESISTANCE),
@@ -293,7 +293,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
                 GetCurrentBattleStat(UtilityClass.BattleStats.WATER_RESISTANCE),
                 GetCurrentBattleStat(UtilityClass.BattleStats.HOLY_RESISTANCE),
                 GetCurrentBattleStat(UtilityClass.BattleStats.DARK_RESISTANCE),
-                new List<Damage>() { damage}, 1,
+                damageList, 1,
                 UtilityClass.GetDamageMultiplier(null, this, CurrentSkillToExecute), ref superEffectiveDamage,
                 1, 1, 1, 1, 1, 1,
                 UtilityClass.DamageVariances.RANDOM);
