@@ -96,7 +96,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
 
     /// <summary>
     /// Multi-target version of the single-tile method, driven by CurrentTargets. Unlike that
-    /// method, it does not reset X and Y rotation or pass the sound manager on.
+    /// method, it does not pass the sound manager on.
     /// </summary>
     public void instantiateSkillEffect(ActiveSkill Skill)
     {
@@ -107,6 +107,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
 
         foreach (ParticleEffectScript particleEffectScript in particleEffectScripts)
         {
+            particleEffectScript.transform.eulerAngles = new Vector3(0, 0, particleEffectScript.transform.eulerAngles.z);
             if (!particleEffectScript.IgnoreDirection)
             {
                 // For rotation-driven effects, a Rotation of 2 or more is mirrored even when the
