@@ -855,7 +855,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, Sy
         this.FloatingBarsUI = floatingBarsUI;
         this.HiddenCharacterPortrait = portraitUI;
         this.HiddenCharacterPortraitCanvas = portraitUI.gameObject.GetComponent<Canvas>();
-        this.HiddenCharacterPortrait.SetCharacter(this.character, battleCharacterType,this.TextManager);
+        this.HiddenCharacterPortrait.SetCharacter(this.character, battleCharacterType,textManager);
         this.BattleCharacterType = battleCharacterType;
          
         this.EventManager = eventManager;
