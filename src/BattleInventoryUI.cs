@@ -71,6 +71,7 @@ public class BattleInventoryUI : MonoBehaviour, ControllerInputWindow.IControlle
                 if(i < BattleItemUIs.Count)
                 {
                     currentBattleItem = BattleItemUIs[i];
+                    currentBattleItem.ControllerSelectable.BottomNeighbor = null;
                     BattleItemUIs[i].SetItem(itemStack, this);
                     BattleItemUIs[i].gameObject.SetActive(true);
                 }
