@@ -86,6 +86,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
             }
         }
         LTDescr lTDescr = null;
+        Action finalTrapCallback = null;
         float delay = 0f;
         // Starts at 1 and grows by one per crossed tile, so knockback damage scales with distance
         // plus one. Two crossed tiles give a multiplier of 3.
@@ -144,25 +145,31 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
                             // with the movement. Fall damage and end effects are queued in this
                             // same callback because an interrupting trap returns before the final
                             // handler is attached.
-                            lTDescr.setOnComplete(() =>
+                            bool interruptsMovement = tiletrigger.InterruptsMovement(battleCharacter);
+                            Action trapCallback = () =>
                             {
                                 battleCharacter.ChangeSortingOrder(indexOrder);
                                 tiletrigger.TriggerInteractableTile(battleCharacter, new List<BattleMapTileInteractable.InteractableTypes>() { BattleMapTileInteractable.InteractableTypes.TRIGGER_WHEN_PASSED_AND_ENDROUND, BattleMapTileInteractable.InteractableTypes.TRIGGER_WHEN_PASSED });
-                                if (fallHeight >= 2)
+                                if (interruptsMovement && fallHeight >= 2)
                                 {
                                     TriggerFallDamageOnBattleCharacter(battleCharacter, fallHeight);
                                 }
 
-                                if (triggerEffectsOnInterrupted)
+                                if (interruptsMovement && triggerEffectsOnInterrupted)
                                 {
                                     TriggerEffectsAfterPositionChangeEffect(source, battleCharacter, effectTargetInformations, effectsToTriggerInTheEnd, direction, previousPosition, tiletrigger, effectOnGoalTile, relatedSkill, castEffects,attackResultsOverride);
                                 }
-                            });
+                            };
+                            lTDescr.setOnComplete(trapCallback);
+                            if (i == listOfTilesCrossed.Count - 1)
+                            {
+                                finalTrapCallback += trapCallback;
+                            }
                             // A trap that stops movement pins the unit on this tile and ends the
                             // push here. Knockback damage, the end animation and end effects then
                             // run only through the callback above, and the end effects only when
                             // triggerEffectsOnInterrupted is set.
-                            if (tiletrigger.InterruptsMovement(battleCharacter))
+                            if (interruptsMovement)
                             {
                                 HasCancelableMovement = false;
                                 battleCharacter.SetPosition(listOfTilesCrossed[i]);
@@ -200,10 +207,11 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
             ExtendAnimationTimer(delay + 0.2f + effectsExecutionTIme);
         }
 
-        // This replaces any trap callback set earlier on the same final tween. The trap flag is
-        // checked below so knockback and the trap do not both apply.
+        // This replaces any trap callback set earlier on the same final tween, so that callback is
+        // run here first. The trap flag is checked below so knockback and the trap do not both apply.
         lTDescr.setOnComplete(() =>
         {
+            finalTrapCallback?.Invoke();
             battleCharacter.ChangeSortingOrder(goalTile.GetOrderForBattleCharacter(battleCharacter));
 
             // Knockback only applies when an obstacle or unit stopped the push and no trap fired
