@@ -48,7 +48,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
                         spawnTile = proctectionTileFound[Random.Range(0, proctectionTileFound.Count)];
                         proctectionTileFound.Remove(spawnTile);
                     }
-                    else
+                    else if (alliesTiles.Count > 0)
                     {
                         spawnTile = alliesTiles[Random.Range(0, alliesTiles.Count)];
                         alliesTiles.Remove(spawnTile);
@@ -155,7 +155,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
                         spawnTile = enemyBossTiles[Random.Range(0, enemyBossTiles.Count)];
                         enemyBossTiles.Remove(spawnTile);
                     }
-                    else
+                    else if (enemiesTiles.Count > 0)
                     {
                         spawnTile = enemiesTiles[Random.Range(0, enemiesTiles.Count)];
                         // Removing the drawn tile makes sure no two enemies share one.
