@@ -62,6 +62,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
             {
                 // Each pass resumes where the last one stopped, and the counter advances even for
                 // active entries, so markers claimed earlier this round are never reassigned.
+                bool placed = false;
                 for (int i = indexToContinueFrom; i < DangerZonesObject.Count; i++)
                 {
                     indexToContinueFrom++;
@@ -70,15 +71,15 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
                         DangerZonesObject[i].gameObject.SetActive(true);
                         DangerZonesObject[i].transform.position = t.transform.position;
                         DangerZonesObject[i].sortingOrder =t.GetOrder() + 1;
+                        placed = true;
                         break;
                     }
                 }
 
-                // The counter only exceeds the pool size once a scan ran to the end without
-                // finding an inactive entry. Example: with a pool of 4 all in use, the scan leaves
-                // it at 4, the extra increment in the scan's last step puts it past 4, and a new
-                // marker is created.
-                if (indexToContinueFrom > DangerZonesObject.Count)
+                // A new marker is created only when the scan ran to the end without finding an
+                // inactive entry. Example: with a pool of 4 all in use, the scan leaves the
+                // counter at 4, no marker was placed, and a new marker is created.
+                if (!placed)
                 {
                     // The new marker is parented next to the first pooled one, so the pool must
                     // hold at least one entry before this runs.
@@ -611,7 +612,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
             {
                 // When every indicator is in use, the first one is cloned and added to the pool,
                 // so that first entry must exist. The clone starts hidden until it is filled in.
-                GameObject newQuestEffectUIObj = Instantiate(QuestMapEffectUIs[0].gameObject, QuestMapEffectUIs[0].transform);
+                GameObject newQuestEffectUIObj = Instantiate(QuestMapEffectUIs[0].gameObject, QuestMapEffectUIs[0].transform.parent);
                 newQuestEffectUIObj.SetActive(false);
                 QuestMapEffectUI gridRow = newQuestEffectUIObj.GetComponent<QuestMapEffectUI>();
                 QuestMapEffectUIs.Add(gridRow);
