@@ -389,8 +389,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
                         tile.GetBattleCharacter().CheckScaredOfFire(relatedSkill);
                     }
 
-                    // CRIT reaches none of these branches, so effects do not fire for it here.
-                    if (attackResult == BattleCharacter.AttackResults.HIT || attackResult == BattleCharacter.AttackResults.NONE || attackResult == BattleCharacter.AttackResults.GLANCING_BLOW)
+                    if (attackResult == BattleCharacter.AttackResults.HIT || attackResult == BattleCharacter.AttackResults.NONE || attackResult == BattleCharacter.AttackResults.GLANCING_BLOW || attackResult == BattleCharacter.AttackResults.CRIT)
                     {
                         if (tile.GetBattleCharacter() != null && relatedSkill != null)
                         {
@@ -598,7 +597,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
                                     currenTile.GetBattleCharacter().CheckScaredOfFire(relatedSkill);
                                 }
                                 
-                                if (attackResult == BattleCharacter.AttackResults.HIT || attackResult == BattleCharacter.AttackResults.NONE || attackResult == BattleCharacter.AttackResults.GLANCING_BLOW)
+                                if (attackResult == BattleCharacter.AttackResults.HIT || attackResult == BattleCharacter.AttackResults.NONE || attackResult == BattleCharacter.AttackResults.GLANCING_BLOW || attackResult == BattleCharacter.AttackResults.CRIT)
                                 {
                                     if (currenTile.GetBattleCharacter() != null && relatedSkill != null)
                                     {

@@ -116,6 +116,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener,IQuestMapSceneHa
             // Shared by every step's handler so a tile covered by the footprint on two consecutive
             // steps is resolved only once per charge.
             List<BattleMapTile> alreadyAffectedTiles = new();
+            System.Action lastStepHandler = null;
             if (battleMapTiles.Count > 0)
             {
                 for (int i = 0; i < battleMapTiles.Count; i++)
@@ -147,7 +148,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener,IQuestMapSceneHa
                     // This completion handler runs once the tween into this path tile finishes, so
                     // hits land as the mover reaches each tile rather than all at once; it covers
                     // every tile of the mover's footprint, not just the anchor tile.
-                    lt.setOnComplete(() =>
+                    System.Action stepHandler = () =>
                     {
                         foreach (BattleMapTile tile in UtilityClass.GetRelatedTilesForCharacterSize(battleCharacter.Size, currentTIle))
                         {
@@ -220,11 +221,11 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener,IQuestMapSceneHa
                                         }
                                     }
                                     
-                                    // Only hit, none and glancing blow apply the effects and allow
-                                    // a push; dodge and block only play their reaction, and crit
-                                    // falls through to neither branch here.
+                                    // Only hit, none, glancing blow and crit apply the effects and
+                                    // allow a push; dodge and block only play their reaction.
                                     if (attackResult == BattleCharacter.AttackResults.HIT || attackResult ==
-                                        BattleCharacter.AttackResults.NONE || attackResult == BattleCharacter.AttackResults.GLANCING_BLOW)
+                                        BattleCharacter.AttackResults.NONE || attackResult == BattleCharacter.AttackResults.GLANCING_BLOW ||
+                                        attackResult == BattleCharacter.AttackResults.CRIT)
                                     {
                                         playParticleEffect = true;
                                         if (tile.GetBattleCharacter() != null && relatedSkill != null)
@@ -377,7 +378,9 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener,IQuestMapSceneHa
                                
                             }
                         }
-                    });
+                    };
+                    lt.setOnComplete(stepHandler);
+                    lastStepHandler = stepHandler;
 
                     // Movement interruption is checked after this step's tween is queued, so the
                     // mover still enters the blocking tile before stopping.
@@ -391,11 +394,12 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener,IQuestMapSceneHa
                             isObstructed = true;
                         }
                     }
-                    // Returning here skips the final tile assignment and the end animation, so an
-                    // interrupted charge leaves the logical position unchanged by this method.
+                    // Stopping here makes the blocking tile the goal, so an interrupted charge ends
+                    // with the logical position on the tile the mover visibly entered.
                     if (isObstructed)
                     {
-                        return;
+                        goalTile = battleMapTiles[i];
+                        break;
                     }
                 }
             }
@@ -415,6 +419,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener,IQuestMapSceneHa
             // this is the single direct tween instead.
             lt.setOnComplete(() =>
             {
+                lastStepHandler?.Invoke();
                 battleCharacter.SetPosition(goalTile);
                 battleCharacter.ChangeSortingOrder(goalTile.GetOrderForBattleCharacter(battleCharacter));
                 if (shakeCamera)
