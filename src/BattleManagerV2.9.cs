@@ -260,6 +260,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
     {
         if (!CurrentlyZooming)
         {
+            CurrentlyZooming = true;
             ExtendAnimationTimer(1f);
             if (slowTime)
             {
@@ -391,7 +392,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
                         }
                         else
                         {
-                            if (range > 1)
+                            if (range >= 1)
                             {
                                 TriggerFallDamageOnBattleCharacter(battleCharacter, Mathf.Abs(heightDifference));
                                 TriggerEffectsAfterPositionChangeEffect(source, battleCharacter, effectTargetInformations, effectsToTriggerInTheEnd, direction, source.BattleMapTiles, nextTile, effectOnGoalTile, relatedSkill, castEffects, attackResultOverride);
