@@ -83,7 +83,10 @@ public class BattleMapTile : MonoBehaviour
             List<BattleMapTile> nextTiles = UtilityClass.GetConnectedTiles(this, size);
             foreach (BattleMapTile battleMapTile in nextTiles)
             {
-                return battleMapTile.IsObstructedTilesType();
+                if (battleMapTile.IsObstructedTilesType())
+                {
+                    return true;
+                }
             }
         }
 
@@ -102,9 +105,9 @@ public class BattleMapTile : MonoBehaviour
 
         foreach(BattleMapTile battleMapTile in  neighbors)
         {
-            // The neighbour's interactable height offset is compared with this tile's Height, and
+            // The neighbour's Height is compared with this tile's Height, and
             // a gap of at most 1 is needed for the neighbour to react.
-            if(Mathf.Abs(battleMapTile.GetHeightOffset() - Height) <= 1)
+            if(Mathf.Abs(battleMapTile.Height - Height) <= 1)
             {
                 if (battleMapTile.GetBattleCharacter() != null && battleMapTile.GetBattleCharacter() != target &&
                         battleMapTile.GetBattleCharacter().GetSimplePassiveSkill(SimplePassiveSkill.SimplePassiveTypes.IMPROVED_ATTACK_OF_OPPORTUNITY) != null
