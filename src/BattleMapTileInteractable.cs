@@ -128,6 +128,8 @@ public class BattleMapTileInteractable : MonoBehaviour
     void Awake()
     {
         GetAllSpriterenderers(transform);
+        // The hit points are not serialized, so a tile placed in the map editor starts its run here.
+        CurrentHitPoints = DamageThreshold;
     }
 
 
@@ -350,6 +352,7 @@ public class BattleMapTileInteractable : MonoBehaviour
     {
         Triggered = false;
         CurrentDuration = Duration;
+        CurrentHitPoints = DamageThreshold;
     }
 
     public IEnumerator TriggerEffectsOnTimeLimitPassed()
