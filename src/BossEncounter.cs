@@ -144,6 +144,7 @@ public class BossEncounter : EnemyEncounter
         }
 
         BossEncounter instance = Instantiate(this);
+        instance.Enemies.Clear();
         int currentRating = 0;
         List<Enemy> encounterDraft = new List<Enemy>();
         BaseNonPlayableCharacter tempEnemy;
@@ -191,6 +192,10 @@ public class BossEncounter : EnemyEncounter
                 }
                 current += option.MinMaxAmount.z;
             }
+            if (chosenEnemy.BaseEnemy == null)
+            {
+                break;
+            }
             // add chosen enemy
             encounterDraft.Add(chosenEnemy);
             chosenEnemy.IncreaseCounter();
@@ -207,9 +212,7 @@ public class BossEncounter : EnemyEncounter
             }
         }
 
-        // The minimum-count enemies added earlier are discarded here, so only the drafted enemies
-        // and the boss remain.
-        instance.Enemies.Clear();
+        // The drafted enemies are added after the minimum-count enemies, followed by the boss.
         foreach (Enemy enemy in encounterDraft)
         {
             tempEnemy = enemy.BaseEnemy.GetNewInstance();
