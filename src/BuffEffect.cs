@@ -102,10 +102,9 @@ public class BuffEffect : BaseEffect
                 foreach (StatusEffect statusEffect in StatusEffects)
                 {
 
-                    // The helper already adds 1 for the caster's support mastery, and the check
-                    // further down adds another, so a caster with that passive grants +2 here but
-                    // +1 in descriptions.
-                    StatusEffect modifiedStatusEffect = GetStatusEffectInstance(statusEffect, null, Caster);
+                    // The caster's support mastery is added by the check further down, so the
+                    // helper gets no character here and the passive grants +1, as in descriptions.
+                    StatusEffect modifiedStatusEffect = GetStatusEffectInstance(statusEffect, null, null);
                     modifiedStatusEffect.SetSource(Caster);
                     int duration = modifiedStatusEffect.GetDuration();
                     if (increasedEffectDurationMetamagic != null)
