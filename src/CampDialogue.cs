@@ -112,8 +112,8 @@ public class CampDialogue : BaseScriptableObject, ISavable
 
         //Get Characters
         Character deadCharacter = null;
-        // The search only runs when strictly more valid portraits than CharacterAmount exist.
-        if (validPortraits.Count > CharacterAmount)
+        // The search only runs when at least CharacterAmount valid portraits exist.
+        if (validPortraits.Count >= CharacterAmount)
         {
             foreach (QuestPortraitUI firstCharacter in validPortraits)
             {
@@ -356,6 +356,7 @@ public class CampDialogue : BaseScriptableObject, ISavable
             CharacterAmount = campDialogue.CharacterAmount;
             CharacterRequirements = campDialogue.CharacterRequirements;
             RelationshipRequirements = campDialogue.RelationshipRequirements;
+            StateRequirement = campDialogue.StateRequirement;
             Dialogue = campDialogue.Dialogue;
             RelatedToDeathPerson = campDialogue.RelatedToDeathPerson;
         }
