@@ -182,6 +182,8 @@ public class ChangeAppearanceWindowUI : MonoBehaviour, ColorPicker.IColorPickerH
                     List<Hair> selectableHairs = GetSelectableHairs();
                     // The hair index is clamped to the new list; e.g. index 9 with 6 female hairs
                     // becomes 5. An empty list would leave -1 and throw.
+                    if (CurrentHairIndex < 0)
+                        CurrentHairIndex = 0;
                     if (CurrentHairIndex >= selectableHairs.Count)
                     {
                         CurrentHairIndex = selectableHairs.Count - 1;
@@ -199,6 +201,8 @@ public class ChangeAppearanceWindowUI : MonoBehaviour, ColorPicker.IColorPickerH
                     // across the female switch only as a value.
                     PreviewCharacter.Beard = Database.HairDB.AllBeards[CurrentBeardIndex];
                     List<Hair> selectableHairs = GetSelectableHairs();
+                    if (CurrentHairIndex < 0)
+                        CurrentHairIndex = 0;
                     if (CurrentHairIndex >= selectableHairs.Count)
                     {
                         CurrentHairIndex = selectableHairs.Count - 1;
