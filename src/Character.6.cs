@@ -144,15 +144,16 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
                 // lasting injury. With a minimum of 0.5, a total so far of 0.4 and a new share of
                 // 0.25, the gap is 0.1 and 0.15 goes to IncreaseInjuries.
                 float questInjuryOverflow = GlobalDatabase.CurrentDifficultySetting.MinInjuryDuringQuest - QuestInjury;
+                float lastingInjury = questInjury;
 
                 // Once the total is already past the minimum the gap is zero or negative, and the
                 // whole new share counts as injury.
                 if(questInjuryOverflow > 0)
                 {
-                    questInjury -= questInjuryOverflow;
+                    lastingInjury -= questInjuryOverflow;
                 }
 
-                IncreaseInjuries(questInjury);
+                IncreaseInjuries(lastingInjury);
             }
 
             // The full share is always added, including the part passed on to IncreaseInjuries, so
@@ -255,7 +256,7 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
         }
         saveDataCharacter.Agility = Agility;
         saveDataCharacter.AmountHealed = AmountHealed;
-        saveDataCharacter.Athletic= Agility;
+        saveDataCharacter.Athletic= Athletic;
         saveDataCharacter.Biography = Biography;
         saveDataCharacter.Bravery = Bravery;
         saveDataCharacter.BuffAmount = BuffAmount;
@@ -477,7 +478,7 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
         StoryPointsOnDeath = saveDataCharacter.StoryPointsOnDeath;
         Agility = saveDataCharacter.Agility;
         AmountHealed = saveDataCharacter.AmountHealed;
-        Athletic = saveDataCharacter.Agility;
+        Athletic = saveDataCharacter.Athletic;
         Biography = saveDataCharacter.Biography;
         Bravery = saveDataCharacter.Bravery;
         BuffAmount = saveDataCharacter.BuffAmount;
