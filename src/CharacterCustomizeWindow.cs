@@ -119,9 +119,8 @@ public class CharacterCustomizeWindow : MonoBehaviour, OptimizedGridlayout.IOpti
         // Only traits with positive Weight can be offered. The list is rebuilt on each open so
         // database changes show up.
         AllTraits = Database.CharactersDB.AllTraits.Where(trait => trait.Weight > 0).ToList();
-        // Adds to TraitsFiltered without clearing it first. The list is replaced on the next
-        // FilterTraits call.
-        TraitsFiltered.AddRange(AllTraits);
+        // TraitsFiltered is cleared here and rebuilt by FilterTraits once the character is set.
+        TraitsFiltered.Clear();
 
         Character = character;
 
@@ -145,6 +144,7 @@ public class CharacterCustomizeWindow : MonoBehaviour, OptimizedGridlayout.IOpti
 
         PortraitUI.setCharacter(Character);
         TraitsInputField.text = "";
+        FilterTraits();
 
         List<Trait> traits = Character.GetTraits();
 
