@@ -349,6 +349,10 @@ public class ClassGoalWindowUI : MonoBehaviour, ControllerInputWindow.IControlle
             }
         }
 
+        // With no veteran slots, the master tier links to the novice tier instead.
+        if(veteranControllerSelectables.Count == 0){
+            veteranControllerSelectables = noviceControllerSelectables;
+        }
         List<ControllerSelectable> masterControllerSelectables = new List<ControllerSelectable>();
         i = 0;
         foreach(CharacterClass characterClass in masterClasses){
