@@ -231,11 +231,13 @@ public class ClassTrainingLineUI : MonoBehaviour, IPointerClickHandler, IPointer
 
     public void OnSelect(ControllerSelectable controllerSelectable) {
         ControllerHighlightImage.SetActive(true);
-        OnSelect();
+        if (Interactable && Selectable) {
+            OnSelect();
+        }
     }
 
     public void OnPress(ControllerSelectable controllerSelectable) {
-        if (TeachClassGroupUI.SelectToTeachButton.interactable) {
+        if (Interactable && Selectable && TeachClassGroupUI.SelectToTeachButton.interactable) {
             TeachClassGroupUI.HubManager.GlobalSoundManager.PlayButtonClickedSound();
             TeachClassGroupUI.OnSelectCharacterToTeach(Character);
         }        
