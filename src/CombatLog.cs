@@ -505,7 +505,9 @@ public class CombatLog : MonoBehaviour, ControllerInputWindow.IControllerInputWi
             
             if(index >= 0) 
             {
+                string removedLine = CombatLogText.text.Substring(0, index);
                 CombatLogText.text = CombatLogText.text.Substring(index + 1);
+                CombatLogText.rectTransform.sizeDelta -= UtilityClass.GetPrefferedValuesGivenWidth(CombatLogText, CombatLogText.rectTransform.rect.width, removedLine);
             }
         }
         else 
@@ -513,8 +515,8 @@ public class CombatLog : MonoBehaviour, ControllerInputWindow.IControllerInputWi
             Lines++;
         }
 
-        // Height grows by the preferred size of the new line alone. Trimmed lines never shrink it,
-        // so after the cap the rect keeps getting taller.
+        // Height grows by the preferred size of the new line alone. A trimmed line shrinks it by
+        // its own preferred size, so after the cap the rect keeps a steady height.
         CombatLogText.rectTransform.sizeDelta += UtilityClass.GetPrefferedValuesGivenWidth(CombatLogText, CombatLogText.rectTransform.rect.width, line);
         StartCoroutine(UpdateScrollBar());
     }
