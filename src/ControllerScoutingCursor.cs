@@ -54,8 +54,12 @@ public class ControllerScoutingCursor : MonoBehaviour, ControllerInputManager.IC
 
     private void OnTriggerExit2D(Collider2D collision)
     {
-        // Any exit clears the target, even when the collider that was left is not the one holding
-        // the remembered monster.
+        // Only leaving the tile that holds the remembered monster clears the target.
+        TileV2 tile = collision.gameObject.GetComponent<TileV2>();
+        if (tile == null || tile.GetMonsterFigure() != MonsterFigure)
+        {
+            return;
+        }
         MonsterFigure = null;
         if (QuestMapManager.InspectHint.activeSelf)
         {
