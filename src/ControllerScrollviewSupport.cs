@@ -66,8 +66,8 @@ public class ControllerScrollviewSupport : MonoBehaviour, ControllerSelectable.I
         // Waits one physics step before scrolling to the top-left; values set in the same frame as
         // enabling can be overwritten by layout.
         yield return new WaitForFixedUpdate();
-        HorizontalScrollbar.value = 0;
-        VerticalScrollbar.value = 1;
+        SetHorizontalScrollbarValue(0);
+        SetVerticalScrollbarValue(1);
     }
 
     public void AddControllerSelectable(ControllerSelectable controllerSelectable)
@@ -109,8 +109,8 @@ public class ControllerScrollviewSupport : MonoBehaviour, ControllerSelectable.I
             if (parentRectTransform != null)
             {
                 viewPortX += parentRectTransform.anchoredPosition.x - parentRectTransform.pivot.x * parentRectTransform.rect.width;
-                // The vertical term uses the selected element's height, not the parent's.
-                viewPortY += parentRectTransform.anchoredPosition.y + (1 - parentRectTransform.pivot.y) * selectableRect.rect.height;
+                // The vertical term uses the parent's height.
+                viewPortY += parentRectTransform.anchoredPosition.y + (1 - parentRectTransform.pivot.y) * parentRectTransform.rect.height;
             }
             else
             {
@@ -119,9 +119,9 @@ public class ControllerScrollviewSupport : MonoBehaviour, ControllerSelectable.I
         }
 
         selectableXLeft = selectableRect.anchoredPosition.x - selectableRect.pivot.x * selectableRect.rect.width + viewPortX;
-        // The right edge is correct only for a centre pivot; with pivot 0.5 and width 100 the
+        // The right edge accounts for the pivot; with pivot 0.5 and width 100 the
         // element spans from x-50 to x+50.
-        selectableXRight = selectableRect.anchoredPosition.x + selectableRect.pivot.x * selectableRect.rect.width + viewPortX;
+        selectableXRight = selectableRect.anchoredPosition.x + (1 - selectableRect.pivot.x) * selectableRect.rect.width + viewPortX;
         if (Reverse)
         {
             selectableYLow = selectableRect.anchoredPosition.y - selectableRect.pivot.y * selectableRect.rect.height + viewPortY;
@@ -131,7 +131,7 @@ public class ControllerScrollviewSupport : MonoBehaviour, ControllerSelectable.I
         {
 
             selectableYLow = selectableRect.anchoredPosition.y - selectableRect.pivot.y * selectableRect.rect.height + viewPortY;
-            selectableYHigh = selectableRect.anchoredPosition.y + selectableRect.pivot.y * selectableRect.rect.height + viewPortY;
+            selectableYHigh = selectableRect.anchoredPosition.y + (1 - selectableRect.pivot.y) * selectableRect.rect.height + viewPortY;
         }
 
 
@@ -181,9 +181,9 @@ public class ControllerScrollviewSupport : MonoBehaviour, ControllerSelectable.I
                 {
                     estimatedScrollbarXValue = 1;
                 }
-                // Unlike the other branches, this sets the scrollbar directly, so CurrentXValue is
-                // not updated and ForceUpdate can revert this scroll.
-                HorizontalScrollbar.value = estimatedScrollbarXValue;
+                // Like the other branches, this records the value so that ForceUpdate keeps
+                // this scroll.
+                SetHorizontalScrollbarValue(estimatedScrollbarXValue);
             }
             else if (selectableXRight > rightHorizontalPos)
             {
@@ -286,8 +286,8 @@ public class ControllerScrollviewSupport : MonoBehaviour, ControllerSelectable.I
             valueY = 0;
         }
 
-        HorizontalScrollbar.value = Mathf.Clamp(HorizontalScrollbar.value + valueX, 0, 1);
-        VerticalScrollbar.value = Mathf.Clamp(VerticalScrollbar.value + valueY, 0, 1);
+        SetHorizontalScrollbarValue(Mathf.Clamp(HorizontalScrollbar.value + valueX, 0, 1));
+        SetVerticalScrollbarValue(Mathf.Clamp(VerticalScrollbar.value + valueY, 0, 1));
     }
 
     public void OnButtonNorth()
