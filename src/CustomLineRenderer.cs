@@ -51,9 +51,18 @@ public class CustomLineRenderer : MonoBehaviour
                 {
                     Trail[i].SetActive(true);
                     Trail[i].transform.position = transform.position + (tempPoint * i);
-                    // Trail and TrailBackground grow together, so index i is valid in both.
-                    TrailBackground[i].SetActive(true);
-                    TrailBackground[i].transform.position = transform.position + (tempPoint * i);
+                    // TrailBackground can be shorter than Trail after drawCubicBezierCurve, so it is topped up here.
+                    if(i < TrailBackground.Count)
+                    {
+                        TrailBackground[i].SetActive(true);
+                        TrailBackground[i].transform.position = transform.position + (tempPoint * i);
+                    }
+                    else
+                    {
+                        var newTrailBackground = Instantiate(CircleBackground, transform);
+                        newTrailBackground.transform.position = transform.position + (tempPoint * i);
+                        TrailBackground.Add(newTrailBackground);
+                    }
                 }
                 else
                 {
@@ -72,7 +81,8 @@ public class CustomLineRenderer : MonoBehaviour
                 for (int i = numPoints; i < Trail.Count; i++) 
                 {
                     Trail[i].SetActive(false);
-                    TrailBackground[i].SetActive(false);
+                    if(i < TrailBackground.Count)
+                        TrailBackground[i].SetActive(false);
                 }
             }
         }
@@ -83,7 +93,8 @@ public class CustomLineRenderer : MonoBehaviour
         for (int i = 0; i < Trail.Count; i++)
         {
             Trail[i].SetActive(false);
-            TrailBackground[i].SetActive(false);
+            if(i < TrailBackground.Count)
+                TrailBackground[i].SetActive(false);
         }
     }
 
