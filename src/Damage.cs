@@ -111,8 +111,8 @@ public class Damage : ScriptableObject, IInfoObject, ISavable
     {
         Damage halfDamage = Instantiate(this);
 
-        // Holy and Dark fields are not halved and keep their full value in the copy, as do
-        // DamageVariance and the custom type and stat.
+        // DamageVariance and the custom type and stat are not halved and keep their full value
+        // in the copy.
         halfDamage.PhysicalDamageBase = halfDamage.PhysicalDamageBase / 2;
         halfDamage.PhysicalDamageScale = halfDamage.PhysicalDamageScale / 2;
         halfDamage.AirDamageScale = halfDamage.AirDamageScale / 2;
@@ -128,6 +128,10 @@ public class Damage : ScriptableObject, IInfoObject, ISavable
         halfDamage.TrueDamageBase = halfDamage.TrueDamageBase / 2;
         halfDamage.CustomDamageBase = halfDamage.CustomDamageBase / 2;
         halfDamage.CustomDamageScale = halfDamage.CustomDamageScale / 2;
+        halfDamage.HolyDamageBase = halfDamage.HolyDamageBase / 2;
+        halfDamage.HolyDamageScale = halfDamage.HolyDamageScale / 2;
+        halfDamage.DarkDamageBase = halfDamage.DarkDamageBase / 2;
+        halfDamage.DarkDamageScale = halfDamage.DarkDamageScale / 2;
 
         return halfDamage;
     }
