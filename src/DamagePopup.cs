@@ -172,6 +172,7 @@ public class DamagePopup : MonoBehaviour
         IconObject.gameObject.SetActive(false);
         TextMeshPro.text = UtilityClass.GetLocalizedStringTextWithVariables(DelayedextKey, Delayedext);
         TextMeshPro.color = Color.gray;
+        TextMeshPro.outlineColor = Color.black;
     }
 
     /// <summary>
@@ -190,6 +191,7 @@ public class DamagePopup : MonoBehaviour
         }
         TextMeshPro.text = text;
         TextMeshPro.color = Color.white;
+        TextMeshPro.outlineColor = Color.black;
     }
 
     public void SetUpSkip()
@@ -197,6 +199,7 @@ public class DamagePopup : MonoBehaviour
         IconObject.gameObject.SetActive(false);
         TextMeshPro.text = UtilityClass.GetLocalizedStringTextWithVariables(SkippedTextKey, SkippedText);
         TextMeshPro.color = Color.gray;
+        TextMeshPro.outlineColor = Color.black;
     }
 
 
@@ -211,6 +214,7 @@ public class DamagePopup : MonoBehaviour
         Icon.sprite = statusEffect.Sprite.GetSprite();
 
         TextMeshPro.color = Color.white;
+        TextMeshPro.outlineColor = Color.black;
 
         switch (statusEffect.GetStatusEffectType())
         {
@@ -320,6 +324,7 @@ public class DamagePopup : MonoBehaviour
         SoundEffect = GlobalSoundManager.ResistDeathSound;
         IconObject.gameObject.SetActive(false);
         TextMeshPro.color = UtilityClass.RED;
+        TextMeshPro.outlineColor = Color.black;
         TextMeshPro.text = UtilityClass.GetLocalizedStringTextWithVariables(DeathResistTextKey, DeathResistText);
     }
 
