@@ -1153,7 +1153,7 @@ public class Database : MonoBehaviour
 
             // Titles are validated against the carried-over roster. A title whose holder is gone
             // is unassigned rather than dropped.
-            foreach(AdventurerTitle adventurerTitle in GetAllAdventurerTitles())
+            foreach(AdventurerTitle adventurerTitle in CurrentAdventurerTitles)
             {
                 adventurerTitle.ValidateProgresses(AllCharacters);
                 if(!AllCharacters.Contains(adventurerTitle.GetAssignedCharacter()))
