@@ -27,6 +27,8 @@ public class DecisionQuestGoalAchievedResult : EventDecisionResult
             if (NextEvent != null)
             {
                 EventPopup.SetFollowEvent(NextEvent, EventPopup.CurrentEventHandler, EventPopup.TextManager, EventPopup.GetActors(), EventPopup.GetCurrentEventTile());
+                // Completed when the popup closes after the follow event.
+                EventPopup.QuestGoalsToComplete.Add(QuestGoal);
             }
             else
             {
@@ -34,8 +36,8 @@ public class DecisionQuestGoalAchievedResult : EventDecisionResult
                 // branch rather than showing text again.
                 NextIndex++;
                 EventPopup.CloseEventPopup(PreserveEventTile);
-                // The goal is completed only when no NextEvent follows; with a follow event this
-                // result never marks QuestGoal.
+                // The goal is completed here; with a follow event it is queued on the popup and
+                // completed when the popup closes.
                 EventPopup.QuestMapManager.QuestManager.SetQuestGoalCompleted(QuestGoal);
             }
         }
