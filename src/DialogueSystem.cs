@@ -338,6 +338,11 @@ public class DialogueSystem : MonoBehaviour, IListener, IStringInputHandler, Con
         }
         else
         {
+            HistoryButton.gameObject.SetActive(true);
+            HistoryPrompt.UpdateUI();
+            //unlock cursor
+            Cursor.lockState = CursorLockMode.None;
+            Cursor.visible = true;
             HandleNextScene();
         }
     }
@@ -750,11 +755,12 @@ public class DialogueSystem : MonoBehaviour, IListener, IStringInputHandler, Con
         this.GameMenu.SetAvailable(true);
         this.gameObject.SetActive(false);
         CurrentEventDialogue = null;
+        Dialogue endedDialogue = CurrentDialogue;
         CurrentDialogue = null;
         EscapedPressed = false;
-        // CurrentDialogue has already been cleared above, so the handler always receives null
-        // here.
-        Handler.HandleOnEndDialogue(CurrentDialogue);
+        // CurrentDialogue has already been cleared above, so the handler receives the finished
+        // dialogue kept before clearing.
+        Handler.HandleOnEndDialogue(endedDialogue);
     }
 
     public void LoadDialogueOptions()
