@@ -96,6 +96,9 @@ using static DialogueSystem;
 
             if (NextScene != null)
                 NextScene.AddNPCToList(ref npcs, ref dialogueScenesVisited);
+
+            if (GetInput && InputNextScene != null)
+                InputNextScene.AddNPCToList(ref npcs, ref dialogueScenesVisited);
         }
           
 
