@@ -126,10 +126,13 @@ public class DormitoryAdventurerPartySide : MonoBehaviour, IMessageBoxHandler, C
     {
         // The disband button is not disabled here, so a later confirm with no selection only
         // refreshes the event UI.
-        if (CurrentSelectedLine != null)
+        if (CurrentSelectedParty != null)
         {
-            HubManager.RemoveParty(CurrentSelectedLine.AdventurerGroupUI.Party);
-            CurrentSelectedLine.UnSelect();
+            HubManager.RemoveParty(CurrentSelectedParty);
+            if (CurrentSelectedLine != null)
+            {
+                CurrentSelectedLine.UnSelect();
+            }
             CurrentSelectedLine = null;
             CurrentSelectedParty = null;
             ManageButton.interactable = false;
