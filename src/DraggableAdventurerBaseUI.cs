@@ -42,6 +42,8 @@ public class DraggableAdventurerBaseUI : TooltipHandler, IDragHandler, IBeginDra
 
     private float DoubleClickTimer;
 
+    private bool DragStarted;
+
     private bool CursorInsideCustom = false;
 
     public virtual void OnBeginDrag(PointerEventData eventData)
@@ -50,6 +52,7 @@ public class DraggableAdventurerBaseUI : TooltipHandler, IDragHandler, IBeginDra
         {
             DraggableAdventurersOverview.GlobalSoundManager.PlayDragSound();
             OriginalPosition = transform.position;
+            DragStarted = true;
             Canvas.overrideSorting = true;
             // Sorting order 100 is raised with override sorting so the dragged card draws above
             // the other canvases. Turning off raycast blocking lets drop targets under the pointer
@@ -142,10 +145,14 @@ public class DraggableAdventurerBaseUI : TooltipHandler, IDragHandler, IBeginDra
     }
 
     /// <summary>
-    /// Runs even when dragging was blocked. Handler has no null check here, unlike in OnBeginDrag.
+    /// Does nothing when no drag began. Handler has no null check here, unlike in OnBeginDrag.
     /// </summary>
     public virtual void OnEndDrag(PointerEventData eventData)
     {
+        if (!DragStarted)
+            return;
+        DragStarted = false;
+
         ResetPosition();
 
         UtilityClass.FindEventManager(ref EventManager);
