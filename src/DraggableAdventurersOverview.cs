@@ -280,8 +280,8 @@ public class DraggableAdventurersOverview : MonoBehaviour, CharacterFilter.IChar
     			DraggableAdventurerUIs.Add(draggableAdventurerUI);
 		    	draggableAdventurerUI.SetCharacter(character,hubManager,this, AdventurerOverviewUI);
 				draggableAdventurerUI.ControllerSelectable.BottomNeighbor = null;
-				// New rows are registered with the party input window, not the adventurer one.
-				AdventurerPartyControllerInputWindow.AddControllerSelectable(draggableAdventurerUI.ControllerSelectable);
+				// New rows are registered with the adventurer input window.
+				AdventurerControllerInputWindow.AddControllerSelectable(draggableAdventurerUI.ControllerSelectable);
     		}
 
 
@@ -676,7 +676,7 @@ public void MoveOut()
 	public void Init(int tab, List<DropAdventurerAreaUI> dropAdventurerAreaUIs, List<DropAdventurerPartyAreaUI> dropAdventurerPartyAreaUIs, HubManager hubManager, IDraggableAdventurersOverviewHandler draggableAdventurersOverviewHandler)
 	{
 		CharacterFilter.Init(this, hubManager.TextManager);
-		AdventurerPartyFilter.Init(this, TextManager);
+		AdventurerPartyFilter.Init(this, hubManager.TextManager);
 		Handler = draggableAdventurersOverviewHandler;
 		this.TextManager = hubManager.TextManager;
 
