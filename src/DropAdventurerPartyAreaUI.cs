@@ -162,6 +162,7 @@ public class DropAdventurerPartyAreaUI : MonoBehaviour, IDropHandler, IPointerEn
         else
         {
             AdventurerGroupUI.gameObject.SetActive(false);
+            DismissableButton.SetActive(false);
 
         }
 
