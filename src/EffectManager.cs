@@ -49,11 +49,15 @@ public class EffectManager : MonoBehaviour, IListener
             HitParticleScriptEffects.Add(hitParticleScriptEffect);
         }
         // Effects on the negative-x side are turned 180 degrees about y so they face the other
-        // way. The rotation is never reset, so a reused effect keeps this flip even at a positive
-        // x.
+        // way. Other effects get the prefab's rotation back, so a reused effect does not keep the
+        // flip.
         if (position.x < 0)
         {
             hitEffect.transform.eulerAngles = new Vector3(0, 180, 0);
+        }
+        else
+        {
+            hitEffect.transform.localRotation = HitEffect.transform.localRotation;
         }
         if (hitEffect != null)
         {
