@@ -251,6 +251,7 @@ public class EnemyEncounter : BaseScriptableObject, ISavable
 
         if (Elite)
         {
+            instance.Elite = Elite;
             BaseNonPlayableCharacter enemyInstance = EliteEnemy.BaseEnemy.GetNewInstance();
             enemyInstance.Position = EliteEnemy.Position;
             instance.EliteEnemy = new Enemy()
@@ -374,6 +375,11 @@ public class EnemyEncounter : BaseScriptableObject, ISavable
                 iter += encounter.MinMaxAmount.z;
             }
 
+            if (chosenEnemy.BaseEnemy == null)
+            {
+                break;
+            }
+
             chosenEnemies.Add(chosenEnemy);
             chosenEnemy.IncreaseCounter();
             // Only entries with a positive max can be exhausted. Removing one also takes its
@@ -421,6 +427,21 @@ public class EnemyEncounter : BaseScriptableObject, ISavable
                 };
             }
             
+        }
+
+        if(SecondInCommand != null && SecondInCommand.BaseEnemy != null && UtilityClass.GetDatabaseInstance().NGPSetting.SecondInCommand)
+        {
+            instance.SecondInCommand = SecondInCommand;
+            BaseNonPlayableCharacter enemyInstance = SecondInCommand.BaseEnemy.GetNewInstance();
+            enemyInstance.Position = SecondInCommand.Position;
+            instance.SecondInCommandInstance = new Enemy()
+            {
+                BaseEnemy = enemyInstance,
+                Position = SecondInCommand.Position,
+                MinMaxAmount = SecondInCommand.MinMaxAmount,
+                GroupNumber = SecondInCommand.GroupNumber,
+                StartingBehaviour = SecondInCommand.StartingBehaviour,
+            };
         }
 
         if(FollowEncounter != null)
@@ -648,8 +669,7 @@ public class EnemyEncounter : BaseScriptableObject, ISavable
         }
 
         // Authored settings are not saved; they come from the database asset with the same ID.
-        // This also replaces the FollowEncounter that was loaded from the save with the authored
-        // one.
+        // A FollowEncounter loaded from the save is kept; otherwise the authored one is used.
         EnemyEncounter originalEncounter = globalDatabase.GetEnemyEncounter(ID);
         if (originalEncounter != null)
         {
@@ -666,7 +686,10 @@ public class EnemyEncounter : BaseScriptableObject, ISavable
             BattleMapEffects = originalEncounter.BattleMapEffects;
             StaticPosition = originalEncounter.StaticPosition;
             BGMRules = originalEncounter.BGMRules;
-            FollowEncounter = originalEncounter.FollowEncounter;
+            if (saveDataEnemyEncounter.FollowEncounter == null)
+            {
+                FollowEncounter = originalEncounter.FollowEncounter;
+            }
             FollowEncounterTimer = originalEncounter.FollowEncounterTimer;
         }
 
