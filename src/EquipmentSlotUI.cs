@@ -271,10 +271,10 @@ public class EquipmentSlotUI : TooltipHandler, IDropHandler, ControllerSelectabl
                         // dragged item came from.
                         if (ItemUI.gameObject.activeSelf && ItemUI.ItemStack != null)
                         {
-                            // This cast assumes the slot holds equipment. It is reached only for a
-                            // non-consumable source slot, but this slot may itself be a consumable
-                            // slot.
-                            if ((ItemUI.ItemStack.BaseItem as BaseEquipment).CanEquip(previousCharacter))
+                            // Only equipment is swapped back; a consumable in this slot is not
+                            // handed to the source hero.
+                            BaseEquipment currentEquipment = ItemUI.ItemStack.BaseItem as BaseEquipment;
+                            if (currentEquipment != null && currentEquipment.CanEquip(previousCharacter))
                             {
                                 ItemStack oldItemStack = null;
                                 switch (EquipmentSlotType)
