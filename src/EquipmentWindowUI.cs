@@ -228,8 +228,8 @@ public class EquipmentWindowUI : MonoBehaviour, IEquipmentSlotUIHandler, IListen
     }
 
     /// <summary>
-    /// Armor and weapon are assumed non-null. The accessory slots may be unassigned, but that null
-    /// check only guards the empty branch.
+    /// Armor and weapon are assumed non-null. The accessory slots may be unassigned, and both
+    /// branches check for that.
     /// </summary>
     private void UpdateUI()
     {
@@ -251,7 +251,7 @@ public class EquipmentWindowUI : MonoBehaviour, IEquipmentSlotUIHandler, IListen
             Weapon.SetNullItem();
         }
 
-        if (Character.Accessoir1 != null)
+        if (Character.Accessoir1 != null && AccessoirA != null)
         {
             AccessoirA.SetItem(Character.Accessoir1, TextManager);
         }
@@ -263,7 +263,7 @@ public class EquipmentWindowUI : MonoBehaviour, IEquipmentSlotUIHandler, IListen
             }
         }
 
-        if (Character.Accessoir2 != null)
+        if (Character.Accessoir2 != null && AccessoirB != null)
         {
             AccessoirB.SetItem(Character.Accessoir2, TextManager);
         }
