@@ -336,8 +336,8 @@ public class EventDecisionResult : ScriptableObject, IEventPopupHandler
         public SpriteScriptableObject SpriteScriptableObject;
 
         /// <summary>
-        /// Filled by HasValidCharactersToTarget and read by the effect's HandleResult and by
-        /// MOODCHANGE. It is only current after that method has run for this result.
+        /// Filled by HasValidCharactersToTarget and read by the effect's HandleResult. It is only
+        /// current after that method has run for this result.
         /// </summary>
         private List<Character> ValidCharacters = new List<Character>();
 
@@ -440,7 +440,7 @@ public class EventDecisionResult : ScriptableObject, IEventPopupHandler
                     }
                 case EventDecisionResultEffectTypes.MOODCHANGE_RESULT:
                     {
-                        foreach (var character in ValidCharacters)
+                        foreach (var character in GetValidCharacters(eventDecisionResult))
                         {
                             character.AddMoodChange(MoodChange);
                         }
