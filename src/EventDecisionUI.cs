@@ -54,11 +54,11 @@ public class EventDecisionUI : MonoBehaviour, IPointerEnterHandler, IPointerExit
         GlobalVariableTable GlobalVariableTable = GlobalVariableTable.GetInstance();
         Color difference = GlobalVariableTable.GenericLineSelectedColor - GlobalVariableTable.GenericLineUnselectedColor;
         
-        // The value goes from 0 to 1 over 0.2 s, moving the background colour away from the
-        // selected colour by up to one full difference.
+        // The value goes from 0 to 1 over 0.2 s, blending the background colour from the
+        // unselected colour to the selected colour.
         LeanTween.value(0f, 1f, 0.2f).setOnUpdate((float value) =>
         {
-            BackgroundImage.color = GlobalVariableTable.GenericLineSelectedColor + difference * value;
+            BackgroundImage.color = GlobalVariableTable.GenericLineUnselectedColor + difference * value;
         }).setOnComplete(() =>
         {
             // Once the colour tween ends, the decision panel fades out over 0.2 s. The decision is
