@@ -706,8 +706,8 @@ public class EventPopup : MonoBehaviour, IListener, ControllerInputWindow.IContr
     /// </summary>
     public void SetActiveContinueText()
     {
-        // Unlike Update, this does not check ControllerInputManager for null.
-        if (MainControllerInputWindow.ControllerInputManager.GetConnectState())
+        // Like Update, this checks ControllerInputManager for null.
+        if (MainControllerInputWindow.ControllerInputManager != null && MainControllerInputWindow.ControllerInputManager.GetConnectState())
         {
             // Use continue text for controller
             LeanTween.cancel(ControllerContinuePrompt.gameObject);
