@@ -51,6 +51,7 @@ public class Face : BaseScriptableObject
         }
     }
 
+    [System.Serializable]
     public struct TraitWeight
     {
         public Trait Trait;
