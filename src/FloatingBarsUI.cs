@@ -428,7 +428,7 @@ public class FloatingBarsUI : MonoBehaviour
         StopShowBarRoutine();
         UnpreviewDamage();
         Character.BattleManager.TargetCharacterInfo.Unpreview();
-        foreach (BattleCharacter ally in Character.BattleManager.GetAllies(Character, false))
+        foreach (BattleCharacter ally in Character.BattleManager.GetHeroes())
         {
             ally.FloatingBarsUI.UnCheckChain();
         }
@@ -504,6 +504,7 @@ public class FloatingBarsUI : MonoBehaviour
             // Need to reset the bars back to what they are before we update them because we might 
             // recalculate damages based on the bar values
             ResetBars();
+            CurrentBarrierValue = TargetBarrier;
         }
         // Targets are taken after the reset, so the new animation starts from the previous targets
         // and ends at the current values.
