@@ -199,13 +199,19 @@ public class GameMenu : MonoBehaviour, IMessageBoxHandler, IListener, Controller
             this.Window.SetActive(true);
         }
         // Time scale and cursor state are stored here and restored in OnGameMenuClosed.
-        PreviousTimescale = Time.timeScale;
+        if (!GameMenuOpened)
+        {
+            PreviousTimescale = Time.timeScale;
+        }
         // The cursor is shown and unlocked only for mouse users; with a controller connected it is
         // left as it is.
         if (!ControllerInputWindow.ControllerInputManager.GetConnectState())
         {
-            PreviousCursorVisibility = Cursor.visible;
-            PreviousCursorLockmode = Cursor.lockState;
+            if (!GameMenuOpened)
+            {
+                PreviousCursorVisibility = Cursor.visible;
+                PreviousCursorLockmode = Cursor.lockState;
+            }
             Cursor.visible = true;
             Cursor.lockState = CursorLockMode.None;
         }
