@@ -226,13 +226,16 @@ public class GameObjective : BaseScriptableObject, ISavable
 
 		foreach(string id in saveDataGameObjective.ActiveSubObjectives)
 		{
-			// GetObjective is assumed to find every saved sub-objective ID. A missing one would
-			// throw here.
-			ActiveObjectives.Add(globalDatabase.GetObjective(id).GetNewInstance() as GameObjective);
+			// A saved sub-objective ID that GetObjective no longer finds is skipped.
+			GameObjective activeOriginal = globalDatabase.GetObjective(id);
+			if (activeOriginal != null)
+				ActiveObjectives.Add(activeOriginal.GetNewInstance() as GameObjective);
 		}
 		foreach(string id in saveDataGameObjective.InactiveSubObjectives)
 		{
-			InactiveObjectives.Add(globalDatabase.GetObjective(id).GetNewInstance() as GameObjective);
+			GameObjective inactiveOriginal = globalDatabase.GetObjective(id);
+			if (inactiveOriginal != null)
+				InactiveObjectives.Add(inactiveOriginal.GetNewInstance() as GameObjective);
 		}
 
 
