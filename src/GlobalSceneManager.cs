@@ -982,6 +982,7 @@ public class GlobalSceneManager : MonoBehaviour, ControllerInputWindow.IControll
             }
             CurrentScene = scene.name;
             UnloadAssets();
+            AssetReferencesToLoadTogether.Clear();
             // This gives the scene one second to register its assets before the final batch can
             // start.
             AssetLoadingTimer = 1;
