@@ -81,6 +81,7 @@ public class HealLineUI : MonoBehaviour, ControllerSelectable.IControllerSelecta
         if (healed)
         {
             SetResting();
+            InfoText.gameObject.SetActive(false);
         }
         else if (Character.GetCurrentCharacterState() == Character.CharacterStates.NORMAL 
                  && GlobalVariableTable.GetInstance().ForcedHealingCost <= healWindow.HubManager.GetGold())
