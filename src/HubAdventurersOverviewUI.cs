@@ -27,7 +27,7 @@ public class HubAdventurersOverviewUI : MonoBehaviour, ControllerInputWindow.ICo
     /// </summary>
     private int CurrentIndex;
     /// <summary>
-    /// Number of shown adventurers, set by LoadCharacters; a mouse drag never targets a slot past
+    /// Index of the last shown adventurer, set by LoadCharacters; a mouse drag never targets a slot past
     /// it.
     /// </summary>
     private int MaxIndex;
@@ -69,12 +69,16 @@ public class HubAdventurersOverviewUI : MonoBehaviour, ControllerInputWindow.ICo
             {
                 // Slot is column plus row times columns, e.g. x 130 and y -70 with 60-wide,
                 // 60-high circles and 5 columns gives 2 + 1*5 = 7. Negative x floors below zero
-                // and is not clamped here.
+                // and is clamped to the first slot.
                 int newIndex = Mathf.FloorToInt(localPoint.x / CurrentDraggedAdventurerUI.RectTransform.rect.width) +
                                Mathf.FloorToInt(Mathf.Abs(localPoint.y / CurrentDraggedAdventurerUI.RectTransform.rect.height)) * GetColumnAmount();
                 if (newIndex > MaxIndex)
                 {
                     newIndex = MaxIndex;
+                }
+                if (newIndex < 0)
+                {
+                    newIndex = 0;
                 }
 
                 // Relayout only when the slot changes, so tweens are not restarted every frame.
@@ -350,7 +354,7 @@ public class HubAdventurersOverviewUI : MonoBehaviour, ControllerInputWindow.ICo
         }
 
         // Circles beyond the recruit count are hidden rather than destroyed so they can be reused.
-        MaxIndex = currentLoadedAdventurerIndex;
+        MaxIndex = currentLoadedAdventurerIndex - 1;
         for (int i = currentLoadedAdventurerIndex; i < AdventurerUICircles.Count; i++)
         {
             AdventurerUICircles[i].gameObject.SetActive(false);
