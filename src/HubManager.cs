@@ -398,7 +398,7 @@ public class HubManager : MonoBehaviour, IListener, IMessageBoxHandler, Dialogue
             quest.DaysUntilExpired -= days;
         }
         // remove expired quests
-        Database.CurrentAvailableQuests.RemoveAll(quest => quest.DaysUntilExpired == 0);
+        Database.CurrentAvailableQuests.RemoveAll(quest => quest.DaysUntilExpired <= 0 && quest.DaysUntilExpired + days > 0);
 
         // Number of quests still needed to reach the minimum. It is clamped to 0 once enough
         // quests are already on the board.
