@@ -398,6 +398,7 @@ public class HubsceneEventManager : MonoBehaviour, IListener
         eventManager.addListener(this, Event.EventTypes.SCARRED_EVENT);
         eventManager.addListener(this, Event.EventTypes.LEFT_EVENT);
         eventManager.addListener(this, Event.EventTypes.PARTY_EVENT);
+        eventManager.addListener(this, Event.EventTypes.MOURNING_EVENT);
     }
 
 
