@@ -537,12 +537,12 @@ public class IniFileParser : MonoBehaviour
             {                
                 while ((line = sr.ReadLine()) != null)
                 {
-                    // Lines where '=' is missing or is the first character are skipped, which
-                    // covers section headers and blank lines.
+                    // Lines where '=' is missing, is the first character or comes after "//" are
+                    // skipped, which covers section headers, blank lines and comment lines.
                     splitPoint = line.IndexOf("=");
                     commentsSplitPoint = line.IndexOf("//");
 
-                    if (splitPoint > 0)
+                    if (splitPoint > 0 && (commentsSplitPoint == -1 || commentsSplitPoint > splitPoint))
                     {
                         // Example: for "StartingGold=500//gold", splitPoint is 12 and
                         // commentsSplitPoint is 16, so the value is Substring(13, 3), which gives
