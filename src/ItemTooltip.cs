@@ -364,13 +364,13 @@ public class ItemTooltip: MonoBehaviour
     }
 
     /// <summary>
-    /// Row-major index x + y*15; e.g. (7,7) gives 112. Only the upper bound is checked, and
+    /// Row-major index x + y*15; e.g. (7,7) gives 112. Only the index range is checked, and
     /// out-of-grid x wraps to a neighbouring row.
     /// </summary>
     private Image GetImage(Vector2Int location)
     {
         int index = location.x + location.y * 15;
-        if (index < this.PreviewTiles.Count)
+        if (index >= 0 && index < this.PreviewTiles.Count)
         {
             return this.PreviewTiles[index];
         }
