@@ -41,6 +41,8 @@ public class LootTableValueDriven : LootTableBase
             // The tier-independent list is empty here, so guaranteed rolls only draw from
             // PossibleItems at that exact tier.
             BaseItem baseItem = UtilityClass.GetRandomItemFromWeightedList(PossibleItems, new List<ItemWeight.ItemWeightStruct>(), guaranteedRarityAmountStruct.Tier, guaranteedRarityAmountStruct.Tier, out amount);
+            if (baseItem == null)
+                continue;
 
             totalValue += baseItem.Value * amount;
 
@@ -152,8 +154,8 @@ public class LootTableValueDriven : LootTableBase
             {
                 stack = CreateInstance<ItemStack>();
                 stack.Amount = amount;
-                // This stack references the rolled item directly, with no new instance.
-                stack.BaseItem = baseItem;
+                // Each stack holds its own new item instance, not the shared asset.
+                stack.BaseItem = baseItem.GetNewInstance() as BaseItem;
                 rewards.Add(stack);
             }
         }

@@ -766,6 +766,7 @@ public class HubGuildWeekTests : HubGuildWorld
         Inspect(marketplace, "HubManager", Hub);
         ItemMaterial bread = Asset<ItemMaterial>("bread");
         bread.Value = 5;
+        SetItemDatabase(bread);
         marketplace.LootTableValueDriven = ScriptableObject.CreateInstance<LootTableValueDriven>();
         marketplace.LootTableValueDriven.PossibleItemsTierIndependent.Add(new ItemWeight.ItemWeightStruct { BaseItem = bread, Weight = 1 });
         Hub.Marketplace = marketplace;
