@@ -465,7 +465,7 @@ public class MonsterFigure : MonoBehaviour, DialogueSystem.IDialogueSystemHandle
                         var foundPath = DungeonV2.FindPathBetween(CurrentTile, goalTile);
                         // Index 0 of the path is the current tile, so index 1 is the next step;
                         // with no step the figure stays put.
-                        if (foundPath.Count > 1)
+                        if (foundPath != null && foundPath.Count > 1)
                         {
                             newTile = foundPath[1];
                         }
