@@ -38,6 +38,8 @@ public class MoraleUIWidget : TooltipHandler
 
     private BattleManagerV2 BattleManagerV2;
 
+    private Coroutine UpdateBarCoroutine;
+
 
     public void setCharacter(BaseCharacter character, TextManager textManager, GlobalSoundManager globalSoundManager, BattleManagerV2 battleManagerV2)
     {
@@ -80,7 +82,11 @@ public class MoraleUIWidget : TooltipHandler
             int change = BaseCharacter.GetCurrentMorale() - oldMorale;
 
             // The coroutine runs even when change is zero so the state icon is still refreshed.
-            StartCoroutine(UpdateBarRoutine());
+            if (UpdateBarCoroutine != null)
+            {
+                StopCoroutine(UpdateBarCoroutine);
+            }
+            UpdateBarCoroutine = StartCoroutine(UpdateBarRoutine());
 
             return change != 0;
         }
