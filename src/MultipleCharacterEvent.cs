@@ -49,6 +49,7 @@ public class MultipleCharacterEvent : HubsceneEvent
             characterMissing = true;
             foreach (ObjectRequirements.ObjectRequirementStruct objectRequirement in ObjectRequirements)
             {
+                characterMissing = true;
                 Character candidateCharacter = null;
                 foreach (Character c in shuffledCharacters)
                 {
