@@ -331,7 +331,7 @@ public partial class NPCAI
                     if (battleMapTile.GetBattleCharacter() != null)
                     {
                         StatusEffectDot statusEffect = battleMapTile.GetBattleCharacter().GetStatusEffectDot(DotType);
-                        if (statusEffect != null && statusEffect.GetStackAmount() > IntValueCondition)
+                        if (statusEffect != null && statusEffect.GetStackAmount() >= IntValueCondition)
                         {
                             return true;
                         }
