@@ -353,6 +353,7 @@ public partial class NPCAI : ScriptableObject
                     GetReachableTargetsRecursive(attacker, battleMapTileSub, range, ref battleMapTilesHash, battleCharactersToIgnore, attacker.Flying, true);
 
                     timer += Time.realtimeSinceStartup - startTime;
+                    startTime = Time.realtimeSinceStartup;
                     if (timer > BattleCharacter.BattleManager.GlobalDatabase.AISpeed)
                     {
                         yield return new WaitForFixedUpdate();
@@ -385,6 +386,7 @@ public partial class NPCAI : ScriptableObject
                 }
 
                 timer += Time.realtimeSinceStartup - startTime;
+                startTime = Time.realtimeSinceStartup;
                 if (timer > BattleCharacter.BattleManager.GlobalDatabase.AISpeed)
                 {
                     yield return new WaitForFixedUpdate();
@@ -649,6 +651,7 @@ public partial class NPCAI : ScriptableObject
                                             EnemyActions.Add(CreateAndEvaluateAction(activeSkill, new List<BattleMapTile> { battleMapTile }, rotation));
                                         }
                                         timer += Time.realtimeSinceStartup - startTime;
+                                        startTime = Time.realtimeSinceStartup;
                                         if (timer >= BattleCharacter.BattleManager.GlobalDatabase.AISpeed)
                                         {
                                             timer = 0;
@@ -693,6 +696,7 @@ public partial class NPCAI : ScriptableObject
                     }
 
                     timer += Time.realtimeSinceStartup - startTime;
+                    startTime = Time.realtimeSinceStartup;
                     if (timer >= BattleCharacter.BattleManager.GlobalDatabase.AISpeed)
                     {
                         timer = 0;
@@ -728,6 +732,7 @@ public partial class NPCAI : ScriptableObject
                                 }
 
                                 timer += Time.realtimeSinceStartup - startTime;
+                                startTime = Time.realtimeSinceStartup;
                                 if (timer >= BattleCharacter.BattleManager.GlobalDatabase.AISpeed)
                                 {
                                     timer = 0;
@@ -762,6 +767,7 @@ public partial class NPCAI : ScriptableObject
                             if (battleMapTilesTo != null && battleMapTilesTo.Count > 0 && battleMapTilesTo.Count <= moveTargetInfo.Range)
                             {
                                 timer += Time.realtimeSinceStartup - startTime;
+                                startTime = Time.realtimeSinceStartup;
                                 if (timer >= BattleCharacter.BattleManager.GlobalDatabase.AISpeed)
                                 {
                                     timer = 0;
@@ -797,6 +803,7 @@ public partial class NPCAI : ScriptableObject
                             }
 
                             timer += Time.realtimeSinceStartup - startTime;
+                            startTime = Time.realtimeSinceStartup;
                             if (timer >= BattleCharacter.BattleManager.GlobalDatabase.AISpeed)
                             {
                                 timer = 0;
@@ -832,6 +839,7 @@ public partial class NPCAI : ScriptableObject
                             }
 
                             timer += Time.realtimeSinceStartup - startTime;
+                            startTime = Time.realtimeSinceStartup;
                             if (timer >= BattleCharacter.BattleManager.GlobalDatabase.AISpeed)
                             {
                                 timer = 0;
@@ -873,6 +881,7 @@ public partial class NPCAI : ScriptableObject
                                         EnemyActions.Add(CreateAndEvaluateAction(activeSkill, new List<BattleMapTile> { battleMapTile }, rotation));
                                     }
                                     timer += Time.realtimeSinceStartup - startTime;
+                                    startTime = Time.realtimeSinceStartup;
                                     if (timer >= BattleCharacter.BattleManager.GlobalDatabase.AISpeed)
                                     {
                                         timer = 0;
@@ -897,6 +906,7 @@ public partial class NPCAI : ScriptableObject
                             EnemyActions.Add(CreateAndEvaluateAction(null, battleMapTilesTo, 0));
 
                             timer += Time.realtimeSinceStartup - startTime;
+                            startTime = Time.realtimeSinceStartup;
                             if (timer >= BattleCharacter.BattleManager.GlobalDatabase.AISpeed)
                             {
                                 timer = 0;
@@ -932,6 +942,7 @@ public partial class NPCAI : ScriptableObject
                             }
 
                             timer += Time.realtimeSinceStartup - startTime;
+                            startTime = Time.realtimeSinceStartup;
                             if (timer >= BattleCharacter.BattleManager.GlobalDatabase.AISpeed)
                             {
                                 timer = 0;
@@ -1023,6 +1034,7 @@ public partial class NPCAI : ScriptableObject
                                     });
 
                                     timer += Time.realtimeSinceStartup - startTime;
+                                    startTime = Time.realtimeSinceStartup;
                                     if (timer >= BattleCharacter.BattleManager.GlobalDatabase.AISpeed)
                                     {
                                         timer = 0;
@@ -1073,6 +1085,7 @@ public partial class NPCAI : ScriptableObject
                                     }
 
                                     timer += Time.realtimeSinceStartup - startTime;
+                                    startTime = Time.realtimeSinceStartup;
                                     if (timer >= BattleCharacter.BattleManager.GlobalDatabase.AISpeed)
                                     {
                                         timer = 0;
@@ -1406,6 +1419,7 @@ public partial class NPCAI : ScriptableObject
                                 {
                                     points += EvaluateSkillAgainstTarget(activeSkill, battleMapTileToConsider, targetTile, rotation);
                                     timer += Time.realtimeSinceStartup - startTime;
+                                    startTime = Time.realtimeSinceStartup;
                                     if (timer >= BattleCharacter.BattleManager.GlobalDatabase.AISpeed)
                                     {
                                         timer = 0;
@@ -2438,6 +2452,7 @@ public partial class NPCAI : ScriptableObject
                             }
                             float damage = calculateDamage(BattleCharacter, battleCharacter, new List<Damage> { specialEffect.SpecialEffectDamageEffect.Damage }, 1, GetDamageMultiplier(BattleCharacter, battleCharacter, activeSkill), ref collided, DamageVariances.HIGHEST) * (battleCharacter.GetHitChance(BattleCharacter, GetRelatedTilesForCharacterSize(BattleCharacter.Size, futureTile), activeSkill, true) / 100f) * 3f / battleMapTiles.Count;
                             float actualLethality = 1 - (((battleCharacter.GetCurrentHitPoints()) - (damage)) / battleCharacter.GetCurrentBattleStat(BattleStats.HITPOINTS));
+                            lethalityOfSkill += actualLethality * triggerMultiplier;
                         }
                     }
                 }
