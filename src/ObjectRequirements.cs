@@ -130,11 +130,15 @@ public class ObjectRequirements : ScriptableObject
 
 
         /// <summary>
-        /// Unlike the other struct checks there is no Active or null-list guard here, so an
-        /// inactive struct still applies its list and a null list throws.
+        /// Like the other struct checks, a null list or an inactive struct counts as passing.
         /// </summary>
         public bool DoesPairCharacterFulfillRequirements(Character character, Character relatedCharacter)
         {
+            if (Requirements == null || !Active)
+            {
+                return true;
+            }
+
             foreach (SingleRequirement singleRequirement in Requirements)
             {
                 if (!singleRequirement.DoesFullFillRequirement(character, relatedCharacter) && !singleRequirement.Not ||
