@@ -516,10 +516,11 @@ public class OptimizedGridlayout : MonoBehaviour
                 }
                 else
                 {
-                    // Only the second column (index % MaxColumns == 1) triggers a scroll when
-                    // moving left.
+                    // Only the first column (index % MaxColumns == 0) triggers a scroll when
+                    // moving left, because the previous item wraps to the row above.
                     if (controllerDirection == UtilityClass.ControllerDirections.LEFT &&
-                        (currentIndex - 1) % MaxColumns == 0 &&
+                        currentIndex >= MaxColumns &&
+                        currentIndex % MaxColumns == 0 &&
                         currentHeightTop - (ItemHeight + SpaceY) < Content.anchoredPosition.y)
                     {
                         int newIndex = currentIndex - 1;
