@@ -805,6 +805,8 @@ public class OptionsMenuUI : MonoBehaviour, ControllerInputWindow.IControllerInp
                 {
                     character.UpdateHealth(PreviousHealthModifier);
                 }
+
+                PreviousHealthModifier = GlobalDatabase.CurrentDifficultySetting.EnemyHealthModifier;
             }
 
             // Heal potency and accuracy changes only clear the cached stats of recruited
