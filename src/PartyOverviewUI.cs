@@ -679,16 +679,22 @@ public class PartyOverviewUI : MonoBehaviour, IListener, IAdventureSelectionHand
     }
 
     /// <summary>
-    /// Everything is written to CurrentParty here. The stock emblem and background are always set,
-    /// and the user images and paths from TempParty are copied on top.
+    /// Everything is written to CurrentParty here. The stock emblem and background are set when one
+    /// from the list is selected, and the user images and paths from TempParty are copied on top.
     /// </summary>
     public void AcceptNewEmblem()
     {
         CurrentParty.SetEmblemColor(ColorPickerEmlem.GetCurrentColor());
         CurrentParty.SetBackgroundColor(ColorPickerEmblemBackground.GetCurrentColor());
 
-        CurrentParty.SetEmblem(Database.PartyEmblems[ChangeEmblemIndex]);
-        CurrentParty.SetEmblemBackground(Database.PartyBackgrounds[ChangeBackgroundIndex]);
+        if (ChangeEmblemIndex >= 0)
+        {
+            CurrentParty.SetEmblem(Database.PartyEmblems[ChangeEmblemIndex]);
+        }
+        if (ChangeBackgroundIndex >= 0)
+        {
+            CurrentParty.SetEmblemBackground(Database.PartyBackgrounds[ChangeBackgroundIndex]);
+        }
 
         CurrentParty.UserEmblem = TempParty.UserEmblem;
         CurrentParty.UserBackground = TempParty.UserBackground;
