@@ -105,6 +105,10 @@ public class PopupController : MonoBehaviour
         BattleCharacter.BattleManager.ExtendAnimationTimer(.7f);
         yield return new WaitForSeconds(.5f);
         OnPopupDone();
+        if (PopupQueue.Count > 0)
+        {
+            BattleCharacter.BattleManager.StartCoroutine(Pop());
+        }
 
         yield return null;
     }
