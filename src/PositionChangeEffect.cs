@@ -500,7 +500,7 @@ public class PositionChangeEffect : BaseEffect
                         {
                             // The chosen tile is removed so that the next pulled character lands
                             // on a different tile.
-                            neighborTiles.Remove(targetTile);
+                            neighborTiles.RemoveAll(t => t == targetTile);
                             Caster.BattleManager.JumpBattleCharacter(Caster, tile.GetBattleCharacter(), targetTile, triggerStringType, skillEffects, InstantiatedCastEffects, InstantiatedSelfEffect, targetInformations, Shake, GetDisappearParticleEffect(Caster.BattleManager.EffectsPool), GetAppearParticleEffect(Caster.BattleManager.EffectsPool), TriggerOneAtATime, SkillEffectsTriggerDelayTime, ShakeCharacterInTheEnd, SkillEffectsExecutionTime, Caster.CurrentSkillToExecute);
                         }
                     }
