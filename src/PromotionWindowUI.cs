@@ -348,6 +348,11 @@ public class PromotionWindowUI: MonoBehaviour, ControllerInputWindow.IController
     /// </summary>
     public void Reroll()
     {
+        RerollButton.interactable = false;
+        RerollButtonText.text = UtilityClass.GetLocalizedStringTextWithVariables(NoRerollGameTextKey, NoRerollGameText);
+        ButtonGroup.SetActive(false);
+        Cursor.visible = false;
+        Cursor.lockState = CursorLockMode.Locked;
         CanSkip = true;
         SkipPrompts.SetActive(true);
         
