@@ -210,11 +210,11 @@ public class QuestManager : MonoBehaviour, IListener
                         var collectQuest = normalQuestCol as CollectQuest;
                         var inventoryCollected = QuestMapManager.GetPartyInventory();
                         var amountCollected = inventoryCollected.GetAmountOfItem(collectQuest.QuestItem.ID);
-                        // Completion requires the exact amount; holding more than Amount, for
-                        // example 4 of 3, leaves Progress at 1.33 and the goal not completed.
+                        // Completion requires at least the amount; holding more than Amount, for
+                        // example 4 of 3, leaves Progress at 1.33 and the goal completed.
                         questProgress.Progress = (float)amountCollected / (float)collectQuest.Amount;
 
-                        if (amountCollected == collectQuest.Amount)
+                        if (amountCollected >= collectQuest.Amount)
                         {
                             questProgress.Completed = true;
                         }
