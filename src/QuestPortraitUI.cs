@@ -362,6 +362,7 @@ public class QuestPortraitUI : MonoBehaviour, IListener, IPointerClickHandler
         // Check if Health has changed
         if (CurrentHitpointsValue != this.Character.getCurrentHitpoints())
         {
+            LeanTween.cancel(HealthPopup.gameObject, true);
             Vector3 healthOriginalPosition = HealthPopup.transform.localPosition;
 
             Color newColor = Color.red;
@@ -397,6 +398,7 @@ public class QuestPortraitUI : MonoBehaviour, IListener, IPointerClickHandler
         // Check if SP has changed
         if (CurrentManaValue != this.Character.GetCurrentMana())
         {
+            LeanTween.cancel(SPPopup.gameObject, true);
             Vector3 spOriginalPosition = SPPopup.transform.localPosition;
 
             // Yellow on spending, cyan on gaining skill points.
@@ -430,6 +432,7 @@ public class QuestPortraitUI : MonoBehaviour, IListener, IPointerClickHandler
         // Check if Morale has changed
         if (CurrentMoraleValue != this.Character.GetCurrentMorale())
         {
+            LeanTween.cancel(MoralePopup.gameObject, true);
             Vector3 moraleOriginalPosition = MoralePopup.transform.localPosition;
 
             // Dark text with a light outline on a loss, swapped on a gain.

@@ -27,7 +27,8 @@ public class LTDescr
     int loopsLeft;          // -1: forever
     bool pingPong, backwards;
     Action<float> onUpdate;
-    Action onComplete, onStart;
+    internal Action onComplete;
+    Action onStart;
 
     /// <summary>Advances by dt seconds; true once the tween has ended (or its target is gone).</summary>
     internal bool Advance(float dt)

@@ -123,12 +123,17 @@ public static class LeanTween
     #region cancel
 
     /// <summary>Drops every tween on the object, without calling onComplete.</summary>
-    public static void cancel(GameObject gameObject)
+    public static void cancel(GameObject gameObject) => cancel(gameObject, false);
+
+    /// <summary>Drops every tween on the object; with callOnComplete, calls each one's onComplete.</summary>
+    public static void cancel(GameObject gameObject, bool callOnComplete)
     {
         if (runner == null || (object)gameObject == null) return;
-        foreach (LTDescr d in runner.Tweens)
-            if (d.hasTarget && ReferenceEquals(d.target, gameObject)) d.cancelled = true;
+        List<LTDescr> dropped = runner.Tweens.FindAll(d => d.hasTarget && ReferenceEquals(d.target, gameObject));
+        foreach (LTDescr d in dropped) d.cancelled = true;
         runner.Tweens.RemoveAll(d => d.cancelled);
+        if (callOnComplete)
+            foreach (LTDescr d in dropped) d.onComplete?.Invoke();
     }
 
     public static void cancel(RectTransform rectTransform) => cancel(rectTransform.gameObject);
