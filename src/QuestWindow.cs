@@ -218,7 +218,7 @@ public class QuestWindow : MonoBehaviour, OptimizedGridlayout.IOptimizedGridlayo
         }
 
         SelectedQuestLineUI = questLineUI;
-        QuestOverviewUI.gameObject.SetActive(false);
+        QuestOverviewUI.gameObject.SetActive(true);
 
         SetQuest(questLineUI.BaseQuest);
 
