@@ -164,6 +164,9 @@ public class ReportBoardUI : MonoBehaviour, IListener, ControllerInputWindow.ICo
             reportLineUI.SetReport(report, TextManager, ReportUI, this);
             reportLineUI.PlayIncomingMessageAnimation();
             ReportLineUIs.Add(reportLineUI);
+
+            if (!report.Read && report.Important)
+                ImportantReportToOpen = report;
             
             // New lines start with no neighbours; UpdateSelectables links them only when a
             // controller is connected.
