@@ -155,12 +155,16 @@ public class ReportUI : MonoBehaviour, ControllerInputWindow.IControllerInputWin
                 if (assignmentState.InjuredCharacters.Count > 0) {
                     OutcomeGroup.SetActive(true);
                     foreach (Character injuredCharacter in assignmentState.InjuredCharacters) {
-                        // Only lines already in the pool are filled here. The index still
-                        // advances, so later rows keep their slot positions relative to the
-                        // injured characters.
+                        // Pooled lines are reused first, and new ones are instantiated once the
+                        // pool runs out. The index advances, so later rows keep their slot
+                        // positions relative to the injured characters.
                         if (outcomeIndex < HubsceneEventOutcomeLineUIs.Count) {
                             HubsceneEventOutcomeLineUIs[outcomeIndex].gameObject.SetActive(true);
                             HubsceneEventOutcomeLineUIs[outcomeIndex].SetOutcome(injuredCharacter, UtilityClass.GetLocalizedStringTextWithVariables(ReceivedInjuryOutcomeDescriptionKey, ReceivedInjuryOutcomeDescription, new List<VariableReplacer> { new VariableReplacer("#HEX_COLOR", UtilityClass.DARKRED_HEX_COLOR) }), null, TextManager);
+                        } else {
+                            HubsceneEventOutcomeLineUI newOutcomeUI = Instantiate(EventOutcomePrefab, OutcomeGroup.transform).GetComponent<HubsceneEventOutcomeLineUI>();
+                            newOutcomeUI.SetOutcome(injuredCharacter, UtilityClass.GetLocalizedStringTextWithVariables(ReceivedInjuryOutcomeDescriptionKey, ReceivedInjuryOutcomeDescription, new List<VariableReplacer> { new VariableReplacer("#HEX_COLOR", UtilityClass.DARKRED_HEX_COLOR) }), null, TextManager);
+                            HubsceneEventOutcomeLineUIs.Add(newOutcomeUI);
                         }
 
                         outcomeIndex++;
@@ -201,6 +205,10 @@ public class ReportUI : MonoBehaviour, ControllerInputWindow.IControllerInputWin
                                         if (outcomeIndex < HubsceneEventOutcomeLineUIs.Count) {
                                             HubsceneEventOutcomeLineUIs[outcomeIndex].gameObject.SetActive(true);
                                             HubsceneEventOutcomeLineUIs[outcomeIndex].SetOutcome(character, UtilityClass.GetLocalizedStringTextWithVariables(GainStatsOutcomeKey, GainStatsOutcome, new List<VariableReplacer>() { new VariableReplacer("#STAT_GAINS", statsGained) }), null, TextManager);
+                                        } else {
+                                            HubsceneEventOutcomeLineUI newOutcomeUI = Instantiate(EventOutcomePrefab, OutcomeGroup.transform).GetComponent<HubsceneEventOutcomeLineUI>();
+                                            newOutcomeUI.SetOutcome(character, UtilityClass.GetLocalizedStringTextWithVariables(GainStatsOutcomeKey, GainStatsOutcome, new List<VariableReplacer>() { new VariableReplacer("#STAT_GAINS", statsGained) }), null, TextManager);
+                                            HubsceneEventOutcomeLineUIs.Add(newOutcomeUI);
                                         }
 
                                         outcomeIndex++;
