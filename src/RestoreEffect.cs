@@ -400,9 +400,8 @@ public class RestoreEffect : BaseEffect
 
         SimplePassiveSkill masterOfLifeAndDeath = attacker.GetSimplePassiveSkill(SimplePassiveSkill.SimplePassiveTypes.MASTER_OF_LIFE_AND_DEATH);
 
-        // Unlike TriggerEffect, IgnoreUndead is not consulted here, so the prediction can show
-        // damage where the effect actually heals.
-        if ((target.GetBaseCharacter().HasTag(BaseCharacter.Tags.UNDEAD)) || (masterOfLifeAndDeath != null && !attacker.BattleManager.AreAllies(attacker, target)))
+        // As in TriggerEffect, undead are only damaged when IgnoreUndead is not set.
+        if ((!IgnoreUndead && target.GetBaseCharacter().HasTag(BaseCharacter.Tags.UNDEAD)) || (masterOfLifeAndDeath != null && !attacker.BattleManager.AreAllies(attacker, target)))
         {
             Damage restoreAsDamage = ScriptableObject.CreateInstance("Damage") as Damage;
 
