@@ -362,7 +362,7 @@ public class SaveSlotWindowUI : MonoBehaviour, ControllerInputWindow.IController
         {
             LeanTween.scale(LoadingWindow, Vector3.zero, 0).setIgnoreTimeScale(true).setOnComplete(() =>
             {
-                LeanTween.value(gameObject, 1, 0, 0.25f).setIgnoreTimeScale(false).setOnUpdate((float value) =>
+                LeanTween.value(gameObject, 1, 0, 0.25f).setIgnoreTimeScale(true).setOnUpdate((float value) =>
                 {
                     BlackImage.alpha = value;
                 }).setOnComplete(() =>
