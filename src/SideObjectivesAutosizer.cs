@@ -16,11 +16,12 @@ public class SideObjectivesAutoSizer : MonoBehaviour
         {
             if (RectTransform.rect.height < TargetRectTransform.rect.height + 50)
             {
-                // Growth is capped at MaxHeight; once the cap is the current target, this branch
-                // falls through and targets the uncapped height instead.
-                if (TargetRectTransform.rect.height + 50 > MaxHeight && CurrentTargetHeight != MaxHeight)
+                // Growth is capped at MaxHeight; once the cap is the current target, the height
+                // stays at the cap.
+                if (TargetRectTransform.rect.height + 50 > MaxHeight)
                 {
-                    ChangeHeight(MaxHeight);
+                    if (CurrentTargetHeight != MaxHeight)
+                        ChangeHeight(MaxHeight);
                     return;
                 }
                 ChangeHeight(TargetRectTransform.rect.height + 50);
