@@ -129,7 +129,7 @@ public class SideStoryWindowUI : MonoBehaviour, DialogueSystem.IDialogueSystemHa
             }
             else
             {
-                sideStoryLineUI = Instantiate(SideStoryLinePrefab).GetComponent<SideStoryLineUI>();
+                sideStoryLineUI = Instantiate(SideStoryLinePrefab, SideStoryTransform).GetComponent<SideStoryLineUI>();
                 
                 sideStoryLineUI.SetSideStory(this, sideStory);
                 SideStoryLineUIs.Add(sideStoryLineUI);
