@@ -460,6 +460,13 @@ public class SimplePassiveSkill : PassiveSkill
             EventType = referenceSimpleSkill.EventType;
             BattleMapEffect = referenceSimpleSkill.BattleMapEffect;
             SummonAdditionalSkills = referenceSimpleSkill.SummonAdditionalSkills;
+            RelatedStatusEffect = referenceSimpleSkill.RelatedStatusEffect;
+            RelatedSpeechLinesKey = referenceSimpleSkill.RelatedSpeechLinesKey;
+            PHYSICAL_DAMAGE_STAT_CONVERT = referenceSimpleSkill.PHYSICAL_DAMAGE_STAT_CONVERT;
+            FireFocusEffect = referenceSimpleSkill.FireFocusEffect;
+            EarthFocusEffect = referenceSimpleSkill.EarthFocusEffect;
+            LightningFocusEffect = referenceSimpleSkill.LightningFocusEffect;
+            IceFocusEffect = referenceSimpleSkill.IceFocusEffect;
         }
     }
 
