@@ -33,12 +33,14 @@ public class SimpleSpriteRendererSwapper : MonoBehaviour
             Timer = SwapDuration;
 
             CurrentIndex += Direction;
-            if(CurrentIndex == 0)
+            if(CurrentIndex <= 0)
             {
+                CurrentIndex = 0;
                 Direction = 1;
             }
-            else if(CurrentIndex == SpriteRenderers.Count-1)
+            else if(CurrentIndex >= SpriteRenderers.Count-1)
             {
+                CurrentIndex = SpriteRenderers.Count-1;
                 Direction = -1;
             }
             
