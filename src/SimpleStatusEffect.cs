@@ -209,7 +209,7 @@ using Random = UnityEngine.Random;
         /// sub-stacks it reports false.
         /// </summary>
         public override bool IsInfinte() {
-            if (!IsStackable() || IsDummy) {
+            if (!IsStackable() || !IsDummy) {
                 return base.IsInfinte();
             }
             foreach (var simpleStatusEffect in SubStackableSimpleStatusEffects) {
