@@ -168,9 +168,9 @@ public class SkillCheckWindowUI : MonoBehaviour, ControllerInputWindow.IControll
         }
 
         int index = 0;
-		// Counts the unfiltered list, so in a group check portraits, dice and the result count all
-		// include characters without the required tags.
-		this.CharacterAmount = characters.Count;
+		// Counts the filtered list, so in a group check portraits, dice and the result count only
+		// include characters with the required tags.
+		this.CharacterAmount = Characters.Count;
         this.Caller = caller;
         this.GroupCheck = groupCheck;
         CanvasGroup canvasGroup;
@@ -183,7 +183,7 @@ public class SkillCheckWindowUI : MonoBehaviour, ControllerInputWindow.IControll
 
             this.SingleCharacter = null;
             SingleCheckGroup.gameObject.SetActive(false);
-            foreach (Character character in characters)
+            foreach (Character character in Characters)
             {
                 // Characters beyond the number of portrait slots are counted but get no portrait
                 // or dice.
@@ -230,8 +230,8 @@ public class SkillCheckWindowUI : MonoBehaviour, ControllerInputWindow.IControll
             SingleCharacter = Characters[0];
             UpdateSingleCharacter();
             PreviousButton.interactable = false;
-            // Uses the unfiltered count, so Next may be enabled when the filtered list has only
-            // one character.
+            // Uses the filtered count, so Next is enabled only when more than one character
+            // qualifies.
             if (CharacterAmount > 1)
             {
                 NextButton.interactable = true;
