@@ -13,9 +13,8 @@ public class SkillLineUIDraggable : MonoBehaviour, IDragHandler, IBeginDragHandl
     //Drag stuff
     public void OnBeginDrag(PointerEventData eventData)
     {
-        // Passive and multiple-choice skills are not draggable; OnDrag and OnEndDrag only check
-        // passive, so multiple-choice ones still follow the pointer and call OnEndDrag without
-        // OnStartDrag.
+        // Passive and multiple-choice skills are not draggable; OnDrag and OnEndDrag apply the
+        // same check.
         if (!SkillLineUI.Skill.IsPassive() && SkillLineUI.Skill.GetType() != typeof(ActiveSkillMultipleChoice))
         {
             GeneralSkillSlotUI.OrganizeSkillWindow.OnStartDrag(this);
@@ -30,7 +29,7 @@ public class SkillLineUIDraggable : MonoBehaviour, IDragHandler, IBeginDragHandl
     public void OnDrag(PointerEventData eventData)
     {
         //Bypassing passive skills.
-        if (!SkillLineUI.Skill.IsPassive())
+        if (!SkillLineUI.Skill.IsPassive() && SkillLineUI.Skill.GetType() != typeof(ActiveSkillMultipleChoice))
         {
             // World-space canvases need the pointer mapped through the main camera; screen-space
             // canvases take pixel coordinates directly.
@@ -49,7 +48,7 @@ public class SkillLineUIDraggable : MonoBehaviour, IDragHandler, IBeginDragHandl
 
     public void OnEndDrag(PointerEventData eventData)
     {
-        if (!SkillLineUI.Skill.IsPassive())
+        if (!SkillLineUI.Skill.IsPassive() && SkillLineUI.Skill.GetType() != typeof(ActiveSkillMultipleChoice))
         {
             GeneralSkillSlotUI.OrganizeSkillWindow.OnEndDrag();
         }
