@@ -34,14 +34,14 @@ public class SkillTagRequirement : SingleRequirement
                     }
                     break;
                 case SkillTagPassive.SkillTags.DIVINE_LEVEL1:
-                    if (hasSkillTags.Contains(requiredTag) || hasSkillTags.Contains(SkillTagPassive.SkillTags.DIVINE_LEVEL2) || hasSkillTags.Contains(SkillTagPassive.SkillTags.DIVINE_LEVEL2))
+                    if (hasSkillTags.Contains(requiredTag) || hasSkillTags.Contains(SkillTagPassive.SkillTags.DIVINE_LEVEL2) || hasSkillTags.Contains(SkillTagPassive.SkillTags.DIVINE_LEVEL3))
                     {
                         doesFulfillRequirement = true;
 
                     }
                     break;
                 case SkillTagPassive.SkillTags.DIVINE_LEVEL2:
-                    if (hasSkillTags.Contains(requiredTag) || hasSkillTags.Contains(SkillTagPassive.SkillTags.DIVINE_LEVEL2))
+                    if (hasSkillTags.Contains(requiredTag) || hasSkillTags.Contains(SkillTagPassive.SkillTags.DIVINE_LEVEL3))
                     {
                         doesFulfillRequirement = true;
 
