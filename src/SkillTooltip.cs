@@ -258,6 +258,7 @@ public class SkillTooltip : MonoBehaviour
     public void SetSkill(BaseSkill skill, AdventurerParty adventurerParty, TextManager textManager, bool showRequirements, bool showIcon, bool battleContext)
     {
         AdventurerParty = adventurerParty;
+        BaseCharacter = null;
         TextManager = textManager;
         Description.text = skill.getDescription(GlobalVariableTable.GetInstance().BasicCharacter, false, textManager);
 
@@ -279,8 +280,8 @@ public class SkillTooltip : MonoBehaviour
             SkillTagGroup.SetActive(false);
         }
 
-        // BaseCharacter is not assigned on this path, so ShowBoundSkills passes whatever character
-        // was set by an earlier call.
+        // BaseCharacter is cleared on this path, so ShowBoundSkills passes no character, matching
+        // the sub-skill lines set up by SetSkillBase.
         SetSkillBase(skill, null, adventurerParty, showRequirements, showIcon, battleContext);
 
         if (!skill.IsPassive())
