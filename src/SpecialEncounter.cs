@@ -85,9 +85,9 @@ public class SpecialEncounter : EnemyEncounter
         {
             newEncounter.FollowEncounter = FollowEncounter.GetNewInstance() as EnemyEncounter;
         }
-        newList.Add(new Enemy() { BaseEnemy = Instantiate(SpecialEnemy.BaseEnemy), Position = SpecialEnemy.Position });
+        var specialEnemy = new Enemy() { BaseEnemy = Instantiate(SpecialEnemy.BaseEnemy), Position = SpecialEnemy.Position };
 
-        newEncounter.SpecialEnemy = SpecialEnemy;
+        newEncounter.SpecialEnemy = specialEnemy;
 
         return newEncounter;
     }
