@@ -332,11 +332,12 @@ public class SpecialParticleEffectScript : ParticleEffectScript
                     if (PossibleTargets.Count > 0)
                     {
                         ActiveSkill TemporarySkillRef2 = Caster.CurrentSkillToExecute.GetNewInstance() as ActiveSkill;
-                        // Rolls use a copy targeting enemies, and hit tiles are rebuilt from these
-                        // rolls after the list is cleared; crit and glancing lists are not cleared
-                        // and only grow.
+                        // Rolls use a copy targeting enemies, and hit, crit and glancing tiles are
+                        // rebuilt from these rolls after the lists are cleared.
                         TemporarySkillRef2.SetTargetType(ActiveSkill.TargetTypes.ENEMY);
                         Caster.CurrentTargets.TargetsHit.Clear();
+                        Caster.CurrentTargets.TargetsCrit.Clear();
+                        Caster.CurrentTargets.TargetsGlancingBlow.Clear();
                         int NumberOfBullets = BulletAmount;
                         Counter = 0;
 
