@@ -160,6 +160,7 @@ public class SpecialQuest : BaseQuest,IInfoObject
             ExperiencePointsReward = specialQuest.ExperiencePointsReward;
 
             StaticMapReference = specialQuest.StaticMapReference;
+            DependantObjectsToLoad = specialQuest.DependantObjectsToLoad;
         }
     }
 
