@@ -31,6 +31,8 @@ public class SpeechBubble : MonoBehaviour
 
     public void SpeakNewLine(string newLine)
     {
+        if (OriginalLine == null)
+            OriginalLine = SpeechBubbleText.text;
         NewLine = newLine;
 
         // The text only changes when the 0.2 second shrink is done, so the swap is not seen.
@@ -46,6 +48,7 @@ public class SpeechBubble : MonoBehaviour
         // Sets the text and shows the bubble directly, without the shrink and regrow of
         // SpeakNewLine.
         SpeechBubbleText.text = text;
+        OriginalLine = text;
         gameObject.SetActive(true);
     }
 
