@@ -29,10 +29,10 @@ public class StatLineUI : MonoBehaviour {
         if (value != CurrentValue)
         {
             string percentageText = "";
-            // Operator and preview are switched off here as well, so this sets only the colour and
-            // text; the preview shows once those objects are activated.
-            Operator.SetActive(false);
-            PreviewValueText.gameObject.SetActive(false);
+            // Operator and preview are switched on here, so the preview shows with its colour and
+            // text.
+            Operator.SetActive(true);
+            PreviewValueText.gameObject.SetActive(true);
             if (CurrentValue > value) {
                 // A lower value shows in red and a higher one in green.
                 PreviewValueText.color = UtilityClass.RED;
