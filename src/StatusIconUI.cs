@@ -168,10 +168,10 @@ public class StatusIconUI : TooltipHandler, ControllerSelectable.IControllerSele
         else if(targetTilesSpawner != null)
         {
             BattleCharacter battleCharacter = targetTilesSpawner.GetSource();
-            if(battleCharacter != null)
+            if(battleCharacter != null && battleCharacter.BattleManager.SelectionMode == false)
             {
                 // Unlike the other branches, this adds to the existing list without clearing
-                // highlights first and ignores selection mode.
+                // highlights first.
                 BattleMapTiles.AddRange(battleCharacter.BattleMapTiles);
             }
         }
