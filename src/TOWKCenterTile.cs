@@ -97,13 +97,13 @@ public class TOWKCenterTile : InteractableTile, IQuestMapSceneHandler, IListener
     }
 
     /// <summary>
-    /// Restored tiles subscribe to UPDATE_QUESTGOALS instead of AFTER_MONSTER_DEFEAT, so a restored
-    /// tile takes no monster-defeat events here.
+    /// Restored tiles also listen for monster defeats so the portals can reopen once a fight room
+    /// is cleared.
     /// </summary>
     public override void InitInteractableTile(TileV2 tileV2, InteractableTileInformation interactableTileInformation, bool interactionEffect)
     {
         base.InitInteractableTile(tileV2, interactableTileInformation, interactionEffect);
-        DungeonV2.QuestMapManager.EventManager.addListener(this, Event.EventTypes.UPDATE_QUESTGOALS);
+        DungeonV2.QuestMapManager.EventManager.addListener(this, Event.EventTypes.AFTER_MONSTER_DEFEAT);
         TOWKCenterTileInformation towkCenterTileInformation = interactableTileInformation as TOWKCenterTileInformation;
         CurrentTOKRoomType = towkCenterTileInformation.RoomType;
         ResetTile();
@@ -194,6 +194,7 @@ public class TOWKCenterTile : InteractableTile, IQuestMapSceneHandler, IListener
                 // having run first.
                 ChestSpriteRenderer.sprite = ChestUnlockedSprite;
                 ChestUnlocked = true;
+                SetInteractable(false);
                 AdventurerFigure.DungeonV2.QuestMapManager.AddLock(this.gameObject);
                 ChestParticleEffect.SetActive(true);
                 ChestParticleEffect.transform.localPosition = new Vector3(0, 0.3f, 0);
