@@ -414,7 +414,7 @@ public class TeachClassGroupUI : MonoBehaviour, CharacterFilter.ICharacterFilter
 
             // The first veteran button is chained to the last novice button on the left and right.
             // This indexes the novice list at Count-1, so it needs at least one novice class.
-            if (i == 0)
+            if (i == 0 && noviceControllerSelectables.Count > 0)
             {
                 veteranControllerSelectables[i].LeftNeighbor =
                     noviceControllerSelectables[noviceControllerSelectables.Count - 1];
@@ -449,7 +449,7 @@ public class TeachClassGroupUI : MonoBehaviour, CharacterFilter.ICharacterFilter
                     veteranControllerSelectables[i].TopNeighbor =
                         noviceControllerSelectables[noviceControllerSelectables.Count - posInRow2 + i];
                 }
-                else
+                else if (noviceControllerSelectables.Count > 0)
                 {
                     veteranControllerSelectables[i].TopNeighbor =
                         noviceControllerSelectables[noviceControllerSelectables.Count - 1];
