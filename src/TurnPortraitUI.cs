@@ -154,9 +154,9 @@ public class TurnPortraitUI : MonoBehaviour, IPointerEnterHandler, IPointerExitH
             timer += Time.deltaTime;
             yield return new WaitForFixedUpdate();
         }
-        // Ends at x -800 rather than the starting x, so the portrait finishes off screen after a
+        // Ends at the starting x and the target y, so only the vertical position changes after a
         // vertical move.
-        RectTransform.anchoredPosition = new Vector2(-800, currentPosition.y);
+        RectTransform.anchoredPosition = new Vector2(currentPosition.x, yPosition);
         yield return null;
     }
 
