@@ -76,6 +76,7 @@ public class TutorialManager : MonoBehaviour, IListener, ControllerInputWindow.I
     private EventManager EventManager;
 
     private bool ContinueBattleStage = false;
+    private bool Closing = false;
 
     private bool ForcedOpen = false;
     private float ForcedScrollbarValue;
@@ -240,6 +241,7 @@ public class TutorialManager : MonoBehaviour, IListener, ControllerInputWindow.I
             HubManager.AddUILock(gameObject);
             HubManager.GameMenu.AddGameMenuLocks(gameObject);
         }
+        Closing = false;
         GlobalSoundManager.PlayEffectSound(OpenSoundEffect);
 
         // Starts from zero scale so each opening pops in; the forced scroll value is held until
@@ -411,6 +413,11 @@ public class TutorialManager : MonoBehaviour, IListener, ControllerInputWindow.I
     /// </summary>
     public void OnClose()
     {
+        if (Closing)
+        {
+            return;
+        }
+        Closing = true;
         LeanTween.scale(Window, Vector3.zero, .3f)
             .setEaseInBack()
             .setOnComplete(() =>
@@ -519,10 +526,10 @@ public class TutorialManager : MonoBehaviour, IListener, ControllerInputWindow.I
                 newTutorial = TrainingsgroundTutorial;
                 break;
             case Event.EventTypes.LEVELUP_TUTORIAL:
-                // TriggerEvent is not set here, so this EventToTrigger is used only if another
-                // case has already set TriggerEvent.
+                // The done event fires when the window is closed.
                 newTutorial = LevelUpTutorial;
                 EventToTrigger = Event.EventTypes.LEVEL_UP_TUTORIAL_DONE;
+                TriggerEvent = true;
                 break;
             case Event.EventTypes.ELITE_TUTORIAL:
                 newTutorial = EliteTutorial;
