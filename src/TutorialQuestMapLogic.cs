@@ -69,9 +69,8 @@ public class TutorialQuestMapLogic : MonoBehaviour, IListener
 
     private void Update()
     {
-        // No null check on QuestMapManager here, unlike handleEvent and Start, so this needs a
-        // QuestMapManager in the scene every frame.
-        if (QuestMapManager.GlobalDatabase.CurrentAmbushChance > 0)
+        // Like handleEvent and Start, this does nothing when no QuestMapManager was found.
+        if (QuestMapManager != null && QuestMapManager.GlobalDatabase.CurrentAmbushChance > 0)
         {
             // Runs every frame the chance is above zero, so any ambush chance added during the
             // tutorial is removed by the next frame.
