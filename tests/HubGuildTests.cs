@@ -719,6 +719,23 @@ public class HubGuildDayTests : HubGuildWorld
         Assert.True(File.Exists(Path.Combine(Application.persistentDataPath, "autosave.save")));
         AssertNothingWentWrong();
     }
+
+    [Fact]
+    public void AQuestWhoseDaysRunOutDuringALongerAbsenceLeavesTheBoard()
+    {
+        SpecialQuest expiring = Asset<SpecialQuest>("expiring");
+        expiring.DaysUntilExpired = 2;
+        SpecialQuest lasting = Asset<SpecialQuest>("lasting");
+        lasting.DaysUntilExpired = 5;
+        Database.CurrentAvailableQuests.Add(expiring);
+        Database.CurrentAvailableQuests.Add(lasting);
+
+        Hub.ProgressDays(3, new List<Character>(), false);
+
+        Assert.Equal(new[] { "lasting" }, Database.CurrentAvailableQuests.Select(quest => quest.ID));
+        Assert.Equal(2, lasting.DaysUntilExpired);
+        AssertNothingWentWrong();
+    }
 }
 
 /// <summary>The turn of the week: wages are paid and the tavern gets new recruits.</summary>
@@ -963,6 +980,23 @@ public class HubGuildTitleTests : HubGuildWorld
         Assert.False(group.ConfirmSelectedAdventurerPart.interactable);
         Assert.True(group.SelectCharacterPart.activeSelf);
         Assert.False(group.SelectTitlePart.activeSelf);
+        AssertNothingWentWrong();
+    }
+
+    [Fact]
+    public void ATitleIsNamedInTheFormOfItsHoldersGender()
+    {
+        AdventurerTitle title = Asset<AdventurerTitle>("wolfbane");
+        Inspect(title, "TitleNameText", new GameText.GameTextStruct { Text = "Wolfbane Lord" });
+        Inspect(title, "TitleNameFemaleText", new GameText.GameTextStruct { Text = "Wolfbane Lady" });
+        Character anna = Recruit("Anna"), bert = Recruit("Bert");
+        anna.Gender = Character.Genders.FEMALE;
+        bert.Gender = Character.Genders.MALE;
+
+        title.SetCharacter(anna);
+        Assert.Equal("Wolfbane Lady", title.GetTitleNameText(Hub.TextManager));
+        title.SetCharacter(bert);
+        Assert.Equal("Wolfbane Lord", title.GetTitleNameText(Hub.TextManager));
         AssertNothingWentWrong();
     }
 }

@@ -611,6 +611,49 @@ public class QuestMapInteractionTests : QuestMapTest
     }
 
     [Fact]
+    public void ATreasureRoomsChestCanBeOpenedOnlyOnce()
+    {
+        Scene.TakeQuest();
+        Scene.AddAdventurer();
+        ItemMiscallenous gem = Scene.Item("gem", value: 1000);
+        TOWKCenterTile prefab = Scene.Interactable<TOWKCenterTile>("TOWKCenter", t =>
+        {
+            t.LootChestTable = QuestMapKit.Asset<LootTableValueDriven>("TreasureLoot");
+            t.LootChestTable.ValueLimit = 10;
+            t.LootChestTable.PossibleItemsTierIndependent.Add(new ItemWeight.ItemWeightStruct { BaseItem = gem, Weight = 1, MinAmount = 1 });
+        });
+        TOWKCenterTile center = null;
+        Scene.Enter(place: () =>
+        {
+            // The room's center finds the dungeon by the name the scene gives it.
+            Scene.Dungeon.gameObject.name = "DungeonV2";
+            center = Scene.Place(4, 5, TileV2.TilesTypes.CHEST_TILE, prefab);
+        });
+        TileV2 Portal(int x, int y)
+        {
+            TileV2 tile = Scene.Tile(x, y);
+            tile.PortalObject = QuestMapKit.Make<PortalEffect>("Portal", tile.transform, wire: true, active: false);
+            return tile;
+        }
+        center.RedPortalTile = Portal(2, 7);
+        center.GreenPortalTile = Portal(4, 7);
+        center.BluePortalTile = Portal(6, 7);
+        center.SetRoomType(TileV2.TOKRoomTypeTypes.TREASURE);
+
+        Figure.Interact(center);
+        // The chest's glow rises, then the loot is handed out and the portals open.
+        Assert.True(Player.StepUntil(() => Manager.MessageBox.gameObject.activeSelf, 200), Scene.Log.ToString());
+        Manager.MessageBox.OnConfirmButton();
+        Settle();
+
+        Assert.Equal(1, Db.PartyInventory.GetAmountOfItem("gem"));
+        Assert.True(center.RedPortalTile.PortalObject.gameObject.activeSelf);
+        Assert.False(center.Interactable);
+        Assert.DoesNotContain(center, Figure.CurrentInteractableTiles);
+        NoErrorsLogged();
+    }
+
+    [Fact]
     public void AShovelClearsAnObstacleWithoutCost()
     {
         Scene.TakeQuest();
@@ -1047,6 +1090,58 @@ public class QuestMapEventTests : QuestMapTest
         Assert.True(well.IsAvailable(Db, true));
         Assert.False(well.IsAvailable(Db, false));
     }
+
+    [Fact]
+    public void AGoalReachedBeforeAFollowEventCompletesTheQuestWhenThePopupCloses()
+    {
+        Scene.TakeQuest();
+        Scene.AddAdventurer();
+        DecisionEvent altar = QuestMapKit.Asset<DecisionEvent>("Altar");
+        altar.Decisions.Add(Scene.Decision("Step back from the altar", Scene.Result()));
+        DecisionQuestGoalAchievedResult taken = QuestMapKit.Asset<DecisionQuestGoalAchievedResult>("Taken");
+        taken.QuestGoal = Scene.Quest.Goals[0];
+        taken.NextEvent = altar;
+        taken.ResultTextKeys.Add(new UnityEngine.Localization.LocalizedString());
+        taken.ResultText.Add(new GameText.GameTextStruct { Text = "The altar begins to glow." });
+        OpenPointOfInterest(Scene.Decision("Take the relic from the altar", taken));
+
+        Choose(0);
+        Popup.OnSouthButton();
+        WaitForPopup();
+        // The follow event is shown and the quest runs on until the popup closes.
+        Assert.True(Popup.gameObject.activeSelf);
+        Assert.Same(altar.Decisions[0], Popup.EventDecisionUIs[0].EventDecision);
+        Assert.False(Db.QuestCompleted);
+
+        Choose(0);
+
+        Assert.True(Player.StepUntil(() => !Popup.gameObject.activeSelf, 200));
+        Assert.True(Db.QuestProgresses[0].Completed);
+        Assert.True(Db.QuestCompleted);
+        Assert.True(Manager.QuestCompletedUI.gameObject.activeSelf);
+        NoErrorsLogged();
+    }
+
+    [Fact]
+    public void AMoodChangeFromAnEventReachesEveryTarget()
+    {
+        Scene.TakeQuest();
+        Character first = Scene.AddAdventurer();
+        Character second = Scene.AddAdventurer();
+        MoodChange cheered = QuestMapKit.Asset<MoodChange>("cheered");
+        cheered.ID = "cheered";
+        cheered.MoodAmount = 10;
+        cheered.Duration = 3;
+        EventDecisionResult.EventDecisionResultEffect mood = Effect(EventDecisionResult.EventDecisionResultEffect.EventDecisionResultEffectTypes.MOODCHANGE_RESULT);
+        mood.MoodChange = cheered;
+        OpenPointOfInterest(Scene.Decision("Share the wine found in the cellar", Scene.Result(mood)));
+
+        Choose(0);
+
+        Assert.Contains(first.GetAllMoodChanges(), m => m != null && m.ID == "cheered");
+        Assert.Contains(second.GetAllMoodChanges(), m => m != null && m.ID == "cheered");
+        NoErrorsLogged();
+    }
 }
 
 public class QuestMapGoalTests : QuestMapTest
@@ -1137,10 +1232,56 @@ public class QuestMapGoalTests : QuestMapTest
         Assert.True(Manager.QuestCompletedUI.gameObject.activeSelf);
         NoErrorsLogged();
     }
+
+    [Fact]
+    public void CarryingMoreThanTheAmountAlsoCompletesTheCollectQuest()
+    {
+        Scene.TakeQuest();
+        Scene.AddAdventurer();
+        QuestItemTile relic = Scene.Enter(4, 5, TileV2.TilesTypes.QUESTITEM_TILE, Scene.Interactable<QuestItemTile>("Relic"),
+            placed => Scene.Dungeon.QuestItemTiles.Add(placed));
+        Scene.Events.addListener(Scene.Quests, Event.EventTypes.UPDATE_QUESTGOALS);
+        // One relic is already in the packs, from an earlier find.
+        Db.PartyInventory.addItem(Scene.QuestItem, 1);
+
+        Figure.Interact(relic);
+        relic.RemoveQuestItem();
+        Manager.MessageBox.OnConfirmButton();
+        Player.Step(5);
+
+        Assert.Equal(2, Db.PartyInventory.GetAmountOfItem(Scene.QuestItem.ID));
+        Assert.True(Db.QuestProgresses[0].Completed);
+        Assert.True(Db.QuestCompleted);
+        NoErrorsLogged();
+    }
 }
 
 public class QuestMapMonsterTests : QuestMapTest
 {
+    [Fact]
+    public void WithTheSecondInCommandSettingARolledPackBringsItsSecondInCommand()
+    {
+        Scene.TakeQuest();
+        Scene.StockEnemies();
+        Scene.Monster.EncounterRating = 1;
+        Scene.Encounter.Static = false;
+        BaseNonPlayableCharacter captain = QuestMapKit.Asset<BaseNonPlayableCharacter>("WolfCaptain");
+        captain.BaseLevel = 3;
+        captain.AI = QuestMapKit.Asset<NPCAI>("WolfCaptainAI");
+        Scene.Encounter.SecondInCommand = new EnemyEncounter.Enemy { BaseEnemy = captain, Position = new Vector2Int(2, 2), MinMaxAmount = new Vector3Int(1, 1, 1) };
+        Db.NGPSetting.SecondInCommand = true;
+
+        EnemyEncounter pack = Scene.Encounter.GetNewInstance(3, false);
+        // Levelling would fill the wolf's hitpoints; only enemies still standing are listed.
+        pack.Enemies[0].BaseEnemy.setCurrentHitpoints(10);
+
+        List<BaseNonPlayableCharacter> enemies = pack.GetEnemies();
+        Assert.Equal(2, enemies.Count);
+        BaseNonPlayableCharacter second = Assert.Single(enemies, e => e.name.StartsWith("WolfCaptain"));
+        Assert.NotSame(captain, second);
+        Assert.Equal(new Vector2Int(2, 2), second.Position);
+    }
+
     [Fact]
     public void AMonsterThatSpotsThePartyChasesItDownAndStartsABattle()
     {
@@ -1213,6 +1354,26 @@ public class QuestMapMonsterTests : QuestMapTest
         Assert.True(Manager.CampButton.Button.interactable);
         Assert.True(Figure.HasNoSurroundingEnemies());
         Assert.False(Scene.Tile(4, 5).IsOccupied());
+    }
+
+    [Fact]
+    public void APatrolWhoseWaypointIsTakenWaitsAndTheMapGoesOn()
+    {
+        Scene.TakeQuest();
+        Scene.AddAdventurer();
+        Scene.StockEnemies();
+        Scene.Enter();
+        MonsterFigure wolf = Scene.SpawnMonster(0, 8);
+        // A guard stands on the wolf's only waypoint, so no path leads there this turn.
+        Scene.SpawnMonster(0, 6, wanderingRadius: 0);
+        wolf.PatrolPath.Add(Scene.Tile(0, 6));
+
+        Figure.DungeonV2.IterateATurn();
+        Settle();
+
+        Assert.Equal(new Vector2Int(0, 8), wolf.GetCurrentTile().Location);
+        Assert.Equal(MonsterFigure.EnemyStates.WANDERING, wolf.CurrentEnemyState);
+        NoErrorsLogged();
     }
 }
 
@@ -1952,5 +2113,25 @@ public static class QuestMapKit
                 }
             }
         }
+    }
+}
+
+public class QuestMapEncounterTests : QuestMapTest
+{
+    [Fact]
+    public void AHuntsBossEncounterKeepsItsMinimumEnemiesBesideTheBoss()
+    {
+        Scene.TakeQuest();
+        Scene.StockEnemies();
+        BossEncounter hunt = QuestMapKit.Asset<BossEncounter>("WolfDen");
+        // Exactly two wolves guard the alpha, who is a wolf of his own.
+        hunt.Enemies.Add(new EnemyEncounter.Enemy { BaseEnemy = Scene.Monster, MinMaxAmount = new Vector3Int(2, 2, 1) });
+        hunt.Boss = new EnemyEncounter.Enemy { BaseEnemy = Scene.Monster };
+
+        BossEncounter rolled = hunt.GetNewInstance(2, false) as BossEncounter;
+
+        Assert.Equal(3, rolled.Enemies.Count);
+        Assert.All(rolled.Enemies, enemy => Assert.NotNull(enemy.BaseEnemy));
+        Assert.Single(hunt.Enemies);
     }
 }

@@ -438,6 +438,80 @@ public class SaveGameTests : SaveWorldTest
         LoadAndWait(ReadSave(SavePath("after update")));
         Assert.Equal(new[] { "find the saint" }, Db.SideObjectivesLeft.Select(o => o.ID));
     }
+
+    [Fact]
+    public void AnAdventurersPassiveKeepsItsStatusEffectThroughASaveAndLoad()
+    {
+        StatusEffectBuff guard = ScriptableObject.CreateInstance<StatusEffectBuff>();
+        SimplePassiveSkill bastion = Asset<SimplePassiveSkill>("bastion");
+        bastion.SimplePassiveType = SimplePassiveSkill.SimplePassiveTypes.BASTION;
+        bastion.RelatedStatusEffect = guard;
+        Db.SkillsDB.AllSkills.Add(bastion);
+        Character brann = Adventurer("c1", "Brann", 3);
+        brann.AddSkill(bastion);
+        Db.RecruitCharacter(brann);
+        Gsm.SaveGame("slot one");
+        ForgetRun();
+
+        LoadAndWait(Saves.LoadSaveList().Single());
+
+        SimplePassiveSkill loaded = Db.GetRecruitedCharacters().Single().GetAllLearnedPassiveSkills().OfType<SimplePassiveSkill>().Single();
+        Assert.Equal(SimplePassiveSkill.SimplePassiveTypes.BASTION, loaded.SimplePassiveType);
+        Assert.Same(guard, loaded.RelatedStatusEffect);
+    }
+
+    [Fact]
+    public void APotionsExtraSkillEffectsOutlastASecondSaveAndLoad()
+    {
+        SpriteScriptableObject icon = Asset<SpriteScriptableObject>("icon");
+        Db.MiscDatabase.AllSpriteScriptableObjects.Add(icon);
+        AddSkillEffectsEffect sharpen = ScriptableObject.CreateInstance<AddSkillEffectsEffect>();
+        sharpen.ID = "sharpen";
+        sharpen.Sprite = icon;
+        sharpen.RequiredSkillTags.Add(BaseSkill.SkillKeywords.MELEE);
+        DamageEffect extraCut = ScriptableObject.CreateInstance<DamageEffect>();
+        typeof(AddSkillEffectsEffect).GetField("BaseEffects", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+            .SetValue(sharpen, new List<BaseEffect> { extraCut });
+        Db.MiscDatabase.AllAddSkillEffectsEffects.Add(sharpen);
+        Character brann = Adventurer("c1", "Brann", 3);
+        brann.AddQuestMapStatusEffect(new QuestMapStatusEffect(QuestMapStatusEffect.DurationTypes.ENCOUNTER, 2, icon,
+            new List<StatusEffect> { UnityEngine.Object.Instantiate(sharpen) }));
+
+        Character Reload(Character character)
+        {
+            SaveDataCharacter record = character.SaveData() as SaveDataCharacter;
+            Character loaded = record.GetLoadedData(Db) as Character;
+            loaded.LoadReferences(record, Db);
+            return loaded;
+        }
+        Character twiceLoaded = Reload(Reload(brann));
+
+        AddSkillEffectsEffect effect = Assert.IsType<AddSkillEffectsEffect>(twiceLoaded.GetQuestMapStatusEffects().Single().StatusEffects.Single());
+        Assert.Equal(new BaseEffect[] { extraCut }, effect.GetAdditionalEffects());
+        Assert.Equal(new[] { BaseSkill.SkillKeywords.MELEE }, effect.RequiredSkillTags);
+    }
+
+    [Fact]
+    public void ANewGamePlusThatKeepsProposalsTakesTheTitleFromAnAdventurerLeftBehind()
+    {
+        Character kept = Adventurer("c1", "Brann", 3);
+        Character leftBehind = Adventurer("c2", "Sefa", 5);
+        Db.RecruitCharacter(kept);
+        Db.RecruitCharacter(leftBehind);
+        AdventurerTitle template = Asset<AdventurerTitle>("dragonslayer");
+        Db.CharactersDB.AdventurerTitles.Add(template);
+        AdventurerTitle title = template.GetNewInstance() as AdventurerTitle;
+        title.SetCharacter(leftBehind);
+        Db.CurrentAdventurerTitles.Add(title);
+        Db.NGPSetting.KeepProposals = true;
+        Db.Difficulty = Database.Difficulties.CUSTOM;
+        Db.SkillsDB.UnpreparedWeaponSlashSkill = Asset<ActiveSkill>("unprepared slash");
+
+        Db.SetDataForNewGamePlus(new List<Character> { kept }, new List<ItemStack>(), false);
+
+        Assert.Same(title, Assert.Single(Db.CurrentAdventurerTitles));
+        Assert.Null(title.GetAssignedCharacter());
+    }
 }
 
 /// <summary>
@@ -874,5 +948,54 @@ public class SaveSettingsTests : SaveWorldTest
         SaveData patched = ReadSave(SavePath("Save1"));
         Assert.True(patched.SaveDataGeneral.HubSceneIntroductionPlayed);
         Assert.Equal(321, patched.SaveDataHubScene.Gold);
+    }
+
+    /// <summary>The difficulty tab's controls; every slider reaches 100.</summary>
+    static DifficultyOptionsWindow DifficultyWindow(GameObject parent)
+    {
+        DifficultyOptionsWindow window = Child<DifficultyOptionsWindow>("Difficulty", parent);
+        foreach (var field in typeof(DifficultyOptionsWindow).GetFields().Where(f => f.FieldType == typeof(Toggle) || f.FieldType == typeof(Slider)))
+        {
+            Component control = Child(field.FieldType, field.Name, window.gameObject);
+            if (control is Slider slider)
+            {
+                slider.maxValue = 100;
+            }
+            field.SetValue(window, control);
+        }
+        window.SliderValueLabelUIs = new List<SliderValueLabelUI>();
+        return window;
+    }
+
+    [Fact]
+    public void ApplyingANewEnemyHealthTwiceRescalesTheAlliesOnlyOnce()
+    {
+        Db.Difficulty = Database.Difficulties.CUSTOM;
+        Db.CurrentDifficultySetting = new Database.DifficultySettings();
+        BaseNonPlayableCharacter ally = ScriptableObject.CreateInstance<BaseNonPlayableCharacter>();
+        ally.setHitpoints(100);
+        ally.setCurrentHitpoints(50);
+        Db.AdditionalAllies.Add(ally);
+        OptionsMenuUI options = OpenOptions();
+        options.DifficultyOptionsWindow = DifficultyWindow(options.gameObject);
+        options.InitWindow(Sound, Db, Gsm, Texts, new GameObject("EventManager").AddComponent<EventManager>(), true);
+        options.DifficultyOptionsWindow.EnemyHealthSlider.value = 5;
+
+        options.OnApply();
+        Assert.Equal(75, ally.getCurrentHitpoints());
+
+        options.OnApply();
+        Assert.Equal(75, ally.getCurrentHitpoints());
+    }
+
+    [Fact]
+    public void AConfigLineThatIsCommentedOutIsSkippedAndTheOtherLinesAreRead()
+    {
+        File.WriteAllText(Application.persistentDataPath + "/OAConfig.ini", "[Hub]\n//StartingGold=100\nStartingGold=700//gold\n");
+        IniFileParser parser = new GameObject("IniFileParser").AddComponent<IniFileParser>();
+
+        parser.LoadConfiguration("OAConfig", Db);
+
+        Assert.Equal(700, Table.StartingGold);
     }
 }
