@@ -121,7 +121,7 @@ public class ActiveSkillStance : ActiveSkill
             finalAdjustment = 0;
         }
 
-        return Mathf.RoundToInt(((float)baseMaintanceCost) * (finalAdjustment));
+        return Mathf.RoundToInt(baseMaintanceCost * finalAdjustment);
     }
 
     public int GetMaintanceCost(BattleCharacter battleCharacter)
@@ -181,14 +181,14 @@ public class ActiveSkillStance : ActiveSkill
 
         // Unlike the BaseCharacter overload this starts from 0 and adds the percent as a fraction;
         // both reach 1 plus adjustments.
-        multiplier += ((float)consumptionAdjustment/100f);
+        multiplier += (consumptionAdjustment/100f);
 
         if (multiplier < 0)
         {
             multiplier = 0;
         }
 
-        return Mathf.RoundToInt(((float)baseCost) * (multiplier));
+        return Mathf.RoundToInt(baseCost * multiplier);
     }
 
 	public override string getDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager)
