@@ -335,28 +335,28 @@ public class AdventurerOverviewUI : MonoBehaviour, IListener, IMessageBoxHandler
 		switch (fameStage)
 		{
 		case 0:
-			for (int num = 0; num < TitleStageButtonImages.Count; num++)
+			for (int i = 0; i < TitleStageButtonImages.Count; i++)
 			{
-				if (num < 1)
+				if (i < 1)
 				{
-					TitleStageButtonImages[num].color = Color.green;
+					TitleStageButtonImages[i].color = Color.green;
 				}
 				else
 				{
-					TitleStageButtonImages[num].color = Color.black;
+					TitleStageButtonImages[i].color = Color.black;
 				}
 			}
 			break;
 		case 1:
-			for (int num2 = 0; num2 < TitleStageButtonImages.Count; num2++)
+			for (int i = 0; i < TitleStageButtonImages.Count; i++)
 			{
-				if (num2 < 2)
+				if (i < 2)
 				{
-					TitleStageButtonImages[num2].color = Color.green;
+					TitleStageButtonImages[i].color = Color.green;
 				}
 				else
 				{
-					TitleStageButtonImages[num2].color = Color.black;
+					TitleStageButtonImages[i].color = Color.black;
 				}
 			}
 			break;
@@ -596,28 +596,28 @@ public class AdventurerOverviewUI : MonoBehaviour, IListener, IMessageBoxHandler
 
 	public void OnDismiss()
 	{
-		List<string> list = new List<string>();
+		List<string> options = new List<string>();
 		// The cost scales linearly with level: SettlementCostPerRank times GetLevel().
 		// HandleOption recomputes this same value, so both places must change together.
-		int num = GlobalVariableTable.GetInstance().SettlementCostPerRank * Character.GetLevel();
+		int dismissalCost = GlobalVariableTable.GetInstance().SettlementCostPerRank * Character.GetLevel();
 		// The paid settlement option is offered only when it is affordable. Leaving it out shifts
 		// every later option's index down by one, and HandleOption depends on that.
-		if (num <= HubManager.GetGold())
+		if (dismissalCost <= HubManager.GetGold())
 		{
-			list.Add(UtilityClass.GetLocalizedStringTextWithVariables(DismissWarningOption1TextKey, DismissWarningOption1Text));
+			options.Add(UtilityClass.GetLocalizedStringTextWithVariables(DismissWarningOption1TextKey, DismissWarningOption1Text));
 		}
-		list.Add(UtilityClass.GetLocalizedStringTextWithVariables(DismissWarningOption2TextKey, DismissWarningOption2Text));
-		list.Add(TextManager.GetTextByID("CANCEL", null));
-		string localizedStringTextWithVariables = UtilityClass.GetLocalizedStringTextWithVariables(DismissWarningTitleGameTextKey, DismissWarningTitleGameText, new List<VariableReplacer>
+		options.Add(UtilityClass.GetLocalizedStringTextWithVariables(DismissWarningOption2TextKey, DismissWarningOption2Text));
+		options.Add(TextManager.GetTextByID("CANCEL", null));
+		string title = UtilityClass.GetLocalizedStringTextWithVariables(DismissWarningTitleGameTextKey, DismissWarningTitleGameText, new List<VariableReplacer>
 		{
 			new VariableReplacer("#CHARACTER1", Character.GetName(TextManager))
 		});
-		string localizedStringTextWithVariables2 = UtilityClass.GetLocalizedStringTextWithVariables(DismissWarningGameTextKey, DismissWarningGameText, new List<VariableReplacer>
+		string message = UtilityClass.GetLocalizedStringTextWithVariables(DismissWarningGameTextKey, DismissWarningGameText, new List<VariableReplacer>
 		{
-			new VariableReplacer("#COST", num.ToString())
+			new VariableReplacer("#COST", dismissalCost.ToString())
 		});
 		MessageState = MessageStates.DISMISS;
-		MessageBox.InitWindow(localizedStringTextWithVariables, localizedStringTextWithVariables2, list, this);
+		MessageBox.InitWindow(title, message, options, this);
 	}
 
 	public void OnToggleHelmet(bool value)
@@ -664,12 +664,12 @@ public class AdventurerOverviewUI : MonoBehaviour, IListener, IMessageBoxHandler
 			ExperienceText.text = Character.ExperiencePoints + "/" + UtilityClass.GetExperienceAmountNextlevel(Character.GetLevel());
 			// The bar fill is clamped to 1, because experience can exceed the next-level
 			// requirement while a level-up is pending.
-			float num = (float)Character.ExperiencePoints / (float)UtilityClass.GetExperienceAmountNextlevel(Character.GetLevel());
-			if (num > 1f)
+			float experienceFraction = (float)Character.ExperiencePoints / (float)UtilityClass.GetExperienceAmountNextlevel(Character.GetLevel());
+			if (experienceFraction > 1f)
 			{
-				num = 1f;
+				experienceFraction = 1f;
 			}
-			ExperienceBar.fillAmount = num;
+			ExperienceBar.fillAmount = experienceFraction;
 		}
 		else
 		{
@@ -897,11 +897,11 @@ public class AdventurerOverviewUI : MonoBehaviour, IListener, IMessageBoxHandler
 	/// </summary>
 	public void AcceptNewNameAndReplaceBio()
 	{
-		string name = Character.GetName(TextManager);
-		string text = NewNameText.text;
-		if (!string.IsNullOrEmpty(name) && !string.IsNullOrEmpty(text))
+		string oldName = Character.GetName(TextManager);
+		string newName = NewNameText.text;
+		if (!string.IsNullOrEmpty(oldName) && !string.IsNullOrEmpty(newName))
 		{
-			Character.Biography = Character.Biography.Replace(name, text);
+			Character.Biography = Character.Biography.Replace(oldName, newName);
 		}
 		ChangeToNewName();
 	}
@@ -915,12 +915,12 @@ public class AdventurerOverviewUI : MonoBehaviour, IListener, IMessageBoxHandler
 	{
 		NewBioText.text = Character.Biography;
 		ChangeBioWindow.SetActive(value: true);
-		RectTransform component = NewBioText.GetComponent<RectTransform>();
-		if (component != null)
+		RectTransform bioRectTransform = NewBioText.GetComponent<RectTransform>();
+		if (bioRectTransform != null)
 		{
 			// Opens the Steam floating gamepad keyboard over the bio field, positioned at its
 			// transform and sized to its rect.
-			ControllerInputWindow.ControllerInputManager.OnTextInputfieldActivated(EFloatingGamepadTextInputMode.k_EFloatingGamepadTextInputModeModeMultipleLines, Mathf.RoundToInt(NewBioText.transform.position.x), Mathf.RoundToInt(NewBioText.transform.position.y), Mathf.RoundToInt(component.rect.width), Mathf.RoundToInt(component.rect.height));
+			ControllerInputWindow.ControllerInputManager.OnTextInputfieldActivated(EFloatingGamepadTextInputMode.k_EFloatingGamepadTextInputModeModeMultipleLines, Mathf.RoundToInt(NewBioText.transform.position.x), Mathf.RoundToInt(NewBioText.transform.position.y), Mathf.RoundToInt(bioRectTransform.rect.width), Mathf.RoundToInt(bioRectTransform.rect.height));
 		}
 		NewBioText.ActivateInputField();
 	}
@@ -947,26 +947,26 @@ public class AdventurerOverviewUI : MonoBehaviour, IListener, IMessageBoxHandler
 			// match the option list that was built there: the paid option is listed only when gold
 			// covers SettlementCostPerRank times level. Example: cost 50 per rank, level 4, gives
 			// 200.
-			int gold = GlobalVariableTable.GetInstance().SettlementCostPerRank * Character.GetLevel();
-			bool flag = false;
-			if (gold <= HubManager.GetGold())
+			int dismissalCost = GlobalVariableTable.GetInstance().SettlementCostPerRank * Character.GetLevel();
+			bool canAffordSettlement = false;
+			if (dismissalCost <= HubManager.GetGold())
 			{
-				flag = true;
+				canAffordSettlement = true;
 			}
 			// Option indices shift with affordability. When the paid option is shown, index 0
 			// means paying and 1 means leaving without pay. When it is not shown, index 0 is the
 			// unpaid dismissal. Cancel is always last, matches neither branch, and only refreshes
 			// the UI.
-			if (flag && index == 0)
+			if (canAffordSettlement && index == 0)
 			{
 				// Gold is removed before the character leaves the guild, so the cost is based on
 				// the level they had at the moment of dismissal.
-				HubManager.RemoveGold(gold);
+				HubManager.RemoveGold(dismissalCost);
 				HubManager.RemoveCharacterFromGuild(Character);
 				Character.SetCharacterState(global::Character.CharacterStates.LEFT, -1);
 				Close();
 			}
-			else if ((!flag && index == 0) || (flag && index == 1))
+			else if ((!canAffordSettlement && index == 0) || (canAffordSettlement && index == 1))
 			{
 				HubManager.RemoveCharacterFromGuild(Character);
 				Character.SetCharacterState(global::Character.CharacterStates.LEFT, -1);
@@ -1008,22 +1008,22 @@ public class AdventurerOverviewUI : MonoBehaviour, IListener, IMessageBoxHandler
 	/// </summary>
 	private MoodChange GetMoodChangeFromDismissal(Character dismissedCharacter, Character relatedCharacter)
 	{
-		RelationShip orCreateRelationship = UtilityClass.GetOrCreateRelationship(dismissedCharacter, relatedCharacter, HubManager.Database);
-		GlobalVariableTable instance = GlobalVariableTable.GetInstance();
-		switch (orCreateRelationship.GetCurrentRelationStage())
+		RelationShip relationship = UtilityClass.GetOrCreateRelationship(dismissedCharacter, relatedCharacter, HubManager.Database);
+		GlobalVariableTable globalVariableTable = GlobalVariableTable.GetInstance();
+		switch (relationship.GetCurrentRelationStage())
 		{
 		case RelationShip.RelationStages.FRIEND:
-			return instance.DismissalMoodChangeFriend;
+			return globalVariableTable.DismissalMoodChangeFriend;
 		case RelationShip.RelationStages.LOVER:
-			return instance.DismissalMoodChangeLover;
+			return globalVariableTable.DismissalMoodChangeLover;
 		case RelationShip.RelationStages.NEMESIS:
-			return instance.DismissalMoodChangeNemesis;
+			return globalVariableTable.DismissalMoodChangeNemesis;
 		case RelationShip.RelationStages.OATHSWORN:
-			return instance.DismissalMoodChangeOathsworn;
+			return globalVariableTable.DismissalMoodChangeOathsworn;
 		case RelationShip.RelationStages.RIVAL:
-			return instance.DismissalMoodChangeRival;
+			return globalVariableTable.DismissalMoodChangeRival;
 		default:
-			return instance.DismissalMoodChangeAquaintance;
+			return globalVariableTable.DismissalMoodChangeAquaintance;
 		}
 	}
 
@@ -1092,20 +1092,20 @@ public class AdventurerOverviewUI : MonoBehaviour, IListener, IMessageBoxHandler
 		else if (ChangeNameControllerInputWindow != null && ChangeNameControllerInputWindow.IsActive())
 		{
 			GlobalSoundManager.PlayButtonClickedSound();
-			RectTransform component = NewNameText.GetComponent<RectTransform>();
-			if (component != null)
+			RectTransform nameRectTransform = NewNameText.GetComponent<RectTransform>();
+			if (nameRectTransform != null)
 			{
-				ControllerInputWindow.ControllerInputManager.OnTextInputfieldActivated(EFloatingGamepadTextInputMode.k_EFloatingGamepadTextInputModeModeSingleLine, Mathf.RoundToInt(NewNameText.transform.position.x), Mathf.RoundToInt(NewNameText.transform.position.y), Mathf.RoundToInt(component.rect.width), Mathf.RoundToInt(component.rect.height));
+				ControllerInputWindow.ControllerInputManager.OnTextInputfieldActivated(EFloatingGamepadTextInputMode.k_EFloatingGamepadTextInputModeModeSingleLine, Mathf.RoundToInt(NewNameText.transform.position.x), Mathf.RoundToInt(NewNameText.transform.position.y), Mathf.RoundToInt(nameRectTransform.rect.width), Mathf.RoundToInt(nameRectTransform.rect.height));
 			}
 			NewNameText.ActivateInputField();
 		}
 		else if (ChangeBioControllerInputWindow != null && ChangeBioControllerInputWindow.IsActive())
 		{
 			GlobalSoundManager.PlayButtonClickedSound();
-			RectTransform component2 = NewBioText.GetComponent<RectTransform>();
-			if (component2 != null)
+			RectTransform bioRectTransform = NewBioText.GetComponent<RectTransform>();
+			if (bioRectTransform != null)
 			{
-				ControllerInputWindow.ControllerInputManager.OnTextInputfieldActivated(EFloatingGamepadTextInputMode.k_EFloatingGamepadTextInputModeModeMultipleLines, Mathf.RoundToInt(NewBioText.transform.position.x), Mathf.RoundToInt(NewBioText.transform.position.y), Mathf.RoundToInt(component2.rect.width), Mathf.RoundToInt(component2.rect.height));
+				ControllerInputWindow.ControllerInputManager.OnTextInputfieldActivated(EFloatingGamepadTextInputMode.k_EFloatingGamepadTextInputModeModeMultipleLines, Mathf.RoundToInt(NewBioText.transform.position.x), Mathf.RoundToInt(NewBioText.transform.position.y), Mathf.RoundToInt(bioRectTransform.rect.width), Mathf.RoundToInt(bioRectTransform.rect.height));
 			}
 			NewBioText.ActivateInputField();
 		}
@@ -1140,18 +1140,18 @@ public class AdventurerOverviewUI : MonoBehaviour, IListener, IMessageBoxHandler
 	{
 		if (controllerInputWindow == TitleControllerInputWindow)
 		{
-			int num = 0;
+			int currentStage = 0;
 			for (int i = 0; i < TitleStageButtons.Count; i++)
 			{
 				if (!TitleStageButtons[i].interactable)
 				{
-					num = i;
+					currentStage = i;
 					break;
 				}
 			}
-			if (num > 0)
+			if (currentStage > 0)
 			{
-				LoadCharacterTitle(num - 1);
+				LoadCharacterTitle(currentStage - 1);
 				GlobalSoundManager.PlayButtonClickedSound();
 			}
 		}
@@ -1165,18 +1165,18 @@ public class AdventurerOverviewUI : MonoBehaviour, IListener, IMessageBoxHandler
 	{
 		if (controllerInputWindow == TitleControllerInputWindow)
 		{
-			int num = 0;
+			int currentStage = 0;
 			for (int i = 0; i < TitleStageButtons.Count; i++)
 			{
 				if (!TitleStageButtons[i].interactable)
 				{
-					num = i;
+					currentStage = i;
 					break;
 				}
 			}
-			if (num < 2)
+			if (currentStage < 2)
 			{
-				LoadCharacterTitle(num + 1);
+				LoadCharacterTitle(currentStage + 1);
 				GlobalSoundManager.PlayButtonClickedSound();
 			}
 		}
