@@ -33,14 +33,14 @@ public class AddInteractableTileEffect : BaseEffect
         InstantiatedEffects.Clear();
         for (int i = 0; i < InitialItempoolAmount; i++)
         {
-            GameObject gameObject = Instantiate(InteractableTile, transform);
-            InstantiatedEffects.Add(gameObject.GetComponent<BattleMapTileInteractable>());
+            GameObject interactableObject = Instantiate(InteractableTile, transform);
+            InstantiatedEffects.Add(interactableObject.GetComponent<BattleMapTileInteractable>());
         }
     }
 
     public override string GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
-        string text = "";
+        string effectsText = "";
         // Reads the effects from the prefab rather than a placed instance, so the text is the same
         // whatever tile it lands on.
         List<BaseEffect>.Enumerator enumerator = new List<BaseEffect>(InteractableTile.GetComponent<BattleMapTileInteractable>().EffectsToTrigger.Value).GetEnumerator();
@@ -48,35 +48,35 @@ public class AddInteractableTileEffect : BaseEffect
         {
             // Joins the nested descriptions with newlines; with no nested effects the placeholder
             // gets only the empty color tags.
-            if (text != "")
+            if (effectsText != "")
             {
-                text += "\n";
+                effectsText += "\n";
             }
-            text += enumerator.Current.GetEffectDescription(baseCharacter, potion, textManager, activeSkill);
+            effectsText += enumerator.Current.GetEffectDescription(baseCharacter, potion, textManager, activeSkill);
         }
-        text = "<color=#ffbf69>" + text + "</color>";
+        effectsText = "<color=#ffbf69>" + effectsText + "</color>";
         return UtilityClass.GetLocalizedStringTextWithVariables(DescriptionKey, Description, new List<VariableReplacer>
         {
-            new VariableReplacer("#EFFECTS", text)
+            new VariableReplacer("#EFFECTS", effectsText)
         });
     }
 
 	public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
-        string text = "";
+        string effectsText = "";
         List<BaseEffect>.Enumerator enumerator = new List<BaseEffect>(InteractableTile.GetComponent<BattleMapTileInteractable>().EffectsToTrigger.Value).GetEnumerator();
         while (enumerator.MoveNext())
         {
-            if (text != "")
+            if (effectsText != "")
             {
-                text += "\n";
+                effectsText += "\n";
             }
-            text += enumerator.Current.GetEffectDescription(battleCharacter, potion, textManager, activeSkill);
+            effectsText += enumerator.Current.GetEffectDescription(battleCharacter, potion, textManager, activeSkill);
         }
-        text = "<color=#ffbf69>" + text + "</color>";
+        effectsText = "<color=#ffbf69>" + effectsText + "</color>";
         return UtilityClass.GetLocalizedStringTextWithVariables(DescriptionKey, Description, new List<VariableReplacer>
         {
-            new VariableReplacer("#EFFECTS", text)
+            new VariableReplacer("#EFFECTS", effectsText)
         });
     }
 
@@ -112,7 +112,7 @@ public class AddInteractableTileEffect : BaseEffect
     {
         // Index of the next pool slot to check, so tiles in one call never share a slot even
         // before activation.
-        int num = 0;
+        int nextPoolIndex = 0;
         using (List<BattleMapTile>.Enumerator enumerator = targets.GetEnumerator())
         {
             while (enumerator.MoveNext())
@@ -121,47 +121,47 @@ public class AddInteractableTileEffect : BaseEffect
                 // Obstructed tiles receive nothing.
                 if (!battleMapTile.IsObstructedTilesType())
                 {
-                    BattleMapTileInteractable battleMapTileInteractable = null;
-                    using (List<BattleMapTileInteractable>.Enumerator enumerator2 = battleMapTile.GetBattleMapTileInteractables().GetEnumerator())
+                    BattleMapTileInteractable existingInteractable = null;
+                    using (List<BattleMapTileInteractable>.Enumerator interactableEnumerator = battleMapTile.GetBattleMapTileInteractables().GetEnumerator())
                     {
-                        while (enumerator2.MoveNext())
+                        while (interactableEnumerator.MoveNext())
                         {
-                            BattleMapTileInteractable interactable = enumerator2.Current;
+                            BattleMapTileInteractable interactable = interactableEnumerator.Current;
                             // Unity names instances "<prefab>(Clone)", which is how an earlier
                             // copy of this prefab is recognised; renaming an instance breaks the
                             // match.
                             if (interactable.gameObject.name == InteractableTile.name + "(Clone)")
                             {
-                                battleMapTileInteractable = interactable;
+                                existingInteractable = interactable;
                                 break;
                             }
                         }
                     }
-                    if (battleMapTileInteractable != null)
+                    if (existingInteractable != null)
                     {
-                        battleMapTileInteractable.DeactivateInteractableTile();
+                        existingInteractable.DeactivateInteractableTile();
                     }
-                    BattleMapTileInteractable battleMapTileInteractable2 = null;
-                    for (int i = num; i < InstantiatedEffects.Count; i++)
+                    BattleMapTileInteractable pooledInteractable = null;
+                    for (int i = nextPoolIndex; i < InstantiatedEffects.Count; i++)
                     {
                         if (!InstantiatedEffects[i].gameObject.activeInHierarchy)
                         {
-                            battleMapTileInteractable2 = InstantiatedEffects[i];
-                            num = i + 1;
+                            pooledInteractable = InstantiatedEffects[i];
+                            nextPoolIndex = i + 1;
                             break;
                         }
                     }
                     // When the pool runs out, a new object is made under the battle manager's
                     // effects pool and is not added to InstantiatedEffects.
-                    if (battleMapTileInteractable2 == null)
+                    if (pooledInteractable == null)
                     {
-                        battleMapTileInteractable2 = Instantiate(InteractableTile, battleMapTile.GetBattleManager().EffectsPool).GetComponent<BattleMapTileInteractable>();
+                        pooledInteractable = Instantiate(InteractableTile, battleMapTile.GetBattleManager().EffectsPool).GetComponent<BattleMapTileInteractable>();
                     }
-                    battleMapTileInteractable2.transform.position = battleMapTile.transform.position;
-                    battleMapTile.SetInteractableTile(battleMapTileInteractable2);
-                    battleMapTileInteractable2.SetSource(Caster);
+                    pooledInteractable.transform.position = battleMapTile.transform.position;
+                    battleMapTile.SetInteractableTile(pooledInteractable);
+                    pooledInteractable.SetSource(Caster);
                     // Activated last, after position, tile and source are set.
-                    battleMapTileInteractable2.gameObject.SetActive(true);
+                    pooledInteractable.gameObject.SetActive(true);
                 }
             }
         }
@@ -178,10 +178,10 @@ public class AddInteractableTileEffect : BaseEffect
 			while (enumerator.MoveNext())
 			{
 				BattleMapTile battleMapTile = enumerator.Current;
-				GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(this.InteractableTile, battleMapTile.GetPosition(), Quaternion.identity);
-				battleMapTile.GetBattleManager().BattleMap.AddAdditionalObjectToClean(gameObject);
-				BattleMapTileInteractable component = gameObject.GetComponent<BattleMapTileInteractable>();
-				battleMapTile.SetInteractableTile(component);
+				GameObject interactableObject = UnityEngine.Object.Instantiate<GameObject>(this.InteractableTile, battleMapTile.GetPosition(), Quaternion.identity);
+				battleMapTile.GetBattleManager().BattleMap.AddAdditionalObjectToClean(interactableObject);
+				BattleMapTileInteractable interactable = interactableObject.GetComponent<BattleMapTileInteractable>();
+				battleMapTile.SetInteractableTile(interactable);
 			}
 		}
 	}
