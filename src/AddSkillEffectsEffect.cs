@@ -40,51 +40,51 @@ public class AddSkillEffectsEffect : StatusEffect
 
     public override string getStatusDescription(BaseCharacter baseCharacter, BattleCharacter battleCharacter, TextManager textManager)
     {
-        string text = "";
+        string skillTagsText = "";
         // Builds a localized list such as "(Fire, Melee)"; when no tags are required the
         // placeholder stays empty.
         if (RequiredSkillTags.Count > 0)
         {
-            using (List<BaseSkill.SkillKeywords>.Enumerator enumerator = RequiredSkillTags.GetEnumerator())
+            using (List<BaseSkill.SkillKeywords>.Enumerator tagEnumerator = RequiredSkillTags.GetEnumerator())
             {
-                while (enumerator.MoveNext())
+                while (tagEnumerator.MoveNext())
                 {
-                    BaseSkill.SkillKeywords skillKeywords = enumerator.Current;
-                    if (text != "")
+                    BaseSkill.SkillKeywords skillKeywords = tagEnumerator.Current;
+                    if (skillTagsText != "")
                     {
-                        text += UtilityClass.GetEnumerationSeperator();
+                        skillTagsText += UtilityClass.GetEnumerationSeperator();
                     }
-                    text += textManager.GetSkillKeywordText(skillKeywords);
+                    skillTagsText += textManager.GetSkillKeywordText(skillKeywords);
                 }
             }
         }
-        if (text != "")
+        if (skillTagsText != "")
         {
-            text = UtilityClass.GetLocalizedLeftParenthese() + text + UtilityClass.GetLocalizedRightParenthese();
+            skillTagsText = UtilityClass.GetLocalizedLeftParenthese() + skillTagsText + UtilityClass.GetLocalizedRightParenthese();
         }
-        string text2 = "";
-        using (List<BaseEffect>.Enumerator enumerator2 = GetAdditionalEffects().GetEnumerator())
+        string effectsText = "";
+        using (List<BaseEffect>.Enumerator effectEnumerator = GetAdditionalEffects().GetEnumerator())
         {
-            while (enumerator2.MoveNext())
+            while (effectEnumerator.MoveNext())
             {
-                BaseEffect baseEffect = enumerator2.Current;
-                if (text2 != "")
+                BaseEffect baseEffect = effectEnumerator.Current;
+                if (effectsText != "")
                 {
-                    text2 += "\n";
+                    effectsText += "\n";
                 }
                 // Prefers the live battle character, then the base character, then the global
                 // basic character, so the text can be built outside battle.
                 if (battleCharacter != null)
                 {
-                    text2 += baseEffect.GetEffectDescription(battleCharacter, false, textManager, null);
+                    effectsText += baseEffect.GetEffectDescription(battleCharacter, false, textManager, null);
                 }
                 else if (baseCharacter != null)
                 {
-                    text2 += baseEffect.GetEffectDescription(baseCharacter, false, textManager, null);
+                    effectsText += baseEffect.GetEffectDescription(baseCharacter, false, textManager, null);
                 }
                 else
                 {
-                    text2 += baseEffect.GetEffectDescription(GlobalVariableTable.GetInstance().BasicCharacter, false, textManager, null);
+                    effectsText += baseEffect.GetEffectDescription(GlobalVariableTable.GetInstance().BasicCharacter, false, textManager, null);
                 }
             }
         }
@@ -96,9 +96,9 @@ public class AddSkillEffectsEffect : StatusEffect
         }
         return UtilityClass.GetLocalizedStringTextWithVariables(textManager.AddSkillEffectsTextKey, new List<VariableReplacer>
         {
-            new VariableReplacer("#SKILLTAGS", text),
+            new VariableReplacer("#SKILLTAGS", skillTagsText),
             new VariableReplacer("#DURATION", durationText)
-        }) + "\n<color=orange>" + text2 + "</color>";
+        }) + "\n<color=orange>" + effectsText + "</color>";
     }
 
 
