@@ -232,16 +232,16 @@ public class AdventurerOverviewRelations : MonoBehaviour, GeneralSortingButton.I
     public List<RelationShip> SortRelationshipsBy(int sortingType, int direction, TextManager textManager, List<RelationShip> relationShips)
     {
         if (sortingType < 0) { return relationShips; }
-        List<RelationShip> sortedItemStacks = new List<RelationShip>();
-        sortedItemStacks.AddRange(relationShips);
+        List<RelationShip> sortedRelationships = new List<RelationShip>();
+        sortedRelationships.AddRange(relationShips);
 
         // 1 = desc, 0 = ascending
         // sorting type 0 = name , 1 = relation points, 2 = party
-        if (sortedItemStacks.Count > 1)
+        if (sortedRelationships.Count > 1)
         {
-            return SortRelationshipsByRecursive(sortedItemStacks[0], sortingType, direction, sortedItemStacks, textManager);
+            return SortRelationshipsByRecursive(sortedRelationships[0], sortingType, direction, sortedRelationships, textManager);
         }
-        return sortedItemStacks;
+        return sortedRelationships;
     }
 
 
