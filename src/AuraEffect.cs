@@ -104,9 +104,9 @@ public class AuraEffect : StatusEffect
                         sharedStatusEffectsStruct.BattleCharacter.RemoveStatusEffect(statusEffect, true, true);
                     }
                 }
-                foreach (StatusEffect statusEffect2 in sharedStatusEffectsStruct.StolenEffects)
+                foreach (StatusEffect stolenEffect in sharedStatusEffectsStruct.StolenEffects)
                 {
-                    Carrier.RemoveStatusEffect(statusEffect2, true, true);
+                    Carrier.RemoveStatusEffect(stolenEffect, true, true);
                 }
             }
         }
@@ -144,23 +144,23 @@ public class AuraEffect : StatusEffect
     /// </summary>
     public void CheckAuraEffect()
     {
-        List<AuraEffect.SharedStatusEffectsStruct> list = new List<AuraEffect.SharedStatusEffectsStruct>();
+        List<AuraEffect.SharedStatusEffectsStruct> trackedEntries = new List<AuraEffect.SharedStatusEffectsStruct>();
         // Iterates a copy because entries are removed from SharedStatusEffects inside the loop.
-        list.AddRange(SharedStatusEffects);
-        List<BattleCharacter> list2 = new List<BattleCharacter>();
+        trackedEntries.AddRange(SharedStatusEffects);
+        List<BattleCharacter> candidates = new List<BattleCharacter>();
         switch (AuraTargetType)
         {
             case AuraEffect.AuraTargetTypes.ALL:
-                list2.AddRange(Carrier.BattleManager.GetEnemies(Carrier));
-                list2.AddRange(Carrier.BattleManager.GetAllies(Carrier, false));
+                candidates.AddRange(Carrier.BattleManager.GetEnemies(Carrier));
+                candidates.AddRange(Carrier.BattleManager.GetAllies(Carrier, false));
                 break;
             case AuraEffect.AuraTargetTypes.ENEMIES:
-                list2 = Carrier.BattleManager.GetEnemies(Carrier);
+                candidates = Carrier.BattleManager.GetEnemies(Carrier);
                 break;
             case AuraEffect.AuraTargetTypes.ALLIES:
                 // SelfIncluded only matters for the ALLIES case; ALL passes false so the carrier
                 // is not listed.
-                list2 = Carrier.BattleManager.GetAllies(Carrier, SelfIncluded);
+                candidates = Carrier.BattleManager.GetAllies(Carrier, SelfIncluded);
                 break;
         }
         BaseCharacter baseCharacter = null;
@@ -168,14 +168,14 @@ public class AuraEffect : StatusEffect
         {
             baseCharacter = Source.GetBaseCharacter();
         }
-        foreach (AuraEffect.SharedStatusEffectsStruct sharedStatusEffectsStruct in list)
+        foreach (AuraEffect.SharedStatusEffectsStruct sharedStatusEffectsStruct in trackedEntries)
         {
             if (!MapWide)
             {
                 // Range is a square: both axis offsets must be within range, so a diagonal offset
                 // of (2,2) counts as range 2.
                 UtilityClass.GetClosestAirDistanceBetweenGroupOfTilesToGroupOfTile(sharedStatusEffectsStruct.BattleCharacter.BattleMapTiles, Carrier.BattleMapTiles, out var offset);
-                if (Mathf.Abs(offset.x) > GetAuraRange(baseCharacter) || Mathf.Abs(offset.y) > GetAuraRange(baseCharacter) || sharedStatusEffectsStruct.BattleCharacter.IsDead() || !list2.Contains(sharedStatusEffectsStruct.BattleCharacter))
+                if (Mathf.Abs(offset.x) > GetAuraRange(baseCharacter) || Mathf.Abs(offset.y) > GetAuraRange(baseCharacter) || sharedStatusEffectsStruct.BattleCharacter.IsDead() || !candidates.Contains(sharedStatusEffectsStruct.BattleCharacter))
                 {
                     // Dead characters are not cleaned up, but their entry is still dropped.
                     if (!sharedStatusEffectsStruct.BattleCharacter.IsDead())
@@ -186,19 +186,19 @@ public class AuraEffect : StatusEffect
                         }
                         sharedStatusEffectsStruct.BattleCharacter.FloatingBarsUI.updateUI();
                     }
-                    foreach (StatusEffect statusEffect2 in sharedStatusEffectsStruct.StolenEffects)
+                    foreach (StatusEffect stolenEffect in sharedStatusEffectsStruct.StolenEffects)
                     {
-                        Carrier.RemoveStatusEffect(statusEffect2, true, true);
+                        Carrier.RemoveStatusEffect(stolenEffect, true, true);
                     }
                     SharedStatusEffects.Remove(sharedStatusEffectsStruct);
                 }
             }
             // Characters already tracked are taken off the candidate list, so only new ones get
             // the aura below.
-            list2.Remove(sharedStatusEffectsStruct.BattleCharacter);
+            candidates.Remove(sharedStatusEffectsStruct.BattleCharacter);
             sharedStatusEffectsStruct.BattleCharacter.FloatingBarsUI.updateUI();
         }
-        foreach (BattleCharacter battleCharacter in list2)
+        foreach (BattleCharacter battleCharacter in candidates)
         {
             if ((SelfIncluded || (!SelfIncluded && battleCharacter != Carrier)))
             {
@@ -214,17 +214,17 @@ public class AuraEffect : StatusEffect
 
     public void ApplyAuraEffectOn(BattleCharacter battleCharacter)
     {
-        List<StatusEffect> list = new List<StatusEffect>();
-        List<StatusEffect> list2 = new List<StatusEffect>();
+        List<StatusEffect> sharedEffects = new List<StatusEffect>();
+        List<StatusEffect> stolenEffects = new List<StatusEffect>();
         // One entry per character; a character that already has one is skipped, so effects are
         // never stacked twice.
         if (SharedStatusEffects.FirstOrDefault((SharedStatusEffectsStruct effect) => effect.BattleCharacter == battleCharacter) == null)
         {
             foreach (StatusEffect statusEffect in StatusEffects)
             {
-                StatusEffect statusEffect2 = UnityEngine.Object.Instantiate(statusEffect);
-                statusEffect2.SetSource(Source);
-                list.Add(statusEffect2);
+                StatusEffect sharedCopy = UnityEngine.Object.Instantiate(statusEffect);
+                sharedCopy.SetSource(Source);
+                sharedEffects.Add(sharedCopy);
                 // Only exact StatusEffectBuff types are stolen, not subclasses; each debuff gives
                 // the carrier a buff copy with the buff sprite.
                 if (StealStats && statusEffect.GetType() == typeof(StatusEffectBuff))
@@ -235,23 +235,23 @@ public class AuraEffect : StatusEffect
                         statusEffectBuff.Debuff = false;
                         statusEffectBuff.Sprite = GlobalVariableTable.GetInstance().BuffSprite;
                         statusEffectBuff.SetSource(Source);
-                        list2.Add(statusEffectBuff);
+                        stolenEffects.Add(statusEffectBuff);
                     }
                 }
             }
             // add stolen buffs
-            if (Carrier != null && list2.Count > 0)
+            if (Carrier != null && stolenEffects.Count > 0)
             {
-                Carrier.AddEffects(list2, false, true);
+                Carrier.AddEffects(stolenEffects, false, true);
             }
 
             // Copies are added as fresh instances so removal later targets exactly these objects.
-            battleCharacter.AddEffects(list, false, true);
+            battleCharacter.AddEffects(sharedEffects, false, true);
             SharedStatusEffects.Add(new AuraEffect.SharedStatusEffectsStruct
             {
                 BattleCharacter = battleCharacter,
-                SharedEffects = list,
-                StolenEffects = list2
+                SharedEffects = sharedEffects,
+                StolenEffects = stolenEffects
             });
             
         }
@@ -268,7 +268,7 @@ public class AuraEffect : StatusEffect
     /// </summary>
     public List<BattleMapTile> GetAffectedTiles()
     {
-        List<BattleMapTile> list = new List<BattleMapTile>();
+        List<BattleMapTile> affectedTiles = new List<BattleMapTile>();
         if (Source != null)
         {
             if (!MapWide)
@@ -277,15 +277,15 @@ public class AuraEffect : StatusEffect
                 {
                     // With range 0 no tiles are added, and the source's own tiles are only
                     // included if reached through a neighbour.
-                    GetAffectedTileRecursive(battleMapTile, GetAuraRange(Source.GetBaseCharacter()), list);
+                    GetAffectedTileRecursive(battleMapTile, GetAuraRange(Source.GetBaseCharacter()), affectedTiles);
                 }
             }
             else
             {
-                list.AddRange(Source.BattleManager.BattleMap.BattleMapTiles);
+                affectedTiles.AddRange(Source.BattleManager.BattleMap.BattleMapTiles);
             }
         }
-        return list;
+        return affectedTiles;
     }
 
     /// <summary>
