@@ -20,44 +20,44 @@ public class BarrierEffect : BaseEffect
         {
             // Without a character only the composition is shown and the amount stays blank. E.g.
             // 10 + 0.5 × 30 = 25.
-            barrierValue = BaseAmount + Mathf.RoundToInt(ScaledAmount * (float)baseCharacter.GetBattleStat(ScaledStat));
+            barrierValue = BaseAmount + Mathf.RoundToInt(ScaledAmount * baseCharacter.GetBattleStat(ScaledStat));
         }
         return GetBaseDescription(textManager, barrierValue);
     }
 
     public override string GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill = null)
     {
-        int barrierValue = BaseAmount + Mathf.RoundToInt(ScaledAmount * (float)battleCharacter.GetCurrentBattleStat(ScaledStat));
+        int barrierValue = BaseAmount + Mathf.RoundToInt(ScaledAmount * battleCharacter.GetCurrentBattleStat(ScaledStat));
         return GetBaseDescription(textManager, barrierValue);
     }
 
     public string GetBaseDescription(TextManager textManager, int barrierValue)
     {
-        string text = "";
+        string composition = "";
         if (BaseAmount > 0)
         {
-            text = BaseAmount.ToString();
+            composition = BaseAmount.ToString();
         }
-        if ((double)ScaledAmount > 0.0)
+        if (ScaledAmount > 0f)
         {
-            if (text != "")
+            if (composition != "")
             {
-                text += " + ";
+                composition += " + ";
             }
             // A scale of 0.25 shows as "25% <stat>".
-            text = text + Mathf.RoundToInt(ScaledAmount * 100f) + "% " + textManager.GetBattleStatDescription(ScaledStat);
+            composition = composition + Mathf.RoundToInt(ScaledAmount * 100f) + "% " + textManager.GetBattleStatDescription(ScaledStat);
         }
-        string text2 = "";
+        string amountText = "";
         // A zero or negative value leaves #AMOUNT empty.
         if (barrierValue > 0)
         {
-            text2 = barrierValue.ToString();
+            amountText = barrierValue.ToString();
         }
-        VariableReplacer variableReplacer = new VariableReplacer("#COMPOSITION", text);
-        VariableReplacer variableReplacer2 = new VariableReplacer("#AMOUNT", text2);
+        VariableReplacer compositionReplacer = new VariableReplacer("#COMPOSITION", composition);
+        VariableReplacer amountReplacer = new VariableReplacer("#AMOUNT", amountText);
         return textManager.GetTextByID("BARRIER_EFFECT_DESCRIPTION", new List<VariableReplacer>
         {
-            variableReplacer, variableReplacer2
+            compositionReplacer, amountReplacer
         });
     }
 
@@ -68,31 +68,31 @@ public class BarrierEffect : BaseEffect
 
     public override void TriggerEffect(BattleCharacter Caster, List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
-        int num = this.BaseAmount + Mathf.RoundToInt(this.ScaledAmount * (float)Caster.GetCurrentBattleStat(this.ScaledStat));
-        List<BattleCharacter> list = new List<BattleCharacter>();
+        int barrierValue = this.BaseAmount + Mathf.RoundToInt(this.ScaledAmount * Caster.GetCurrentBattleStat(this.ScaledStat));
+        List<BattleCharacter> shieldedCharacters = new List<BattleCharacter>();
         using (List<BattleMapTile>.Enumerator enumerator = targets.GetEnumerator())
         {
             while (enumerator.MoveNext())
             {
                 BattleMapTile battleMapTile = enumerator.Current;
                 // A character covering several tiles is shielded once.
-                if (battleMapTile.GetBattleCharacter() != null && !list.Contains(battleMapTile.GetBattleCharacter()))
+                if (battleMapTile.GetBattleCharacter() != null && !shieldedCharacters.Contains(battleMapTile.GetBattleCharacter()))
                 {
-                    list.Add(battleMapTile.GetBattleCharacter());
+                    shieldedCharacters.Add(battleMapTile.GetBattleCharacter());
                     // The barrier status is added only when there is no shield yet, so refreshes
                     // do not stack statuses.
                     if (battleMapTile.GetBattleCharacter().CurrentShield <= 0)
                     {
-                        StatusEffect item = UnityEngine.Object.Instantiate<SimpleStatusEffect>(this.BarrierStatus);
-                        item.SetSource(Caster);
+                        StatusEffect barrierStatus = UnityEngine.Object.Instantiate<SimpleStatusEffect>(this.BarrierStatus);
+                        barrierStatus.SetSource(Caster);
                         battleMapTile.GetBattleCharacter().AddEffects(new List<StatusEffect>
                         {
-                            item
+                            barrierStatus
                         }, false, false);
                     }
-                    if (battleMapTile.GetBattleCharacter().CurrentShield < num)
+                    if (battleMapTile.GetBattleCharacter().CurrentShield < barrierValue)
                     {
-                        battleMapTile.GetBattleCharacter().CurrentShield = num;
+                        battleMapTile.GetBattleCharacter().CurrentShield = barrierValue;
                     }
                 }
             }
@@ -115,27 +115,27 @@ public class BarrierEffect : BaseEffect
     public override void TriggerEffect(List<BattleMapTile> targets, BattleCharacter.AttackResults attackResult = BattleCharacter.AttackResults.HIT, bool potion = false)
     {
         // No caster, so no stat scaling and no source on the status: only BaseAmount applies.
-        int num = this.BaseAmount;
-        List<BattleCharacter> list = new List<BattleCharacter>();
+        int barrierValue = this.BaseAmount;
+        List<BattleCharacter> shieldedCharacters = new List<BattleCharacter>();
         using (List<BattleMapTile>.Enumerator enumerator = targets.GetEnumerator())
         {
             while (enumerator.MoveNext())
             {
                 BattleMapTile battleMapTile = enumerator.Current;
-                if (battleMapTile.GetBattleCharacter() != null && !list.Contains(battleMapTile.GetBattleCharacter()))
+                if (battleMapTile.GetBattleCharacter() != null && !shieldedCharacters.Contains(battleMapTile.GetBattleCharacter()))
                 {
-                    list.Add(battleMapTile.GetBattleCharacter());
+                    shieldedCharacters.Add(battleMapTile.GetBattleCharacter());
                     if (battleMapTile.GetBattleCharacter().CurrentShield <= 0)
                     {
-                        StatusEffect item = UnityEngine.Object.Instantiate<SimpleStatusEffect>(this.BarrierStatus);
+                        StatusEffect barrierStatus = UnityEngine.Object.Instantiate<SimpleStatusEffect>(this.BarrierStatus);
                         battleMapTile.GetBattleCharacter().AddEffects(new List<StatusEffect>
                         {
-                            item
+                            barrierStatus
                         }, false, false);
                     }
-                    if (battleMapTile.GetBattleCharacter().CurrentShield < num)
+                    if (battleMapTile.GetBattleCharacter().CurrentShield < barrierValue)
                     {
-                        battleMapTile.GetBattleCharacter().CurrentShield = num;
+                        battleMapTile.GetBattleCharacter().CurrentShield = barrierValue;
                     }
                 }
             }
