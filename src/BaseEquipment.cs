@@ -205,15 +205,15 @@ public abstract class BaseEquipment : BaseItem
 
         // Bonuses and the skill list are rebuilt from the database template, not from the save;
         // saved skill state is used only when its ID matches a template skill.
-        BaseItem baseEquipment = globalDatabase.GetBaseItem(saveDataBaseEquipment.ID);
-        if (baseEquipment != null)
+        BaseItem templateItem = globalDatabase.GetBaseItem(saveDataBaseEquipment.ID);
+        if (templateItem != null)
         {
-            BaseEquipment baseEquipment1 = baseEquipment as BaseEquipment;
+            BaseEquipment templateEquipment = templateItem as BaseEquipment;
             // Appends, so loading into an instance that already holds bonuses adds them a second
             // time.
-            EquipmentBonuses.AddRange(baseEquipment1.EquipmentBonuses);
+            EquipmentBonuses.AddRange(templateEquipment.EquipmentBonuses);
 
-            foreach (BaseSkill skill in baseEquipment1.EquipmentSkills)
+            foreach (BaseSkill skill in templateEquipment.EquipmentSkills)
             {
                 BaseSkill.SaveDataBaseSkill saveDataBaseSkill = saveDataBaseEquipment.SaveDataBaseSkills.FirstOrDefault(save => save.ID == skill.ID);
                 if (saveDataBaseSkill != null)
