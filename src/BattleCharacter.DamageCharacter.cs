@@ -1110,11 +1110,11 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
 
         }
         
-        InfoObject user1 = new InfoObject(InfoObject.InfoTypes.BATTLECHARACTER_USER, source);
-        InfoObject target1 = new InfoObject(InfoObject.InfoTypes.BATTLECHARACTER_TARGET, this);
+        InfoObject userInfo = new InfoObject(InfoObject.InfoTypes.BATTLECHARACTER_USER, source);
+        InfoObject targetInfo = new InfoObject(InfoObject.InfoTypes.BATTLECHARACTER_TARGET, this);
         List<InfoObject> infosToSend = new List<InfoObject>();
-        infosToSend.Add(user1);
-        infosToSend.Add(target1);
+        infosToSend.Add(userInfo);
+        infosToSend.Add(targetInfo);
         // The total here is the post-shield damage, which is the same value this method returns.
         infosToSend.Add(new InfoObject() { InfoType = InfoObject.InfoTypes.TOTAL_DAMAGE, infoObjectInt = totalDamage });
 
