@@ -576,7 +576,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
                     SimplePassiveSkill simplePassiveSkill = battleCharacter.GetSimplePassiveSkill(SimplePassiveTypes.HEALTH__INSURANCE);
                     if (simplePassiveSkill != null)
                     {
-                        statBonus += (int)simplePassiveSkill.Magnitude;
+                        statBonus += simplePassiveSkill.Magnitude;
                         break;
                     }
                 }
