@@ -81,10 +81,10 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
     /// </summary>
     public List<StatusEffect> GetStatusEffects()
     {
-        List<StatusEffect> list = new List<StatusEffect>();
-        list.AddRange(MoraleActionEffects);
-        list.AddRange(StatusEffects);
-        return list;
+        List<StatusEffect> allEffects = new List<StatusEffect>();
+        allEffects.AddRange(MoraleActionEffects);
+        allEffects.AddRange(StatusEffects);
+        return allEffects;
     }
 
     public BaseCharacter GetBaseCharacter()
@@ -526,7 +526,7 @@ public partial class BattleCharacter : MonoBehaviour, IInfoObject, IListener, IC
             }
         }
 
-        switch ((character as Character).CharacterClass.WeaponType)
+        switch (character.CharacterClass.WeaponType)
         {
             case BaseWeapon.WeaponTypes.BOW:
                 FriendShipSkill = GlobalVariableTable.GetInstance().FriendshipBowAttackSkill.GetNewInstance() as ActiveSkill;
