@@ -69,8 +69,8 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
         // occupied tiles, and able to see the mover.
         foreach (BattleCharacter focus in BattleCharactersOnOverwatch)
         {
-            Vector2Int temp;
-            if (!AreAllies(CurrentCharacter, focus) && UtilityClass.GetClosestAirDistanceBetweenGroupOfTilesToGroupOfTile(CurrentCharacter.BattleMapTiles, focus.BattleMapTiles, out temp) <= focus.GetOverwatchSkill().GetRange(focus) && focus.CanSeeBattleCharacter(CurrentCharacter))
+            Vector2Int offset;
+            if (!AreAllies(CurrentCharacter, focus) && UtilityClass.GetClosestAirDistanceBetweenGroupOfTilesToGroupOfTile(CurrentCharacter.BattleMapTiles, focus.BattleMapTiles, out offset) <= focus.GetOverwatchSkill().GetRange(focus) && focus.CanSeeBattleCharacter(CurrentCharacter))
             {
                 overwatchTrigger = focus;
                 break;
