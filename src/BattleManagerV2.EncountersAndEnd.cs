@@ -134,16 +134,16 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
                     // tile holds a character, amount stays 0 and the division produces NaN.
                     pos /= amount;
 
-                    GameObject obj = Instantiate(consumable.CastEffect, pos, Quaternion.identity);
-                    ParticleEffectScript particleEffectScript1 = obj.GetComponent<ParticleEffectScript>();
+                    GameObject castEffectObject = Instantiate(consumable.CastEffect, pos, Quaternion.identity);
+                    ParticleEffectScript castEffectScript = castEffectObject.GetComponent<ParticleEffectScript>();
                     // Unlike the per-target effects, this one is parented to the manager, so
                     // CleanUp removes it together with the battle objects.
-                    obj.transform.SetParent(this.transform);
-                    if (particleEffectScript1 != null)
+                    castEffectObject.transform.SetParent(this.transform);
+                    if (castEffectScript != null)
                     {
-                        particleEffectScripts.Add(particleEffectScript1);
+                        particleEffectScripts.Add(castEffectScript);
                     }
-                    UtilityClass.AddSoundManagerToObject(obj, GlobalSoundManager);
+                    UtilityClass.AddSoundManagerToObject(castEffectObject, GlobalSoundManager);
                     break;
             }
 
