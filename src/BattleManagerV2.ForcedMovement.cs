@@ -118,7 +118,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
                 }
                 else if (fallHeight >= 2)
                 {
-                    lTDescr = LeanTween.move(battleCharacter.transform.parent.gameObject, battleCharacter.GetTransformPosition(listOfTilesCrossed[i]) + ((float)fallHeight) * Vector3.up * 1.25f, 0.1f).setDelay(delay);
+                    lTDescr = LeanTween.move(battleCharacter.transform.parent.gameObject, battleCharacter.GetTransformPosition(listOfTilesCrossed[i]) + fallHeight * Vector3.up * 1.25f, 0.1f).setDelay(delay);
                     lTDescr.setOnStart(() => { battleCharacter.ChangeSortingOrder(indexOrder); });
                     delay += 0.3f;
                     lTDescr = LeanTween.move(battleCharacter.transform.parent.gameObject, battleCharacter.GetTransformPosition(listOfTilesCrossed[i]), 0.1f).setEaseOutQuad().setDelay(delay);
