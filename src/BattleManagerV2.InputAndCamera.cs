@@ -132,26 +132,26 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
 
     private void UpdateKeybindings()
     {
-        GlobalVariableTable.HotKeyStandardKey s = GlobalVariableTable.GetInstance().GetStandardKey(GlobalVariableTable.Hotkeys.BATTLE_KEYUP);
+        GlobalVariableTable.HotKeyStandardKey standardKey = GlobalVariableTable.GetInstance().GetStandardKey(GlobalVariableTable.Hotkeys.BATTLE_KEYUP);
         // A saved rebinding under "HOTKEY" plus the hotkey name overrides the default key; with
         // nothing saved, the default key is used.
-        CameraUp = (KeyCode)PlayerPrefs.GetInt("HOTKEY" + GlobalVariableTable.Hotkeys.BATTLE_KEYUP + "", (int)s.StandardKeycode);
-        s = GlobalVariableTable.GetInstance().GetStandardKey(GlobalVariableTable.Hotkeys.BATTLE_KEYLEFT);
-        CameraLeft = (KeyCode)PlayerPrefs.GetInt("HOTKEY" + GlobalVariableTable.Hotkeys.BATTLE_KEYLEFT + "", (int)s.StandardKeycode);
-        s = GlobalVariableTable.GetInstance().GetStandardKey(GlobalVariableTable.Hotkeys.BATTLE_KEYRIGHT);
-        CameraRight = (KeyCode)PlayerPrefs.GetInt("HOTKEY" + GlobalVariableTable.Hotkeys.BATTLE_KEYRIGHT + "", (int)s.StandardKeycode);
-        s = GlobalVariableTable.GetInstance().GetStandardKey(GlobalVariableTable.Hotkeys.BATTLE_KEYDOWN);
-        CameraDown = (KeyCode)PlayerPrefs.GetInt("HOTKEY" + GlobalVariableTable.Hotkeys.BATTLE_KEYDOWN + "", (int)s.StandardKeycode);
-        s = GlobalVariableTable.GetInstance().GetStandardKey(GlobalVariableTable.Hotkeys.BATTLE_KEY_ROTATION);
-        RotateSkill = (KeyCode)PlayerPrefs.GetInt("HOTKEY" + GlobalVariableTable.Hotkeys.BATTLE_KEY_ROTATION + "", (int)s.StandardKeycode);
+        CameraUp = (KeyCode)PlayerPrefs.GetInt("HOTKEY" + GlobalVariableTable.Hotkeys.BATTLE_KEYUP + "", (int)standardKey.StandardKeycode);
+        standardKey = GlobalVariableTable.GetInstance().GetStandardKey(GlobalVariableTable.Hotkeys.BATTLE_KEYLEFT);
+        CameraLeft = (KeyCode)PlayerPrefs.GetInt("HOTKEY" + GlobalVariableTable.Hotkeys.BATTLE_KEYLEFT + "", (int)standardKey.StandardKeycode);
+        standardKey = GlobalVariableTable.GetInstance().GetStandardKey(GlobalVariableTable.Hotkeys.BATTLE_KEYRIGHT);
+        CameraRight = (KeyCode)PlayerPrefs.GetInt("HOTKEY" + GlobalVariableTable.Hotkeys.BATTLE_KEYRIGHT + "", (int)standardKey.StandardKeycode);
+        standardKey = GlobalVariableTable.GetInstance().GetStandardKey(GlobalVariableTable.Hotkeys.BATTLE_KEYDOWN);
+        CameraDown = (KeyCode)PlayerPrefs.GetInt("HOTKEY" + GlobalVariableTable.Hotkeys.BATTLE_KEYDOWN + "", (int)standardKey.StandardKeycode);
+        standardKey = GlobalVariableTable.GetInstance().GetStandardKey(GlobalVariableTable.Hotkeys.BATTLE_KEY_ROTATION);
+        RotateSkill = (KeyCode)PlayerPrefs.GetInt("HOTKEY" + GlobalVariableTable.Hotkeys.BATTLE_KEY_ROTATION + "", (int)standardKey.StandardKeycode);
         // The rotate hint text is rebuilt here so it shows the current rotation key after a
         // rebinding.
         RotateText.text = GetLocalizedStringTextWithVariables(RotateGameTextKey, RotateGameText, new List<VariableReplacer>() { new VariableReplacer("#KEY", TextManager.GetKeyCodeString(RotateSkill)) });
     }
 
-    public void AddCinemachinePosition(Vector3 vector3)
+    public void AddCinemachinePosition(Vector3 offset)
     {
-        CinemachineVirtualCamera.transform.position += vector3;
+        CinemachineVirtualCamera.transform.position += offset;
     }
 
     public void ControllerZoom(float value)
@@ -408,8 +408,8 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
                 {
                     if (SelectedSkillUI.Skill.HasDamagingEffect(true))
                     {
-                        var temp = UtilityClass.GetAffectedTiles(CurrentCharacter, CurrentTargetingInformation, CurrentSelectedTilesTotal, SelectedSkillUI.Skill.TagRestrictions);
-                        foreach (BattleMapTile a in temp)
+                        var affectedTiles = UtilityClass.GetAffectedTiles(CurrentCharacter, CurrentTargetingInformation, CurrentSelectedTilesTotal, SelectedSkillUI.Skill.TagRestrictions);
+                        foreach (BattleMapTile a in affectedTiles)
                         {
                             if (a.GetBattleCharacter() != null && AreAllies(CurrentCharacter, a.GetBattleCharacter()))
                             {
@@ -774,10 +774,10 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener, IQuestMapSceneH
                 PreviouslyAlreadyMovedThisTurn = CurrentCharacter.HasAlreadyMovedThisTurn();
                 HasCancelableMovement = true;
 
-                BattleMapEffect temp = GetBattleMapEffect(BattleMapEffect.BattleMapEffectTypes.SHADOW_REALM);
-                if (temp != null)
+                BattleMapEffect shadowRealm = GetBattleMapEffect(BattleMapEffect.BattleMapEffectTypes.SHADOW_REALM);
+                if (shadowRealm != null)
                 {
-                    ActiveSkill currentSkill = temp.RelatedSkill as ActiveSkill;
+                    ActiveSkill currentSkill = shadowRealm.RelatedSkill as ActiveSkill;
                     useSkill(currentSkill, UtilityClass.GetAffectedTiles(CurrentCharacter, CurrentTargetingInformation, CurrentSelectedTilesTotal, currentSkill.TagRestrictions), CurrentSelectedTilesOriginal, CurrentSelectedTilesTotal);
                 }
                 CurrentCharacter.OnMove();
