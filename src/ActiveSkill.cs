@@ -1398,9 +1398,9 @@ public class ActiveSkill : BaseSkill
         // tag.
         if (TagRestrictions.Contains(BaseCharacter.Tags.NO_COMPANION))
         {
-            foreach (BattleCharacter battleCharacter1 in battleCharacter.BattleManager.GetAllies(battleCharacter, false))
+            foreach (BattleCharacter ally in battleCharacter.BattleManager.GetAllies(battleCharacter, false))
             {
-                if (battleCharacter1.GetBaseCharacter().HasTag(BaseCharacter.Tags.COMPANION))
+                if (ally.GetBaseCharacter().HasTag(BaseCharacter.Tags.COMPANION))
                 {
                     return false;
                 }
@@ -1525,9 +1525,9 @@ public class ActiveSkill : BaseSkill
             // can reach 0 or go negative when companions outnumber the selection count.
             int selectionAmountCopy = GetSelectionAmount(battleCharacter.GetBaseCharacter());
 
-            foreach (BattleCharacter battleCharacter1 in battleCharacter.BattleManager.GetAllies(battleCharacter, false))
+            foreach (BattleCharacter ally in battleCharacter.BattleManager.GetAllies(battleCharacter, false))
             {
-                if (battleCharacter1.GetBaseCharacter().HasTag(BaseCharacter.Tags.COMPANION))
+                if (ally.GetBaseCharacter().HasTag(BaseCharacter.Tags.COMPANION))
                 {
                     selectionAmountCopy--;
                 }
