@@ -19,16 +19,16 @@ public class BattleStatCompositionTooltipTrigger : TooltipHandler
 			Dictionary<string, Character.BattleStatCompositionStruct> composition = Character.GetComposition(BattleStats);
 			if (composition != null && composition.Count > 0)
 			{
-				bool flag = false;
+				bool hasNonzeroSource = false;
 				foreach (KeyValuePair<string, Character.BattleStatCompositionStruct> item in composition)
 				{
 					if (item.Value.Amount != 0)
 					{
-						flag = true;
+						hasNonzeroSource = true;
 						break;
 					}
 				}
-				if (flag)
+				if (hasNonzeroSource)
 				{
 					// The TextManager is looked up only at this point, so a trigger with nothing
 					// assigned still works when hovered.
