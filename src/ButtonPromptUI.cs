@@ -25,13 +25,13 @@ public class ButtonPromptUI : MonoBehaviour
 	public void SetActive(bool active, TextManager textManager, KeyCode interactKeycode)
 	{
 		bool connectState = UtilityClass.GetGlobalSceneManager().ControllerInputManager.GetConnectState();
-		bool flag = UtilityClass.GetGlobalSceneManager().ControllerInputManager.IsPlaystationController();
+		bool isPlaystationController = UtilityClass.GetGlobalSceneManager().ControllerInputManager.IsPlaystationController();
 		// The glyphs are set only when both are assigned. At most one is active: Xbox-style or
 		// PlayStation, and neither without a controller.
 		if (XControllerKey != null && PControllerKey != null)
 		{
-			XControllerKey.gameObject.SetActive(connectState && !flag);
-			PControllerKey.SetActive(connectState && flag);
+			XControllerKey.gameObject.SetActive(connectState && !isPlaystationController);
+			PControllerKey.SetActive(connectState && isPlaystationController);
 		}
 		if (PromptText != null)
 		{
