@@ -17,16 +17,15 @@ public class CameraAspectRatioScript : MonoBehaviour
 
 	public void UpdateAspectRatio()
 	{
-		float num = 16f / 9f;
+		float targetAspect = 16f / 9f;
 		// The screen ratio divided by 16:9. For example, 1920x1200 gives 1.6/1.778 = 0.9, so the
 		// view is 90% of the height with 5% bars above and below.
-		float num2 = (float)Screen.width / (float)Screen.height / num;
+		float scaleHeight = (float)Screen.width / (float)Screen.height / targetAspect;
 		// The main view uses this object's own Camera, not the Camera field.
-		Camera component = GetComponent<Camera>();
-		UpdateSingleCamera(component, num2);
+		UpdateSingleCamera(GetComponent<Camera>(), scaleHeight);
 		foreach (Camera subCamera in SubCameras)
 		{
-			UpdateSingleCamera(subCamera, num2);
+			UpdateSingleCamera(subCamera, scaleHeight);
 		}
 	}
 
@@ -45,13 +44,13 @@ public class CameraAspectRatioScript : MonoBehaviour
 		{
 			// The screen is wider than 16:9, so the width shrinks instead. For example, a scale of
 			// 1.333 gives a width of 0.75 and side bars of 0.125.
-			float num = 1f / scaleheight;
-			Rect rect2 = camera.rect;
-			rect2.width = num;
-			rect2.height = 1f;
-			rect2.x = (1f - num) / 2f;
-			rect2.y = 0f;
-			camera.rect = rect2;
+			float scaleWidth = 1f / scaleheight;
+			Rect rect = camera.rect;
+			rect.width = scaleWidth;
+			rect.height = 1f;
+			rect.x = (1f - scaleWidth) / 2f;
+			rect.y = 0f;
+			camera.rect = rect;
 		}
 	}
 }
