@@ -29,8 +29,7 @@ public class BraveActionTooltip : MonoBehaviour
 		// Instantaneous actions have no fixed cost, so "X" is shown in place of a number.
 		if (actionMoraleUIButton.MoraleActionType != MoraleAction.MoraleActionTypes.INSTANTENOUS)
 		{
-			int bPCost = actionMoraleUIButton.GetBPCost();
-			amountText = bPCost.ToString();
+			amountText = actionMoraleUIButton.GetBPCost().ToString();
 		}
 		else
 		{
@@ -40,9 +39,9 @@ public class BraveActionTooltip : MonoBehaviour
 		NameText.text = textManager.GetBraveActionNameText(actionMoraleUIButton.MoraleActionType);
 		Description.text = textManager.GetMoraleActionEffectText(actionMoraleUIButton.MoraleActionType);
 		Description.rectTransform.sizeDelta = UtilityClass.GetPrefferedValuesGivenWidth(Description, 181f, Description.text);
-		float num = -1f;
-		float num2 = 1f;
-		float x = 185f;
+		float yPosition = -1f;
+		float totalHeight = 1f;
+		float maxWidth = 185f;
 		float bestWidth = 181f;
 		foreach (RectTransform child in Children)
 		{
@@ -52,22 +51,22 @@ public class BraveActionTooltip : MonoBehaviour
 				{
 					bestWidth = child.sizeDelta.x;
 				}
-				child.anchoredPosition = new Vector2(0f, num);
-				num2 += child.sizeDelta.y;
-				num -= child.sizeDelta.y;
+				child.anchoredPosition = new Vector2(0f, yPosition);
+				totalHeight += child.sizeDelta.y;
+				yPosition -= child.sizeDelta.y;
 			}
 		}
-		if (bestWidth > x)
+		if (bestWidth > maxWidth)
 		{
-			bestWidth = x;
+			bestWidth = maxWidth;
 		}
-		foreach (RectTransform child2 in Children)
+		foreach (RectTransform child in Children)
 		{
-			if (child2.gameObject.activeSelf)
+			if (child.gameObject.activeSelf)
 			{
-				child2.sizeDelta = new Vector2(bestWidth, child2.sizeDelta.y);
+				child.sizeDelta = new Vector2(bestWidth, child.sizeDelta.y);
 			}
 		}
-		RectTransform.sizeDelta = new Vector2(bestWidth + 4f, num2 + 1f);
+		RectTransform.sizeDelta = new Vector2(bestWidth + 4f, totalHeight + 1f);
 	}
 }
