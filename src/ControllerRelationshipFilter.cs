@@ -31,11 +31,11 @@ public class ControllerRelationshipFilter : MonoBehaviour, ControllerInputWindow
         
     }
 
-    public void OnControllerToggle(bool val)
+    public void OnControllerToggle(bool isOn)
     {
         // Only the switch-on event on an active window applies the options; the switch-off event
         // and inactive windows change nothing.
-        if (gameObject.activeInHierarchy && val)
+        if (gameObject.activeInHierarchy && isOn)
         {
             foreach (FilterControllerOptionLine filterLine in FilterControllerOptionLines)
             {
