@@ -68,7 +68,7 @@ public class DecisionBattleResult : EventDecisionResult
         {
             // Allies are instantiated copies, so leveling them never changes the shared assets.
             // Their level is the one for the quest difficulty plus the map's modifier.
-            BaseNonPlayableCharacter baseNonPlayableCharacterClone = Object.Instantiate(baseNonPlayableCharacter) as BaseNonPlayableCharacter;
+            BaseNonPlayableCharacter baseNonPlayableCharacterClone = Object.Instantiate(baseNonPlayableCharacter);
             baseNonPlayableCharacterClone.InitWithLevel(baseNonPlayableCharacterClone.GetApproriateLevel(EventPopup.QuestMapManager.GlobalDatabase.CurrentQuest.Difficulty) + EventPopup.QuestMapManager.GetEnemyLevelModifier(), EventPopup.QuestMapManager.GlobalDatabase);
             allies.Add(baseNonPlayableCharacterClone);
 
