@@ -75,96 +75,94 @@ public class BattleStatCompositionTooltip : MonoBehaviour
 			// This list fixes the display order: flat sources first, then bravery and other, then
 			// percentile sources. A key missing here is never shown, even when the composition
 			// holds it.
-			foreach (string item in new List<string> { "BASE", "ATTRIBUTE", "LEVEL", "CLASS", "EQUIPMENT_FLAT", "TRAIT_FLAT", "PASSIVES_FLAT", "TITLE_FLAT", "ACHIEVEMENT_FLAT", "BRAVERY", "OTHER", "EQUIPMENT_PERCENTILE", "TRAIT_PERCENTILE", "PASSIVES_PERCENTILE", "TITLE_PERCENTILE", "ACHIEVEMENT_PERCENTILE" })
+			foreach (string sourceKey in new List<string> { "BASE", "ATTRIBUTE", "LEVEL", "CLASS", "EQUIPMENT_FLAT", "TRAIT_FLAT", "PASSIVES_FLAT", "TITLE_FLAT", "ACHIEVEMENT_FLAT", "BRAVERY", "OTHER", "EQUIPMENT_PERCENTILE", "TRAIT_PERCENTILE", "PASSIVES_PERCENTILE", "TITLE_PERCENTILE", "ACHIEVEMENT_PERCENTILE" })
 			{
-				Character.BattleStatCompositionStruct value = composition.GetValueOrDefault(item);
+				Character.BattleStatCompositionStruct value = composition.GetValueOrDefault(sourceKey);
 				// Missing or zero entries are skipped, so a stat whose sources are all zero leaves
 				// the text empty.
 				if (value == null || value.Amount == 0)
 				{
 					continue;
 				}
-				string text = UtilityClass.LIGHTRED_HEX_COLOR;
-				string text2 = "";
+				string color = UtilityClass.LIGHTRED_HEX_COLOR;
+				string sign = "";
 				if (value.Amount > 0)
 				{
-					text2 = "+";
+					sign = "+";
 				}
 				// For reverse-good stats the colors flip, so a negative amount shows green and a
 				// positive one shows red.
 				if ((value.Amount > 0 && !UtilityClass.IsReverseGood(battleStat)) || (UtilityClass.IsReverseGood(battleStat) && value.Amount < 0))
 				{
-					text = "green";
+					color = "green";
 				}
 				// A newline is added only between lines, so the text never starts or ends with a
 				// blank line.
 				if (CompositionText.text != "")
 				{
-					TextMeshProUGUI compositionText = CompositionText;
-					compositionText.text += "\n";
+					CompositionText.text += "\n";
 				}
-				string text3 = "";
+				string sourceText = "";
 				switch (value.BattleStatCompositionSourceType)
 				{
 				case Character.BattleStatCompositionSources.ACHIEVEMENT:
-					text3 = UtilityClass.GetLocalizedStringTextWithVariables(AchievementSourceTextKey, AchievementSourceText);
+					sourceText = UtilityClass.GetLocalizedStringTextWithVariables(AchievementSourceTextKey, AchievementSourceText);
 					break;
 				case Character.BattleStatCompositionSources.ATTRIBUTE:
-					text3 = UtilityClass.GetLocalizedStringTextWithVariables(AttributeSourceTextKey, AttributeSourceText);
+					sourceText = UtilityClass.GetLocalizedStringTextWithVariables(AttributeSourceTextKey, AttributeSourceText);
 					break;
 				case Character.BattleStatCompositionSources.BRAVE_STATE:
-					text3 = UtilityClass.GetLocalizedStringTextWithVariables(BraverySourceTextKey, BraverySourceText);
+					sourceText = UtilityClass.GetLocalizedStringTextWithVariables(BraverySourceTextKey, BraverySourceText);
 					break;
 				case Character.BattleStatCompositionSources.CLASS:
-					text3 = UtilityClass.GetLocalizedStringTextWithVariables(ClassSourceTextKey, ClassSourceText);
+					sourceText = UtilityClass.GetLocalizedStringTextWithVariables(ClassSourceTextKey, ClassSourceText);
 					break;
 				case Character.BattleStatCompositionSources.EQUIPMENT:
-					text3 = UtilityClass.GetLocalizedStringTextWithVariables(EquipmentSourceTextKey, EquipmentSourceText);
+					sourceText = UtilityClass.GetLocalizedStringTextWithVariables(EquipmentSourceTextKey, EquipmentSourceText);
 					break;
 				case Character.BattleStatCompositionSources.LEVEL:
-					text3 = UtilityClass.GetLocalizedStringTextWithVariables(LevelSourceTextKey, LevelSourceText);
+					sourceText = UtilityClass.GetLocalizedStringTextWithVariables(LevelSourceTextKey, LevelSourceText);
 					break;
 				case Character.BattleStatCompositionSources.OTHER:
-					text3 = UtilityClass.GetLocalizedStringTextWithVariables(OtherSourceTextKey, OtherSourceText);
+					sourceText = UtilityClass.GetLocalizedStringTextWithVariables(OtherSourceTextKey, OtherSourceText);
 					break;
 				case Character.BattleStatCompositionSources.PASSIVES:
-					text3 = UtilityClass.GetLocalizedStringTextWithVariables(PassiveSourceTextKey, PassiveSourceText);
+					sourceText = UtilityClass.GetLocalizedStringTextWithVariables(PassiveSourceTextKey, PassiveSourceText);
 					break;
 				case Character.BattleStatCompositionSources.TITLE:
-					text3 = UtilityClass.GetLocalizedStringTextWithVariables(TitleSourceTextKey, TitleSourceText);
+					sourceText = UtilityClass.GetLocalizedStringTextWithVariables(TitleSourceTextKey, TitleSourceText);
 					break;
 				case Character.BattleStatCompositionSources.TRAIT:
-					text3 = UtilityClass.GetLocalizedStringTextWithVariables(TraitSourceTextKey, TraitSourceText);
+					sourceText = UtilityClass.GetLocalizedStringTextWithVariables(TraitSourceTextKey, TraitSourceText);
 					break;
 				case Character.BattleStatCompositionSources.BASE:
-					text3 = UtilityClass.GetLocalizedStringTextWithVariables(BaseSourceTextKey, BaseSourceText);
+					sourceText = UtilityClass.GetLocalizedStringTextWithVariables(BaseSourceTextKey, BaseSourceText);
 					break;
 				}
-				string text4 = value.Amount.ToString();
+				string valueText = value.Amount.ToString();
 				// The percent sign shows when either the entry is percentile or the stat itself is
 				// a percentage.
 				if (value.Percentile || UtilityClass.IsPercentile(battleStat))
 				{
-					text4 += "%";
+					valueText += "%";
 				}
-				string localizedStringTextWithVariables = UtilityClass.GetLocalizedStringTextWithVariables(textManager.BattleStatCompositionLine, new List<VariableReplacer>
+				string line = UtilityClass.GetLocalizedStringTextWithVariables(textManager.BattleStatCompositionLine, new List<VariableReplacer>
 				{
-					new VariableReplacer("#SIGN", text2),
-					new VariableReplacer("#VALUE", text4),
-					new VariableReplacer("#SOURCE", text3)
+					new VariableReplacer("#SIGN", sign),
+					new VariableReplacer("#VALUE", valueText),
+					new VariableReplacer("#SOURCE", sourceText)
 				});
-				TextMeshProUGUI compositionText2 = CompositionText;
-				compositionText2.text += $"<color={text}>{localizedStringTextWithVariables}</color>";
+				CompositionText.text += $"<color={color}>{line}</color>";
 			}
 		}
 		// The text height is measured at a fixed width of 124 so the layout loop below sees its
 		// real size.
 		CompositionText.rectTransform.sizeDelta = UtilityClass.GetPrefferedValuesGivenWidth(CompositionText, 124f, CompositionText.text);
-		// Active children are stacked from the top, starting 1 unit down. num2 starts at 1 to
+		// Active children are stacked from the top, starting 1 unit down. totalHeight starts at 1 to
 		// match, so the total height keeps that top margin.
-		float num = -1f;
-		float num2 = 1f;
-		float x = 124f;
+		float yPosition = -1f;
+		float totalHeight = 1f;
+		float maxWidth = 124f;
 		float bestWidth = 120f;
 		foreach (RectTransform child in Children)
 		{
@@ -176,24 +174,24 @@ public class BattleStatCompositionTooltip : MonoBehaviour
 				{
 					bestWidth = child.sizeDelta.x;
 				}
-				child.anchoredPosition = new Vector2(0f, num);
-				num2 += child.sizeDelta.y;
-				num -= child.sizeDelta.y;
+				child.anchoredPosition = new Vector2(0f, yPosition);
+				totalHeight += child.sizeDelta.y;
+				yPosition -= child.sizeDelta.y;
 			}
 		}
-		if (bestWidth > x)
+		if (bestWidth > maxWidth)
 		{
-			bestWidth = x;
+			bestWidth = maxWidth;
 		}
-		foreach (RectTransform child2 in Children)
+		foreach (RectTransform child in Children)
 		{
-			if (child2.gameObject.activeSelf)
+			if (child.gameObject.activeSelf)
 			{
-				child2.sizeDelta = new Vector2(bestWidth, child2.sizeDelta.y);
+				child.sizeDelta = new Vector2(bestWidth, child.sizeDelta.y);
 			}
 		}
 		// The frame adds 4 to the width and 1 below the stacked height. For example, children 20
 		// and 30 high give a height of 52.
-		RectTransform.sizeDelta = new Vector2(bestWidth + 4f, num2 + 1f);
+		RectTransform.sizeDelta = new Vector2(bestWidth + 4f, totalHeight + 1f);
 	}
 }
