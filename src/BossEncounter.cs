@@ -71,16 +71,16 @@ public class BossEncounter : EnemyEncounter
         // from the template.
         instance.Enemies.Clear();
         BaseNonPlayableCharacter tempEnemy;
-        foreach (var question in Enemies)
+        foreach (var enemy in Enemies)
         {
-            tempEnemy = question.BaseEnemy.GetNewInstance();
-            tempEnemy.Position = question.Position;
+            tempEnemy = enemy.BaseEnemy.GetNewInstance();
+            tempEnemy.Position = enemy.Position;
             instance.Enemies.Add(new Enemy
             {
                 BaseEnemy = tempEnemy,
-                Position = question.Position,
-                StartingBehaviour = question.StartingBehaviour,
-                GroupNumber = question.GroupNumber
+                Position = enemy.Position,
+                StartingBehaviour = enemy.StartingBehaviour,
+                GroupNumber = enemy.GroupNumber
             });
         }
         // The second in command is created only when the current NGP setting enables it.
@@ -149,17 +149,17 @@ public class BossEncounter : EnemyEncounter
         List<Enemy> encounterDraft = new List<Enemy>();
         BaseNonPlayableCharacter tempEnemy;
 
-        foreach (Enemy question in Enemies)
+        foreach (Enemy enemy in Enemies)
         {
             // Counters are kept on the template entries, so they are reset before each draft.
-            question.ResetCounter();
-            for (int i = 0; i < question.MinMaxAmount.x; i++)
+            enemy.ResetCounter();
+            for (int i = 0; i < enemy.MinMaxAmount.x; i++)
             {
-                tempEnemy = question.BaseEnemy.GetNewInstance();
-                tempEnemy.Position = question.Position;
-                instance.Enemies.Add(new Enemy { BaseEnemy = tempEnemy, Position = question.Position, StartingBehaviour = question.StartingBehaviour, GroupNumber = question.GroupNumber });
-                currentRating += question.BaseEnemy.EncounterRating;
-                question.IncreaseCounter();
+                tempEnemy = enemy.BaseEnemy.GetNewInstance();
+                tempEnemy.Position = enemy.Position;
+                instance.Enemies.Add(new Enemy { BaseEnemy = tempEnemy, Position = enemy.Position, StartingBehaviour = enemy.StartingBehaviour, GroupNumber = enemy.GroupNumber });
+                currentRating += enemy.BaseEnemy.EncounterRating;
+                enemy.IncreaseCounter();
             }
         }
 
