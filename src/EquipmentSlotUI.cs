@@ -229,7 +229,7 @@ public class EquipmentSlotUI : TooltipHandler, IDropHandler, ControllerSelectabl
             ItemUI handlerItemUI = droppedObject.GetComponent<ItemUI>();
             // Dropping an item back onto its own slot does nothing, and in that case OnEndDrag is
             // not called here.
-            if ((Object)handlerItemUI == ItemUI)
+            if (handlerItemUI == ItemUI)
             {
                 return;
             }
