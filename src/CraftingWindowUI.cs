@@ -577,7 +577,7 @@ public class CraftingWindowUI : MonoBehaviour, OptimizedGridlayout.IOptimizedGri
         }
     }
 
-    public void OnOnlyCraftableToggle(bool val)
+    public void OnOnlyCraftableToggle(bool isOn)
     {
         // The toggle also fires when it changes while the window is inactive; the guard stops
         // sounds and reloads in that case.
