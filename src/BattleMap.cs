@@ -214,7 +214,7 @@ public class BattleMap : MonoBehaviour
 
 	private IEnumerator UpdateVisibleHeight()
 	{
-		float num = 0f;
+		float elapsedTime = 0f;
 		foreach (BattleMapSimpleObstacle battleMapSimpleObstacle in BattleMapSimpleObstacle)
 		{
 			// Obstacles standing on tiles above the visible height are hidden.
@@ -231,14 +231,14 @@ public class BattleMap : MonoBehaviour
 		{
 			// Once about 0.2 seconds of accumulated frame time has passed, waits for the next
 			// physics step so that large maps do not stall a single frame.
-			if (num > 0.2f)
+			if (elapsedTime > 0.2f)
 			{
 				yield return new WaitForFixedUpdate();
-				num = 0f;
+				elapsedTime = 0f;
 			}
 			else
 			{
-				num += Time.deltaTime;
+				elapsedTime += Time.deltaTime;
 			}
 			battleMapTile.SetVisibleHeight(VisibleHeight);
 		}
@@ -269,9 +269,9 @@ public class BattleMap : MonoBehaviour
 	{
 		if (!BattleManager.GlobalDatabase.OcclusionToggle)
 		{
-			foreach (BattleMapSimpleObstacle item in BattleMapSimpleObstacle)
+			foreach (BattleMapSimpleObstacle obstacle in BattleMapSimpleObstacle)
 			{
-				item.CheckOcclusion();
+				obstacle.CheckOcclusion();
 			}
 		}
 	}
@@ -287,14 +287,14 @@ public class BattleMap : MonoBehaviour
 	public void StaticInit(BattleManagerV2 battleManagerV2)
 	{
 		MaxVisibleHeight = 0;
-		int num = MapSize.y * MapSize.x;
+		int tileCount = MapSize.y * MapSize.x;
 		foreach (BattleMapTile battleMapTile in BattleMapTiles)
 		{
 			battleMapTile.Init(battleManagerV2, staticMap: true);
 			// Sorting order falls as y rises and grows with x, so lower rows draw in front; with a
 			// 10x8 map, tile (3,2) gets (80 - 20 + 3) * 10 = 630. The step of 10 leaves room for
 			// objects drawn just above a tile, such as obstacles at order + 1.
-			battleMapTile.ChangeOrder((num - battleMapTile.Location.y * MapSize.x + battleMapTile.Location.x) * 10);
+			battleMapTile.ChangeOrder((tileCount - battleMapTile.Location.y * MapSize.x + battleMapTile.Location.x) * 10);
 			// The coordinate bounds only ever widen from their serialized values, so they must
 			// start at or inside the real tile extent.
 			if (HighestXCoordinate < battleMapTile.transform.position.x)
@@ -318,32 +318,32 @@ public class BattleMap : MonoBehaviour
 				MaxVisibleHeight = battleMapTile.Height;
 			}
 		}
-		foreach (BattleMapSimpleObstacle item in BattleMapSimpleObstacle)
+		foreach (BattleMapSimpleObstacle obstacle in BattleMapSimpleObstacle)
 		{
-			item.Init();
+			obstacle.Init();
 		}
 	}
 
 	public void DeactivateAllInteractableTilesWithTag(BattleMapTileInteractable.Tags tag)
 	{
-		List<BattleMapTileInteractable> list = new List<BattleMapTileInteractable>();
-		list.AddRange(BattleMapTileInteractables);
+		List<BattleMapTileInteractable> interactablesCopy = new List<BattleMapTileInteractable>();
+		interactablesCopy.AddRange(BattleMapTileInteractables);
 		// Iterates over a copy so the original list can change while tiles are deactivated.
-		foreach (BattleMapTileInteractable item in list)
+		foreach (BattleMapTileInteractable interactable in interactablesCopy)
 		{
 			// Tiles that have already triggered are left alone.
-			if (!item.HasAlreadyTriggered() && item.TileTags.Contains(tag))
+			if (!interactable.HasAlreadyTriggered() && interactable.TileTags.Contains(tag))
 			{
-				item.DeactivateInteractableTile();
+				interactable.DeactivateInteractableTile();
 			}
 		}
 	}
 
 	public void HideOcclusionSprites()
 	{
-		foreach (BattleMapSimpleObstacle item in BattleMapSimpleObstacle)
+		foreach (BattleMapSimpleObstacle obstacle in BattleMapSimpleObstacle)
 		{
-			item.HideOclussonSprite(true);
+			obstacle.HideOclussonSprite(true);
 		}
 	}
 
@@ -367,36 +367,36 @@ public class BattleMap : MonoBehaviour
 		{
 			return;
 		}
-		List<BattleMapTile> list = BattleMapTiles.Where((BattleMapTile tile) => !tile.IsOccupied(null)).ToList();
-		int num = 1000;
-		int num2 = 0;
-		int num3 = 0;
+		List<BattleMapTile> candidateTiles = BattleMapTiles.Where((BattleMapTile tile) => !tile.IsOccupied(null)).ToList();
+		int maxAttempts = 1000;
+		int attempts = 0;
+		int placedObstacles = 0;
 		List<GameObject> battleMapSimpleObstacles = QuestLocation.GetBattleMapSimpleObstacles();
 		// Stops after 1000 attempts, once enough obstacles are placed, or when no candidates are
 		// left; each tile is tried at most once because it is removed whether or not it was
 		// accepted.
-		while (num2 < num && num3 < ObstacleAmount && list.Count > 0)
+		while (attempts < maxAttempts && placedObstacles < ObstacleAmount && candidateTiles.Count > 0)
 		{
-			BattleMapTile battleMapTile = list[UnityEngine.Random.Range(0, list.Count)];
+			BattleMapTile battleMapTile = candidateTiles[UnityEngine.Random.Range(0, candidateTiles.Count)];
 			// Rejects tiles that would close a loop of obstacles or build a wall across the map.
 			if (!TileWouldCauseCycle(battleMapTile, maxUnitSize) && !TileWouldCauseWall(battleMapTile, maxUnitSize))
 			{
 				battleMapTile.TilesType = BattleMapTile.TilesTypes.OBSTRUCTED;
-				GameObject gameObject = UnityEngine.Object.Instantiate(battleMapSimpleObstacles[UnityEngine.Random.Range(0, battleMapSimpleObstacles.Count)], base.transform);
-				BattleMapSimpleObstacle component = gameObject.GetComponent<BattleMapSimpleObstacle>();
-				if (component != null)
+				GameObject obstacleObject = UnityEngine.Object.Instantiate(battleMapSimpleObstacles[UnityEngine.Random.Range(0, battleMapSimpleObstacles.Count)], base.transform);
+				BattleMapSimpleObstacle obstacle = obstacleObject.GetComponent<BattleMapSimpleObstacle>();
+				if (obstacle != null)
 				{
-					component.Init(battleMapTile);
-					BattleMapSimpleObstacle.Add(component);
+					obstacle.Init(battleMapTile);
+					BattleMapSimpleObstacle.Add(obstacle);
 				}
-				AdditionalObjectsToClean.Add(gameObject);
-				gameObject.transform.position = battleMapTile.transform.position;
+				AdditionalObjectsToClean.Add(obstacleObject);
+				obstacleObject.transform.position = battleMapTile.transform.position;
 				// One above the tile's order so the obstacle draws over its own tile.
-				gameObject.GetComponent<SortingGroup>().sortingOrder = battleMapTile.GetOrder() + 1;
-				num3++;
+				obstacleObject.GetComponent<SortingGroup>().sortingOrder = battleMapTile.GetOrder() + 1;
+				placedObstacles++;
 			}
-			list.Remove(battleMapTile);
-			num2++;
+			candidateTiles.Remove(battleMapTile);
+			attempts++;
 		}
 	}
 
@@ -411,32 +411,31 @@ public class BattleMap : MonoBehaviour
 		{
 			return;
 		}
-		List<BattleMapTile> list = BattleMapTiles.Where((BattleMapTile tile) => !tile.IsOccupied(null) && tile.TilesType == BattleMapTile.TilesTypes.FREE).ToList();
+		List<BattleMapTile> candidateTiles = BattleMapTiles.Where((BattleMapTile tile) => !tile.IsOccupied(null) && tile.TilesType == BattleMapTile.TilesTypes.FREE).ToList();
 		List<GameObject> battleMapInteractableTiles = QuestLocation.GetBattleMapInteractableTiles();
-		if (battleMapInteractableTiles.Count <= 0 || list.Count <= 0)
+		if (battleMapInteractableTiles.Count <= 0 || candidateTiles.Count <= 0)
 		{
 			return;
 		}
-		int num = 1000;
-		int num2 = 0;
-		int num3 = 0;
-		while (num2 < num && num3 < InteractableTilesAmount && list.Count > 0)
+		int maxAttempts = 1000;
+		int attempts = 0;
+		int placedInteractables = 0;
+		while (attempts < maxAttempts && placedInteractables < InteractableTilesAmount && candidateTiles.Count > 0)
 		{
-			BattleMapTile battleMapTile = list[UnityEngine.Random.Range(0, list.Count)];
-			GameObject gameObject = battleMapInteractableTiles[UnityEngine.Random.Range(0, battleMapInteractableTiles.Count)];
+			BattleMapTile battleMapTile = candidateTiles[UnityEngine.Random.Range(0, candidateTiles.Count)];
+			GameObject interactablePrefab = battleMapInteractableTiles[UnityEngine.Random.Range(0, battleMapInteractableTiles.Count)];
 			// Interactables marked NotObstructing skip the loop and wall checks, as they do not
 			// block movement.
-			if (gameObject.GetComponent<BattleMapTileInteractable>().NotObstructing || (!TileWouldCauseCycle(battleMapTile, maxUnitSize) && !TileWouldCauseWall(battleMapTile, maxUnitSize)))
+			if (interactablePrefab.GetComponent<BattleMapTileInteractable>().NotObstructing || (!TileWouldCauseCycle(battleMapTile, maxUnitSize) && !TileWouldCauseWall(battleMapTile, maxUnitSize)))
 			{
-				GameObject gameObject2 = UnityEngine.Object.Instantiate(gameObject, battleMapTile.transform.position, Quaternion.identity);
-				AdditionalObjectsToClean.Add(gameObject2);
-				BattleMapTileInteractable component = gameObject2.GetComponent<BattleMapTileInteractable>();
-				battleMapTile.SetInteractableTile(component);
-				num3++;
+				GameObject interactableObject = UnityEngine.Object.Instantiate(interactablePrefab, battleMapTile.transform.position, Quaternion.identity);
+				AdditionalObjectsToClean.Add(interactableObject);
+				battleMapTile.SetInteractableTile(interactableObject.GetComponent<BattleMapTileInteractable>());
+				placedInteractables++;
 			}
 			// The tile is dropped after every try, so the loop always ends once the candidate list
 			// is empty.
-			list.Remove(battleMapTile);
+			candidateTiles.Remove(battleMapTile);
 		}
 	}
 
@@ -449,10 +448,9 @@ public class BattleMap : MonoBehaviour
 		foreach (BattleMapInteractableTileRandomizer battleMapInteractableTileRandomizer in BattleMapInteractableTileRandomizers)
 		{
 			BattleMapTile battleMapTile = battleMapInteractableTileRandomizer.BattleMapTile;
-			GameObject gameObject = UnityEngine.Object.Instantiate(battleMapInteractableTileRandomizer.BattleMapTileInteractables[UnityEngine.Random.Range(0, battleMapInteractableTileRandomizer.BattleMapTileInteractables.Count)], battleMapTile.transform.position, Quaternion.identity);
-			AdditionalObjectsToClean.Add(gameObject);
-			BattleMapTileInteractable component = gameObject.GetComponent<BattleMapTileInteractable>();
-			battleMapTile.SetInteractableTile(component);
+			GameObject interactableObject = UnityEngine.Object.Instantiate(battleMapInteractableTileRandomizer.BattleMapTileInteractables[UnityEngine.Random.Range(0, battleMapInteractableTileRandomizer.BattleMapTileInteractables.Count)], battleMapTile.transform.position, Quaternion.identity);
+			AdditionalObjectsToClean.Add(interactableObject);
+			battleMapTile.SetInteractableTile(interactableObject.GetComponent<BattleMapTileInteractable>());
 			battleMapInteractableTileRandomizer.gameObject.SetActive(value: false);
 		}
 	}
@@ -544,22 +542,22 @@ public class BattleMap : MonoBehaviour
 						continue;
 					}
 					Vector2Int location = adventurerSideCharacter.BattleMapTiles[0].Location;
-					Vector2Int vector2Int = battleMapTile.Location - location;
-					int num = Mathf.Abs(vector2Int.x) + Mathf.Abs(vector2Int.y);
+					Vector2Int offset = battleMapTile.Location - location;
+					int distance = Mathf.Abs(offset.x) + Mathf.Abs(offset.y);
 					// Heroes count fully within their hostile influence range and by inverse
 					// square beyond it, so a tile at distance 3 gets 1/9. The sum is then averaged
 					// over all adventurer-side characters.
-					if (num <= adventurerSideCharacter.CurrentHostileInfluenceRange)
+					if (distance <= adventurerSideCharacter.CurrentHostileInfluenceRange)
 					{
 						// Characters with no tile are skipped but still count in the divisor.
 						battleMapTile.SetHeroesInfluence(battleMapTile.GetHeroesInfluence() + 1f);
 					}
 					else
 					{
-						battleMapTile.SetHeroesInfluence(battleMapTile.GetHeroesInfluence() + 1f / Mathf.Pow(num, 2f));
+						battleMapTile.SetHeroesInfluence(battleMapTile.GetHeroesInfluence() + 1f / Mathf.Pow(distance, 2f));
 					}
 				}
-				battleMapTile.SetHeroesInfluence(battleMapTile.GetHeroesInfluence() / (float)BattleManager.GetAdventurerSideCharacters().Count);
+				battleMapTile.SetHeroesInfluence(battleMapTile.GetHeroesInfluence() / BattleManager.GetAdventurerSideCharacters().Count);
 			}
 			battleMapTile.SetEnemyInfluence(0f);
 			if (BattleManager.GetMainEnemies().Count > 0)
@@ -570,21 +568,21 @@ public class BattleMap : MonoBehaviour
 					{
 						continue;
 					}
-					Vector2Int location2 = mainEnemy.BattleMapTiles[0].Location;
-					Vector2Int vector2Int2 = battleMapTile.Location - location2;
-					int num2 = Mathf.Abs(vector2Int2.x) + Mathf.Abs(vector2Int2.y);
+					Vector2Int location = mainEnemy.BattleMapTiles[0].Location;
+					Vector2Int offset = battleMapTile.Location - location;
+					int distance = Mathf.Abs(offset.x) + Mathf.Abs(offset.y);
 					// Distance 0 is handled separately to avoid dividing by zero; it contributes
 					// 1, the same as 1/1 at distance 1.
-					if (num2 <= 0)
+					if (distance <= 0)
 					{
 						battleMapTile.SetEnemyInfluence(battleMapTile.GetEnemyInfluence() + 1f);
 					}
 					else
 					{
-						battleMapTile.SetEnemyInfluence(battleMapTile.GetEnemyInfluence() + 1f / Mathf.Pow(num2, 2f));
+						battleMapTile.SetEnemyInfluence(battleMapTile.GetEnemyInfluence() + 1f / Mathf.Pow(distance, 2f));
 					}
 				}
-				battleMapTile.SetEnemyInfluence(battleMapTile.GetEnemyInfluence() / (float)BattleManager.GetMainEnemies().Count);
+				battleMapTile.SetEnemyInfluence(battleMapTile.GetEnemyInfluence() / BattleManager.GetMainEnemies().Count);
 			}
 			battleMapTile.SetNeutralInfluence(0f);
 			// Skipping an empty neutral list keeps the average below from dividing by zero.
@@ -596,20 +594,20 @@ public class BattleMap : MonoBehaviour
 			{
 				if (neutralCharacter.BattleMapTiles.Count > 0)
 				{
-					Vector2Int location3 = neutralCharacter.BattleMapTiles[0].Location;
-					Vector2Int vector2Int3 = battleMapTile.Location - location3;
-					int num3 = Mathf.Abs(vector2Int3.x) + Mathf.Abs(vector2Int3.y);
-					if (num3 <= 0)
+					Vector2Int location = neutralCharacter.BattleMapTiles[0].Location;
+					Vector2Int offset = battleMapTile.Location - location;
+					int distance = Mathf.Abs(offset.x) + Mathf.Abs(offset.y);
+					if (distance <= 0)
 					{
 						battleMapTile.SetNeutralInfluence(battleMapTile.GetNeutralInfluence() + 1f);
 					}
 					else
 					{
-						battleMapTile.SetNeutralInfluence(battleMapTile.GetNeutralInfluence() + 1f / Mathf.Pow(num3, 2f));
+						battleMapTile.SetNeutralInfluence(battleMapTile.GetNeutralInfluence() + 1f / Mathf.Pow(distance, 2f));
 					}
 				}
 			}
-			battleMapTile.SetNeutralInfluence(battleMapTile.GetNeutralInfluence() / (float)BattleManager.GetNeutralCharacters().Count);
+			battleMapTile.SetNeutralInfluence(battleMapTile.GetNeutralInfluence() / BattleManager.GetNeutralCharacters().Count);
 		}
 	}
 
@@ -622,9 +620,9 @@ public class BattleMap : MonoBehaviour
 	public bool TileWouldCauseTrapped(BattleMapTile battleMapTile)
 	{
 		List<BattleMapTile> neighbors = battleMapTile.GetNeighbors();
-		foreach (BattleMapTile item in neighbors)
+		foreach (BattleMapTile neighbor in neighbors)
 		{
-			if (IsTileTrapped(item, battleMapTile))
+			if (IsTileTrapped(neighbor, battleMapTile))
 			{
 				return true;
 			}
@@ -654,17 +652,17 @@ public class BattleMap : MonoBehaviour
 	private bool TilesWouldCauseCycleRecursive(List<BattleMapTile> visitedTiles, BattleMapTile parentTile, BattleMapTile currentTile, int maxUnitSize)
 	{
 		visitedTiles.Add(currentTile);
-		foreach (BattleMapTile item in GetConnectedObstacleTiles(currentTile, maxUnitSize))
+		foreach (BattleMapTile connectedTile in GetConnectedObstacleTiles(currentTile, maxUnitSize))
 		{
-			if (!visitedTiles.Contains(item))
+			if (!visitedTiles.Contains(connectedTile))
 			{
-				if (!TilesWouldCauseCycleRecursive(visitedTiles, currentTile, item, maxUnitSize))
+				if (!TilesWouldCauseCycleRecursive(visitedTiles, currentTile, connectedTile, maxUnitSize))
 				{
 					continue;
 				}
 				return true;
 			}
-			if (item != parentTile)
+			if (connectedTile != parentTile)
 			{
 				return true;
 			}
@@ -709,9 +707,9 @@ public class BattleMap : MonoBehaviour
 		{
 			return true;
 		}
-		foreach (BattleMapTile item in GetConnectedObstacleTiles(currentTile, maxUnitSize))
+		foreach (BattleMapTile connectedTile in GetConnectedObstacleTiles(currentTile, maxUnitSize))
 		{
-			if (!visitedTiles.Contains(item) && TileWouldCauseWallRecursive(visitedTiles, edgeTiles, item, maxUnitSize))
+			if (!visitedTiles.Contains(connectedTile) && TileWouldCauseWallRecursive(visitedTiles, edgeTiles, connectedTile, maxUnitSize))
 			{
 				return true;
 			}
@@ -721,9 +719,9 @@ public class BattleMap : MonoBehaviour
 
 	public void CleanUp()
 	{
-		foreach (GameObject item in AdditionalObjectsToClean)
+		foreach (GameObject objectToClean in AdditionalObjectsToClean)
 		{
-			UnityEngine.Object.Destroy(item);
+			UnityEngine.Object.Destroy(objectToClean);
 		}
 	}
 
