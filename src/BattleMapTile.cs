@@ -419,58 +419,58 @@ public class BattleMapTile : MonoBehaviour
     }
     public List<BattleMapTile> GetNeighborTilesIncludingCorners()
     {
-        List<BattleMapTile> list = new List<BattleMapTile>();
+        List<BattleMapTile> neighbors = new List<BattleMapTile>();
         if (TopNeighbor != null)
         {
-            list.Add(TopNeighbor);
+            neighbors.Add(TopNeighbor);
             // Corner tiles are reached through two routes, and the Contains checks keep each one
             // from being added twice.
-            if (TopNeighbor.LeftNeighbor != null && list.Contains(TopNeighbor.LeftNeighbor) == false)
+            if (TopNeighbor.LeftNeighbor != null && neighbors.Contains(TopNeighbor.LeftNeighbor) == false)
             {
-                list.Add(TopNeighbor.LeftNeighbor);
+                neighbors.Add(TopNeighbor.LeftNeighbor);
             }
-            if (TopNeighbor.RightNeighbor != null && list.Contains(TopNeighbor.RightNeighbor) == false)
+            if (TopNeighbor.RightNeighbor != null && neighbors.Contains(TopNeighbor.RightNeighbor) == false)
             {
-                list.Add(TopNeighbor.RightNeighbor);
+                neighbors.Add(TopNeighbor.RightNeighbor);
             }
         }
         if(RightNeighbor != null)
         {
-            list.Add(RightNeighbor);
-            if (RightNeighbor.TopNeighbor != null && list.Contains(RightNeighbor.TopNeighbor) == false)
+            neighbors.Add(RightNeighbor);
+            if (RightNeighbor.TopNeighbor != null && neighbors.Contains(RightNeighbor.TopNeighbor) == false)
             {
-                list.Add(RightNeighbor.TopNeighbor);
+                neighbors.Add(RightNeighbor.TopNeighbor);
             }
-            if (RightNeighbor.BottomNeighbor != null && list.Contains(RightNeighbor.BottomNeighbor) == false)
+            if (RightNeighbor.BottomNeighbor != null && neighbors.Contains(RightNeighbor.BottomNeighbor) == false)
             {
-                list.Add(RightNeighbor.BottomNeighbor);
+                neighbors.Add(RightNeighbor.BottomNeighbor);
             }
         }
         if (BottomNeighbor != null)
         {
-            list.Add(BottomNeighbor);
-            if (BottomNeighbor.LeftNeighbor != null && list.Contains(BottomNeighbor.LeftNeighbor) == false)
+            neighbors.Add(BottomNeighbor);
+            if (BottomNeighbor.LeftNeighbor != null && neighbors.Contains(BottomNeighbor.LeftNeighbor) == false)
             {
-                list.Add(BottomNeighbor.LeftNeighbor);
+                neighbors.Add(BottomNeighbor.LeftNeighbor);
             }
-            if (BottomNeighbor.RightNeighbor != null && list.Contains(BottomNeighbor.RightNeighbor) == false)
+            if (BottomNeighbor.RightNeighbor != null && neighbors.Contains(BottomNeighbor.RightNeighbor) == false)
             {
-                list.Add(BottomNeighbor.RightNeighbor);
+                neighbors.Add(BottomNeighbor.RightNeighbor);
             }
         }
         if (LeftNeighbor != null)
         {
-            list.Add(LeftNeighbor);
-            if (LeftNeighbor.TopNeighbor != null && list.Contains(LeftNeighbor.TopNeighbor) == false)
+            neighbors.Add(LeftNeighbor);
+            if (LeftNeighbor.TopNeighbor != null && neighbors.Contains(LeftNeighbor.TopNeighbor) == false)
             {
-                list.Add(LeftNeighbor.TopNeighbor);
+                neighbors.Add(LeftNeighbor.TopNeighbor);
             }
-            if (LeftNeighbor.BottomNeighbor != null && list.Contains(LeftNeighbor.BottomNeighbor) == false)
+            if (LeftNeighbor.BottomNeighbor != null && neighbors.Contains(LeftNeighbor.BottomNeighbor) == false)
             {
-                list.Add(LeftNeighbor.BottomNeighbor);
+                neighbors.Add(LeftNeighbor.BottomNeighbor);
             }
         }
-        return list;
+        return neighbors;
     }
     public bool InterruptsMovement(BattleCharacter battleCharacter)
     {
@@ -551,13 +551,13 @@ public class BattleMapTile : MonoBehaviour
         BattleMapTileInteractables.Add(battleMapTileInteractable);
         battleMapTileInteractable.Init(this);
     }
-    public void SetLocation(Vector2Int vector2Int, Vector2Int mapSize)
+    public void SetLocation(Vector2Int location, Vector2Int mapSize)
     {
-        Location = vector2Int;
+        Location = location;
         // Draw order grows with x and falls with y, in steps of 10. Each row spans 10 * mapSize.x,
         // so the x term (at most 10 * (mapSize.x - 1)) stays inside its row's band. Example on a
         // 10x10 map at (3,2): 3*10 + 10*(100 - 20) = 830, while (3,3) gives 730.
-        SortingGroup.sortingOrder = Order = vector2Int.x * 10 + 10 * ((mapSize.x* mapSize.y) - (vector2Int.y * mapSize.x));
+        SortingGroup.sortingOrder = Order = location.x * 10 + 10 * ((mapSize.x* mapSize.y) - (location.y * mapSize.x));
     }
 
     /// <summary>
@@ -657,9 +657,8 @@ public class BattleMapTile : MonoBehaviour
     //Debug:
     public void ShowValueText(BattleCharacter battleCharacter)
     {
-        BattleCharacter x = battleCharacter;
-        x.EnemyAI.CheckCurrentState();
-        ValueText.text = x.EnemyAI.EvaluatePositionV2(this).ToString();
+        battleCharacter.EnemyAI.CheckCurrentState();
+        ValueText.text = battleCharacter.EnemyAI.EvaluatePositionV2(this).ToString();
         DebugCanvas.SetActive(true);
     }
 
