@@ -432,19 +432,19 @@ public class BattleMapTileInteractable : MonoBehaviour
                 else
                 {
                     //check if any status effect were removed
-                    List<StatusEffect> temp = new List<StatusEffect>();
+                    List<StatusEffect> strippedEffects = new List<StatusEffect>();
                     // While the character stays in range, any recorded effect no longer on the
                     // character is re-added, so the area keeps reapplying what was stripped.
                     foreach (var statusEffect in affedcharacter.AppliedEffects)
                     {
                         if (!affedcharacter.BattleCharacter.GetStatusEffects().Contains(statusEffect))
                         {
-                            temp.Add(statusEffect);
+                            strippedEffects.Add(statusEffect);
                         }
                     }
-                    if (temp.Count > 0)
+                    if (strippedEffects.Count > 0)
                     {
-                        affedcharacter.BattleCharacter.AddEffects(temp, false, true);
+                        affedcharacter.BattleCharacter.AddEffects(strippedEffects, false, true);
                     }
                 }
 
@@ -778,9 +778,9 @@ public class BattleMapTileInteractable : MonoBehaviour
 
         // Iterate over a copy, because DeactivateInteractableTile can remove entries from the
         // tile's list.
-        List<BattleMapTileInteractable> temp = new List<BattleMapTileInteractable>();
-        temp.AddRange(battleMapTile.GetBattleMapTileInteractables());
-        foreach (BattleMapTileInteractable battleMapTileInteractable in temp)
+        List<BattleMapTileInteractable> interactablesCopy = new List<BattleMapTileInteractable>();
+        interactablesCopy.AddRange(battleMapTile.GetBattleMapTileInteractables());
+        foreach (BattleMapTileInteractable battleMapTileInteractable in interactablesCopy)
         {
             // Only other, still active interactables can be destroyed.
             if (battleMapTileInteractable != this && !battleMapTileInteractable.Triggered)
