@@ -638,7 +638,7 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener,IQuestMapSceneHa
             bool shakeCharacterInTheEnd, float effectsExecutionTime, ActiveSkill relatedSkill, bool findTileNoMatterWhat, bool teleport)    
         {
             BattleMapTile goalTile = null;
-            TargetInformations temp = new TargetInformations()
+            TargetInformations moveTargetInformations = new TargetInformations()
             {
                 ActionCost = 0,
                 TargetType = ActiveSkill.TargetTypes.FREE_POSITION,
@@ -651,8 +651,8 @@ public partial class BattleManagerV2 : MonoBehaviour, IListener,IQuestMapSceneHa
                 CanBeObstructed = false
             };
             List<BattleMapTile> potentialMoveTiles =
-                UtilityClass.GetAffectedTiles(battleCharacter, temp,
-                    UtilityClass.GetReachableTiles(battleCharacter, battleCharacter.BattleMapTiles, temp), new List<BaseCharacter.Tags>());
+                UtilityClass.GetAffectedTiles(battleCharacter, moveTargetInformations,
+                    UtilityClass.GetReachableTiles(battleCharacter, battleCharacter.BattleMapTiles, moveTargetInformations), new List<BaseCharacter.Tags>());
 
             // Excluded tiles are removed after range filtering; a tile listed twice or not in
             // range is harmless.
