@@ -633,22 +633,22 @@ public partial class Character : BaseCharacter, IRequirementTarget, IInfoObject,
         List<BaseItem> equipments = new List<BaseItem>();
         if (Accessoir1 != null)
         {
-            equipments.Add((BaseItem)Accessoir1);
+            equipments.Add(Accessoir1);
             Accessoir1 = null;
         }
         if (Accessoir2 != null)
         {
-            equipments.Add((BaseItem)Accessoir2);
+            equipments.Add(Accessoir2);
             Accessoir2 = null;
         }
         if (EquippedArmor != null)
         {
-            equipments.Add((BaseItem)EquippedArmor);
+            equipments.Add(EquippedArmor);
             EquippedArmor = null;
         }
         if (EquippedWeapon != null)
         {
-            equipments.Add((BaseItem)EquippedWeapon);
+            equipments.Add(EquippedWeapon);
             EquippedWeapon = null;
         }
         DeathInformation = deathInformations;
