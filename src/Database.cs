@@ -2598,11 +2598,11 @@ public class Database : MonoBehaviour
         CurrentAdventurerTitles = new List<AdventurerTitle>();
         foreach (AdventurerTitle adventurerTitle in GetAllAdventurerTitles())
         {
-            AdventurerTitle.SaveDataAdventurerTitle saveData2 = saveData.SaveDataGeneral.SaveDataAdventurerTitles.FirstOrDefault(savedata => savedata.ID == adventurerTitle.ID);
-            if (saveData2 != null)
+            AdventurerTitle.SaveDataAdventurerTitle savedTitleData = saveData.SaveDataGeneral.SaveDataAdventurerTitles.FirstOrDefault(savedata => savedata.ID == adventurerTitle.ID);
+            if (savedTitleData != null)
             {
-                AdventurerTitle loadedData = saveData2.GetLoadedData(this) as AdventurerTitle;
-                loadedData.LoadReferences(saveData2, this);
+                AdventurerTitle loadedData = savedTitleData.GetLoadedData(this) as AdventurerTitle;
+                loadedData.LoadReferences(savedTitleData, this);
                 CurrentAdventurerTitles.Add(loadedData);
             }
             else
