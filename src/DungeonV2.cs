@@ -610,8 +610,7 @@ public class DungeonV2 : MonoBehaviour, DialogueSystem.IDialogueSystemHandler
                         .GetNewInstance(QuestMapManager.GetEnemyEncounterPoints(), false) as BossEncounter;
                     bossEncounter.SetEnemyLevels(Database.CurrentQuest.Difficulty, enemyLevelModifier);
                     // The boss room is not removed from the pool, so later spawns may share it.
-                    GameObject gameObject = MonsterTargetFigurePrefab;
-                    MonsterFigure monsterFigure = roomV2.SpawnEnemy(gameObject, bossEncounter, this,
+                    MonsterFigure monsterFigure = roomV2.SpawnEnemy(MonsterTargetFigurePrefab, bossEncounter, this,
                         QuestMapManager, globalVariableTable.QuestmapEnemyTargetStandardWanderingRadius, 
                         globalVariableTable.QuestmapEnemyTargetStandardDetectionRadius, globalVariableTable.QuestmapEnemyTargetStandardSpeed);
 
@@ -650,21 +649,21 @@ public class DungeonV2 : MonoBehaviour, DialogueSystem.IDialogueSystemHandler
                 // x is matched against the quest difficulty, y is the chance per roll, and z is
                 // the number of rolls. With no matching entry the default zero vector gives no
                 // rolls.
-                Vector3Int integers2Element = globalVariableTable.EliteMaxSpawnChance.FirstOrDefault(spawnChange => spawnChange.x == QuestMapManager.GlobalDatabase.CurrentQuest.Difficulty);
+                Vector3Int eliteSpawnChance = globalVariableTable.EliteMaxSpawnChance.FirstOrDefault(spawnChange => spawnChange.x == QuestMapManager.GlobalDatabase.CurrentQuest.Difficulty);
                 int chance = 0;
-                for (int i = 0; i < integers2Element.z; i++)
+                for (int i = 0; i < eliteSpawnChance.z; i++)
                 {
-                    if (UtilityClass.RandomChance(integers2Element.y))
+                    if (UtilityClass.RandomChance(eliteSpawnChance.y))
                     {
                         chance++;
                     }
                 }
 
-                QuestMapSimpleEffect simpleEffect2 = QuestMapManager.GetSimpleQuestMapEffect(QuestMapSimpleEffect.SimpleEffectTypes.MORE_ELITES);
-                if (simpleEffect2!=null)
+                QuestMapSimpleEffect moreElitesEffect = QuestMapManager.GetSimpleQuestMapEffect(QuestMapSimpleEffect.SimpleEffectTypes.MORE_ELITES);
+                if (moreElitesEffect!=null)
                 {
                     // The more-elites effect adds its magnitude directly as extra elites.
-                    chance += simpleEffect2.Magnitude;
+                    chance += moreElitesEffect.Magnitude;
                 }
                 for (int i = 0; i < chance; i++)
                 {
