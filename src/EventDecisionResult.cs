@@ -45,11 +45,11 @@ public class EventDecisionResult : ScriptableObject, IEventPopupHandler
         // every living character, and the actor flags are ignored.
         if (TargetRequirements.Active)
         {
-            List<Character> Temp = new List<Character>();
+            List<Character> candidates = new List<Character>();
             // TargetsOnlyFromActors wins if both actor flags are set.
             if (TargetsOnlyFromActors)
             {
-                Temp.AddRange(EventPopup.GetActors());
+                candidates.AddRange(EventPopup.GetActors());
             }
             else if (TargetOnlyFromNonActor)
             {
@@ -58,19 +58,19 @@ public class EventDecisionResult : ScriptableObject, IEventPopupHandler
                 {
                     if (!EventPopup.GetActors().Contains(character))
                     {
-                        Temp.Add(character);
+                        candidates.Add(character);
                     }
                 }
             }
             else
             {
-                Temp.AddRange(EventPopup.QuestMapManager.GetLivingCharacters());
+                candidates.AddRange(EventPopup.QuestMapManager.GetLivingCharacters());
             }
-            foreach (var item in Temp)
+            foreach (var candidate in candidates)
             {
-                if (TargetRequirements.DoesCharacterFulfillRequirements(item))
+                if (TargetRequirements.DoesCharacterFulfillRequirements(candidate))
                 {
-                    Targets.Add(item);
+                    Targets.Add(candidate);
                 }
             }
         }
@@ -955,9 +955,9 @@ public class EventDecisionResult : ScriptableObject, IEventPopupHandler
                             // Each character gets its own copies of the status effects, so
                             // durations and state are never shared between characters.
                             List<StatusEffect> StatusEffectsCopies = new List<StatusEffect>();
-                            foreach (var statusEffect1 in StatusEffects.Value)
+                            foreach (var statusEffectTemplate in StatusEffects.Value)
                             {
-                                StatusEffect StatusEffectCopy = Instantiate(statusEffect1);
+                                StatusEffect StatusEffectCopy = Instantiate(statusEffectTemplate);
                                 StatusEffectsCopies.Add(StatusEffectCopy);
                             }
                             // Durations count encounters, not turns.
