@@ -94,8 +94,6 @@ public class OutActionRestoration : OutAction
     public override BaseScriptableObject GetNewInstance()
     {
         // Copy so the cached target list of one use is not shared through the asset.
-        OutActionRestoration copy = Instantiate(this) as OutActionRestoration;
-        
-        return copy;
+        return Instantiate(this);
     }
 }
