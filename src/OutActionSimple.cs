@@ -103,9 +103,7 @@ public class OutActionSimple : OutAction
     }
     public override BaseScriptableObject GetNewInstance()
     {
-        OutActionSimple copy = Instantiate(this) as OutActionSimple;
-
-        return copy;
+        return Instantiate(this);
     }
 
     /// <summary>
