@@ -19,7 +19,7 @@ public class OutActionSkill : OutAction
 
     public override BaseScriptableObject GetNewInstance()
     {
-        OutActionSkill copy = Instantiate(this) as OutActionSkill;
+        OutActionSkill copy = Instantiate(this);
         // The skill is copied too so each instance owns its own skill.
         copy.ActiveSkill = ActiveSkill.GetNewInstance() as ActiveSkill;
         return copy;
