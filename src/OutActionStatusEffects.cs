@@ -45,6 +45,6 @@ public class OutActionStatusEffects : OutAction
 
     public override BaseScriptableObject GetNewInstance()
     {
-        return Instantiate(this) as OutActionStatusEffects;
+        return Instantiate(this);
     }
 }
