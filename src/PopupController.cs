@@ -44,7 +44,7 @@ public class PopupController : MonoBehaviour
 
     public void setUpAPRecovered(int amount)
     {
-        setUp((Sprite)null, UtilityClass.GetLocalizedStringTextWithVariables(APRecoveredGameTextKey, APRecoveredGameText, new List<VariableReplacer> { new VariableReplacer("#AMOUNT", amount.ToString()) }));
+        setUp(null, UtilityClass.GetLocalizedStringTextWithVariables(APRecoveredGameTextKey, APRecoveredGameText, new List<VariableReplacer> { new VariableReplacer("#AMOUNT", amount.ToString()) }));
     }
 
     public void setUp(BattleCharacter.AttackResults attackResult, int amount, DamagePopup.DamageTypes damageType, AudioClip soundEffect = null)
