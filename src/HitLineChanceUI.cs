@@ -89,10 +89,10 @@ public class HitLineChanceUI : MonoBehaviour
                             }
                             else if (statEffect.GetStatusEffectType() == StatusEffect.StatusEffectTypes.DOT)
                             {
-                                StatusEffectDot temp = statEffect as StatusEffectDot;
+                                StatusEffectDot dotEffect = statEffect as StatusEffectDot;
                                 // && binds tighter than ||, so this reads as (bleeding and
                                 // BLEEDING) or (poison and POISON).
-                                if (temp.DotType == StatusEffectDot.DotTypes.BLEEDING && HitChanceType == HitChanceTypes.BLEEDING || temp.DotType == StatusEffectDot.DotTypes.POISON && HitChanceType == HitChanceTypes.POISON)
+                                if (dotEffect.DotType == StatusEffectDot.DotTypes.BLEEDING && HitChanceType == HitChanceTypes.BLEEDING || dotEffect.DotType == StatusEffectDot.DotTypes.POISON && HitChanceType == HitChanceTypes.POISON)
                                 {
                                     statusEffect = Instantiate(statEffect);
                                 }
