@@ -37,8 +37,8 @@ public class LoadingScreen : MonoBehaviour
 
         if (((float)Screen.width / (float)Screen.height)/ratio>=1.0f)
         {
-            float num = 1f / ((float)Screen.width / (float)Screen.height / ratio);
-            RectTransform.sizeDelta = new Vector2(800, 450) * num;
+            float scale = 1f / ((float)Screen.width / (float)Screen.height / ratio);
+            RectTransform.sizeDelta = new Vector2(800, 450) * scale;
         }
         LoadingImage.color = new Color(1, 1, 1, 1);
 
