@@ -248,14 +248,14 @@ public class HubManager : MonoBehaviour, IListener, IMessageBoxHandler, Dialogue
 
         // The gems are set for the current day once at startup. UpdateGemLight keeps them in step
         // afterwards.
-        int amm = Database.CurrentDay % GlobalVariableTable.GetInstance().RefreshMerchandisePeriod;
-        if (amm == 0)
+        int litGemCount = Database.CurrentDay % GlobalVariableTable.GetInstance().RefreshMerchandisePeriod;
+        if (litGemCount == 0)
         {
-            amm = 5;
+            litGemCount = 5;
         }
         for (int i = 0; i < DayLightGem.Count; i++)
         {
-            DayLightGem[i].Init(i < amm);
+            DayLightGem[i].Init(i < litGemCount);
         }
     }
 
@@ -288,16 +288,16 @@ public class HubManager : MonoBehaviour, IListener, IMessageBoxHandler, Dialogue
     /// </summary>
     private void UpdateGemLight()
     {
-        int amm = Database.CurrentDay % GlobalVariableTable.GetInstance().RefreshMerchandisePeriod;
-        if (amm == 0)
+        int litGemCount = Database.CurrentDay % GlobalVariableTable.GetInstance().RefreshMerchandisePeriod;
+        if (litGemCount == 0)
         {
-            amm = 5;
+            litGemCount = 5;
         }
         // A gem's alpha marks whether it is lit, 0 for unlit and 1 for lit, so the calls run only
         // on gems whose state actually changes.
-        if (amm > 1)
+        if (litGemCount > 1)
         {
-            for (int i = 0; i < amm; i++)
+            for (int i = 0; i < litGemCount; i++)
             {
                 if (DayLightGem[i].GemLight.color.a == 0)
                 {
@@ -1603,12 +1603,12 @@ public class HubManager : MonoBehaviour, IListener, IMessageBoxHandler, Dialogue
 
     public int GetTotalExpenses()
     {
-        int amm = 0;
+        int totalWages = 0;
         foreach (Character character in Database.GetRecruitedCharacters())
         {
-            amm += character.GetWage();
+            totalWages += character.GetWage();
         }
-        return amm;
+        return totalWages;
     }
 
     /// <summary>
@@ -2854,9 +2854,9 @@ public class HubManager : MonoBehaviour, IListener, IMessageBoxHandler, Dialogue
     public ItemStack BuyItem(ItemStack itemStack, int amount)
     {
         RemoveGold(itemStack.BaseItem.Value * amount);
-        ItemStack temp = AddItem(itemStack.BaseItem, amount);
+        ItemStack addedStack = AddItem(itemStack.BaseItem, amount);
         UpdateUI();
-        return temp;
+        return addedStack;
     }
 
     /// <summary>
