@@ -218,22 +218,22 @@ public partial class NPCAI
 
                 case ConditionTypes.TARGET_HEALTH_IS_BELOW_X:
 
-                    float charliePFY = 0;
+                    float averageHealthFraction = 0;
                     int targetAmount = 0;
                     List<BattleMapTile> affectedTiles = GetAffectedTiles(ai.BattleCharacter, targetInformations, getRelatedTargets(ai.BattleCharacter.Size, ai.BattleCharacter.BattleMapTiles, targetInformations, battleMapTile, rotation), activeSkill.TagRestrictions);
                     foreach (BattleMapTile affectedTile in affectedTiles)
                     {
                         if (affectedTile.GetBattleCharacter() != null)
                         {
-                            charliePFY += (float)affectedTile.GetBattleCharacter().GetCurrentHitPoints() / (float)affectedTile.GetBattleCharacter().GetCurrentBattleStat(BattleStats.HITPOINTS);
+                            averageHealthFraction += (float)affectedTile.GetBattleCharacter().GetCurrentHitPoints() / (float)affectedTile.GetBattleCharacter().GetCurrentBattleStat(BattleStats.HITPOINTS);
                             targetAmount++;
 
                         }
                     }
                     if (targetAmount > 0)
                     {
-                        charliePFY /= targetAmount;
-                        if (Mathf.RoundToInt(charliePFY * 100) <= IntValueCondition)
+                        averageHealthFraction /= targetAmount;
+                        if (Mathf.RoundToInt(averageHealthFraction * 100) <= IntValueCondition)
                         {
                             return true;
                         }
@@ -274,15 +274,15 @@ public partial class NPCAI
                 case ConditionTypes.HAS_AT_LEAST_X_TARGETS:
                     if(battleMapTile != null)
                     {
-                        int targetAmount1 = 0;
+                        int targetCount = 0;
                         foreach (BattleMapTile affectedTile in UtilityClass.GetAffectedTiles(ai.BattleCharacter, targetInformations, getRelatedTargets(ai.BattleCharacter.Size, ai.BattleCharacter.BattleMapTiles, targetInformations, battleMapTile, rotation), activeSkill.TagRestrictions))
                         {
                             if (affectedTile.GetBattleCharacter() != null)
                             {
-                                targetAmount1++;
+                                targetCount++;
                             }
                         }
-                        return targetAmount1 >= IntValueCondition;
+                        return targetCount >= IntValueCondition;
                     }
                     break;
 
@@ -365,8 +365,8 @@ public partial class NPCAI
                 case ConditionTypes.TARGET_HAS_ATLEAST_X_SIMPLESTATUSSTACKS:
                     if (battleMapTile.GetBattleCharacter() != null)
                     {
-                        SimpleStatusEffect simpleStatusEffect1 = battleMapTile.GetBattleCharacter().GetSimpleStatusEffect(SimpleStatusEffectType);
-                        if (simpleStatusEffect1 != null && simpleStatusEffect1.IsStackable() && simpleStatusEffect1.GetStackAmount(ai.BattleCharacter) >= IntValueCondition)
+                        SimpleStatusEffect targetStatusEffect = battleMapTile.GetBattleCharacter().GetSimpleStatusEffect(SimpleStatusEffectType);
+                        if (targetStatusEffect != null && targetStatusEffect.IsStackable() && targetStatusEffect.GetStackAmount(ai.BattleCharacter) >= IntValueCondition)
                         {
                             return true;
                         }
