@@ -208,11 +208,11 @@ public partial class NPCAI : ScriptableObject
             if (range > BattleCharacter.CurrentHostileInfluenceRange)
             {
 
-                foreach (List<BattleMapTile> ints in battleCharacterTargetInformation.AllEngangementPaths)
+                foreach (List<BattleMapTile> engagementPath in battleCharacterTargetInformation.AllEngangementPaths)
                 {
-                    if (closestPath == null || closestPath.Count > ints.Count)
+                    if (closestPath == null || closestPath.Count > engagementPath.Count)
                     {
-                        closestPath = ints;
+                        closestPath = engagementPath;
                     }
                 }
                 if (closestPath != null)
@@ -1108,12 +1108,12 @@ public partial class NPCAI : ScriptableObject
         smallestDistanceVector = new Vector2Int();
         foreach (BattleMapTile selectedTile in battleMapTiles)
         {
-            var distVect2 = battleMapTile.Location - selectedTile.Location;
-            int distance = Mathf.Abs(distVect2.x) + Mathf.Abs(distVect2.y);
+            var distanceVector = battleMapTile.Location - selectedTile.Location;
+            int distance = Mathf.Abs(distanceVector.x) + Mathf.Abs(distanceVector.y);
             if (distance < smallestDistance)
             {
                 smallestDistance = distance;
-                smallestDistanceVector = distVect2;
+                smallestDistanceVector = distanceVector;
             }
         }
         return smallestDistance;
@@ -1929,10 +1929,10 @@ public partial class NPCAI : ScriptableObject
 
         if (target.GetBattleCharacter() != null)
         {
-            var statusEffect2 = BattleCharacter.GetSimpleStatusEffect(SimpleStatusEffect.SimpleStatusEffectTypes.TAUNTED);
-            if (statusEffect2 != null)
+            var tauntEffect = BattleCharacter.GetSimpleStatusEffect(SimpleStatusEffect.SimpleStatusEffectTypes.TAUNTED);
+            if (tauntEffect != null)
             {
-                if (statusEffect2.GetSource() == target.GetBattleCharacter())
+                if (tauntEffect.GetSource() == target.GetBattleCharacter())
                 {
 
                     points += 10;
@@ -2127,7 +2127,7 @@ public partial class NPCAI : ScriptableObject
                                             break;
 
                                     }
-                                    float disDivider = (float)currentStat / (float)savedDebuffChanceFromEnemy;
+                                    float disDivider = (float)currentStat / savedDebuffChanceFromEnemy;
 
                                     if (disDivider > 0.8)
                                     {
@@ -2358,21 +2358,21 @@ public partial class NPCAI : ScriptableObject
                 {
                     enemyGroupWeight = 1;
                     List<BattleCharacter> allies = battleManager.GetAllies(BattleCharacter, false);
-                    foreach (BattleCharacter battleCharacter1 in battleManager.GetEnemies(BattleCharacter))
+                    foreach (BattleCharacter enemy in battleManager.GetEnemies(BattleCharacter))
                     {
                         List<BattleCharacter> battleCharactersToIgnore = new List<BattleCharacter>();
                         battleCharactersToIgnore.AddRange(allies);
-                        battleCharactersToIgnore.Add(battleCharacter1);
+                        battleCharactersToIgnore.Add(enemy);
 
                         int distance = 0;
                         List<BattleMapTile> path = null;
                         if (summonEffect.Enemy.GetBattleStat(BattleStats.MOVEMENT) > 0)
                         {
-                            path = battleManager.FindPathBetween(null, summonEffect.Enemy.Size, target, summonEffect.Enemy.GetBattleStat(BattleStats.MOVEMENT), battleCharacter1.BattleMapTiles[0], battleCharactersToIgnore, summonEffect.Enemy.GetSimplePassiveSkill(SimplePassiveSkill.SimplePassiveTypes.FLYER) != null);
+                            path = battleManager.FindPathBetween(null, summonEffect.Enemy.Size, target, summonEffect.Enemy.GetBattleStat(BattleStats.MOVEMENT), enemy.BattleMapTiles[0], battleCharactersToIgnore, summonEffect.Enemy.GetSimplePassiveSkill(SimplePassiveSkill.SimplePassiveTypes.FLYER) != null);
                         }
                         if (path == null)
                         {
-                            distance = GetClosestAirDistanceBetweenGroupOfTilesToGroupOfTile(battleCharacter1.BattleMapTiles, GetRelatedTilesForCharacterSize(summonEffect.Enemy.Size, target), out _); //assuming it cant walk AT ALL
+                            distance = GetClosestAirDistanceBetweenGroupOfTilesToGroupOfTile(enemy.BattleMapTiles, GetRelatedTilesForCharacterSize(summonEffect.Enemy.Size, target), out _); //assuming it cant walk AT ALL
                         }
                         else
                         {
