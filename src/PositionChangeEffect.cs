@@ -69,12 +69,12 @@ public class PositionChangeEffect : BaseEffect
     /// </summary>
     public override String GetEffectDescription(BaseCharacter baseCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
     {
-        String tmpDescr = GetBaseDescription(textManager);
-        foreach (BaseEffect tmp in EffectsToTriggerInTheEnd)
+        String description = GetBaseDescription(textManager);
+        foreach (BaseEffect followUpEffect in EffectsToTriggerInTheEnd)
         {
-            tmpDescr += "\n" + tmp.GetEffectDescription(baseCharacter, potion, textManager, activeSkill);
+            description += "\n" + followUpEffect.GetEffectDescription(baseCharacter, potion, textManager, activeSkill);
         }
-        return tmpDescr;
+        return description;
     }
 
     /// <summary>
@@ -83,12 +83,12 @@ public class PositionChangeEffect : BaseEffect
     /// </summary>
     public override String GetEffectDescription(BattleCharacter battleCharacter, bool potion, TextManager textManager, ActiveSkill activeSkill)
     {
-        String tmpDescr = GetBaseDescription(textManager);
-        foreach (BaseEffect tmp in EffectsToTriggerInTheEnd)
+        String description = GetBaseDescription(textManager);
+        foreach (BaseEffect followUpEffect in EffectsToTriggerInTheEnd)
         {
-            tmpDescr += "\n" + tmp.GetEffectDescription(battleCharacter, potion, textManager, activeSkill);
+            description += "\n" + followUpEffect.GetEffectDescription(battleCharacter, potion, textManager, activeSkill);
         }
-        return tmpDescr;
+        return description;
     }
 
     public String GetBaseDescription(TextManager textManager)
@@ -488,11 +488,11 @@ public class PositionChangeEffect : BaseEffect
                             // make sure we're able to walk there
                             if (tile.GetBattleCharacter().CanOccupyTile(neighborOfCaster))
                             {
-                                float tmpDist = (tile.transform.position - neighborOfCaster.transform.position).magnitude;
-                                if (minDist > tmpDist)
+                                float distance = (tile.transform.position - neighborOfCaster.transform.position).magnitude;
+                                if (minDist > distance)
                                 {
                                     targetTile = neighborOfCaster;
-                                    minDist = tmpDist;
+                                    minDist = distance;
                                 }
                             }
                         }
@@ -520,11 +520,11 @@ public class PositionChangeEffect : BaseEffect
                 tileTargetTile = Caster.BattleManager.CurrentHoveredOverTile;
             }
 
-            int r;
+            int distanceToTarget;
             BattleMap.Directions dir;
             // The direction from the caster to the target decides which side counts as "behind".
             // Other direction values leave goal null and nothing happens.
-            UtilityClass.GetRangeAndDirectionBetweenTwoTiles(tileTargetTile, Caster.BattleMapTiles, out r, out dir);
+            UtilityClass.GetRangeAndDirectionBetweenTwoTiles(tileTargetTile, Caster.BattleMapTiles, out distanceToTarget, out dir);
             BattleMapTile goal = null;
             switch (dir)
             {
@@ -785,12 +785,12 @@ public class PositionChangeEffect : BaseEffect
             {
                 tileTargetTile = Caster.BattleManager.CurrentHoveredOverTile;
             }
-            int r;
+            int distanceToTarget;
             BattleMap.Directions dir;
-            UtilityClass.GetRangeAndDirectionBetweenTwoTiles(tileTargetTile, Caster.BattleMapTiles, out r, out dir);
+            UtilityClass.GetRangeAndDirectionBetweenTwoTiles(tileTargetTile, Caster.BattleMapTiles, out distanceToTarget, out dir);
             // The distance and direction to the targeted tile replace Range, so the caster moves
             // exactly as far as the targeted tile.
-            Caster.BattleManager.PushPullBattleCharacterForcibly(Caster, Caster, r, dir, triggerStringType, skillEffects, InstantiatedCastEffects, InstantiatedSelfEffect, targetInformations, Shake, EffectsOnGoalTile, false, SkillEffectsExecutionTime, Caster.CurrentSkillToExecute, newAttackResult, isCrit);
+            Caster.BattleManager.PushPullBattleCharacterForcibly(Caster, Caster, distanceToTarget, dir, triggerStringType, skillEffects, InstantiatedCastEffects, InstantiatedSelfEffect, targetInformations, Shake, EffectsOnGoalTile, false, SkillEffectsExecutionTime, Caster.CurrentSkillToExecute, newAttackResult, isCrit);
         }
         // targetted neighbor free tile (with shortest air distance
         else if (PositionChangeType == PositionChangeTypes.TARGETED_ADJACENT_FREE_TILE || PositionChangeType == PositionChangeTypes.TARGETED_ADJACENT_FREE_TILE_TELEPORT)
@@ -815,11 +815,11 @@ public class PositionChangeEffect : BaseEffect
                 // tile can't be occupied
                 if (!neighborBattleMapTile.IsOccupied())
                 {
-                    int run = UtilityClass.GetClosestAirDistanceBetweenGroupOfTilesToGroupOfTile(new List<BattleMapTile>() { neighborBattleMapTile }, Caster.BattleMapTiles, out Vector2Int _);
-                    if (shortestDistanceTile == null || shortestDistance > run)
+                    int distance = UtilityClass.GetClosestAirDistanceBetweenGroupOfTilesToGroupOfTile(new List<BattleMapTile>() { neighborBattleMapTile }, Caster.BattleMapTiles, out Vector2Int _);
+                    if (shortestDistanceTile == null || shortestDistance > distance)
                     {
                         shortestDistanceTile = neighborBattleMapTile;
-                        shortestDistance = run;
+                        shortestDistance = distance;
                     }
                 }
             }
@@ -905,9 +905,9 @@ public class PositionChangeEffect : BaseEffect
                 {
                     tileTargetTile = Caster.BattleManager.CurrentHoveredOverTile;
                 }
-                int r;
+                int distanceToTarget;
                 BattleMap.Directions dir;
-                UtilityClass.GetRangeAndDirectionBetweenTwoTiles(tileTargetTile, Caster.BattleMapTiles, out r, out dir);
+                UtilityClass.GetRangeAndDirectionBetweenTwoTiles(tileTargetTile, Caster.BattleMapTiles, out distanceToTarget, out dir);
                 // Reverses the direction to the target so the caster moves Range tiles away from
                 // it. Any other direction value is passed on unchanged.
                 switch (dir)
@@ -1016,9 +1016,9 @@ public class PositionChangeEffect : BaseEffect
     /// </summary>
     public override bool HasDamagingEffect(bool onlyAllyRelevant)
     {
-        foreach (BaseEffect baseEffectTmp in EffectsToTriggerInTheEnd)
+        foreach (BaseEffect followUpEffect in EffectsToTriggerInTheEnd)
         {
-            if (baseEffectTmp.HasDamagingEffect(onlyAllyRelevant))
+            if (followUpEffect.HasDamagingEffect(onlyAllyRelevant))
             {
                 return true;
             }
@@ -1068,11 +1068,11 @@ public class PositionChangeEffect : BaseEffect
     /// </summary>
     public override int GetPossibleDamage(UtilityClass.DamageVariances damageVariance, BattleCharacter attacker, BattleCharacter target, ActiveSkill activeSkill = null)
     {
-        int retVal = 0;
+        int possibleDamage = 0;
         foreach (BaseEffect effect in EffectsToTriggerInTheEnd)
         {
-            retVal += effect.GetPossibleDamage(damageVariance, attacker, target, activeSkill);
+            possibleDamage += effect.GetPossibleDamage(damageVariance, attacker, target, activeSkill);
         }
-        return retVal;
+        return possibleDamage;
     }
 }
