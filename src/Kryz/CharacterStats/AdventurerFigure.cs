@@ -262,14 +262,14 @@ namespace Kryz.CharacterStats
             {
                 if (tile.GetTileType() == TileV2.TilesTypes.TRAP_TILE)
                 {
-                    var i = tile.GetInteractableTile() as TrapTile;
-                    if (i != null)
+                    var trapTile = tile.GetInteractableTile() as TrapTile;
+                    if (trapTile != null)
                     {
                         // Each trap gets one spotting attempt; after its skill check it is not
                         // tried again.
-                        if (!i.AlreadySkillChecked)
+                        if (!trapTile.AlreadySkillChecked)
                         {
-                            i.TryToSpot(this);
+                            trapTile.TryToSpot(this);
                         }
                     }
                     else
@@ -761,13 +761,13 @@ namespace Kryz.CharacterStats
         public void StartSkillCheck(UtilityClass.Attributes attribute, int difficulty,
             ISkillCheckHandler skillCheckHandler, List<SkillTagPassive.SkillTags> skillTags, int experienceValue, int bonusDifficultyPerLevel)
         {
-            var qm = DungeonV2.QuestMapManager;
+            var questMapManager = DungeonV2.QuestMapManager;
             // The skill check is made at run time by type name, so the string has to match the
             // SkillCheck class name.
             var skillCheck = ScriptableObject.CreateInstance("SkillCheck") as SkillCheck;
             skillCheck.Init(skillTags, attribute, difficulty, false, experienceValue, bonusDifficultyPerLevel);
-            qm.SkillCheckWindowUI.InitWindow(qm.GetLivingCharacters(), skillCheck,
-                skillCheckHandler, false, qm.TextManager,qm.GlobalDatabase.CurrentQuest.Difficulty, true);
+            questMapManager.SkillCheckWindowUI.InitWindow(questMapManager.GetLivingCharacters(), skillCheck,
+                skillCheckHandler, false, questMapManager.TextManager,questMapManager.GlobalDatabase.CurrentQuest.Difficulty, true);
         }
 
         public void ResetAnimationState()
