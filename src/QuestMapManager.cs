@@ -1875,17 +1875,17 @@ public class QuestMapManager : MonoBehaviour, IListener, IMessageBoxHandler, IRe
     /// </summary>
     public List<Character> GetBattleCharacters()
     {
-        var list = new List<Character>();
-        list.AddRange(GetLivingCharacters());
+        var battleCharacters = new List<Character>();
+        battleCharacters.AddRange(GetLivingCharacters());
         foreach (var additional in GlobalDatabase.AdditionalQuestCharacters)
         {
             if (!additional.IsCharacterGoneFromQuest())
             {
-                list.Add(additional);
+                battleCharacters.Add(additional);
             }
         }
 
-        return list;
+        return battleCharacters;
     }
 
     public void StartCampingAnimation()
@@ -2062,16 +2062,16 @@ public class QuestMapManager : MonoBehaviour, IListener, IMessageBoxHandler, IRe
 
     public List<BaseNonPlayableCharacter> GetGlobalAllies()
     {
-        var list = new List<BaseNonPlayableCharacter>();
+        var livingAllies = new List<BaseNonPlayableCharacter>();
         foreach (var ally in GlobalDatabase.AdditionalAllies)
         {
             if (ally.getCurrentHitpoints() > 0)
             {
-                list.Add(ally);
+                livingAllies.Add(ally);
             }
         }
 
-        return list;
+        return livingAllies;
     }
 
     /// <summary>
