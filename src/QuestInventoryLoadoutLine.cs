@@ -37,7 +37,7 @@ public class QuestInventoryLoadoutLine : MonoBehaviour, IPointerClickHandler, IP
         {
             if (i < questInventoryLoadoutStruct.Loadout.Count)
             {
-                ItemUIs[i].SetItem(questInventoryLoadoutStruct.Loadout[i], (IEquipmentSlotUIHandler)null, (Character)null, PreparationWindowUI.TextManager);
+                ItemUIs[i].SetItem(questInventoryLoadoutStruct.Loadout[i], null, null, PreparationWindowUI.TextManager);
                 ItemUIs[i].gameObject.SetActive(true);
             }
             else
