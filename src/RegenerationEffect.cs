@@ -32,7 +32,7 @@ public class RegenerationEffect : StatusEffect
             case RegenerationTypes.MANA:
                 // Mana restoration always uses a multiplier of 1; heal multipliers apply only to
                 // health.
-                character.IncreaseMana(UtilityClass.CalculateRestoration(Source.GetCurrentBattleStat(UtilityClass.BattleStats.MAGICAL_DAMAGE), Restoration, ((Character)character).GetMaxMana(), 1, UtilityClass.DamageVariances.RANDOM));
+                character.IncreaseMana(UtilityClass.CalculateRestoration(Source.GetCurrentBattleStat(UtilityClass.BattleStats.MAGICAL_DAMAGE), Restoration, character.GetMaxMana(), 1, UtilityClass.DamageVariances.RANDOM));
                 break;
         }
     }
