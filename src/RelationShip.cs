@@ -403,7 +403,7 @@ public class RelationShip : ScriptableObject, ISavable
         public override ISavable GetLoadedData(Database globalDatabase)
         {
             RelationShip ReturnValue = ScriptableObject.CreateInstance("RelationShip") as RelationShip;
-            ReturnValue.LoadData(this as SaveDataType, globalDatabase);
+            ReturnValue.LoadData(this, globalDatabase);
             return ReturnValue;
         }
     }

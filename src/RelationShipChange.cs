@@ -24,7 +24,7 @@ public class RelationShipChange : BaseScriptableObject, ISavable, IInfoObject
         public override ISavable GetLoadedData(Database globalDatabase)
         {
             RelationShipChange ReturnValue = ScriptableObject.CreateInstance("RelationShipChange") as RelationShipChange;
-            ReturnValue.LoadData(this as SaveDataType, globalDatabase);
+            ReturnValue.LoadData(this, globalDatabase);
             return ReturnValue;
         }
     }
