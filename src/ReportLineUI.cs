@@ -117,7 +117,7 @@ public class ReportLineUI : MonoBehaviour, ICustomUIClickableHandler, Controller
     {
         // The gamepad highlight goes through the Button's pointer handlers with a null event, so
         // the Button shows the same highlight as on mouse hover.
-        ButtonPart.OnPointerEnter((PointerEventData)null);
+        ButtonPart.OnPointerEnter(null);
     }
 
     public void OnPress(ControllerSelectable controllerSelectable)
@@ -134,7 +134,7 @@ public class ReportLineUI : MonoBehaviour, ICustomUIClickableHandler, Controller
 
     public void UnSelect(ControllerSelectable controllerSelectable)
     {
-        ButtonPart.OnPointerExit((PointerEventData)null);
+        ButtonPart.OnPointerExit(null);
     }
 
     public bool CanBeSelected()
