@@ -152,12 +152,12 @@ public class SpecialEffect : BaseEffect
                 return description;
 
             case SpecialEffectTypes.DEMONICSHIELD_DISCHARGE:
-                int amount2 = 0;
+                int dischargeDamage = 0;
                 SimpleStatusEffect shieldEffect = battleCharacter.GetSimpleStatusEffect(SimpleStatusEffect.SimpleStatusEffectTypes.DEMONIC_SHIELD_CHARGE);
                 // With no charge status the amount stays 0.
                 if (shieldEffect != null)
-                    amount2 = Mathf.RoundToInt(battleCharacter.GetBaseCharacter().GetLevel() * 0.3f * shieldEffect.GetStackAmount(battleCharacter));
-                return UtilityClass.GetLocalizedStringTextWithVariables(DescriptionKey, Description, new List<VariableReplacer> { new VariableReplacer("#AMOUNT", amount2.ToString()) });
+                    dischargeDamage = Mathf.RoundToInt(battleCharacter.GetBaseCharacter().GetLevel() * 0.3f * shieldEffect.GetStackAmount(battleCharacter));
+                return UtilityClass.GetLocalizedStringTextWithVariables(DescriptionKey, Description, new List<VariableReplacer> { new VariableReplacer("#AMOUNT", dischargeDamage.ToString()) });
 
             case SpecialEffectTypes.BATTLEMAP_EFFECT:
                 return UtilityClass.GetLocalizedStringTextWithVariables(DescriptionKey, Description, new List<VariableReplacer> { new VariableReplacer("#EFFECTS", BattleMapEffect.GetDescription(textManager)) });
@@ -699,7 +699,7 @@ public class SpecialEffect : BaseEffect
                     effectsToTriggerInTheEnd.Add(this.SpecialEffectDamageEffect);
                     foreach (BaseEffect relatedEffect in RelatedEffects.Value)
                     {
-                        if (((System.Object)relatedEffect).GetType() == typeof(PositionChangeEffect))
+                        if (relatedEffect.GetType() == typeof(PositionChangeEffect))
                         {
                             // The position change effect is cloned so that setting its flags and
                             // end-of-change effects does not change the asset. Only the last
@@ -739,12 +739,12 @@ public class SpecialEffect : BaseEffect
     /// </summary>
     public ParticleEffectScript GetFreeParticleScript(Transform transform)
     {
-        foreach (ParticleEffectScript gameObject in this.InstantiatedCastEffects)
+        foreach (ParticleEffectScript pooledEffect in this.InstantiatedCastEffects)
         {
-            if (gameObject.InUse == false)
+            if (pooledEffect.InUse == false)
             {
-                gameObject.InUse = true;
-                return gameObject;
+                pooledEffect.InUse = true;
+                return pooledEffect;
             }
         }
         // The prefab is instantiated under the parent, and that copy is then cloned again. Only
@@ -1025,11 +1025,11 @@ public class SpecialEffect : BaseEffect
                 }
                 return amount;
             case SpecialEffectTypes.EXPUNGE_POISON:
-                StatusEffectDot dotToRemove2 = target.GetStatusEffectDot(DotTypes.POISON);
-                if (dotToRemove2 != null)
+                StatusEffectDot poisonToRemove = target.GetStatusEffectDot(DotTypes.POISON);
+                if (poisonToRemove != null)
                 {
                     // Poison expunge deals one true damage per poison stack and ignores Magnitude.
-                    amount = dotToRemove2.GetStackAmount();
+                    amount = poisonToRemove.GetStackAmount();
                 }
                 return amount;
             case SpecialEffectTypes.HELL_SEEKERS:
