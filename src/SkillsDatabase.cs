@@ -18,9 +18,9 @@ public class SkillsDatabase : ScriptableObject
     /// </summary>
     private void OnValidate()
     {
-        AllSkills.RemoveAll(delegate (BaseSkill obj)
+        AllSkills.RemoveAll(delegate (BaseSkill skill)
         {
-            return obj == null;
+            return skill == null;
         });
     }
 }
