@@ -28,9 +28,9 @@ public class SkillActionButtonUIControllerSupport : ActionButtonUIControllerSupp
         yield return new WaitForFixedUpdate();
 
         // Bug with TMP one frame after selection
-        foreach (TMP_SubMeshUI tMP_SubMeshUI in TextMeshProUGUI.GetComponentsInChildren<TMP_SubMeshUI>())
+        foreach (TMP_SubMeshUI subMesh in TextMeshProUGUI.GetComponentsInChildren<TMP_SubMeshUI>())
         {
-            tMP_SubMeshUI.maskable = false;
+            subMesh.maskable = false;
         }
     }
 }
