@@ -96,14 +96,14 @@ public class StatusHorizontalGroupUI : MonoBehaviour
     /// </summary>
     public int ActiveIcons()
     {
-        int num = 0;
+        int activeCount = 0;
 
-        foreach (StatusIconUI item in StatusIconUIs)
+        foreach (StatusIconUI statusIcon in StatusIconUIs)
         {
-            if (item.gameObject.activeSelf)
-                num++;
+            if (statusIcon.gameObject.activeSelf)
+                activeCount++;
         }
 
-        return num;
+        return activeCount;
     }
 }
