@@ -80,26 +80,26 @@ public class Tavern : Location, IListener, IDialogueSystemHandler
     /// </summary>
     public void GenerateNewRecruits(Database database, TextManager textManager)
     {
-        List<List<CharacterTemplate>> list = new List<List<CharacterTemplate>>() { NoviceCarryRecruitsTemplate, NoviceRangeRecruitsTemplate, NoviceStrikerRecruitsTemplate,
+        List<List<CharacterTemplate>> recruitTemplateLists = new List<List<CharacterTemplate>>() { NoviceCarryRecruitsTemplate, NoviceRangeRecruitsTemplate, NoviceStrikerRecruitsTemplate,
         NoviceSupportRecruitsTemplate, NoviceTankRecruitsTemplate };
 
-        int rngMax;
+        int recruitCount;
         HubManager.Database.CurrentlyAvailableRecruits.Clear();
         if (!database.HasGuildEffect(GeneralIDListClass.GE_UnsafeRoads))
         {
             // Random.Range with ints excludes the upper bound, so (6, 9) yields 6, 7 or 8.
-            rngMax = UnityEngine.Random.Range(6, 9) + (int)UtilityClass.GetReputationRank(database.Reputation) * 2;
+            recruitCount = UnityEngine.Random.Range(6, 9) + (int)UtilityClass.GetReputationRank(database.Reputation) * 2;
         }
         else
         {
-            rngMax = UnityEngine.Random.Range(1, 4);
+            recruitCount = UnityEngine.Random.Range(1, 4);
         }
-        for (int i = 0; i < rngMax; i++)
+        for (int i = 0; i < recruitCount; i++)
         {
             // A role list is chosen uniformly first, then a template within it, so each role is
             // equally likely whatever the list sizes are. Every list must be non-empty, or the
             // index is out of range.
-            List<CharacterTemplate> characterTemplates = list[UnityEngine.Random.Range(0, list.Count)];
+            List<CharacterTemplate> characterTemplates = recruitTemplateLists[UnityEngine.Random.Range(0, recruitTemplateLists.Count)];
 
             HubManager.Database.CurrentlyAvailableRecruits.Add(characterTemplates[UnityEngine.Random.Range(0, characterTemplates.Count)].GetRandomCharacter(database, textManager, 1, true));
         }
