@@ -449,13 +449,13 @@ public class TavernDinerGroup : MonoBehaviour, DraggableAdventurersOverview.IDra
     {
         dropAdventurerAreaUI.SetCharacter(character, this, false, 0, true, HubManager.TextManager);
 
-        int testIndex = DropAdventurerAreaUIs.IndexOf(dropAdventurerAreaUI as DropAdventurerAreaUI);
-        // 1 - testIndex maps seat 0 to seat 1 and seat 1 to seat 0, so this relies on exactly two
+        int droppedSeatIndex = DropAdventurerAreaUIs.IndexOf(dropAdventurerAreaUI as DropAdventurerAreaUI);
+        // 1 - droppedSeatIndex maps seat 0 to seat 1 and seat 1 to seat 0, so this relies on exactly two
         // drop areas. If the dropped adventurer already sits in the other seat, the seat just
         // filled is cleared again, so one character never occupies both seats.
-        if (DropAdventurerAreaUIs[1 - testIndex].Character == character)
+        if (DropAdventurerAreaUIs[1 - droppedSeatIndex].Character == character)
         {
-            DropAdventurerAreaUIs[testIndex].SetCharacter(null, this, false, 0, true, HubManager.TextManager);
+            DropAdventurerAreaUIs[droppedSeatIndex].SetCharacter(null, this, false, 0, true, HubManager.TextManager);
         }
         UpdateRelationship();
     }
