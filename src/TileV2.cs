@@ -695,14 +695,14 @@ public class TileV2 : MonoBehaviour, System.IComparable, IListener
     /// Static tiles keep their placed Object. Others instantiate either the given prefab, which is
     /// stored on first use, or an earlier stored prefab.
     /// </summary>
-    public void DrawTile(GameObject gameObject, int prefabIndex = 0)
+    public void DrawTile(GameObject prefab, int prefabIndex = 0)
     {
         if (!Static)
         {
             if (ObjectPrefab == null)
             {
-                ObjectPrefab = gameObject;
-                Object = Instantiate(gameObject, transform);
+                ObjectPrefab = prefab;
+                Object = Instantiate(prefab, transform);
             }
             else
             {
@@ -747,14 +747,14 @@ public class TileV2 : MonoBehaviour, System.IComparable, IListener
     /// This matches the other overload but restores the interactable from saved data. It does not
     /// update PrefabIndex.
     /// </summary>
-    public void DrawTile(GameObject gameObject, TileV2Information tileV2Information)
+    public void DrawTile(GameObject prefab, TileV2Information tileV2Information)
     {
         if (!Static)
         {
             if (ObjectPrefab == null)
             {
-                ObjectPrefab = gameObject;
-                Object = Instantiate(gameObject, transform);
+                ObjectPrefab = prefab;
+                Object = Instantiate(prefab, transform);
             }
             else
             {
