@@ -15,7 +15,7 @@ public class TestAppearanceRoulette : MonoBehaviour
 
     void Start()
     {
-        foreach (var item in Portraits)
+        foreach (var portrait in Portraits)
         {
             Character character = CharacterTemplates[Random.Range(0, CharacterTemplates.Count)]
                 .GetRandomCharacter(Database, TextManager, 1);
@@ -29,11 +29,11 @@ public class TestAppearanceRoulette : MonoBehaviour
 
             character.EquippedWeapon = null;
 
-            GameObject obj = UtilityClass.createNewBattleCharacter(character, BattleCharacterPos, Database);
-            obj.transform.localScale = Vector3.one * 0.5f;
-            obj.transform.SetAsLastSibling();
-            obj.gameObject.SetActive(false);
-            item.setCharacter(character);
+            GameObject battleCharacterObject = UtilityClass.createNewBattleCharacter(character, BattleCharacterPos, Database);
+            battleCharacterObject.transform.localScale = Vector3.one * 0.5f;
+            battleCharacterObject.transform.SetAsLastSibling();
+            battleCharacterObject.gameObject.SetActive(false);
+            portrait.setCharacter(character);
         }
     }
 
