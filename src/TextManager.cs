@@ -869,7 +869,7 @@ public class TextManager : MonoBehaviour
     /// </summary>
     public string GetSimpleStatusEffectTooltipDescription(StatusEffect statusEffect)
     {
-        string singleEquipmentText = "";
+        string tooltipDescription = "";
 
 
         if (statusEffect.GetStatusEffectType() == StatusEffect.StatusEffectTypes.ENCHANTMENT
@@ -906,11 +906,11 @@ public class TextManager : MonoBehaviour
                 effectsText += "\n" + baseEffect.GetEffectDescription(addSkillEffectsEffect.GetSource(), false, this, null);
             }
 
-            singleEquipmentText = UtilityClass.GetLocalizedStringTextWithVariables(AddSimpleSkillEffectsTextKey, new List<VariableReplacer>()
+            tooltipDescription = UtilityClass.GetLocalizedStringTextWithVariables(AddSimpleSkillEffectsTextKey, new List<VariableReplacer>()
                 {  new VariableReplacer("#SKILLTAGS", requirementText),new VariableReplacer("#EFFECTS", effectsText) });
         }
 
-        return singleEquipmentText;
+        return tooltipDescription;
     }
 
     public string GetTextForMood(Character.Moods mood)
@@ -1350,18 +1350,18 @@ public class TextManager : MonoBehaviour
             effectText += statusEffect.getStatusDescription(baseCharacter, null, this);
         }
 
-        VariableReplacer variableReplacer1 = new VariableReplacer("#EFFECT_DESCRIPTION", effectText);
-        VariableReplacer variableReplacer2 = new VariableReplacer("#DURATION", questMapStatusEffect.Duration.ToString());
-        VariableReplacer variableReplacer3 = new VariableReplacer("#DURA_TYPE", GetQuestMapStatusEffectDurationDescription(questMapStatusEffect.DurationType));
+        VariableReplacer effectReplacer = new VariableReplacer("#EFFECT_DESCRIPTION", effectText);
+        VariableReplacer durationReplacer = new VariableReplacer("#DURATION", questMapStatusEffect.Duration.ToString());
+        VariableReplacer durationTypeReplacer = new VariableReplacer("#DURA_TYPE", GetQuestMapStatusEffectDurationDescription(questMapStatusEffect.DurationType));
 
         // A duration of 0 or less counts as indefinite, so the indefinite template is used and the
         // duration and duration-type values are not shown.
         if(questMapStatusEffect.Duration > 0)
         {
-            return QuestMapStatusEffectDescription.GetText(CurrentLanguage, new List<VariableReplacer>() { variableReplacer1, variableReplacer2, variableReplacer3 });
+            return QuestMapStatusEffectDescription.GetText(CurrentLanguage, new List<VariableReplacer>() { effectReplacer, durationReplacer, durationTypeReplacer });
         }
 
-        return QuestMapStatusEffectDescriptionIndefinite.GetText(CurrentLanguage, new List<VariableReplacer>() { variableReplacer1});
+        return QuestMapStatusEffectDescriptionIndefinite.GetText(CurrentLanguage, new List<VariableReplacer>() { effectReplacer});
     }
 
     public string GetPositionChangeDescription(PositionChangeEffect.PositionChangeTypes changeType, int range)
