@@ -29,8 +29,8 @@ public class TransformEffect : BaseEffect
 
     public string GetBaseDescription(TextManager textManager)
     {
-        VariableReplacer var = new VariableReplacer("#TRANSFORM", BaseEnemy.GetName(textManager));
-        return textManager.GetTextByID("TRANSFORM_EFFECT_DESCRIPTION_TEXT", new List<VariableReplacer>() { var });
+        VariableReplacer transformReplacer = new VariableReplacer("#TRANSFORM", BaseEnemy.GetName(textManager));
+        return textManager.GetTextByID("TRANSFORM_EFFECT_DESCRIPTION_TEXT", new List<VariableReplacer>() { transformReplacer });
     }
 
     public override UtilityClass.EffectTypes GetEffectType()
