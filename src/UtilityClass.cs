@@ -670,13 +670,13 @@ public static class UtilityClass
     /// A dead zone of 0.3 on the dominant axis filters out stick drift. On a perfect diagonal,
     /// where |x| equals |y|, the vertical axis wins.
     /// </summary>
-    public static ControllerDirections GetControllerDirection(Vector2 vector2) {
-        float absX = Mathf.Abs(vector2.x);
-        float absY = Mathf.Abs(vector2.y);
+    public static ControllerDirections GetControllerDirection(Vector2 stickInput) {
+        float absX = Mathf.Abs(stickInput.x);
+        float absY = Mathf.Abs(stickInput.y);
 
         if (absX > absY) {
             if(absX >= 0.3f) {
-                if(vector2.x > 0) {
+                if(stickInput.x > 0) {
                     return (ControllerDirections.RIGHT);
                 } else {
                     return (ControllerDirections.LEFT);
@@ -684,7 +684,7 @@ public static class UtilityClass
             }
         } else {
             if(absY >= 0.3f) {
-                if(vector2.y > 0) {
+                if(stickInput.y > 0) {
                     return (ControllerDirections.UP);
                 } else {
                     return (ControllerDirections.BOTTOM);
@@ -1630,14 +1630,14 @@ public static class UtilityClass
         bool hasLucky = false;
 
         foreach (Character character in characters) {
-            Trait trait = character.GetTrait("8efec870-ee61-4637-a2f4-485faf339dd4");
-            if (trait != null) {
-                potencyGreedy = (UtilityClass.GetSimpleTraitPotency(trait, TraitSimpleEffect.SimpleEffectTypes.GREEDY));
+            Trait greedyTrait = character.GetTrait("8efec870-ee61-4637-a2f4-485faf339dd4");
+            if (greedyTrait != null) {
+                potencyGreedy = (UtilityClass.GetSimpleTraitPotency(greedyTrait, TraitSimpleEffect.SimpleEffectTypes.GREEDY));
                 hasGreedy = true;
             }
-            Trait trait2 = character.GetTrait("db4d1f1d-bc4e-4de3-902b-c2308e14671f");
-            if (trait2 != null) {
-                potencyLucky = (UtilityClass.GetSimpleTraitPotency(trait2, TraitSimpleEffect.SimpleEffectTypes.LUCKY));
+            Trait luckyTrait = character.GetTrait("db4d1f1d-bc4e-4de3-902b-c2308e14671f");
+            if (luckyTrait != null) {
+                potencyLucky = (UtilityClass.GetSimpleTraitPotency(luckyTrait, TraitSimpleEffect.SimpleEffectTypes.LUCKY));
                 hasLucky = true;
             }
         }
@@ -4556,18 +4556,18 @@ public static class UtilityClass
     }
 
     public static Vector2 GetIntersectionTwoLines(Vector2 point1, Vector2 direction1, Vector2 point2, Vector2 direction2) {
-        Vector2 returnVector2 = new Vector2();
+        Vector2 intersection = new Vector2();
 
-        float val = (direction2.y * direction1.x - direction2.x * direction1.y);
+        float denominator = (direction2.y * direction1.x - direction2.x * direction1.y);
         // Parallel lines return (0,0).
-        if (val != 0) {
-            float x = point2.x + ((((direction1.x * (point1.y - point2.y))) + (direction1.y * (point2.x - point1.x))) / val) * direction2.x;
-            float y = point2.y + ((((direction1.x * (point1.y - point2.y))) + (direction1.y * (point2.x - point1.x))) / val) * direction2.y;
+        if (denominator != 0) {
+            float x = point2.x + ((((direction1.x * (point1.y - point2.y))) + (direction1.y * (point2.x - point1.x))) / denominator) * direction2.x;
+            float y = point2.y + ((((direction1.x * (point1.y - point2.y))) + (direction1.y * (point2.x - point1.x))) / denominator) * direction2.y;
 
-            returnVector2 = new Vector2(x, y);
+            intersection = new Vector2(x, y);
         }
 
-        return returnVector2;
+        return intersection;
     }
 
     //Fisher-Yates based on this implementation https://forum.unity.com/threads/fisher-yates-shuffle.373765/
