@@ -268,8 +268,18 @@ public class EnemyEncounter : BaseScriptableObject, ISavable
             instance.FollowEncounter = FollowEncounter.GetNewInstance() as EnemyEncounter;
         }
         
-        // A second-in-command is only copied when the database setting enables it. The template
-        // reference is kept along with its own instance.
+        CopySecondInCommandTo(instance);
+
+
+        return instance;
+    }
+
+    /// <summary>
+    /// A second-in-command is only copied when the database setting enables it. The template
+    /// reference is kept along with its own instance.
+    /// </summary>
+    private void CopySecondInCommandTo(EnemyEncounter instance)
+    {
         if(SecondInCommand != null && SecondInCommand.BaseEnemy != null && UtilityClass.GetDatabaseInstance().NGPSetting.SecondInCommand)
         {
             instance.SecondInCommand = SecondInCommand;
@@ -284,9 +294,6 @@ public class EnemyEncounter : BaseScriptableObject, ISavable
                 StartingBehaviour = SecondInCommand.StartingBehaviour,
             };
         }
-
-
-        return instance;
     }
 
     public void UpdateHealth(float previousHealthModifier)
@@ -429,20 +436,7 @@ public class EnemyEncounter : BaseScriptableObject, ISavable
             
         }
 
-        if(SecondInCommand != null && SecondInCommand.BaseEnemy != null && UtilityClass.GetDatabaseInstance().NGPSetting.SecondInCommand)
-        {
-            instance.SecondInCommand = SecondInCommand;
-            BaseNonPlayableCharacter enemyInstance = SecondInCommand.BaseEnemy.GetNewInstance();
-            enemyInstance.Position = SecondInCommand.Position;
-            instance.SecondInCommandInstance = new Enemy()
-            {
-                BaseEnemy = enemyInstance,
-                Position = SecondInCommand.Position,
-                MinMaxAmount = SecondInCommand.MinMaxAmount,
-                GroupNumber = SecondInCommand.GroupNumber,
-                StartingBehaviour = SecondInCommand.StartingBehaviour,
-            };
-        }
+        CopySecondInCommandTo(instance);
 
         if(FollowEncounter != null)
         {
