@@ -160,6 +160,12 @@ public abstract class SaveWorldTest : WorldTest
             Position = new int[2], EyeColor = new float[] { 0, 0, 1, 1 }, HairColor = new float[] { 1, 1, 0, 1 },
             BaseMood = new MoodChange.SaveDataMoodChange { ID = "base" },
         };
+        return Load(record);
+    }
+
+    /// <summary>A character made from its save record and given its references, as a load does.</summary>
+    protected Character Load(SaveDataCharacter record)
+    {
         Character character = record.GetLoadedData(Db) as Character;
         character.LoadReferences(record, Db);
         return character;
@@ -477,13 +483,7 @@ public class SaveGameTests : SaveWorldTest
         brann.AddQuestMapStatusEffect(new QuestMapStatusEffect(QuestMapStatusEffect.DurationTypes.ENCOUNTER, 2, icon,
             new List<StatusEffect> { UnityEngine.Object.Instantiate(sharpen) }));
 
-        Character Reload(Character character)
-        {
-            SaveDataCharacter record = character.SaveData() as SaveDataCharacter;
-            Character loaded = record.GetLoadedData(Db) as Character;
-            loaded.LoadReferences(record, Db);
-            return loaded;
-        }
+        Character Reload(Character character) => Load(character.SaveData() as SaveDataCharacter);
         Character twiceLoaded = Reload(Reload(brann));
 
         AddSkillEffectsEffect effect = Assert.IsType<AddSkillEffectsEffect>(twiceLoaded.GetQuestMapStatusEffects().Single().StatusEffects.Single());
