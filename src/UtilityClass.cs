@@ -2138,9 +2138,7 @@ public static class UtilityClass
             modifiedDamage.EarthDamageBase = 0;
             modifiedDamage.EarthDamageScale = 0;
 
-            // This compares against ICE, not EARTH, so custom earth damage stays in
-            // modifiedDamage.
-            if(modifiedDamage.CustomDamageTypes == DamageTypes.ICE) {
+            if(modifiedDamage.CustomDamageTypes == DamageTypes.EARTH) {
                 earth.CustomDamageBase = modifiedDamage.CustomDamageBase;
                 earth.CustomDamageScale = modifiedDamage.CustomDamageScale;
                 earth.CustomDamageTypes = modifiedDamage.CustomDamageTypes;
