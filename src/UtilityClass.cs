@@ -2143,6 +2143,8 @@ public static class UtilityClass
                 earth.CustomDamageScale = modifiedDamage.CustomDamageScale;
                 earth.CustomDamageTypes = modifiedDamage.CustomDamageTypes;
                 earth.ScalingStat = modifiedDamage.ScalingStat;
+                modifiedDamage.CustomDamageBase = 0;
+                modifiedDamage.CustomDamageScale = 0;
             }
 
             if (source != null) {
@@ -2167,6 +2169,8 @@ public static class UtilityClass
                 fire.CustomDamageScale = modifiedDamage.CustomDamageScale;
                 fire.CustomDamageTypes = modifiedDamage.CustomDamageTypes;
                 fire.ScalingStat = modifiedDamage.ScalingStat;
+                modifiedDamage.CustomDamageBase = 0;
+                modifiedDamage.CustomDamageScale = 0;
             }
 
             fire.DamageVariance = modifiedDamage.DamageVariance;
@@ -2191,6 +2195,8 @@ public static class UtilityClass
                 ligthening.CustomDamageScale = modifiedDamage.CustomDamageScale;
                 ligthening.CustomDamageTypes = modifiedDamage.CustomDamageTypes;
                 ligthening.ScalingStat = modifiedDamage.ScalingStat;
+                modifiedDamage.CustomDamageBase = 0;
+                modifiedDamage.CustomDamageScale = 0;
             }
 
             if (source != null) {
@@ -2213,6 +2219,8 @@ public static class UtilityClass
                 water.CustomDamageScale = modifiedDamage.CustomDamageScale;
                 water.CustomDamageTypes = modifiedDamage.CustomDamageTypes;
                 water.ScalingStat = modifiedDamage.ScalingStat;
+                modifiedDamage.CustomDamageBase = 0;
+                modifiedDamage.CustomDamageScale = 0;
             }
 
             if (source != null) {
