@@ -163,7 +163,7 @@ public class CharacterInfoUI : MonoBehaviour
         }
 
         // Only adventurers show morale; the null check lets prefabs without a morale bar skip it.
-        if(BattleCharacter.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
+        if(MoraleBar != null && BattleCharacter.GetBaseCharacter().GetCharacterType() == BaseCharacter.CharacterTypes.ADVENTURER)
         {
             MoraleBar.gameObject.SetActive(true);
             MoraleBar.InitValues(BattleCharacter.GetCurrentMorale(), BattleCharacter.GetMaxMorale());
@@ -181,7 +181,7 @@ public class CharacterInfoUI : MonoBehaviour
         LevelText.text = "LVL. " + BattleCharacter.GetBaseCharacter().GetLevel().ToString();
 
         // Only heroes show mana, and their base character must be a Character.
-        if (BattleCharacter.IsCharacterHero())
+        if (ManaBar != null && BattleCharacter.IsCharacterHero())
         {
             ManaBar.gameObject.SetActive(true);
             Character characterBase = BattleCharacter.GetBaseCharacter() as Character;
