@@ -100,7 +100,7 @@ public class GameObjective : BaseScriptableObject, ISavable
 		ActiveObjectives.RemoveAll((objective) => objective.IsCompleted());
 
 		//If it can be failed, we need to check its failcondition
-		if(CanBeFailed && !Failed && FailureRequirement.DoesStateFulfillRequirements(database))
+		if(CanBeFailed && (Failed || FailureRequirement.DoesStateFulfillRequirements(database)))
 		{
 			FailQuest();
 			return;

@@ -1254,6 +1254,31 @@ public class QuestMapGoalTests : QuestMapTest
         Assert.True(Db.QuestCompleted);
         NoErrorsLogged();
     }
+
+    [Fact]
+    public void AMainObjectiveFailedDuringTheQuestStaysFailedWhenItsStoryPointIsReachedLater()
+    {
+        Scene.TakeQuest();
+        Scene.AddAdventurer();
+        Scene.Enter();
+        StoryPointRequirement darylDied = QuestMapKit.Asset<StoryPointRequirement>("DarylDied");
+        darylDied.StoryPoint = StoryManager.StoryPoints.DARYL_DIED;
+        GameObjective rescue = QuestMapKit.Asset<GameObjective>("Rescue the lost son with Daryl");
+        rescue.RelatedStoryPoints = new List<StoryManager.StoryPoints> { StoryManager.StoryPoints.LOSTSON_SAVED };
+        rescue.CanBeFailed = true;
+        rescue.FailureRequirement = new ObjectRequirements.ObjectRequirementStruct { Requirements = new List<SingleRequirement> { darylDied }, Active = true };
+        Db.MainObjectivesLeft.Add(rescue.GetNewInstance() as GameObjective);
+        Db.FindNextMainObjective();
+        GameObjective current = Db.CurrentMainObject;
+
+        // Story points reached by battle effects on the map.
+        Db.OnStoryPointReached(StoryManager.StoryPoints.DARYL_DIED);
+        Assert.True(current.ObjectiveFailed());
+        Db.OnStoryPointReached(StoryManager.StoryPoints.LOSTSON_SAVED);
+
+        Assert.False(current.IsCompleted());
+        NoErrorsLogged();
+    }
 }
 
 public class QuestMapMonsterTests : QuestMapTest
@@ -1512,6 +1537,9 @@ public class QuestMapScene
             db.CharactersDB = QuestMapKit.Asset<CharactersDB>();
             db.SkillsDB = QuestMapKit.Asset<SkillsDatabase>();
             db.SkillsDB.UnpreparedWeaponSlashSkill = QuestMapKit.Asset<ActiveSkill>("Slash");
+            db.StoryManager = db.gameObject.AddComponent<StoryManager>();
+            db.StoryManager.Database = db;
+            db.SteamAchievementManager = db.gameObject.AddComponent<SteamAchievementManager>();
         });
         Events = QuestMapKit.Make<EventManager>("EventManager");
         Input = QuestMapKit.Make<ControllerInputManager>("ControllerInputManager");
