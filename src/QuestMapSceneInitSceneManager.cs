@@ -139,8 +139,8 @@ public class QuestMapSceneInitSceneManager : InitSceneManager
                     tutorialInventory.addItem(item.BaseItem, item.Amount);
                 }
                 globalSceneManager.SetDataForQuest(tutorialCharacters, GlobalDatabase.CurrentQuest, null, tutorialInventory);
-                // Called after SetDataForQuest, and it replaces CurrentQuest with the tutorial
-                // quest while the introduction flag is still false.
+                // OnSceneLoaded already made the tutorial quest CurrentQuest through this method
+                // while the flag was still false; now that it is set, this only loads its assets.
                 LoadAssetsForScene(globalSceneManager);
 
                 foreach (CampDialogue campDialogue in GlobalDatabase.MiscDatabase.AllCampDialogue)
