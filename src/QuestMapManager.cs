@@ -516,7 +516,7 @@ public class QuestMapManager : MonoBehaviour, IListener, IMessageBoxHandler, IRe
     {
         var maxTier = GlobalVariableTable.GetInstance().QuestDifficultyLootTiers
             .FirstOrDefault(tier => tier.x == GlobalDatabase.CurrentQuest.Difficulty).z;
-        UtilityClass.GetLootMaxTier(maxTier, GetLivingCharacters());
+        maxTier = UtilityClass.GetLootMaxTier(maxTier, GetLivingCharacters());
         return (UtilityClass.Tiers)maxTier;
     }
 
