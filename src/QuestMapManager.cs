@@ -2097,6 +2097,7 @@ public class QuestMapManager : MonoBehaviour, IListener, IMessageBoxHandler, IRe
                 // Camp() runs only after the lock is released and the map is visible again, so an
                 // exhaustion prompt or commentary shows on the map.
                 case SwitchStates.SWITCH_CAMPING_TO_NORMAL:
+                    NightAmbush = false;
                     RemoveLock(this);
                     Camp();
                     GlobalSoundManager.ChangeBGMTo(GlobalDatabase.CurrentQuest.QuestLocation.MainTheme);
@@ -2115,8 +2116,8 @@ public class QuestMapManager : MonoBehaviour, IListener, IMessageBoxHandler, IRe
                     RemoveLock(this);
                     GlobalSoundManager.ChangeBGMTo(GlobalDatabase.CurrentQuest.QuestLocation.MainTheme);
                     break;
-                // Reached after an ordinary battle (SWITCH_TO_BATTLESCENE). NightAmbush is cleared
-                // here, so IsNighttime stops reporting night once the battle is over.
+                // Reached after an ordinary battle (SWITCH_TO_BATTLESCENE). A night ambush's battle
+                // returns through SWITCH_CAMPING_TO_NORMAL instead, which clears NightAmbush.
                 default:
                     NightAmbush = false;
                     RemoveLock(this);

@@ -835,6 +835,31 @@ public class QuestMapCampTests : QuestMapTest
     }
 
     [Fact]
+    public void OnceTheNightAmbushIsFoughtTheMapIsNoLongerNight()
+    {
+        Scene.TakeQuest();
+        Scene.AddAdventurer();
+        Scene.StockEnemies();
+        Scene.Table.NightBattleMapEffect = QuestMapKit.Asset<BattleMapEffect>("Night");
+        Scene.Enter(rooms: 2);
+        Db.CurrentAmbushChance = 100;
+        Manager.StartCampingAnimation();
+        PlayBlend();
+        Assert.True(Player.StepUntil(() => Manager.MessageBox.gameObject.activeSelf, 300), Scene.Log.ToString());
+        Manager.MessageBox.OnConfirmButton();
+
+        Manager.OnEndBattle(null, BattleManagerV2.BattleOutcomes.BATTLE_WON);
+        // The battle scene blends back into the camp, and the camp into the map.
+        Manager.HandleSwitchPart2Done(false);
+        Assert.Equal(QuestMapManager.SwitchStates.SWITCH_CAMPING_TO_NORMAL, Db.CurrentSwitchState);
+        PlayBlend();
+        Settle();
+
+        Assert.False(Manager.IsNighttime());
+        NoErrorsLogged();
+    }
+
+    [Fact]
     public void RestingAtCampRefillsVigorPassesTimeAndLetsMonstersReturn()
     {
         Scene.TakeQuest();
