@@ -4312,7 +4312,7 @@ public static class UtilityClass
     private static string[] ParseCSVLine(string line) {
         var values = new List<string>();
         // A quoted field cannot contain escaped quotes.
-        foreach (System.Text.RegularExpressions.Match match in System.Text.RegularExpressions.Regex.Matches(line, @"(?:\""([^\""]*)\"")|([^,]+)")) {
+        foreach (System.Text.RegularExpressions.Match match in System.Text.RegularExpressions.Regex.Matches(line, @"(?<=^|,)(?:\""([^\""]*)\""|([^,]*))")) {
             if (match.Groups[1].Success) {
                 values.Add(match.Groups[1].Value);
             } else {

@@ -165,6 +165,15 @@ public class TextCustomTranslationTests : TextTest
         Assert.Equal("Anfangen", Text("UI", "START", "custom"));
         Assert.Equal("Beenden", Text("UI", "QUIT", "custom"));
     }
+
+    [Fact]
+    public void RowWithAnEmptyIdCellIsStillReadByItsKey()
+    {
+        WriteTranslation("UI", "ID,Key,String\n,START,Anfangen\n");
+        UsePatcher();
+
+        Assert.Equal("Anfangen", Text("UI", "START", "custom"));
+    }
 }
 
 /// <summary>TextManager, GameText and the localized-text helpers: texts with their variables filled in.</summary>
