@@ -26,7 +26,7 @@ public class MainMenuSceneInitManager : InitSceneManager
     {
         ContinueButton.SetActive(false);
 
-        IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+        IFormatter formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter { Binder = new SaveDataBinder() };
         List<FileInfo> files = new DirectoryInfo(Application.persistentDataPath).GetFiles("*.save").OrderByDescending(f => f.LastWriteTime).ToArray().ToList();
         if(files.Count > 0)
         {

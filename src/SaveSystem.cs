@@ -140,7 +140,7 @@ public class SaveSystem : MonoBehaviour
     {
         SaveData data = null;
 
-        BinaryFormatter bf = new BinaryFormatter();
+        BinaryFormatter bf = new BinaryFormatter { Binder = new SaveDataBinder() };
 
         FileInfo dir = new DirectoryInfo(Application.persistentDataPath).GetFiles("quickSave" + ".save").FirstOrDefault();
 
@@ -163,7 +163,7 @@ public class SaveSystem : MonoBehaviour
     public List<SaveData> GetAutoSaves()
     {
         List<SaveData> autoSaves = new List<SaveData>();
-        BinaryFormatter bf = new BinaryFormatter();
+        BinaryFormatter bf = new BinaryFormatter { Binder = new SaveDataBinder() };
 
         foreach (var dir in new DirectoryInfo(Application.persistentDataPath).GetFiles(AUTOSAVE + "*" + ".save").OrderByDescending(f => f.LastWriteTime).ToArray())
         {
@@ -189,7 +189,7 @@ public class SaveSystem : MonoBehaviour
     public List<SaveData> LoadSaveList()
     {
         List<SaveData> saves = new List<SaveData>();
-        BinaryFormatter bf = new BinaryFormatter();
+        BinaryFormatter bf = new BinaryFormatter { Binder = new SaveDataBinder() };
 
         foreach (var dir in new DirectoryInfo(Application.persistentDataPath).GetFiles("*" + ".save").OrderByDescending(f => f.LastWriteTime).ToArray())
         {
