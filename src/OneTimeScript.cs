@@ -7,7 +7,7 @@ public class OneTimeScript : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        BinaryFormatter binaryFormatter = new BinaryFormatter();
+        BinaryFormatter binaryFormatter = new BinaryFormatter { Binder = new SaveDataBinder() };
         string saveFilePath = Application.persistentDataPath + "/Save1.save";
 
         if (File.Exists(saveFilePath))
