@@ -312,7 +312,7 @@ public class SaveSlotWindowUI : MonoBehaviour, ControllerInputWindow.IController
 
     public IEnumerator LoadSaves(FileInfo[] info)
     {
-        BinaryFormatter bf = new BinaryFormatter();
+        BinaryFormatter bf = new BinaryFormatter { Binder = new SaveDataBinder() };
 
         int startingIndex = 0;
 
