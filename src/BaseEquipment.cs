@@ -203,8 +203,8 @@ public abstract class BaseEquipment : BaseItem
             Surfix = globalDatabase.GetEquipmentAffix(saveDataBaseEquipment.Surfix);
         }
 
-        // Bonuses and the skill list are rebuilt from the database template, not from the save;
-        // saved skill state is used only when its ID matches a template skill.
+        // The template's bonuses and the skill list come from the database template; saved skill
+        // state is used only when its ID matches a template skill.
         BaseItem templateItem = globalDatabase.GetBaseItem(saveDataBaseEquipment.ID);
         if (templateItem != null)
         {
@@ -212,6 +212,12 @@ public abstract class BaseEquipment : BaseItem
             // Appends, so loading into an instance that already holds bonuses adds them a second
             // time.
             EquipmentBonuses.AddRange(templateEquipment.EquipmentBonuses);
+            // The save lists the template's bonuses first; the entries after them were added
+            // through AddEquipmentBonus and are read back from the save.
+            for (int i = templateEquipment.EquipmentBonuses.Count; i < saveDataBaseEquipment.saveDataEquipmentBonuses.Count; i++)
+            {
+                EquipmentBonuses.Add(saveDataBaseEquipment.saveDataEquipmentBonuses[i].GetLoadedData(globalDatabase) as EquipmentBonus);
+            }
 
             foreach (BaseSkill skill in templateEquipment.EquipmentSkills)
             {

@@ -446,6 +446,25 @@ public class SaveGameTests : SaveWorldTest
     }
 
     [Fact]
+    public void ABonusAddedToAnArmorIsKeptBesideItsTemplateBonusThroughASaveAndLoad()
+    {
+        BaseArmor mail = Asset<BaseArmor>("mail");
+        mail.AddEquipmentBonus(new EquipmentBonus { BonusType = EquipmentBonus.BonusTypes.STATBUFF, AffectedStat = UtilityClass.BattleStats.STRENGTH, Magnitude = 2 });
+        Db.ItemDB.AllItems.Add(mail);
+        BaseArmor enchanted = mail.GetNewInstance() as BaseArmor;
+        enchanted.AddEquipmentBonus(new EquipmentBonus { BonusType = EquipmentBonus.BonusTypes.STATBUFF, AffectedStat = UtilityClass.BattleStats.DODGE, Magnitude = 5 });
+        Db.AddGuildItem(enchanted, 1);
+        Gsm.SaveGame("slot one");
+        ForgetRun();
+
+        LoadAndWait(Saves.LoadSaveList().Single());
+
+        BaseEquipment loaded = Assert.IsAssignableFrom<BaseEquipment>(Assert.Single(Db.GuildInventory).BaseItem);
+        Assert.Equal(new[] { (UtilityClass.BattleStats.STRENGTH, 2), (UtilityClass.BattleStats.DODGE, 5) },
+            loaded.GetEquipmentBonus().Select(bonus => (bonus.AffectedStat, bonus.Magnitude)));
+    }
+
+    [Fact]
     public void AnAdventurersPassiveKeepsItsStatusEffectThroughASaveAndLoad()
     {
         StatusEffectBuff guard = ScriptableObject.CreateInstance<StatusEffectBuff>();
