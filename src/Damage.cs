@@ -30,10 +30,6 @@ public class Damage : ScriptableObject, IInfoObject, ISavable
     public int CustomDamageScale;
     public UtilityClass.DamageTypes CustomDamageTypes;
     public UtilityClass.BattleStats ScalingStat;
-    /// <summary>
-    /// Custom damage and the custom type and scaling stat are not written here, so a round trip
-    /// through save data resets them to their defaults.
-    /// </summary>
     public SaveDataType SaveData()
     {
         return new SaveDataDamage
@@ -55,7 +51,11 @@ public class Damage : ScriptableObject, IInfoObject, ISavable
             DarkDamageBase = DarkDamageBase,
             TruePhysicalDamageScale = TruePhysicalDamageScale,
             TrueSpellDamageScale = TrueSpellDamageScale,
-            TrueDamageBase = TrueDamageBase
+            TrueDamageBase = TrueDamageBase,
+            CustomDamageBase = CustomDamageBase,
+            CustomDamageScale = CustomDamageScale,
+            CustomDamageTypes = CustomDamageTypes,
+            ScalingStat = ScalingStat
         };
     }
 
@@ -85,6 +85,10 @@ public class Damage : ScriptableObject, IInfoObject, ISavable
         HolyDamageBase = saveDataDamage.HolyDamageBase;
         DarkDamageScale = saveDataDamage.DarkDamageScale;
         DarkDamageBase = saveDataDamage.DarkDamageBase;
+        CustomDamageBase = saveDataDamage.CustomDamageBase;
+        CustomDamageScale = saveDataDamage.CustomDamageScale;
+        CustomDamageTypes = saveDataDamage.CustomDamageTypes;
+        ScalingStat = saveDataDamage.ScalingStat;
     }
 
     public void LoadReferences(SaveDataType saveDataType, Database globalDatabase)
@@ -171,5 +175,9 @@ public class Damage : ScriptableObject, IInfoObject, ISavable
             newItem.LoadData(this, globalDatabase);
             return newItem;
         }
+        public int CustomDamageBase;
+        public int CustomDamageScale;
+        public UtilityClass.DamageTypes CustomDamageTypes;
+        public UtilityClass.BattleStats ScalingStat;
     }
 }

@@ -465,6 +465,22 @@ public class SaveGameTests : SaveWorldTest
     }
 
     [Fact]
+    public void ADamageProfileKeepsItsCustomDamageAndScalingStatThroughASaveAndLoad()
+    {
+        Damage fireball = ScriptableObject.CreateInstance<Damage>();
+        fireball.FireDamageBase = 4;
+        fireball.CustomDamageBase = 6;
+        fireball.CustomDamageScale = 3;
+        fireball.CustomDamageTypes = UtilityClass.DamageTypes.FIRE;
+        fireball.ScalingStat = UtilityClass.BattleStats.INTELLIGENCE;
+
+        Damage loaded = (fireball.SaveData() as Damage.SaveDataDamage).GetLoadedData(Db) as Damage;
+
+        Assert.Equal((4, 6, 3, UtilityClass.DamageTypes.FIRE, UtilityClass.BattleStats.INTELLIGENCE),
+            (loaded.FireDamageBase, loaded.CustomDamageBase, loaded.CustomDamageScale, loaded.CustomDamageTypes, loaded.ScalingStat));
+    }
+
+    [Fact]
     public void AnAdventurersPassiveKeepsItsStatusEffectThroughASaveAndLoad()
     {
         StatusEffectBuff guard = ScriptableObject.CreateInstance<StatusEffectBuff>();
