@@ -22,9 +22,12 @@ public class SpecialEncounter : EnemyEncounter
     public override SaveDataType SaveData()
     {
         SaveDataSpecialEncounter data = new SaveDataSpecialEncounter();
-        // Only the special enemy is saved here; the rest of the encounter goes through the shared
-        // base save.
+        // The special enemy and the spawn and wandering values are saved here; the rest of the
+        // encounter goes through the shared base save.
         data.SpecialEnemy = new SaveDataEnemyEncounter.Enemy() { BaseEnemy = SpecialEnemy.BaseEnemy.SaveData() as BaseNonPlayableCharacter.SaveDataBaseNonPlayableCharacter, Position = new int[] { SpecialEnemy.Position.x, SpecialEnemy.Position.y } };
+        data.SpawnChance = SpawnChance;
+        data.WanderingRadius = WanderingRadius;
+        data.DetectionRange = DetectionRange;
         return SaveEnemyEncounterData(data);
     }
 
@@ -35,6 +38,17 @@ public class SpecialEncounter : EnemyEncounter
         LoadEnemyEncounterData(data, globalDatabase);
 
         SpecialEnemy = new Enemy() { BaseEnemy = data.SpecialEnemy.BaseEnemy.GetLoadedData(globalDatabase) as BaseNonPlayableCharacter, Position = new Vector2Int(data.SpecialEnemy.Position[0], data.SpecialEnemy.Position[1]) };
+        SpawnChance = data.SpawnChance;
+        WanderingRadius = data.WanderingRadius;
+        DetectionRange = data.DetectionRange;
+
+        // Requirements hold requirement assets and are not saved; like the other authored
+        // settings they come from the database encounter with the same ID.
+        SpecialEncounter originalEncounter = globalDatabase.GetEnemyEncounter(ID) as SpecialEncounter;
+        if (originalEncounter != null)
+        {
+            Requirements = originalEncounter.Requirements;
+        }
     }
 
     [Serializable]
@@ -50,6 +64,9 @@ public class SpecialEncounter : EnemyEncounter
             specialEncounter.LoadData(this, globalDatabase);
             return specialEncounter;
         }
+        public int SpawnChance;
+        public int WanderingRadius;
+        public int DetectionRange;
     }
 
     public override EnemyEncounter GetNewInstance(int points, bool elite)

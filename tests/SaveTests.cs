@@ -481,6 +481,27 @@ public class SaveGameTests : SaveWorldTest
     }
 
     [Fact]
+    public void ASpecialEncounterKeepsItsSpawnChanceRangesAndRequirementsThroughASaveAndLoad()
+    {
+        SpecialEncounter ambush = Asset<SpecialEncounter>("ambush");
+        ambush.Static = true;
+        ambush.SpawnChance = 30;
+        ambush.WanderingRadius = 4;
+        ambush.DetectionRange = 3;
+        ambush.Requirements = new ObjectRequirements.ObjectRequirementStruct { Active = true, Requirements = new List<SingleRequirement> { ScriptableObject.CreateInstance<ReputationRequirement>() } };
+        ambush.SpecialEnemy = new EnemyEncounter.Enemy { BaseEnemy = ScriptableObject.CreateInstance<BaseNonPlayableCharacter>(), Position = new Vector2Int(1, 2) };
+        Db.BattleNPCDatabase.AllEnemyEncounters.Add(ambush);
+        // The copy the quest map spawns; a static encounter keeps every authored value.
+        SpecialEncounter spawned = ambush.GetNewInstance(10, false) as SpecialEncounter;
+
+        SpecialEncounter loaded = (spawned.SaveData() as SpecialEncounter.SaveDataSpecialEncounter).GetLoadedData(Db) as SpecialEncounter;
+
+        Assert.Equal((30, 4, 3), (loaded.SpawnChance, loaded.WanderingRadius, loaded.DetectionRange));
+        Assert.True(loaded.Requirements.Active);
+        Assert.Same(ambush.Requirements.Requirements, loaded.Requirements.Requirements);
+    }
+
+    [Fact]
     public void AnAdventurersPassiveKeepsItsStatusEffectThroughASaveAndLoad()
     {
         StatusEffectBuff guard = ScriptableObject.CreateInstance<StatusEffectBuff>();
