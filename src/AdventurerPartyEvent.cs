@@ -171,7 +171,7 @@ public class AdventurerPartyEvent : HubsceneEvent
                             // If we can add the trait
                             if (character.GetTrait(hubsceneEventTraitOutcome.Trait.ID) == null)
                             {
-                                character.RemoveTrait(hubsceneEventTraitOutcome.Trait.ID);
+                                character.AddTrait(hubsceneEventTraitOutcome.Trait);
                             }
                         }
                     }

@@ -1470,6 +1470,31 @@ public class HubGuildEventTests : HubGuildWorld
         Assert.Equal("departure", Assert.Single(Log.Reports<HubsceneEventReport>()).GetHubsceneEvent().ID);
         AssertNothingWentWrong();
     }
+
+    [Fact]
+    public void PartyEventThatGrantsATraitGivesItToEveryMember()
+    {
+        HubsceneEventTraitOutcome gain = ScriptableObject.CreateInstance<HubsceneEventTraitOutcome>();
+        gain.Trait = Asset<Trait>("brave");
+        Database.CharactersDB.AllTraits.Add(gain.Trait);
+        AdventurerPartyEvent feat = Asset<AdventurerPartyEvent>("feat");
+        feat.Chance = 100;
+        feat.Outcomes = new List<HubsceneEventOutcome> { gain };
+        Database.MiscDatabase.AllHubsceneEvents.Add(feat);
+        Character anna = Recruit("Anna"), bert = Recruit("Bert");
+        AdventurerParty party = NewParty("Wolves");
+        Hub.AddParty(party);
+        party.AddMember(anna);
+        party.AddMember(bert);
+        Hub.SetInitialHubsceneEvents();
+
+        Hub.ProgressASingleDay();
+
+        Assert.Equal("feat", Assert.Single(Log.Reports<HubsceneEventReport>()).GetHubsceneEvent().ID);
+        Assert.NotNull(anna.GetTrait("brave"));
+        Assert.NotNull(bert.GetTrait("brave"));
+        AssertNothingWentWrong();
+    }
 }
 
 /// <summary>A quest taken from the board comes to an end: rewards, mood, reputation, days.</summary>
