@@ -442,8 +442,6 @@ public class EquipmentWindowUI : MonoBehaviour, IEquipmentSlotUIHandler, IListen
         if (ControllerEquipmentWindow != null)
         {
             UtilityClass.GetGlobalSceneManager().GetGlobalSoundManager().PlayButtonClickedSound();
-            // Defaults to ACCESSOIR, so slot types not listed here, such as ItemA and ItemB, also
-            // filter for accessories.
             BaseItem.ItemTypes itemType = BaseItem.ItemTypes.ACCESSOIR;
             switch (equipmentSlotUI.EquipmentSlotType)
             {
@@ -458,6 +456,13 @@ public class EquipmentWindowUI : MonoBehaviour, IEquipmentSlotUIHandler, IListen
                 case EquipmentSlotUI.EquipmentSlotTypes.ACCESSOIR_A:
                 case EquipmentSlotUI.EquipmentSlotTypes.ACCESSOIR_B:
                     itemType = BaseItem.ItemTypes.ACCESSOIR;
+                    break;
+
+                // A character has no consumable slots (Character.EquipItemA/B keep nothing), so
+                // like a drop onto ItemA or ItemB the picker keeps no consumable and stays empty.
+                case EquipmentSlotUI.EquipmentSlotTypes.CONSUMABLE_A:
+                case EquipmentSlotUI.EquipmentSlotTypes.CONSUMABLE_B:
+                    itemType = BaseItem.ItemTypes.CONSUMABLE;
                     break;
             }
 

@@ -2055,6 +2055,12 @@ public class PreparationWindowUI : MonoBehaviour, IDropAdventurerAreaUIHandler, 
             case EquipmentSlotUI.EquipmentSlotTypes.WEAPON:
                 itemType = global::BaseItem.ItemTypes.WEAPON;
                 break;
+            // No character can hold a consumable (Character.EquipItemA/B keep nothing), so the
+            // equipment check below leaves a consumable slot's list empty.
+            case EquipmentSlotUI.EquipmentSlotTypes.CONSUMABLE_A:
+            case EquipmentSlotUI.EquipmentSlotTypes.CONSUMABLE_B:
+                itemType = global::BaseItem.ItemTypes.CONSUMABLE;
+                break;
         }
         List<ItemStack> filteredItemsType = GetItemStacks().Where(stack => stack.BaseItem.GetItemType() == itemType).ToList();
         List<ItemStack> equipableItems = new List<ItemStack>();

@@ -364,6 +364,24 @@ public sealed class HubEconomyScene
         return overview;
     }
 
+    /// <summary>The controller's item picker of an equipment panel, a few rows.</summary>
+    public ControllerEquipmentWindow EquipmentPicker(EquipmentWindowUI window, int rows = 3)
+    {
+        window.ControllerEquipmentWindow = Make<ControllerEquipmentWindow>("EquipmentPicker", Root.transform, w =>
+        {
+            w.ControllerInputWindow = InputWindow("Input", w.transform);
+            w.ItemFilterUI = NewFilter("Filter", w.transform);
+            w.ControllerEquipmentLineUIs = MakeList<ControllerEquipmentLineUI>("Line", rows, w.transform, line =>
+            {
+                line.ItemUI = NewItemUI("Item", line.transform);
+                line.ControllerSelectable = Make<ControllerSelectable>("Selectable", line.transform);
+            });
+            w.OptimizedGridlayout = NewGrid("Grid", w.transform, w.ControllerEquipmentLineUIs);
+        }, active: false);
+        window.ControllerEquipmentWindow.Init(TextManager, EventManager);
+        return window.ControllerEquipmentWindow;
+    }
+
     EquipmentSlotUI NewSlot(string name, Transform parent, EquipmentSlotUI.EquipmentSlotTypes type)
     {
         return Make<EquipmentSlotUI>(name, parent, slot =>
@@ -1147,6 +1165,24 @@ public class HubEconomyEquipmentTests : HubEconomyTest
 
         Assert.Null(knight.EquippedWeapon);
         Assert.Equal(1, Scene.Held(staff));
+        AssertNothingLogged();
+    }
+
+    [Fact]
+    public void TheControllerPickerOfAConsumableSlotOffersNoAccessory()
+    {
+        BaseAccessoir ring = Scene.Item<BaseAccessoir>(20);
+        Hub.AddItem(ring, 1);
+        Character archer = Scene.Adventurer(BaseWeapon.WeaponTypes.BOW, BaseArmor.WeightClasses.LIGHT);
+        EquipmentWindowUI window = Scene.OpenEquipment(archer);
+        ControllerEquipmentWindow picker = Scene.EquipmentPicker(window);
+
+        window.OnControllerSouthButton(window.AccessoirA);
+        Assert.Equal(ring.ID, picker.ControllerEquipmentLineUIs.Single(line => line.gameObject.activeSelf).ItemUI.ItemStack.BaseItem.ID);
+
+        window.OnControllerSouthButton(window.ItemA);
+
+        Assert.DoesNotContain(picker.ControllerEquipmentLineUIs, line => line.gameObject.activeSelf);
         AssertNothingLogged();
     }
 }
