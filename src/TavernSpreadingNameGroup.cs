@@ -553,12 +553,17 @@ public class TavernSpreadingNameGroup : MonoBehaviour, IMessageBoxHandler, IList
         if (gameObject.activeInHierarchy)
         {
             GlobalSoundManager.PlayButtonClickedSound();
+            AdventurerTitle selectedTitle = CurrentSelectedTitleLineUI != null ? CurrentSelectedTitleLineUI.Title : null;
             LoadTitles();
-            // A selected title that the new filter hides is unselected so it does not stay
-            // highlighted.
-            if (CurrentSelectedTitleLineUI != null && !CurrentSelectedTitleLineUI.gameObject.activeSelf)
+            // The lines are reused, so a selected line that the new filter hides or fills with
+            // another title drops the selection, as ConfirmSelectedAdventurer does.
+            if (CurrentSelectedTitleLineUI != null && (!CurrentSelectedTitleLineUI.gameObject.activeSelf || CurrentSelectedTitleLineUI.Title != selectedTitle))
             {
                 CurrentSelectedTitleLineUI.UnSelect();
+                CurrentSelectedTitleLineUI = null;
+                SpreadNameButton.interactable = false;
+                TitleInfoGroup.SetActive(false);
+                SpreadNamePrompt.UpdateUI();
             }
             SelectTitleControllerInputWindow.CheckDisableControllerSelectable();
         }

@@ -956,6 +956,26 @@ public class HubGuildRecruitTests : HubGuildWorld
 /// <summary>The tavern's titles tab, where the guild spreads an adventurer's name.</summary>
 public class HubGuildTitleTests : HubGuildWorld
 {
+    /// <summary>The titles tab with one adventurer line and two title lines, its buttons and filter wired, opened.</summary>
+    TavernSpreadingNameGroup OpenTitlesTab(bool eligibleOnly = false)
+    {
+        TavernSpreadingNameGroup group = Scene.Make<TavernSpreadingNameGroup>("Titles", null,
+            typeof(OptimizedGridlayout), typeof(ControllerInputWindow), typeof(ControllerPrompt), typeof(AdventurerTitleLineUI), typeof(PortraitUI), typeof(PartyBackgroundUI), typeof(ControllerSelectable), typeof(ForceLayoutRefresh), typeof(ForceTextRefresh));
+        group.CurrentSelectedAdventurerLineUI = null;
+        group.AdventurersOptimizedGridLayout.MaxColumns = 1;
+        AdventurerTitleLineUI line = Scene.Make<AdventurerTitleLineUI>("Line", group.AdventurerTitleLinesGroup, typeof(PortraitUI), typeof(PartyBackgroundUI), typeof(ControllerSelectable));
+        group.AdventurerTitleLineUIs = new List<AdventurerTitleLineUI> { line };
+        group.AdventurersOptimizedGridLayout.Items = new List<RectTransform> { line.gameObject.AddComponent<RectTransform>() };
+        group.TitleLineUIs = Enumerable.Range(0, 2).Select(i => Scene.Make<TitleLineUI>("Title" + i, group.TitleLinesGroup, typeof(PortraitUI), typeof(PartyBackgroundUI), typeof(ControllerSelectable))).ToList();
+        group.ConfirmSelectedAdventurerPart.onClick.AddListener(group.ConfirmSelectedAdventurer);
+        group.SpreadNameButton.onClick.AddListener(group.OnSpreadNameButton);
+        group.EligibleToggle.isOn = eligibleOnly;
+        group.EligibleToggle.onValueChanged.AddListener(group.OnToggleEligibleTitles);
+        group.Init(Hub.TextManager, Hub.GlobalSoundManager, Database, EventManager);
+        group.InitWindow();
+        return group;
+    }
+
     [Fact]
     public void ComingBackToTheTabLeavesConfirmOffUntilSomeoneIsSelected()
     {
@@ -980,6 +1000,38 @@ public class HubGuildTitleTests : HubGuildWorld
         Assert.False(group.ConfirmSelectedAdventurerPart.interactable);
         Assert.True(group.SelectCharacterPart.activeSelf);
         Assert.False(group.SelectTitlePart.activeSelf);
+        AssertNothingWentWrong();
+    }
+
+    [Fact]
+    public void TogglingTheEligibleFilterDropsASelectionWhoseLineNowShowsAnotherTitle()
+    {
+        AdventurerTitle axe = Inspect(Asset<AdventurerTitle>("axe"), "TitleNameText", new GameText.GameTextStruct { Text = "Axe" });
+        AdventurerTitle bow = Inspect(Asset<AdventurerTitle>("bow"), "TitleNameText", new GameText.GameTextStruct { Text = "Bow" });
+        MoodRequirement despairing = ScriptableObject.CreateInstance<MoodRequirement>();
+        axe.CharacterRequirement = new ObjectRequirements.ObjectRequirementStruct
+        {
+            Active = true,
+            Requirements = new List<SingleRequirement> { Inspect(despairing, "Moods", new List<Character.Moods> { Character.Moods.DESPAIR }) },
+        };
+        Database.CurrentAdventurerTitles.AddRange(new[] { axe, bow });
+        Character anna = Recruit("Anna");
+        TavernSpreadingNameGroup group = OpenTitlesTab(eligibleOnly: true);
+        HubEconomyScene.Click(group.AdventurerTitleLineUIs[0]);
+        HubEconomyScene.Click(group.ConfirmSelectedAdventurerPart);
+        HubEconomyScene.Click(group.TitleLineUIs[0]);
+        Assert.Same(bow, group.CurrentSelectedTitleLineUI.Title);
+        Assert.True(group.SpreadNameButton.interactable);
+
+        // With the filter off the first line shows the axe, a title Anna does not qualify for.
+        group.EligibleToggle.isOn = false;
+
+        Assert.Same(axe, group.TitleLineUIs[0].Title);
+        Assert.Null(group.CurrentSelectedTitleLineUI);
+        Assert.False(group.TitleInfoGroup.activeSelf);
+        Assert.False(group.SpreadNameButton.interactable);
+        HubEconomyScene.Click(group.SpreadNameButton);
+        Assert.Null(anna.AdventurerTitle);
         AssertNothingWentWrong();
     }
 
