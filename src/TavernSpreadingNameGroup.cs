@@ -527,6 +527,7 @@ public class TavernSpreadingNameGroup : MonoBehaviour, IMessageBoxHandler, IList
                 SelectTitlePart.SetActive(false);
                 SelectCharacterPart.SetActive(true);
                 CurrentSelectedCharacter = null;
+                ConfirmSelectedAdventurerPart.interactable = false;
                 if (CurrentSelectedAdventurerLineUI != null)
                 {
                     CurrentSelectedAdventurerLineUI.UnSelect();

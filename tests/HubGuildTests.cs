@@ -1004,6 +1004,25 @@ public class HubGuildTitleTests : HubGuildWorld
     }
 
     [Fact]
+    public void AnAdventurerDismissedWhileHerTitlesAreShownLeavesConfirmOff()
+    {
+        Character anna = Recruit("Anna");
+        TavernSpreadingNameGroup group = OpenTitlesTab();
+        HubEconomyScene.Click(group.AdventurerTitleLineUIs[0]);
+        HubEconomyScene.Click(group.ConfirmSelectedAdventurerPart);
+
+        // Her character page, opened from the title view, dismisses her and closes.
+        Hub.RemoveCharacterFromGuild(anna);
+        EventManager.triggerEvent(Event.EventTypes.UPDATE_UI, new List<InfoObject>());
+        HubEconomyScene.Click(group.ConfirmSelectedAdventurerPart);
+
+        Assert.False(group.ConfirmSelectedAdventurerPart.interactable);
+        Assert.True(group.SelectCharacterPart.activeSelf);
+        Assert.False(group.SelectTitlePart.activeSelf);
+        AssertNothingWentWrong();
+    }
+
+    [Fact]
     public void TogglingTheEligibleFilterDropsASelectionWhoseLineNowShowsAnotherTitle()
     {
         AdventurerTitle axe = Inspect(Asset<AdventurerTitle>("axe"), "TitleNameText", new GameText.GameTextStruct { Text = "Axe" });
