@@ -120,7 +120,7 @@ public class AdventurerOverviewSO : MonoBehaviour, IListener
     {
         // The pooled lines grow but are never destroyed. New lines register with the controller
         // navigation, and surplus lines are only hidden.
-        List<ActiveSkill> characterSkills = Character.GetAllEquippedActiveSkills(true, true);
+        List<ActiveSkill> characterSkills = Character.GetAllEquippedActiveSkills(true, ShowSubSkillsToggle.isOn);
 
         List<PassiveSkill> allSkills = Character.GetAllEquippedPassiveSkills(true);
 
