@@ -980,17 +980,8 @@ public class HubGuildTitleTests : HubGuildWorld
     public void ComingBackToTheTabLeavesConfirmOffUntilSomeoneIsSelected()
     {
         Recruit("Anna");
-        TavernSpreadingNameGroup group = Scene.Make<TavernSpreadingNameGroup>("Titles", null,
-            typeof(OptimizedGridlayout), typeof(ControllerInputWindow), typeof(ControllerPrompt), typeof(AdventurerTitleLineUI), typeof(PortraitUI), typeof(PartyBackgroundUI), typeof(ControllerSelectable));
-        // Only a selection sets the selected line.
-        group.CurrentSelectedAdventurerLineUI = null;
-        group.AdventurersOptimizedGridLayout.MaxColumns = 1;
-        AdventurerTitleLineUI line = Scene.Make<AdventurerTitleLineUI>("Line", group.AdventurerTitleLinesGroup, typeof(PortraitUI), typeof(PartyBackgroundUI), typeof(ControllerSelectable));
-        group.AdventurerTitleLineUIs = new List<AdventurerTitleLineUI> { line };
-        group.AdventurersOptimizedGridLayout.Items = new List<RectTransform> { line.gameObject.AddComponent<RectTransform>() };
-        group.ConfirmSelectedAdventurerPart.onClick.AddListener(group.ConfirmSelectedAdventurer);
-        group.Init(Hub.TextManager, Hub.GlobalSoundManager, Database, EventManager);
-        group.InitWindow();
+        TavernSpreadingNameGroup group = OpenTitlesTab();
+        AdventurerTitleLineUI line = group.AdventurerTitleLineUIs[0];
         HubEconomyScene.Click(line);
         Assert.True(group.ConfirmSelectedAdventurerPart.interactable);
 

@@ -809,8 +809,8 @@ public class QuestMapCampTests : QuestMapTest
         Manager.SceneSwitcher.OnSwitchPart2Done();
     }
 
-    [Fact]
-    public void AnAmbushAtNightTurnsTheRestIntoABattle()
+    /// <summary>A party with enemies about goes to rest with a sure ambush and is shown the ambush message.</summary>
+    void RestIntoAnAmbush()
     {
         Scene.TakeQuest();
         Scene.AddAdventurer();
@@ -818,10 +818,15 @@ public class QuestMapCampTests : QuestMapTest
         Scene.Table.NightBattleMapEffect = QuestMapKit.Asset<BattleMapEffect>("Night");
         Scene.Enter(rooms: 2);
         Db.CurrentAmbushChance = 100;
-
         Manager.StartCampingAnimation();
         PlayBlend();
         Assert.True(Player.StepUntil(() => Manager.MessageBox.gameObject.activeSelf, 300), Scene.Log.ToString());
+    }
+
+    [Fact]
+    public void AnAmbushAtNightTurnsTheRestIntoABattle()
+    {
+        RestIntoAnAmbush();
         Assert.Equal(QuestMapManager.MessageStates.AMBUSH_MESSAGE, Manager.GetCurrentMessageState());
         Assert.True(Manager.IsNighttime());
         Manager.MessageBox.OnConfirmButton();
@@ -837,15 +842,7 @@ public class QuestMapCampTests : QuestMapTest
     [Fact]
     public void OnceTheNightAmbushIsFoughtTheMapIsNoLongerNight()
     {
-        Scene.TakeQuest();
-        Scene.AddAdventurer();
-        Scene.StockEnemies();
-        Scene.Table.NightBattleMapEffect = QuestMapKit.Asset<BattleMapEffect>("Night");
-        Scene.Enter(rooms: 2);
-        Db.CurrentAmbushChance = 100;
-        Manager.StartCampingAnimation();
-        PlayBlend();
-        Assert.True(Player.StepUntil(() => Manager.MessageBox.gameObject.activeSelf, 300), Scene.Log.ToString());
+        RestIntoAnAmbush();
         Manager.MessageBox.OnConfirmButton();
 
         Manager.OnEndBattle(null, BattleManagerV2.BattleOutcomes.BATTLE_WON);
