@@ -976,6 +976,17 @@ public class HubGuildTitleTests : HubGuildWorld
         return group;
     }
 
+    /// <summary>Presses Confirm with nobody selected: it stays off and the adventurer list stays open.</summary>
+    void PressingConfirmLeavesTheAdventurerListOpen(TavernSpreadingNameGroup group)
+    {
+        HubEconomyScene.Click(group.ConfirmSelectedAdventurerPart);
+
+        Assert.False(group.ConfirmSelectedAdventurerPart.interactable);
+        Assert.True(group.SelectCharacterPart.activeSelf);
+        Assert.False(group.SelectTitlePart.activeSelf);
+        AssertNothingWentWrong();
+    }
+
     [Fact]
     public void ComingBackToTheTabLeavesConfirmOffUntilSomeoneIsSelected()
     {
@@ -986,12 +997,7 @@ public class HubGuildTitleTests : HubGuildWorld
         Assert.True(group.ConfirmSelectedAdventurerPart.interactable);
 
         group.InitWindow();
-        HubEconomyScene.Click(group.ConfirmSelectedAdventurerPart);
-
-        Assert.False(group.ConfirmSelectedAdventurerPart.interactable);
-        Assert.True(group.SelectCharacterPart.activeSelf);
-        Assert.False(group.SelectTitlePart.activeSelf);
-        AssertNothingWentWrong();
+        PressingConfirmLeavesTheAdventurerListOpen(group);
     }
 
     [Fact]
@@ -1005,12 +1011,7 @@ public class HubGuildTitleTests : HubGuildWorld
         // Her character page, opened from the title view, dismisses her and closes.
         Hub.RemoveCharacterFromGuild(anna);
         EventManager.triggerEvent(Event.EventTypes.UPDATE_UI, new List<InfoObject>());
-        HubEconomyScene.Click(group.ConfirmSelectedAdventurerPart);
-
-        Assert.False(group.ConfirmSelectedAdventurerPart.interactable);
-        Assert.True(group.SelectCharacterPart.activeSelf);
-        Assert.False(group.SelectTitlePart.activeSelf);
-        AssertNothingWentWrong();
+        PressingConfirmLeavesTheAdventurerListOpen(group);
     }
 
     [Fact]
